@@ -1,0 +1,54 @@
+using System;
+
+namespace MySystem.BsModels
+{
+    /// <summary>
+    /// Reusable message template, referred to by TemplateId on the SMS, push and blocked-number
+    /// records.
+    /// </summary>
+    public class MsgTemplate
+    {
+        public int Id { get; set; }
+
+        public int Sort { get; set; }
+    
+        public int QueryCount { get; set; }
+
+        public int Status { get; set; }
+
+        public int Version { get; set; }
+
+        public DateTime? CreateDate { get; set; }
+
+        public DateTime? UpdateDate { get; set; }
+
+        public string CreateMan { get; set; }
+
+        public string UpdateMan { get; set; }
+
+        public string SeoTitle { get; set; }
+
+        public string SeoKeyword { get; set; }
+
+        public string SeoDescription { get; set; }
+
+        public string SignName { get; set; }
+
+        public string Extend { get; set; }
+
+        public string Remark { get; set; }
+
+        public int MsgType { get; set; }
+
+        public int TemplateType { get; set; }
+
+        public string ColId { get; set; }
+
+        /// <summary>
+        /// Template text; any placeholder syntax is not defined by this class.
+        /// </summary>
+        public string Content { get; set; }
+
+        public string Title { get; set; }
+    }
+}

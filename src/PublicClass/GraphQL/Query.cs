@@ -1,0 +1,18 @@
+using MySystem.Dto;
+using GraphQL;
+using GraphQL.Builders;
+using GraphQL.Types;
+
+namespace MySystem.PublicClass.GraphQL
+{
+    public class Query:ObjectGraphType
+    {
+        /// <summary>
+        /// The repository argument is taken but no fields are registered, so the query type exposes
+        /// no fields.
+        /// </summary>
+        public Query(IRepository repository)
+        {
+        }
+    }
+}

@@ -1,0 +1,141 @@
+using System;
+
+namespace MySystem.SpModels
+{
+    /// <summary>
+    /// 交易记录
+    /// </summary>
+    public class TradeRecord {
+
+		/// <summary>主键Id</summary>
+		public int Id { get; set; }
+
+		/// <summary>排序号</summary>
+		public int Sort { get; set; }
+
+		/// <summary>查看次数</summary>
+		public int QueryCount { get; set; }
+
+		/// <summary>状态:0表示关闭,1表示开启,-1表示删除到回收站</summary>
+		public int Status { get; set; }
+
+		/// <summary>创建时间</summary>
+		public DateTime? CreateDate { get; set; }
+
+		/// <summary>更新时间</summary>
+		public DateTime? UpdateDate { get; set; }
+
+		/// <summary>SEO优化：标题</summary>
+		public string SeoTitle { get; set; }
+
+		/// <summary>SEO优化：关键词</summary>
+		public string SeoKeyword { get; set; }
+
+		/// <summary>SEO优化：摘要</summary>
+		public string SeoDescription { get; set; }
+
+		/// <summary>交易的流水号（唯一)</summary>
+		public string ChannelSerial { get; set; }
+
+		/// <summary>AgentNo</summary>
+		public string AgentNo { get; set; }
+
+		/// <summary>ProductType</summary>
+		public string ProductType { get; set; }
+
+		/// <summary>Remark</summary>
+		public string Remark { get; set; }
+
+		/// <summary>SettleMethod</summary>
+		public string SettleMethod { get; set; }
+
+		/// <summary>SettleFee</summary>
+		public decimal SettleFee { get; set; }
+
+		/// <summary>BankCardNo</summary>
+		public string BankCardNo { get; set; }
+
+		/// <summary>ReceiptType</summary>
+		public string ReceiptType { get; set; }
+
+		/// <summary>IsStoreCashier</summary>
+		public string IsStoreCashier { get; set; }
+
+		/// <summary>DigAmt</summary>
+		public decimal DigAmt { get; set; }
+
+		/// <summary>DigAmtFlag</summary>
+		public string DigAmtFlag { get; set; }
+
+		/// <summary>MerMobile</summary>
+		public string MerMobile { get; set; }
+
+		/// <summary>DeviceType</summary>
+		public string DeviceType { get; set; }
+
+		/// <summary>TradeSnNo</summary>
+		public string TradeSnNo { get; set; }
+
+		/// <summary>BankCardType</summary>
+		public string BankCardType { get; set; }
+
+		/// <summary>SerEntryMode</summary>
+		public string SerEntryMode { get; set; }
+
+		/// <summary>TradeType</summary>
+		public string TradeType { get; set; }
+
+		/// <summary>TradeTime</summary>
+		public string TradeTime { get; set; }
+
+		/// <summary>TradeDate</summary>
+		public string TradeDate { get; set; }
+
+		/// <summary>ErrorMsg</summary>
+		public string ErrorMsg { get; set; }
+
+		/// <summary>ErrorCode</summary>
+		public string ErrorCode { get; set; }
+
+		/// <summary>TradeStatus</summary>
+		public string TradeStatus { get; set; }
+
+		/// <summary>DiscountRateFlag</summary>
+		public string DiscountRateFlag { get; set; }
+
+		/// <summary>BankAuthCode</summary>
+		public string BankAuthCode { get; set; }
+
+		/// <summary>TradeReferNo</summary>
+		public string TradeReferNo { get; set; }
+
+		/// <summary>TradeAmount</summary>
+		public decimal TradeAmount { get; set; }
+
+		/// <summary>MerName</summary>
+		public string MerName { get; set; }
+
+		/// <summary>MerNo</summary>
+		public string MerNo { get; set; }
+
+		/// <summary>TradeSerialNo</summary>
+		public string TradeSerialNo { get; set; }
+
+		/// <summary>Field5</summary>
+		public string Field5 { get; set; }
+
+		/// <summary>Field4</summary>
+		public string Field4 { get; set; }
+
+		/// <summary>Field3</summary>
+		public string Field3 { get; set; }
+
+		/// <summary>Field2</summary>
+		public string Field2 { get; set; }
+
+		/// <summary>Field1</summary>
+		public string Field1 { get; set; }
+
+
+    }
+}
