@@ -1,9 +1,6 @@
 using CSRedis;
-using LitJSON;
 using MySql.Data.MySqlClient;
-using MySystem.Common;
 using System;
-using static MySystem.Common.EnumDeclaration;
 
 namespace MySystem.Models
 {

@@ -1,13 +1,8 @@
 using CSRedis;
-using LitJSON;
-using MySystem.Common;
 using System;
 using System.Net.WebSockets;
-using static MySystem.Common.EnumDeclaration;
-using static MySystem.Common.HttpHelper;
 using MySql.Data.MySqlClient;
 using System.Security.Principal;
-using EnitityModel;
 namespace MySystem.Models
 {
     /// <summary>

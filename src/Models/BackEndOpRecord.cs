@@ -1,13 +1,8 @@
 using CSRedis;
-using EnitityModel;
-using LitJSON;
 using MySql.Data.MySqlClient;
-using MySystem.Common;
 using System;
 using System.Net.WebSockets;
 using System.Security.Principal;
-using static MySystem.Common.EnumDeclaration;
-using static MySystem.Common.HttpHelper;
 
 namespace MySystem.Models
 {

@@ -1,13 +1,8 @@
 using CSRedis;
-using LitJSON;
 using System;
-using static MySystem.Common.EnumDeclaration;
-using static MySystem.Common.HttpHelper;
 using MySql.Data.MySqlClient;
-using MySystem.Common;
 using System.Security.Principal;
 using System.Net.WebSockets;
-using EnitityModel;
 namespace MySystem.Models
 {
     /// <summary>
