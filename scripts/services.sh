@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Installs (when missing) and starts MariaDB, Redis and RabbitMQ on loopback, without systemd,
 # then creates the databases and the user that src/appsettings.json names. Safe to run twice.
+# With --fresh it first empties the databases and Redis, so the program starts on empty servers.
 set -e
 need=""
 command -v mariadbd >/dev/null 2>&1 || command -v mysqld >/dev/null 2>&1 || need="$need mariadb-server"
@@ -26,6 +27,9 @@ if ! mysqladmin --protocol=socket ping >/dev/null 2>&1; then
   (setsid mysqld_safe --bind-address=127.0.0.1 >/dev/null 2>&1 &)
   wait_for MariaDB "mysqladmin --protocol=socket ping"
 fi
+if [ "$1" = "--fresh" ]; then
+  mysql --protocol=socket -uroot -e "DROP DATABASE IF EXISTS mysystem; DROP DATABASE IF EXISTS mysystem_bs; DROP DATABASE IF EXISTS mysystem_cash; DROP DATABASE IF EXISTS mysystem_sp;"
+fi
 mysql --protocol=socket -uroot <<'SQL'
 CREATE DATABASE IF NOT EXISTS mysystem CHARACTER SET utf8mb4;
 CREATE DATABASE IF NOT EXISTS mysystem_bs CHARACTER SET utf8mb4;
@@ -43,6 +47,7 @@ if ! redis-cli -h 127.0.0.1 ping >/dev/null 2>&1; then
   redis-server --bind 127.0.0.1 --port 6379 --daemonize yes --save "" >/dev/null
   wait_for Redis "redis-cli -h 127.0.0.1 ping"
 fi
+[ "$1" = "--fresh" ] && redis-cli -h 127.0.0.1 flushall >/dev/null
 
 # RabbitMQ
 if ! rabbitmqctl -q status >/dev/null 2>&1; then

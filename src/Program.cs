@@ -2,6 +2,7 @@ using System.IO;
 using CSRedis;
 using Library;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -39,6 +40,7 @@ namespace MySystem
                 .AddNewtonsoftJson(options => options.SerializerSettings.ContractResolver = new DefaultContractResolver());
 
             var app = builder.Build();
+            CreateTables(Path.Combine(app.Environment.ContentRootPath, "Schema.sql"));
             function.WebRootPath = app.Environment.WebRootPath ?? Path.Combine(app.Environment.ContentRootPath, "wwwroot");
             app.UseStaticFiles();
             app.UseRouting();
@@ -46,6 +48,21 @@ namespace MySystem
             app.MapControllerRoute("areas", "{area:exists}/{controller=Home}/{action=Index}/{id?}");
             app.MapControllerRoute("default", "{controller=Home}/{action=Index}/{id?}", new { area = "Admin" });
             return app;
+        }
+
+        /// <summary>
+        /// Creates every context's missing tables, then the tables that only raw SQL touches.
+        /// </summary>
+        public static void CreateTables(string schemaFile)
+        {
+            foreach (DbContext db in new DbContext[] { new Models.WebCMSEntities(), new BsModels.WebCMSEntities(), new SpModels.WebCMSEntities(), new CashModels.WebCMSEntities() })
+            {
+                using (db)
+                {
+                    db.Database.ExecuteSqlRaw(db.Database.GenerateCreateScript().Replace("CREATE TABLE `", "CREATE TABLE IF NOT EXISTS `"));
+                }
+            }
+            dbconn.op(File.ReadAllText(schemaFile));
         }
     }
 }

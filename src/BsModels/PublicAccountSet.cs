@@ -88,5 +88,6 @@ namespace MySystem.BsModels
         public string AlipayPartnerId { get; set; }
 
         public string AlipayAppId { get; set; }
+        public int Status { get; set; }
     }
 }

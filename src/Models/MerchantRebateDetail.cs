@@ -161,5 +161,7 @@ namespace MySystem.Models
         /// </summary>
 
         public int BrandId { get; set; }
+        public Decimal CreditPrizeAmt { get; set; }
+        public Decimal DebitPrizeAmt { get; set; }
     }
 }

@@ -60,5 +60,8 @@ namespace MySystem.Models
         public int UserId { get; set; }
         public DateTime? TradeDate { get; set; }
         public string TradeMonth { get; set; }
+        public Int32 BuyPosCount { get; set; }
+        public Decimal PrizeAmt { get; set; }
+        public Int32 StadardBuyPosCount { get; set; }
     }
 }

@@ -29,6 +29,7 @@ namespace MySystem.Models
         public String ProductIds { get; set; }
 
         #endregion
+        public Int32 Status { get; set; }
     }
 
 }

@@ -1,0 +1,27 @@
+using System;
+
+namespace MySystem.BsModels
+{
+    /// <summary>
+    /// MsgPlacardRead table.
+    /// </summary>
+    public class MsgPlacardRead
+    {
+        public int	Id	{ get; set; }
+        public int	Sort	{ get; set; }
+        public int	QueryCount	{ get; set; }
+        public int	Status	{ get; set; }
+        public int	Version	{ get; set; }
+        public DateTime?	CreateDate	{ get; set; }
+        public DateTime?	UpdateDate	{ get; set; }
+        public string	CreateMan	{ get; set; }
+        public string	UpdateMan	{ get; set; }
+        public string	SeoTitle	{ get; set; }
+        public string	SeoKeyword	{ get; set; }
+        public string	SeoDescription	{ get; set; }
+        public string	PlacardId	{ get; set; }
+        public string	ReadFlag	{ get; set; }
+        public string	Remark	{ get; set; }
+        public int	UserId	{ get; set; }
+    }
+}

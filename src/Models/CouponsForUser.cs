@@ -1,0 +1,28 @@
+using System;
+
+namespace MySystem.Models
+{
+    /// <summary>
+    /// CouponsForUser table.
+    /// </summary>
+    public class CouponsForUser
+    {
+        public int	Id	{ get; set; }
+        public int	Sort	{ get; set; }
+        public int	QueryCount	{ get; set; }
+        public int	Status	{ get; set; }
+        public int	Version	{ get; set; }
+        public DateTime?	CreateDate	{ get; set; }
+        public DateTime?	UpdateDate	{ get; set; }
+        public string	CreateMan	{ get; set; }
+        public string	UpdateMan	{ get; set; }
+        public string	SeoTitle	{ get; set; }
+        public string	SeoKeyword	{ get; set; }
+        public string	SeoDescription	{ get; set; }
+        public int	CouponId	{ get; set; }
+        public ulong	IsLock	{ get; set; }
+        public ulong	IsUse	{ get; set; }
+        public DateTime?	UseDate	{ get; set; }
+        public int	UserId	{ get; set; }
+    }
+}

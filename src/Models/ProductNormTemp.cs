@@ -1,0 +1,26 @@
+using System;
+
+namespace MySystem.Models
+{
+    /// <summary>
+    /// ProductNormTemp table.
+    /// </summary>
+    public class ProductNormTemp
+    {
+        public int	Id	{ get; set; }
+        public int	Sort	{ get; set; }
+        public int	QueryCount	{ get; set; }
+        public int	Status	{ get; set; }
+        public int	Version	{ get; set; }
+        public DateTime?	CreateDate	{ get; set; }
+        public DateTime?	UpdateDate	{ get; set; }
+        public string	CreateMan	{ get; set; }
+        public string	UpdateMan	{ get; set; }
+        public string	SeoTitle	{ get; set; }
+        public string	SeoKeyword	{ get; set; }
+        public string	SeoDescription	{ get; set; }
+        public int	MerchantId	{ get; set; }
+        public string	Name	{ get; set; }
+        public string	TempJsonData	{ get; set; }
+    }
+}
