@@ -1,6 +1,4 @@
-using MySystem.Dto;
 using GraphQL;
-using GraphQL.Builders;
 using GraphQL.Types;
 
 namespace MySystem.PublicClass.GraphQL
