@@ -1,5 +1,5 @@
 using GraphQL;
-using GraphQL.Http;
+using GraphQL.NewtonsoftJson;
 using GraphQL.Types;
 using System;
 using System.IO;
@@ -60,7 +60,7 @@ namespace MySystem.PublicClass.GraphQL
                     {
                         // A new schema is built for each request and disposed once the query has
                         // run.
-                        var schema = new Schema { Query = new Query(_repository) };
+                        var schema = new QuerySchema { Query = new Query(_repository) };
                         var executionResult = await new DocumentExecuter().ExecuteAsync(options =>
                         {
                             options.Schema = schema;
@@ -83,7 +83,7 @@ namespace MySystem.PublicClass.GraphQL
                     var query = body;
                     if (!string.IsNullOrWhiteSpace(query))
                     {
-                        var schema = new Schema { Query = new Query(_repository) };
+                        var schema = new QuerySchema { Query = new Query(_repository) };
                         var executionResult = await new DocumentExecuter().ExecuteAsync(options =>
                         {
                             options.Schema = schema;
@@ -115,8 +115,8 @@ namespace MySystem.PublicClass.GraphQL
         private async Task WriteResultAsync(HttpContext httpContext, ExecutionResult executionResult)
         {
             // The true argument asks the writer for indented JSON.
-            var jsonWriter = new DocumentWriter(true);
-            var resultString = jsonWriter.Write(executionResult);
+            var jsonWriter = new GraphQLSerializer(true);
+            var resultString = jsonWriter.Serialize(executionResult);
             httpContext.Response.StatusCode = 200;
             httpContext.Response.ContentType = "application/json";
             await httpContext.Response.WriteAsync(resultString);

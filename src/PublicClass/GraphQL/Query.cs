@@ -13,4 +13,16 @@ namespace MySystem.PublicClass.GraphQL
         {
         }
     }
+
+    /// <summary>
+    /// GraphQL 8 will not initialise a schema with an object type that has no fields, and Query has
+    /// none yet; the schema checks are skipped only until Query gets a field.
+    /// </summary>
+    public class QuerySchema : Schema
+    {
+        protected override void Validate()
+        {
+            if (Query.Fields.Count > 0) base.Validate();
+        }
+    }
 }
