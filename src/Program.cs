@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using MySystem.PublicClass.GraphQL;
 using Newtonsoft.Json.Serialization;
 
 namespace MySystem
@@ -35,12 +36,14 @@ namespace MySystem
             services.AddHttpContextAccessor();
             services.AddDistributedMemoryCache();
             services.AddSession();
+            services.AddTransient<IRepository, Repository>();
             services.AddControllersWithViews(options => options.Filters.Add<GlobalExceptions>())
                 .AddNewtonsoftJson(options => options.SerializerSettings.ContractResolver = new DefaultContractResolver());
 
             var app = builder.Build();
             function.WebRootPath = app.Environment.WebRootPath ?? Path.Combine(app.Environment.ContentRootPath, "wwwroot");
             app.UseStaticFiles();
+            app.UseMiddleware<GraphQLMiddleware>();
             app.UseRouting();
             app.UseSession();
             app.MapControllerRoute("areas", "{area:exists}/{controller=Home}/{action=Index}/{id?}");
