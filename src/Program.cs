@@ -6,6 +6,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using MySystem.PublicClass.GraphQL;
 using Newtonsoft.Json.Serialization;
 
 namespace MySystem
@@ -36,6 +37,7 @@ namespace MySystem
             services.AddHttpContextAccessor();
             services.AddDistributedMemoryCache();
             services.AddSession();
+            services.AddTransient<IRepository, Repository>();
             services.AddControllersWithViews(options => options.Filters.Add<GlobalExceptions>())
                 .AddNewtonsoftJson(options => options.SerializerSettings.ContractResolver = new DefaultContractResolver());
 
@@ -43,6 +45,7 @@ namespace MySystem
             CreateTables(Path.Combine(app.Environment.ContentRootPath, "Schema.sql"));
             function.WebRootPath = app.Environment.WebRootPath ?? Path.Combine(app.Environment.ContentRootPath, "wwwroot");
             app.UseStaticFiles();
+            app.UseMiddleware<GraphQLMiddleware>();
             app.UseRouting();
             app.UseSession();
             app.MapControllerRoute("areas", "{area:exists}/{controller=Home}/{action=Index}/{id?}");

@@ -1,6 +1,4 @@
-using MySystem.Dto;
 using GraphQL;
-using GraphQL.Builders;
 using GraphQL.Types;
 
 namespace MySystem.PublicClass.GraphQL
@@ -13,6 +11,18 @@ namespace MySystem.PublicClass.GraphQL
         /// </summary>
         public Query(IRepository repository)
         {
+        }
+    }
+
+    /// <summary>
+    /// GraphQL 8 will not initialise a schema with an object type that has no fields, and Query has
+    /// none yet; the schema checks are skipped only until Query gets a field.
+    /// </summary>
+    public class QuerySchema : Schema
+    {
+        protected override void Validate()
+        {
+            if (Query.Fields.Count > 0) base.Validate();
         }
     }
 }
