@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MySystem.BsModels;
 using MySystem.Models;
+using MsgTemplate = MySystem.Models.MsgTemplate;
 using Library;
 
 namespace MySystem

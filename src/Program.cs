@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using CSRedis;
 using Library;
@@ -43,6 +45,10 @@ namespace MySystem
 
             var app = builder.Build();
             CreateTables(Path.Combine(app.Environment.ContentRootPath, "Schema.sql"));
+            ReadTables(PublicFunction.MainTables, "SqlConnStr");
+            ReadTables(PublicFunction.BsTables, "BsSqlConnStr");
+            ReadTables(PublicFunction.CashTables, "CashSqlConnStr");
+            function.WritePage("/", "WebRootPath.txt", function.WebRootPath);
             function.WebRootPath = app.Environment.WebRootPath ?? Path.Combine(app.Environment.ContentRootPath, "wwwroot");
             app.UseStaticFiles();
             app.UseMiddleware<GraphQLMiddleware>();
@@ -66,6 +72,22 @@ namespace MySystem
                 }
             }
             dbconn.op(File.ReadAllText(schemaFile));
+        }
+
+        /// <summary>
+        /// Fills a table map (table → column → type) from the schema of the database in that setting.
+        /// </summary>
+        public static void ReadTables(Dictionary<string, Dictionary<string, string>> tables, string setting)
+        {
+            string connstr = Library.ConfigurationManager.AppSettings[setting];
+            var columns = dbconn.dtable("select TABLE_NAME, COLUMN_NAME, DATA_TYPE from information_schema.COLUMNS where TABLE_SCHEMA=database() order by TABLE_NAME, ORDINAL_POSITION", connstr);
+            tables.Clear();
+            foreach (DataRow row in columns.Rows)
+            {
+                string table = row[0].ToString();
+                if (!tables.ContainsKey(table)) tables[table] = new Dictionary<string, string>();
+                tables[table][row[1].ToString()] = row[2].ToString();
+            }
         }
     }
 }

@@ -1,4 +1,3 @@
-using LitJSON;
 using Library;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json;

@@ -10,8 +10,6 @@ using System;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using Aliyun.OSS;
-using MySystemLib;
 using LitJson;
 using Microsoft.EntityFrameworkCore;
 using System.Web;
