@@ -40,6 +40,7 @@ namespace MySystem
 
             var app = builder.Build();
             function.WebRootPath = app.Environment.WebRootPath ?? Path.Combine(app.Environment.ContentRootPath, "wwwroot");
+            OssHelper.Instance.Start();
             app.UseStaticFiles();
             app.UseRouting();
             app.UseSession();
