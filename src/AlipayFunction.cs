@@ -33,6 +33,15 @@ namespace MySystem
             _context = context;
         }
         /// <summary>
+        /// Calls with the given app id and keys (a shop's own Alipay app) instead of the ones above.
+        /// </summary>
+        public AlipayFunction(HttpContext context, string appId, string privateKey, string alipayPublicKey) : this(context)
+        {
+            AppId = appId;
+            PrivateKey = privateKey;
+            AlipayPublicKey = alipayPublicKey;
+        }
+        /// <summary>
         /// 1.使用接口创建入驻申请单
         /// </summary>
         /// <param name="AlipayAccount">服务商的支付宝账号，支持邮箱、英文字母或手机号格式</param>

@@ -27,7 +27,7 @@ namespace MySystem
                 List<MerchantSign> signLst = RedisDbconn.Instance.GetList<MerchantSign>("AlipaySignList",1,10000000);
                 foreach (var sign in signLst)
                 {
-                    var str = new AlipayFunction().QuerySignStatus(sign.BusinessCode);
+                    var str = new AlipayFunction(null).QuerySignStatus(sign.BusinessCode);
                     var data2 = LitJson.JsonMapper.ToObject(str);
                     if(data2["alipay_open_agent_order_query_response"]["code"].ToString()=="10000")
                     {

@@ -60,7 +60,7 @@ namespace MySystem
                     var dbcontent1 = new WebCMSEntities();
                     if(tmpref.PayMode==1)
                     {
-                        string wwf = new AlipayFunction().Refund(tmpref.TradeNo, tmpref.RefundMoney.ToString("f2"), "YOUR_ALIPAY_APP_AUTH_TOKEN");
+                        string wwf = new AlipayFunction(null).Refund(tmpref.TradeNo, tmpref.RefundMoney.ToString("f2"), "YOUR_ALIPAY_APP_AUTH_TOKEN");
                         var data2 = LitJson.JsonMapper.ToObject(wwf);
                         if(data2["alipay_trade_refund_response"]["code"].ToString()=="10000")
                         {

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Threading;
+using Aop.Api;
 using Library;
+using LitJson;
 using Xunit;
 
 namespace MySystem.Tests
@@ -29,6 +31,7 @@ namespace MySystem.Tests
             for (int i = 0; i < 100 && File.Exists(local); i++) Thread.Sleep(100);
             Assert.Equal("picture", File.ReadAllText(stored));
             Assert.False(File.Exists(local));
+            File.Delete(stored);
             Assert.Equal("<img src=\"" + OssHelper.Instance.SourceHost + data + "\">", OssHelper.Instance.CheckOSSPic("<img src=\"" + data + "\">"));
         }
 
@@ -39,6 +42,24 @@ namespace MySystem.Tests
             Assert.Throws<FileNotFoundException>(() => OssHelper.Instance.ScanQueue("/upload/missing.txt", queued));
             Assert.True(File.Exists(queued));
             File.Delete(queued);
+        }
+
+        [Fact]
+        public void AlipaySignQueryFindsTheSigningStillUnderReview()
+        {
+            JsonData reply = JsonMapper.ToObject(new AlipayFunction(null).QuerySignStatus("B" + Guid.NewGuid().ToString("N")))["alipay_open_agent_order_query_response"];
+            Assert.Equal("10000", reply["code"].ToString());
+            Assert.DoesNotContain(reply["order_status"].ToString(), new[] { "MERCHANT_CONFIRM", "MERCHANT_CONFIRM_SUCCESS", "MERCHANT_APPLY_ORDER_CANCELED" });
+        }
+
+        [Fact]
+        public void AlipayRefundIsRefusedUnlessTheServiceAgrees()
+        {
+            JsonData refused = JsonMapper.ToObject(new AlipayFunction(null).Refund("T1", "1.00", "token"))["alipay_trade_refund_response"];
+            Assert.NotEqual("10000", refused["code"].ToString());
+            Assert.StartsWith("fail|", new Alipay.AlipayPublicClass(null).Refund("app", "key", "public", "O1", 1m));
+            DefaultAopClient.NextAnswers["alipay.trade.refund"] = "{\"code\":\"10000\",\"msg\":\"Success\",\"refund_fee\":\"1.00\"}";
+            Assert.StartsWith("success|", new Alipay.AlipayPublicClass(null).Refund("app", "key", "public", "O1", 1m));
         }
     }
 }

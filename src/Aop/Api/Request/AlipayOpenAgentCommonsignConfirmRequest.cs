@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Aop.Api.Domain;
 using Aop.Api.Response;
 
 namespace Aop.Api.Request

@@ -1,4 +1,3 @@
-using Aop.Api.Domain;
 using System.Xml.Serialization;
 
 namespace Aop.Api.Response
