@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Installs (when missing) and starts MariaDB, Redis and RabbitMQ on loopback, without systemd,
-# then creates the databases and the user that src/appsettings.json names. Safe to run twice.
+# then creates the databases and the user that src/appsettings.json names, and starts the loopback
+# stand-in for the outside HTTP services (stubs/ServiceStandIn). Safe to run twice.
 set -e
 need=""
 command -v mariadbd >/dev/null 2>&1 || command -v mysqld >/dev/null 2>&1 || need="$need mariadb-server"
@@ -53,4 +54,12 @@ if ! rabbitmqctl -q status >/dev/null 2>&1; then
 fi
 rabbitmqctl -q list_users | grep -q '^mysystem' || rabbitmqctl -q add_user mysystem mysystem >/dev/null
 rabbitmqctl -q set_permissions -p / mysystem '.*' '.*' '.*' >/dev/null
-echo "services: MariaDB, Redis and RabbitMQ are up on 127.0.0.1"
+
+# Stand-in for WeChat Pay, the acquirer fee API and translate (stubs/ServiceStandIn)
+if ! curl -sf http://127.0.0.1:5010/health >/dev/null 2>&1; then
+  standin="$(cd "$(dirname "$0")/.." && pwd)/stubs/ServiceStandIn"
+  dotnet build "$standin" -o "$standin/bin/run" -v q -nologo >/dev/null
+  (setsid dotnet "$standin/bin/run/ServiceStandIn.dll" --urls http://127.0.0.1:5010 >/tmp/service-standin.log 2>&1 &)
+  wait_for ServiceStandIn "curl -sf http://127.0.0.1:5010/health"
+fi
+echo "services: MariaDB, Redis, RabbitMQ and the service stand-in are up on 127.0.0.1"

@@ -160,7 +160,7 @@ namespace MySystem
         {
             // Takes the first "tgt" value from the response by pattern; returns "" when there is
             // none.
-            string srcresualt = function.GetWebRequest("http://fanyi.youdao.com/translate?&doctype=json&type=ZH_CN2EN&i=" + Source);
+            string srcresualt = function.GetWebRequest(Library.ConfigurationManager.AppSettings["TranslateUrl"].ToString() + "?&doctype=json&type=ZH_CN2EN&i=" + Source);
             Match m = Regex.Match(srcresualt, "\"tgt\":\".*?\"");
             if (m.Success)
             {

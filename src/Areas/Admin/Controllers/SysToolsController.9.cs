@@ -17,7 +17,7 @@ namespace MySystem.Areas.Admin.Controllers
     {
         string LiSAgentId = "YOUR_LIS_AGENT_ID";
         string LiSPrivateKey = "YOUR_LIS_PRIVATE_KEY";
-        string LiSReqUrl = "https://open.51lissพง.com/open/api/";
+        string LiSReqUrl = Library.ConfigurationManager.AppSettings["LiSReqUrl"].ToString();
 
 
 

@@ -18,7 +18,7 @@ namespace MySystem.Areas.Admin.Controllers
     {
         private string LiSAgentId = "YOUR_AGENT_ID";
         private string LiSPrivateKey = "YOUR_PRIVATE_KEY";
-        private string LiSReqUrl = "https://openapi.jlpay.com/access/charge/";
+        private string LiSReqUrl = Library.ConfigurationManager.AppSettings["LiSReqUrl"].ToString();
 
         public SysToolsController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
