@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Aop.Api;
@@ -60,6 +61,16 @@ namespace MySystem.Tests
             Assert.StartsWith("fail|", new Alipay.AlipayPublicClass(null).Refund("app", "key", "public", "O1", 1m));
             DefaultAopClient.NextAnswers["alipay.trade.refund"] = "{\"code\":\"10000\",\"msg\":\"Success\",\"refund_fee\":\"1.00\"}";
             Assert.StartsWith("success|", new Alipay.AlipayPublicClass(null).Refund("app", "key", "public", "O1", 1m));
+        }
+
+        [Fact]
+        public void WeChatRefundIsRefusedUnlessTheServiceAgrees()
+        {
+            Dictionary<string, string> refused = new WeChatFunction().Refund("app", "mch", "sub", 1m, 2m, "T1", "R" + Guid.NewGuid().ToString("N"));
+            Assert.False(refused.ContainsKey("status"));
+            string next = ConfigurationManager.AppSettings["WeChatPayUrl"] + "stand-in/next/v3/refund/domestic/refunds";
+            function.PostWebRequest(next, "{\"refund_id\":\"W1\",\"status\":\"SUCCESS\"}", new Dictionary<string, string>(), "application/json");
+            Assert.Equal("success|W1", new WeChat.WeChatPublicClass(null).Refund("app", "mch", "O1", "T1", 1m, "key", "apiclient_cert.p12"));
         }
     }
 }
