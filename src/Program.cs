@@ -50,6 +50,7 @@ namespace MySystem
             ReadTables(PublicFunction.CashTables, "CashSqlConnStr");
             function.WritePage("/", "WebRootPath.txt", function.WebRootPath);
             function.WebRootPath = app.Environment.WebRootPath ?? Path.Combine(app.Environment.ContentRootPath, "wwwroot");
+            OssHelper.Instance.Start();
             app.UseStaticFiles();
             app.UseMiddleware<GraphQLMiddleware>();
             app.UseRouting();

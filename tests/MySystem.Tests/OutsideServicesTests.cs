@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using Aop.Api;
+using Library;
+using LitJson;
+using Xunit;
+
+namespace MySystem.Tests
+{
+    /// <summary>
+    /// The program's callers of the outside services, run through the stand-ins in stubs/.
+    /// </summary>
+    [Collection("program")]
+    public class OutsideServicesTests
+    {
+        public OutsideServicesTests(ProgramFixture program)
+        {
+            _ = program.Services;
+        }
+
+        [Fact]
+        public void OssQueueUploadsTheFileIntoTheBucket()
+        {
+            string data = "/upload/" + Guid.NewGuid().ToString("N") + ".txt";
+            string local = function.getPath(OssHelper.Instance.PathName + data);
+            Directory.CreateDirectory(Path.GetDirectoryName(local));
+            File.WriteAllText(local, "picture");
+            OssHelper.Instance.Add(data);
+            string stored = function.getPath("/oss/" + OssHelper.Instance.bucketName + "/" + OssHelper.Instance.PathName + data);
+            for (int i = 0; i < 100 && File.Exists(local); i++) Thread.Sleep(100);
+            Assert.Equal("picture", File.ReadAllText(stored));
+            Assert.False(File.Exists(local));
+            File.Delete(stored);
+            Assert.Equal("<img src=\"" + OssHelper.Instance.SourceHost + data + "\">", OssHelper.Instance.CheckOSSPic("<img src=\"" + data + "\">"));
+        }
+
+        [Fact]
+        public void OssUploadOfAMissingFileFailsAndKeepsTheQueueEntry()
+        {
+            string queued = Path.GetTempFileName();
+            Assert.Throws<FileNotFoundException>(() => OssHelper.Instance.ScanQueue("/upload/missing.txt", queued));
+            Assert.True(File.Exists(queued));
+            File.Delete(queued);
+        }
+
+        [Fact]
+        public void AlipaySignQueryFindsTheSigningStillUnderReview()
+        {
+            JsonData reply = JsonMapper.ToObject(new AlipayFunction(null).QuerySignStatus("B" + Guid.NewGuid().ToString("N")))["alipay_open_agent_order_query_response"];
+            Assert.Equal("10000", reply["code"].ToString());
+            Assert.DoesNotContain(reply["order_status"].ToString(), new[] { "MERCHANT_CONFIRM", "MERCHANT_CONFIRM_SUCCESS", "MERCHANT_APPLY_ORDER_CANCELED" });
+        }
+
+        [Fact]
+        public void AlipayRefundIsRefusedUnlessTheServiceAgrees()
+        {
+            JsonData refused = JsonMapper.ToObject(new AlipayFunction(null).Refund("T1", "1.00", "token"))["alipay_trade_refund_response"];
+            Assert.NotEqual("10000", refused["code"].ToString());
+            Assert.StartsWith("fail|", new Alipay.AlipayPublicClass(null).Refund("app", "key", "public", "O1", 1m));
+            DefaultAopClient.NextAnswers["alipay.trade.refund"] = "{\"code\":\"10000\",\"msg\":\"Success\",\"refund_fee\":\"1.00\"}";
+            Assert.StartsWith("success|", new Alipay.AlipayPublicClass(null).Refund("app", "key", "public", "O1", 1m));
+        }
+
+        [Fact]
+        public void WeChatRefundIsRefusedUnlessTheServiceAgrees()
+        {
+            Dictionary<string, string> refused = new WeChatFunction().Refund("app", "mch", "sub", 1m, 2m, "T1", "R" + Guid.NewGuid().ToString("N"));
+            Assert.False(refused.ContainsKey("status"));
+            string next = ConfigurationManager.AppSettings["WeChatPayUrl"] + "stand-in/next/v3/refund/domestic/refunds";
+            function.PostWebRequest(next, "{\"refund_id\":\"W1\",\"status\":\"SUCCESS\"}", new Dictionary<string, string>(), "application/json");
+            Assert.Equal("success|W1", new WeChat.WeChatPublicClass(null).Refund("app", "mch", "O1", "T1", 1m, "key", "apiclient_cert.p12"));
+        }
+    }
+}
