@@ -49,6 +49,11 @@ namespace MySystem
             ReadTables(PublicFunction.BsTables, "BsSqlConnStr");
             ReadTables(PublicFunction.CashTables, "CashSqlConnStr");
             function.WritePage("/", "WebRootPath.txt", function.WebRootPath);
+            string bs = Library.ConfigurationManager.AppSettings["BsSqlConnStr"];
+            if (dbconn.dtable("select count(*) from RightDic", bs).Rows[0][0].ToString() == "0")
+            {
+                dbconn.op(File.ReadAllText(Path.Combine(app.Environment.ContentRootPath, "Seed.sql")), bs);
+            }
             function.WebRootPath = app.Environment.WebRootPath ?? Path.Combine(app.Environment.ContentRootPath, "wwwroot");
             OssHelper.Instance.Start();
             app.UseStaticFiles();

@@ -58,7 +58,7 @@ namespace Library
             }
             where += extraWhere;
             var result = new Dictionary<string, object>();
-            DataTable rows = dbconn.dtable("select " + columns + " from " + tableCode + where + (string.IsNullOrEmpty(orderBy) ? "" : " order by " + orderBy) + " limit " + Math.Max(0, (page - 1) * limit) + "," + limit, ConnStr, parameters.ToArray());
+            DataTable rows = dbconn.dtable("select " + (string.IsNullOrEmpty(columns) ? "*" : columns) + " from " + tableCode + where + (string.IsNullOrEmpty(orderBy) ? "" : " order by " + orderBy) + " limit " + Math.Max(0, (page - 1) * limit) + "," + limit, ConnStr, parameters.ToArray());
             var data = new List<Dictionary<string, object>>();
             foreach (DataRow row in rows.Rows)
             {

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Net.Http;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Xunit;
@@ -12,6 +14,24 @@ namespace MySystem.Tests
         public HttpClient Browser()
         {
             return CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false, HandleCookies = true });
+        }
+
+        /// <summary>
+        /// A browser logged in through Home/Login with the captcha, as the admin account the login page creates.
+        /// </summary>
+        public HttpClient Admin(string password = "DEFAULT_ADMIN_PASSWORD")
+        {
+            var browser = Browser();
+            browser.GetAsync("/Admin/Home/Login").Wait();
+            var captcha = browser.GetAsync("/Admin/Home/CheckCode").Result;
+            string code = captcha.Headers.GetValues("Set-Cookie").First(c => c.StartsWith("checkcode=")).Split(';')[0].Substring(10);
+            string answer = Post(browser, "/Admin/Home/Login", new Dictionary<string, string> { { "UserName", "admin" }, { "Pwd", password }, { "CheckCode", code } });
+            return answer == "success" ? browser : throw new System.Exception(answer);
+        }
+
+        public static string Post(HttpClient browser, string url, Dictionary<string, string> form)
+        {
+            return browser.PostAsync(url, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
         }
     }
 

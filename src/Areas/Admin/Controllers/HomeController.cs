@@ -137,6 +137,16 @@ namespace MySystem.Areas.Admin.Controllers
         }
 
         /// <summary>
+        /// 验证码: keeps the code in the checkcode cookie that the login POST compares, and draws it.
+        /// </summary>
+        public IActionResult CheckCode()
+        {
+            string code = Library.function.get_Random(4);
+            Library.function.WriteCookie(_accessor.HttpContext, "checkcode", code);
+            return Content("<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"80\" height=\"32\"><text x=\"8\" y=\"24\" font-size=\"22\" font-family=\"monospace\">" + code + "</text></svg>", "image/svg+xml");
+        }
+
+        /// <summary>
         /// 登录
         /// </summary>
         /// <param name="UserName"></param>
