@@ -1,4 +1,3 @@
-using LitJSON;
 using MySystem;
 using Newtonsoft.Json;
 using System.Threading;

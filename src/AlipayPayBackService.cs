@@ -74,10 +74,10 @@ namespace MySystem
 
                             BothdisDbconn.Instance.SendMq("Pop:ConsumerOrders", dbprofile);
                             //加入统计黑名单
-                            RedisDbconn.Instance.AddList("ConsumerOrdersStat", dbprofile.Id);
+                            RedisDbconn.Instance.AddList("ConsumerOrdersStat", new RefundItem { PayMode = dbprofile.PayMode, TradeNo = pay_trad_no, RefundMoney = dbprofile.ReturnMoney, TotalMoney = totalMoney, MerchantId = dbprofile.MerchantId, ProfitId = dbprofile.Id });
                             //加入返佣日志黑名单
                             RedisDbconn.Instance.AddList("ConsumerOrders:Divi:List", dbprofile.Id.ToString());
-                            RedisDbconn.Instance.AddRightList("ConsumerOrders:Divi:" + dbprofile.MerchantId.ToString(),dbprofile);
+                            RedisDbconn.Instance.AddList("ConsumerOrders:Divi:" + dbprofile.MerchantId.ToString(),dbprofile);
                         }
                     }
                     dbcontent1.Dispose();

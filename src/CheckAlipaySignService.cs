@@ -1,6 +1,7 @@
 using Library;
 using MySystem.Models;
 using MySystem.PxcModels;
+using WebCMSEntities = MySystem.PxcModels.WebCMSEntities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,6 @@
 using Library;
 using MySystem.PxcModels;
+using WebCMSEntities = MySystem.PxcModels.WebCMSEntities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

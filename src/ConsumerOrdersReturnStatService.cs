@@ -1,5 +1,4 @@
 using Library;
-using Org.BouncyCastle.Crypto;
 using Pomelo.EntityFrameworkCore.MySql.Storage;
 using System;
 using System.Collections.Generic;

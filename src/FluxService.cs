@@ -118,11 +118,11 @@ namespace MySystem
                             // The per-device cache entry is updated only if it already exists. Its
                             // FluxProfit is overwritten with this summary's amount, not added to
                             // it.
-                            UserMachineData _UserMachineData = RedisDbconn.Instance.Get<UserMachineData>("UserMachineData:" + sub.UserId + ":" + sub.BrandId);
+                            UserMachineData _UserMachineData = RedisDbconn.Instance.Get<UserMachineData>("UserMachineData:" + sub.UserId + "_" + sub.BrandId);
                             if (_UserMachineData != null)
                             {
                                 _UserMachineData.FluxProfit = summaryProfit;
-                                RedisDbconn.Instance.Set("UserMachineData:" + sub.UserId + ":" + sub.BrandId, _UserMachineData);
+                                RedisDbconn.Instance.Set("UserMachineData:" + sub.UserId + "_" + sub.BrandId, _UserMachineData);
                                 RedisDbconn.Instance.AddList("Pop:UserMachineData", _UserMachineData);
                             }
                             RedisDbconn.Instance.AddList("UserAccountRecord:" + userId + ":1:" + TradeMonth, _UserAccountRecord);

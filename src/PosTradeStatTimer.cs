@@ -1,4 +1,3 @@
-using Jobs;
 using MySystem;
 using Newtonsoft.Json;
 using System;

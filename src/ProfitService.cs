@@ -1,5 +1,4 @@
 using Library;
-using LitJSON;
 using MySystem;
 using MySystem.Models;
 using Newtonsoft.Json;
@@ -163,8 +162,8 @@ namespace MySystem
                             }).Entity;
                             WebDb.SaveChanges();
 
-                            RedisDbconn.Instance.Set("UserAccount:" + userAccount, userAccount.UserId);
-                            var redisKey = "UserMachineData:" + sub.UserId.ToString() + ":" + _BrandId.ToString();
+                            RedisDbconn.Instance.Set("UserAccount:" + userAccount.UserId, userAccount);
+                            var redisKey = "UserMachineData:" + sub.UserId.ToString() + "_" + _BrandId.ToString();
                             UserMachineData UserTrade = RedisDbconn.Instance.Get<UserMachineData>(redisKey);
                             if (UserTrade != null)
                             {

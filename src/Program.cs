@@ -1,4 +1,5 @@
 using System.IO;
+using System.Threading;
 using CSRedis;
 using Library;
 using Microsoft.AspNetCore.Builder;
@@ -31,6 +32,8 @@ namespace MySystem
             }
             OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"];
             RedisDbconn.csredis = new CSRedisClient(Library.ConfigurationManager.AppSettings["RedisConnStr"]);
+            TendisDbconn.csredis = new CSRedisClient(Library.ConfigurationManager.AppSettings["TendisConnStr"]);
+            RabbitMQClient.Config = config.GetSection("RabbitMq").Get<RabbitMqConfigModel>();
 
             var services = builder.Services;
             services.Configure<Setting>(config.GetSection("Setting"));
@@ -40,10 +43,27 @@ namespace MySystem
             services.AddTransient<IRepository, Repository>();
             services.AddControllersWithViews(options => options.Filters.Add<GlobalExceptions>())
                 .AddNewtonsoftJson(options => options.SerializerSettings.ContractResolver = new DefaultContractResolver());
+            services.AddHostedService<PosTradeStatTimer>();
+            services.AddHostedService<TimerStatTimer>();
+            services.AddHostedService<SycnSpTimer>();
+            services.AddHostedService<TradeService>();
+            services.AddHostedService<TeamTopService>();
+            // One loop per Start(JobMqMsg) handler, each on the Redis list named after it; added as
+            // instances because AddHostedService keeps only one registration per class.
+            services.AddSingleton<IHostedService>(new JobListService("ReceiveTaskService", ReceiveTaskService.Instance.Start));
+            services.AddSingleton<IHostedService>(new JobListService("CustomerService", CustomerService.Instance.Start));
+            services.AddSingleton<IHostedService>(new JobListService("FluxService", FluxService.Instance.Start));
+            services.AddSingleton<IHostedService>(new JobListService("ProfitService", ProfitService.Instance.Start));
+            services.AddSingleton<IHostedService>(new JobListService("StandardService", StandardService.Instance.Start));
+            services.AddSingleton<IHostedService>(new JobListService("OpenService", OpenService.Instance.Start));
+            services.AddSingleton<IHostedService>(new JobListService("AlipayPayBackService", AlipayPayBackService.Instance.Start));
+            services.AddSingleton<IHostedService>(new JobListService("AlipayPayBack2Service", AlipayPayBack2Service.Instance.Start));
+            services.AddSingleton<IHostedService>(new JobListService("SycnActiveRewardService", SycnActiveRewardService.Instance.Start));
 
             var app = builder.Build();
             CreateTables(Path.Combine(app.Environment.ContentRootPath, "Schema.sql"));
             function.WebRootPath = app.Environment.WebRootPath ?? Path.Combine(app.Environment.ContentRootPath, "wwwroot");
+            StartWorkers();
             app.UseStaticFiles();
             app.UseMiddleware<GraphQLMiddleware>();
             app.UseRouting();
@@ -52,6 +72,27 @@ namespace MySystem
             app.MapControllerRoute("default", "{controller=Home}/{action=Index}/{id?}", new { area = "Admin" });
             return app;
         }
+
+        /// <summary>
+        /// Starts the thread workers, once per process: the tests build the program more than once.
+        /// </summary>
+        private static void StartWorkers()
+        {
+            if (Interlocked.Exchange(ref workersStarted, 1) == 1) return;
+            ActiveRewardTimer.Instance.Start();
+            TradeStatTimer2.Instance.Start();
+            ResetMerchantTradeService.Instance.Start();
+            ResetUserTradeService.Instance.Start();
+            SycnHelpProfitService.Instance.Start();
+            SycnProfitService.Instance.Start();
+            SycnProfitServiceV2.Instance.Start();
+            SycnSpActiveService.Instance.Start();
+            SycnSpBindService.Instance.Start();
+            SycnSpMerchantService.Instance.Start();
+            StatDataService.Instance.Start();
+            StatStoreDataService.Instance.Start();
+        }
+        private static int workersStarted;
 
         /// <summary>
         /// Creates every context's missing tables, then the tables that only raw SQL touches.

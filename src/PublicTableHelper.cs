@@ -34,7 +34,7 @@ namespace MySystem
             bool flag = true;
             // OtherMySqlConn.connstr is a shared static field, so concurrent runs against
             // different sources would overwrite each other's connection string.
-            OtherMySqlConn.connstr = ConfigurationManager.AppSettings["Pxc1SqlConnStr"].ToString();
+            OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["Pxc1SqlConnStr"].ToString();
             string msg = "success";
             // i is the highest Id copied so far. Each query fetches only rows above it, so a pass
             // that returns no rows ends the copy.

@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using static Library.Common;
 
 namespace MySystem
 {
@@ -44,6 +43,66 @@ namespace MySystem
                             break;
                         case "MsgPlacardRead":
                             ResultStr = MsgPlacardReadHelper.Instance.Start();
+                            break;
+                        case "ConsumerOpenIds":
+                            ResultStr = ConsumerOpenIdsHelper.Instance.Start();
+                            break;
+                        case "Consumers":
+                            ResultStr = ConsumersHelper.Instance.Start();
+                            break;
+                        case "ConsumerOrders":
+                            ResultStr = ConsumerOrdersHelper.Instance.Start();
+                            break;
+                        case "MachineApply":
+                            ResultStr = MachineApplyHelper.Instance.Start();
+                            break;
+                        case "MerchantParamSet":
+                            ResultStr = MerchantParamSetHelper.Instance.Start();
+                            break;
+                        case "OrderProduct":
+                            ResultStr = OrderProductHelper.Instance.Start();
+                            break;
+                        case "Orders":
+                            ResultStr = OrdersHelper.Instance.Start();
+                            break;
+                        case "PosMachines":
+                            ResultStr = PosMachinesHelper.Instance.Start();
+                            break;
+                        case "Products":
+                            ResultStr = ProductsHelper.Instance.Start();
+                            break;
+                        case "TeamApply":
+                            ResultStr = TeamApplyHelper.Instance.Start();
+                            break;
+                        case "TeamOfferApply":
+                            ResultStr = TeamOfferApplyHelper.Instance.Start();
+                            break;
+                        case "UserAddress":
+                            ResultStr = UserAddressHelper.Instance.Start();
+                            break;
+                        case "Users":
+                            ResultStr = UsersHelper.Instance.Start();
+                            break;
+                        case "StoreChangeHistory":
+                            ResultStr = StoreChangeHistoryHelper.Instance.Start();
+                            break;
+                        case "StoreStockChange":
+                            ResultStr = StoreStockChangeHelper.Instance.Start();
+                            break;
+                        case "UserBack":
+                            ResultStr = UserBackHelper.Instance.Start();
+                            break;
+                        case "UserCashRecord":
+                            ResultStr = UserCashRecordHelper.Instance.Start();
+                            break;
+                        case "UserLoginRecord":
+                            ResultStr = UserLoginRecordHelper.Instance.Start();
+                            break;
+                        case "UserStoreChange":
+                            ResultStr = UserStoreChangeHelper.Instance.Start();
+                            break;
+                        case "UserMachineData":
+                            ResultStr = UserMachineDataHelper.Instance.Start();
                             break;
                         default:
 

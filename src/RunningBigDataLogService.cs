@@ -4,7 +4,6 @@ using MySystem.Models;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
-using static Library.Common;
 
 namespace MySystem
 {
@@ -38,7 +37,7 @@ namespace MySystem
                 {
 
 
-                    PopData = RedisDbconn.Instance.RPop<MsgPersonal>("Pop:MsgPersonal");
+                    PopData = RedisDbconn.Instance.RPop<MsgPersonal>("MsgPersonalQueue");
 
                     if (PopData != null)
                     {

@@ -1,5 +1,4 @@
 using Library;
-using LitJSON;
 using MySystem;
 using MySystem.Models;
 using Newtonsoft.Json;
@@ -132,7 +131,7 @@ namespace MySystem
                         }).Entity;
                         WebDb.SaveChanges();
 
-                        RedisDbconn.Instance.Set("UserAccount:" + userAccount, userAccount.UserId);
+                        RedisDbconn.Instance.Set("UserAccount:" + userAccount.UserId, userAccount);
                         // Pushed to the same per-user monthly change list the profit job uses.
                         RedisDbconn.Instance.AddList("UserAccountRecord:" + ChildUser.Id.ToString() + ":1:" + TradeMonth, CreatorTradeRecord);
                     }

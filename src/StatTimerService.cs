@@ -1,5 +1,4 @@
 using Library;
-using MySystem.Helper;
 using MySystem.LannorelModels;
 using Newtonsoft.Json;
 using System;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MySystemLib;
-using MySystemLib.RabbitMQ;
 using Newtonsoft.Json;
 
 namespace MySystem

@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using System;
 using System.Linq;
 using System.Threading;
-using static Library.Common;
 
 namespace MySystem
 {

@@ -7,7 +7,6 @@ using LitJson;
 using Microsoft.AspNetCore.Mvc.Filters;
 using MySystem.SpModels;
 using MySystem.PxcModels;
-using static MySystem.Helper.ProfitHelper;
 
 
 namespace MySystem
@@ -72,7 +71,7 @@ namespace MySystem
                                     // Saves the binding state and any new merchant-number mapping
                                     // before the record is marked done in the provider database.
                                     pxc.SaveChanges();
-                                    RedisDbconn.Instance.Set($"PosMachinesTwo", pos);
+                                    RedisDbconn.Instance.Set($"PosMachinesTwo:{pos.Id}", pos);
 
                                     // The provider database is not part of the main transaction;
                                     // if a later step throws, this status 2 stays saved while the

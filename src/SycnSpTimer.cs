@@ -1,5 +1,3 @@
-using Jobs;
-using LitJSON;
 using MySystem;
 using Newtonsoft.Json;
 using System;

@@ -5,8 +5,6 @@ using LitJson;
 using MySystem.Helper;
 using MySystem.SpModels;
 using MySystem.PxcModels;
-using MySystem.Web.Controllers;
-using MySystem.Model;
 using static MySystem.Helper.ProfitHelper;
 using Newtonsoft.Json;
 

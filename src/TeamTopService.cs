@@ -1,8 +1,6 @@
-using Jobs;
 using Microsoft.Extensions.Hosting;
 using MySystem;
 using MySystem.Models;
-using MySystem.Services;
 using System;
 using System.Linq;
 using System.Threading;

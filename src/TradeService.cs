@@ -1,7 +1,5 @@
-using Jobs;
 using Microsoft.Extensions.Hosting;
 using MySystem;
-using MySystem.Services;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
