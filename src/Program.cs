@@ -74,7 +74,8 @@ namespace MySystem
         }
 
         /// <summary>
-        /// Starts the thread workers, once per process: the tests build the program more than once.
+        /// Starts the thread workers once per process, though Build may run again (each test host
+        /// builds it): every Start adds one more thread on the same queue.
         /// </summary>
         private static void StartWorkers()
         {
