@@ -43,8 +43,8 @@ namespace MySystem
             while (true)
             {
                 // RPop takes from the right end of the list. If producers push on the left, jobs
-                // come out oldest first. An empty queue returns null or empty, and the loop simply
-                // polls again.
+                // come out oldest first. An empty queue returns null or empty, and the loop waits a
+                // second before it polls again.
                 string Message = RedisDbconn.Instance.RPop<string>("ExcelImportV2");
                 if (!string.IsNullOrEmpty(Message))
                 {
@@ -829,10 +829,7 @@ namespace MySystem
                                                         userdata.UnBindCount += 1;
                                                         _db.SaveChanges();
                                                         RedisDbconn.Instance.Set("UserMachineData:" + IdBrand, userdata);
-                                                        // This removes from "PosMachineTwoList:" while type
-                                                        // 1 appends to "PosMachineList:". The two key
-                                                        // prefixes differ.
-                                                        RemoveClass.DeletePosMachineList("PosMachineTwoList:" + storefor.StoreId.ToString(), sns.Id);
+                                                        RemoveClass.DeletePosMachineList("PosMachineList:" + storefor.StoreId.ToString(), sns.Id);
                                                         RedisDbconn.Instance.AddList("PosMachinesTwo:" + userfor.UserId + ":" + BrandId, new PosMachineList { Id = sns.Id, SnNo = SnNo, IsBind = sns.BindingState == 1 });
                                                         if (!StoreDict.ContainsKey(storefor.StoreId.ToString() + "_" + BrandId.ToString()))
                                                         {
@@ -1482,6 +1479,10 @@ namespace MySystem
                         // a new one.
                         _db.Dispose();
                     }
+                }
+                else
+                {
+                    Thread.Sleep(1000);
                 }
             }
         }

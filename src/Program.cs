@@ -61,6 +61,9 @@ namespace MySystem
             services.AddSingleton<IHostedService>(new JobListService("AlipayPayBackService", AlipayPayBackService.Instance.Start));
             services.AddSingleton<IHostedService>(new JobListService("AlipayPayBack2Service", AlipayPayBack2Service.Instance.Start));
             services.AddSingleton<IHostedService>(new JobListService("SycnActiveRewardService", SycnActiveRewardService.Instance.Start));
+            services.AddSingleton<IHostedService>(new JobListService("CheckAlipaySignService", CheckAlipaySignService.Instance.Start));
+            services.AddSingleton<IHostedService>(new JobListService("CheckWeChatSignService", CheckWeChatSignService.Instance.Start));
+            services.AddSingleton<IHostedService>(new JobListService("ConsumerOrdersReturnDoService", ConsumerOrdersReturnDoService.Instance.Start));
 
             var app = builder.Build();
             function.WebRootPath = app.Environment.WebRootPath ?? Path.Combine(app.Environment.ContentRootPath, "wwwroot");
@@ -104,6 +107,7 @@ namespace MySystem
             SycnSpMerchantService.Instance.Start();
             StatDataService.Instance.Start();
             StatStoreDataService.Instance.Start();
+            ExcelHelper.Instance.Start();
         }
         private static int workersStarted;
 
