@@ -8,7 +8,6 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using MySql.Data.MySqlClient;
 using MySystem.Models;
-using MySystem.Models.ViewModels;
 using Newtonsoft.Json;
 
 namespace MySystem.Areas.Admin.Controllers

@@ -19,7 +19,7 @@ namespace MySystem.Areas.Admin.Controllers
         {
             // This runs for every request the controller handles and overwrites a static
             // connection string shared by all users of OtherMySqlConn.
-            Library.OtherMySqlConn.connstr = MySystem.Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
+            Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 
         public IActionResult Index(ProfitObjectLevelKinds data, string right, string ObjectId)

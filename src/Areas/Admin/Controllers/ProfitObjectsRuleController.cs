@@ -9,15 +9,12 @@ using System.Linq;
 using System.Security.Cryptography;
 using MySystem.Models;
 using LitJson;
-using Aliyun.OSS;
-using Aliyun.OSS.Common;
 using RabbitMQ.Client;
 using RabbitMQ.Client.Events;
 using Library;
-using static Library.PublicFunction;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
-using Setting = Library.Setting_SiteConfig;
+
 namespace MySystem.Areas.Admin.Controllers
 {
     [Area("Admin")]
@@ -26,7 +23,7 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public ProfitObjectsRuleController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
+            OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         #region Index页面
         public IActionResult Index(ProfitObjectsRule data, string right, string ObjectId)

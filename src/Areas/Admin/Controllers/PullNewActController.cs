@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Encodings.Web;
 using Microsoft.AspNetCore.Mvc;
-using MySystem.Library;
+using Library;
 using MySystem.Models;
-using static MySystem.Library.ToolHelper;
 
 namespace MySystem.Areas.Admin.Controllers
 {

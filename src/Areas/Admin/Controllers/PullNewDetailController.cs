@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using MySystem.Libraries;
 using MySystem.Models;
 using Library;
 using System;

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Session;
 using System.Data;
 using Library;
-using MySystem.Interface;
 using MySystem.Models;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Microsoft.AspNetCore.Mvc;
-using MySystem.Helper;
 using MySystem.Models;
 using LitJson;
 using System.Collections.Generic;
