@@ -21,3 +21,6 @@ CREATE TABLE IF NOT EXISTS Articles (
   Id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
   ColId varchar(64)
 );
+-- Some admin filters name the user lookups UsersForMakerCode and UsersForRealName.
+CREATE OR REPLACE VIEW UsersForMakerCode AS SELECT * FROM UserForMakerCode;
+CREATE OR REPLACE VIEW UsersForRealName AS SELECT * FROM UserForRealName;
