@@ -9,7 +9,6 @@ using System.Data;
 using MySystem.Models;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using ZKWeb.System.Drawing;
 using System.Linq;
 
 namespace MySystem.Areas.Admin.Controllers

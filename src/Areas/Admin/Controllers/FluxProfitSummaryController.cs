@@ -1,9 +1,7 @@
-using Aliyun.OSS;
 using LitJson;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using MySystem.Extensions;
 using MySystem.Models;
 using System;
 using System.Collections.Generic;
@@ -11,7 +9,6 @@ using System.Data;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Web;
-using static MySystem.Controllers.FluxPayController;
 namespace MySystem.Areas.Admin.Controllers
 {
     [Area("Admin")]

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Http;
 using MySystem.Models;
-using MySystem.Areas.Admin.Filters;
 using Library;
 using System.Web;
 using Microsoft.AspNetCore.Authorization;
@@ -26,7 +25,7 @@ namespace MySystem.Areas.Admin.Controllers
         public HelpProfitAccountRecordController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting)
             : base(accessor, logger, setting)
         {
-            OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
+            OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 
         public IActionResult Index(HelpProfitAccountRecord data, string right)

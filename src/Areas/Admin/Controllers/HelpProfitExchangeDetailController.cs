@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Mvc;
 using MySystem.Models;
 using Microsoft.Extensions.Options;
 using Microsoft.Extensions.Logging;
-using MySystemLib;
 using Library;
 using LitJson;
 

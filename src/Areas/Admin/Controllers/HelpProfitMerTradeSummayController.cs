@@ -4,6 +4,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using MySystem;
+using Library;
 using MySystem.Models;
 using System;
 using System.Collections.Generic;

@@ -8,7 +8,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using MySystem;
 using MySystem.Models;
-using MySystemLib;
 using Library;
 using LitJson;
 using Microsoft.Extensions.Options;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MySystem.Models;
-using MySystem.Library;
+using Library;
 using LitJson;
 using System.Dynamic;
 using System.Web;

@@ -9,7 +9,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using System.Text.RegularExpressions;
-using MySystem.Library;
+using Library;
 using MySystem.Models;
 using System.Security.Cryptography;
 

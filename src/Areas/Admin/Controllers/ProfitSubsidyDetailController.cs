@@ -5,7 +5,6 @@ using System.Data;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using MySystem.Models;
-using MySystem.Controllers;
 using Library;
 using System.Web;
 using Microsoft.AspNetCore.Hosting;
