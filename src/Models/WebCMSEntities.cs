@@ -58,6 +58,10 @@ namespace MySystem.Models
         public virtual DbSet<MerchantComment> MerchantComment { get; set; }
         public virtual DbSet<MerchantDepositReturns> MerchantDepositReturns { get; set; }
         public virtual DbSet<MerchantForMobile> MerchantForMobile { get; set; }
+        public virtual DbSet<MerchantForCode> MerchantForCode { get; set; }
+        public virtual DbSet<MerchantForName> MerchantForName { get; set; }
+        public virtual DbSet<StoreForName> StoreForName { get; set; }
+        public virtual DbSet<UserForRealName> UserForRealName { get; set; }
         public virtual DbSet<MerchantInfo> MerchantInfo { get; set; }
         public virtual DbSet<MerchantParamSet> MerchantParamSet { get; set; }
         public virtual DbSet<MerchantRebateDetail> MerchantRebateDetail { get; set; }
