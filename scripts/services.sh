@@ -67,4 +67,6 @@ if ! curl -sf http://127.0.0.1:5010/health >/dev/null 2>&1; then
   (setsid dotnet "$standin/bin/run/ServiceStandIn.dll" --urls http://127.0.0.1:5010 >/tmp/service-standin.log 2>&1 &)
   wait_for ServiceStandIn "curl -sf http://127.0.0.1:5010/health"
 fi
+# Front-end libraries (layui, xlsx) that the program serves from src/node_modules
+[ -d "$(dirname "$0")/../src/node_modules" ] || (cd "$(dirname "$0")/../src" && npm install --no-audit --no-fund >/dev/null)
 echo "services: MariaDB, Redis, RabbitMQ and the service stand-in are up on 127.0.0.1"

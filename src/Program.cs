@@ -6,6 +6,7 @@ using Library;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.FileProviders;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using MySystem.PublicClass.GraphQL;
@@ -57,6 +58,9 @@ namespace MySystem
             function.WebRootPath = app.Environment.WebRootPath ?? Path.Combine(app.Environment.ContentRootPath, "wwwroot");
             OssHelper.Instance.Start();
             app.UseStaticFiles();
+            string modules = Path.Combine(app.Environment.ContentRootPath, "node_modules");
+            app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(modules, "layui", "dist")), RequestPath = "/lib/layui" });
+            app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(modules, "xlsx", "dist")), RequestPath = "/lib/xlsx" });
             app.UseMiddleware<GraphQLMiddleware>();
             app.UseRouting();
             app.UseSession();

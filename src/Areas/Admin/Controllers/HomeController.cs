@@ -217,7 +217,7 @@ namespace MySystem.Areas.Admin.Controllers
             string Role = Library.function.GetCookie(_accessor.HttpContext, "SysRealRole");
             if (Role == "3")//商户
             {
-                return Redirect("/Admin/Merchants/LoginPassword");
+                return Redirect("/Admin/MerchantManage/LoginPassword");
             }
             return View();
         }
@@ -273,7 +273,7 @@ namespace MySystem.Areas.Admin.Controllers
             string Role = Library.function.GetCookie(_accessor.HttpContext, "SysRealRole");
             if (Role == "3")//商户
             {
-                return Redirect("/Admin/Merchants/AdminInfo");
+                return Redirect("/Admin/MerchantManage/AdminInfo");
             }
             int SysId = int.Parse(Library.function.CheckInt(Library.function.GetCookie(_accessor.HttpContext, "SysId")));
             BsModels.SysAdmin data1 = db.SysAdmin.FirstOrDefault(m => m.Id == SysId) ?? new BsModels.SysAdmin();

@@ -6,7 +6,6 @@ using MySystem.Models;
 using Library;
 using Microsoft.AspNetCore.Http;
 using MySystem.BsModels;
-using LitJSON;
 
 namespace MySystem.Areas.Admin.Controllers
 {
@@ -27,7 +26,7 @@ namespace MySystem.Areas.Admin.Controllers
         {
             if (function.GetSession(_accessor.HttpContext, "IsLogin") != "1")
             {
-                return Redirect("/Admin/Merchants/Login");
+                return Redirect("/Admin/MerchantManage/Login");
             }
 
             ViewBag.SysUserName = function.GetCookie(_accessor.HttpContext, "SysUserName");
@@ -103,7 +102,7 @@ namespace MySystem.Areas.Admin.Controllers
             function.WriteCookie(_accessor.HttpContext, "SysId", "", -1);
             function.WriteCookie(_accessor.HttpContext, "Role", "", -1);
             function.WriteCookie(_accessor.HttpContext, "IsLogin", "", -1);
-            _accessor.HttpContext.Response.Redirect("/Admin/Merchants/Login");
+            _accessor.HttpContext.Response.Redirect("/Admin/MerchantManage/Login");
         }
 
         public IActionResult LoginPassword()

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
-using ZKWeb.System.Drawing;
 using Microsoft.Extensions.Options;
 
 namespace MySystem.Areas.Admin.Controllers

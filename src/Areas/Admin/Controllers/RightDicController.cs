@@ -7,10 +7,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using MySystem.BsModels;
-using MySystem.Models.Query;
-using DotNet.Utilities;
 using Library;
-using LitJSON;
 
 namespace MySystem.Areas.Admin.Controllers
 {
