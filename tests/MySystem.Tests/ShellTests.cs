@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace MySystem.Tests
+{
+    [Collection("program")]
+    public class ShellTests
+    {
+        private readonly ProgramFixture program;
+
+        public ShellTests(ProgramFixture program)
+        {
+            this.program = program;
+        }
+
+        private (HttpClient, string) Login(string user, string pwd, bool rightCode = true)
+        {
+            var browser = program.Browser();
+            var captcha = browser.GetAsync("/Admin/Home/CheckCode").Result;
+            string code = captcha.Headers.GetValues("Set-Cookie").First(c => c.StartsWith("checkcode=")).Split(';')[0].Substring(10);
+            return (browser, ProgramFixture.Post(browser, "/Admin/Home/Login", new Dictionary<string, string> { { "UserName", user }, { "Pwd", pwd }, { "CheckCode", rightCode ? code : code + "x" } }));
+        }
+
+        private static int Menus(HttpClient browser) => browser.GetStringAsync("/Admin/Home/Index").Result.Split("?right=").Length - 1;
+
+        [Fact]
+        public void LoginPageAndFrameShowTheMenu()
+        {
+            string page = program.Browser().GetStringAsync("/Admin/Home/Login").Result;
+            Assert.Contains("/Admin/Home/CheckCode", page);
+            Assert.Contains("/lib/layui/layui.js", page);
+            string frame = program.Admin().GetStringAsync("/Admin/Home/Index").Result;
+            Assert.Contains("href=\"/Admin/BankInfo/Index?right=2_4\"", frame);
+            Assert.Contains("src=\"/Admin/Home/Main\"", frame);
+        }
+
+        [Fact]
+        public void WrongCaptchaAndWrongPasswordGiveTheirMessages()
+        {
+            Assert.Equal("验证码错误!!", Login("admin", "DEFAULT_ADMIN_PASSWORD", false).Item2);
+            Assert.Equal("用户名或密码错误", Login("admin", "wrong").Item2);
+        }
+
+        [Fact]
+        public void RoleWithFewerRightsSeesFewerMenusAndIsSentToLogin()
+        {
+            var admin = program.Admin();
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/SysAdminRole/Add", new Dictionary<string, string> { { "Name", "R" + tag }, { "RightInfo", "2,2_4,2_4_add" } }));
+            string role = (string)JObject.Parse(admin.GetStringAsync("/Admin/SysAdminRole/IndexData?Name=R" + tag).Result)["data"][0]["Id"];
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/SysAdmin/Add", new Dictionary<string, string> { { "AdminName", "u" + tag }, { "Password", "p" + tag }, { "Role", role } }));
+
+            var (user, answer) = Login("u" + tag, "p" + tag);
+            Assert.Equal("success", answer);
+            Assert.Equal(1, Menus(user));
+            Assert.True(Menus(admin) > 10);
+            string bank = user.GetStringAsync("/Admin/BankInfo/Index?right=2_4").Result;
+            Assert.DoesNotContain("/Admin/Home/Login", bank);
+            Assert.Contains("data-op=\"add\"", bank);
+            Assert.DoesNotContain("data-op=\"edit\"", bank);
+            // BaseController writes the redirect script first; the page that follows fails on the started response, so read only the start.
+            var lacked = user.GetAsync("/Admin/SysAdmin/Index?right=1_6", HttpCompletionOption.ResponseHeadersRead).Result.Content.ReadAsStreamAsync().Result;
+            var start = new byte[64];
+            Assert.Contains("window.top.location.href='/Admin/Home/Login'", System.Text.Encoding.UTF8.GetString(start, 0, lacked.Read(start, 0, 64)));
+
+            Assert.Equal("旧密码不正确", ProgramFixture.Post(user, "/Admin/Home/LoginPasswordPost", new Dictionary<string, string> { { "OldPassword", "x" }, { "NewPassword", "n" + tag }, { "NewPassword2", "n" + tag } }));
+            Assert.Equal("success", ProgramFixture.Post(user, "/Admin/Home/LoginPasswordPost", new Dictionary<string, string> { { "OldPassword", "p" + tag }, { "NewPassword", "n" + tag }, { "NewPassword2", "n" + tag } }));
+            Assert.Equal("success", Login("u" + tag, "n" + tag).Item2);
+        }
+
+        [Fact]
+        public void SharedViewsRenderForBankInfo()
+        {
+            var admin = program.Admin();
+            string index = admin.GetStringAsync("/Admin/BankInfo/Index?right=2_4").Result;
+            Assert.Contains("url: 'IndexData'", index);
+            Assert.Contains("where: {BankName:\"\"", index);
+            Assert.Contains("data-op=\"export\"", index);
+            Assert.Contains("name=\"BankCode\"", admin.GetStringAsync("/Admin/BankInfo/Add?right=2_4").Result);
+            string edit = admin.GetStringAsync("/Admin/BankInfo/Edit?right=2_4&Id=1").Result;
+            Assert.Contains("name=\"Id\"", edit);
+            Assert.Contains("name=\"UnitedBankNo\"", edit);
+            Assert.Contains("showCheckbox: true", admin.GetStringAsync("/Admin/SysAdminRole/Add?right=1_5").Result);
+        }
+    }
+}
