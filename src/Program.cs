@@ -7,6 +7,7 @@ using Library;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.FileProviders;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using MySystem.PublicClass.GraphQL;
@@ -80,6 +81,9 @@ namespace MySystem
             OssHelper.Instance.Start();
             StartWorkers();
             app.UseStaticFiles();
+            string modules = Path.Combine(app.Environment.ContentRootPath, "node_modules");
+            app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(modules, "layui", "dist")), RequestPath = "/lib/layui" });
+            app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(Path.Combine(modules, "xlsx", "dist")), RequestPath = "/lib/xlsx" });
             app.UseMiddleware<GraphQLMiddleware>();
             app.UseRouting();
             app.UseSession();
