@@ -1,7 +1,6 @@
 namespace MySystem.Areas.Admin.Controllers
 {
     using MySystem.Models;
-    using MySystem.Areas.Admin.Models.Param;
     using Microsoft.AspNetCore.Mvc;
     using System;
     using System.Collections.Generic;

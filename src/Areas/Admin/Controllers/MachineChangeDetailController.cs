@@ -1,4 +1,4 @@
-using MySystem.Library;
+using Library;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using MySystem.Models;

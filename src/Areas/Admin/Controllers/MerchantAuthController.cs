@@ -8,7 +8,6 @@ using System.Web;
 using System;
 using Microsoft.AspNetCore.Http;
 using Library;
-using MySystemLib;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 

@@ -5,11 +5,9 @@ using System.Text.Encodings.Web;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Library;
-using ExportOss;
 using LitJson;
 using MySystem.Models;
 using Aliyun.OSS;
-using MySystem.Library;
 
 namespace MySystem.Areas.Admin.Controllers
 {

@@ -19,7 +19,7 @@ namespace MySystem.Areas.Admin.Controllers
         /// The connection string is assigned to a static field on every construction, so every
         /// controller instance shares the last value read from configuration.
         /// </summary>
-        public MerchantColController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Models.Setting> setting) : base(accessor, logger, setting)
+        public MerchantColController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }

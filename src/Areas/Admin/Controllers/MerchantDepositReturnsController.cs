@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using MySystem.Models;
-using MySystemLib;
 using Library;
 
 namespace MySystem.Areas.Admin.Controllers

@@ -1,5 +1,4 @@
 using Aliyun.OSS;
-using Aliyun.OSS.Util;
 using Library;
 using LitJson;
 using Microsoft.AspNetCore.Http;

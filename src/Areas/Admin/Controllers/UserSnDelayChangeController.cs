@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.AspNetCore.Mvc;
 using MySystem.Models;
 using Library;
-using MySystemLib;
 using Microsoft.AspNetCore.Http;
 
 using Microsoft.Extensions.Logging;
