@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using MySystem.Models;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace MySystem.Tests
+{
+    [Collection("program")]
+    public class MachineScreensTests
+    {
+        private readonly HttpClient admin;
+
+        public MachineScreensTests(ProgramFixture program)
+        {
+            admin = program.Admin();
+        }
+
+        private string Post(string url, Dictionary<string, string> form) => ProgramFixture.Post(admin, "/Admin/" + url, form);
+
+        private static string Unique() => Guid.NewGuid().ToString("N").Substring(0, 10);
+
+        [Fact]
+        public void PosMachineIsListedEditedSentHomeAndDeleted()
+        {
+            string sn = "SN" + Unique();
+            int id;
+            using (var db = new WebCMSEntities())
+            {
+                var pos = db.PosMachinesTwo.Add(new PosMachinesTwo { PosSn = sn, Status = 1, CreateDate = DateTime.Now }).Entity;
+                db.SaveChanges();
+                id = pos.Id;
+            }
+            var list = JObject.Parse(admin.GetStringAsync("/Admin/PosMachinesTwo/IndexData?PosSn=" + sn).Result);
+            Assert.Equal(id, (int)list["data"].Single()["Id"]);
+            Assert.NotNull(list["other"]["TotalCount"]);
+
+            Assert.Equal("success", Post("PosMachinesTwo/Edit", new Dictionary<string, string> { { "Id", id.ToString() }, { "PosSnType", "2" } }));
+            RedisDbconn.Instance.Set("PosMachinesTwo:" + id, "stale");
+            Assert.Equal("success", Post("PosMachinesTwo/Home", new Dictionary<string, string> { { "Id", id.ToString() } }));
+            using (var db = new WebCMSEntities())
+                Assert.Equal(0, db.PosMachinesTwo.Single(m => m.Id == id).PosSnType);
+            Assert.False(RedisDbconn.Instance.Exists("PosMachinesTwo:" + id));
+
+            Assert.Equal("success", admin.GetStringAsync("/Admin/PosMachinesTwo/Delete?Id=" + id).Result);
+            Assert.Equal(0, (int)JObject.Parse(admin.GetStringAsync("/Admin/PosMachinesTwo/IndexData?PosSn=" + sn).Result)["count"]);
+        }
+
+        [Fact]
+        public void AuditSendMarksShippedAndCancelReturnsCouponsAndRemovesTheOrder()
+        {
+            string code = "C" + Unique();
+            int userId = new Random().Next(100000000, 900000000);
+            int applyId, couponId, orderId;
+            using (var db = new WebCMSEntities())
+            {
+                var order = db.Orders.Add(new Orders { UserId = userId, CreateDate = DateTime.Now }).Entity;
+                var coupon = db.PosCoupons.Add(new PosCoupons { ExchangeCode = code, UserId = userId, IsUse = 1, IsLock = 1 }).Entity;
+                db.SaveChanges();
+                var apply = db.MachineApply.Add(new MachineApply { UserId = userId, QueryCount = order.Id, SwapSnExpand = code + "\n", Sort = 2, CreateDate = DateTime.Now }).Entity;
+                db.SaveChanges();
+                applyId = apply.Id; couponId = coupon.Id; orderId = order.Id;
+            }
+
+            Assert.Equal("success", Post("MachineApply/AuditSend", new Dictionary<string, string> { { "Id", applyId.ToString() }, { "ExpressNo", "E1" }, { "AuditResult", "ok" } }));
+            using (var db = new WebCMSEntities())
+                Assert.Equal(1, db.MachineApply.Single(m => m.Id == applyId).SendStatus);
+
+            Assert.Equal("success", admin.GetStringAsync("/Admin/MachineApply/Cancel?Id=" + applyId).Result);
+            using (var db = new WebCMSEntities())
+            {
+                Assert.False(db.MachineApply.Any(m => m.Id == applyId));
+                Assert.False(db.Orders.Any(m => m.Id == orderId));
+                Assert.Equal(0UL, db.PosCoupons.Single(m => m.Id == couponId).IsUse);
+                Assert.Equal(1, db.PosCouponRecord.Single(m => m.PosCouponId == couponId).QueryCount);
+                Assert.Equal(1, db.PosCouponForUser.Single(m => m.Id == userId).StockNum);
+                Assert.Equal(1, db.PosCouponOrders.Single(m => m.ToUserId == userId).ChangeCount);
+            }
+        }
+
+        [Fact]
+        public void RenewAndReturnRefuseAnUnknownMakerCode()
+        {
+            var form = new Dictionary<string, string> { { "MakerCode", "NoSuch" + Unique() } };
+            Assert.Equal("创客编号不存在", Post("MachineRenew/Add", form));
+            Assert.Equal("创客编号不存在", Post("MachineReturn/Add", form));
+        }
+    }
+}
