@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using MySystem.Models;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace MySystem.Tests
+{
+    [Collection("program")]
+    public class MerchantScreensTests
+    {
+        private readonly HttpClient admin;
+
+        public MerchantScreensTests(ProgramFixture program)
+        {
+            admin = program.Admin();
+        }
+
+        private string Post(string url, Dictionary<string, string> form) => ProgramFixture.Post(admin, "/Admin/" + url, form);
+
+        private JObject Get(string url) => JObject.Parse(admin.GetStringAsync("/Admin/" + url).Result);
+
+        private static string Unique() => Guid.NewGuid().ToString("N").Substring(0, 10);
+
+        [Fact]
+        public void MerchantClassIsAddedListedSelectedEditedAndDeleted()
+        {
+            string name = "Cls" + Unique();
+            string merchantId = new Random().Next(100000000, 900000000).ToString();
+            Assert.Equal("success", Post("MerchantClass/Add", new Dictionary<string, string> { { "MerchantId", merchantId }, { "ColName", name } }));
+            int id = (int)Get("MerchantClass/IndexData?ColName=" + name)["data"].Single()["Id"];
+            Assert.Equal(name, (string)JArray.Parse(admin.GetStringAsync("/Admin/MerchantClass/GetSelect?MerchantId=" + merchantId).Result).Single()["ColName"]);
+
+            Assert.Equal("success", Post("MerchantClass/Edit", new Dictionary<string, string> { { "Id", id.ToString() }, { "MerchantId", merchantId }, { "ColName", name + "x" } }));
+            Assert.Equal(id, (int)Get("MerchantClass/IndexData?ColName=" + name + "x")["data"].Single()["Id"]);
+
+            Assert.Equal("success", admin.GetStringAsync("/Admin/MerchantClass/Delete?Id=" + id).Result);
+            Assert.Equal(0, (int)Get("MerchantClass/IndexData?ColName=" + name)["count"]);
+        }
+
+        [Fact]
+        public void MerchantInfoAddCachesTheMerchantByIdAndMobileAndListsItOnceOpened()
+        {
+            string mobile = "1" + new Random().Next(100000000, 999999999) + "9";
+            Assert.Equal("success", Post("MerchantInfo/Add", new Dictionary<string, string> { { "Name", "M" + Unique() }, { "Mobile", mobile } }));
+            int id;
+            using (var db = new WebCMSEntities())
+                id = db.MerchantInfo.Single(m => m.Mobile == mobile).Id;
+            Assert.Equal(0, (int)Get("MerchantInfo/IndexData?Mobile=" + mobile)["count"]);
+            Assert.Equal("success", admin.GetStringAsync("/Admin/MerchantInfo/Open?Id=" + id).Result);
+            Assert.Equal(id, (int)Get("MerchantInfo/IndexData?Mobile=" + mobile)["data"].Single()["Id"]);
+            Assert.Equal(mobile, RedisDbconn.Instance.Get<MerchantInfo>("MerchantInfo:" + id).Mobile);
+            Assert.Equal(id, RedisDbconn.Instance.Get<MerchantForMobile>("MerchantForMobile:" + mobile).MerchantId);
+        }
+
+        [Theory]
+        [InlineData("PosMerchantInfo")]
+        [InlineData("PosMerchantInfoList")]
+        public void SycnTradeAmountQueuesWhatTheResetWorkerReadsOncePerHour(string controller)
+        {
+            int merchantId = new Random().Next(100000000, 900000000);
+            DateTime today = DateTime.Today;
+            Dictionary<string, string> Form(DateTime s, DateTime e) => new Dictionary<string, string> { { "sdate", s.ToString("yyyy-MM-dd HH:mm:ss") }, { "edate", e.ToString("yyyy-MM-dd HH:mm:ss") }, { "MerchantId", merchantId.ToString() } };
+            string url = controller + "/SycnTradeAmountDo";
+
+            Assert.Equal("时间间隔不能超过1个月", Post(url, Form(today.AddMonths(-3), today.AddDays(-1))));
+            Assert.Equal("结束时间只能是今天之前", Post(url, Form(today.AddDays(-3), today)));
+            Assert.Equal("success", Post(url, Form(today.AddDays(-3), today.AddSeconds(-1))));
+            Assert.Equal("请稍后再试", Post(url, Form(today.AddDays(-3), today.AddSeconds(-1))));
+
+            string item = RedisDbconn.csredis.LRange("ResetMerchantTradeQueue", 0, -1).Single(i => i.StartsWith(merchantId + "#cut#"));
+            RedisDbconn.csredis.LRem("ResetMerchantTradeQueue", 0, item);
+            string[] parts = item.Split(new[] { "#cut#" }, StringSplitOptions.None);
+            Assert.Equal(today.AddDays(-3), DateTime.Parse(parts[1]));
+            Assert.Equal(today.AddSeconds(-1), DateTime.Parse(parts[2]));
+            Assert.InRange(RedisDbconn.csredis.Ttl("ResetMerchantTradeQueue:" + merchantId), 1, 3600);
+        }
+    }
+}
