@@ -48,11 +48,11 @@ namespace MySystem.Areas.Admin.Controllers
             string vWhere = " and Status>-1";
             if (!string.IsNullOrEmpty(UserIdRealName))
             {
-                vWhere += " and UserId in (select UserId from UsersForRealName where RealName='" + SqlEscape(UserIdRealName) + "')";
+                vWhere += " and UserId in (select UserId from UserForRealName where RealName='" + SqlEscape(UserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(UserIdMakerCode))
             {
-                vWhere += " and UserId in (select UserId from UsersForMakerCode where MakerCode='" + SqlEscape(UserIdMakerCode) + "')";
+                vWhere += " and UserId in (select UserId from UserForMakerCode where MakerCode='" + SqlEscape(UserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(BackProductTypeSelect))
             {
@@ -66,19 +66,19 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(BackStoreIdStoreName))
             {
-                vWhere += " and BackStoreId in (select BackStoreId from StoreHouseForStoreName where StoreName='" + SqlEscape(BackStoreIdStoreName) + "')";
+                vWhere += " and BackStoreId in (select Id from StoreHouse where StoreName='" + SqlEscape(BackStoreIdStoreName) + "')";
             }
             if (!string.IsNullOrEmpty(BackStoreIdStoreNo))
             {
-                vWhere += " and BackStoreId in (select BackStoreId from StoreHouseForStoreNo where StoreNo='" + SqlEscape(BackStoreIdStoreNo) + "')";
+                vWhere += " and BackStoreId in (select Id from StoreHouse where StoreNo='" + SqlEscape(BackStoreIdStoreNo) + "')";
             }
             if (!string.IsNullOrEmpty(BackStoreUserIdMakerCode))
             {
-                vWhere += " and BackStoreUserId in (select BackStoreUserId from UsersForMakerCode where MakerCode='" + SqlEscape(BackStoreUserIdMakerCode) + "')";
+                vWhere += " and BackStoreUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlEscape(BackStoreUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(BackStoreUserIdRealName))
             {
-                vWhere += " and BackStoreUserId in (select BackStoreUserId from UsersForRealName where RealName='" + SqlEscape(BackStoreUserIdRealName) + "')";
+                vWhere += " and BackStoreUserId in (select UserId from UserForRealName where RealName='" + SqlEscape(BackStoreUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(OutProductTypeSelect))
             {
@@ -86,11 +86,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(OutStoreIdStoreName))
             {
-                vWhere += " and OutStoreId in (select OutStoreId from StoreHouseForStoreName where StoreName='" + SqlEscape(OutStoreIdStoreName) + "')";
+                vWhere += " and OutStoreId in (select Id from StoreHouse where StoreName='" + SqlEscape(OutStoreIdStoreName) + "')";
             }
             if (!string.IsNullOrEmpty(OutStoreIdStoreNo))
             {
-                vWhere += " and OutStoreId in (select OutStoreId from StoreHouseForStoreNo where StoreNo='" + SqlEscape(OutStoreIdStoreNo) + "')";
+                vWhere += " and OutStoreId in (select Id from StoreHouse where StoreNo='" + SqlEscape(OutStoreIdStoreNo) + "')";
             }
             if (!string.IsNullOrEmpty(CreateDateData))
             {
@@ -341,11 +341,11 @@ namespace MySystem.Areas.Admin.Controllers
             string vWhere = " and Status>-1";
             if (!string.IsNullOrEmpty(UserIdRealName))
             {
-                vWhere += " and UserId in (select UserId from UsersForRealName where RealName='" + SqlEscape(UserIdRealName) + "')";
+                vWhere += " and UserId in (select UserId from UserForRealName where RealName='" + SqlEscape(UserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(UserIdMakerCode))
             {
-                vWhere += " and UserId in (select UserId from UsersForMakerCode where MakerCode='" + SqlEscape(UserIdMakerCode) + "')";
+                vWhere += " and UserId in (select UserId from UserForMakerCode where MakerCode='" + SqlEscape(UserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(BackProductTypeSelect))
             {
@@ -357,19 +357,19 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(BackStoreIdStoreName))
             {
-                vWhere += " and BackStoreId in (select BackStoreId from StoreHouseForStoreName where StoreName='" + SqlEscape(BackStoreIdStoreName) + "')";
+                vWhere += " and BackStoreId in (select Id from StoreHouse where StoreName='" + SqlEscape(BackStoreIdStoreName) + "')";
             }
             if (!string.IsNullOrEmpty(BackStoreIdStoreNo))
             {
-                vWhere += " and BackStoreId in (select BackStoreId from StoreHouseForStoreNo where StoreNo='" + SqlEscape(BackStoreIdStoreNo) + "')";
+                vWhere += " and BackStoreId in (select Id from StoreHouse where StoreNo='" + SqlEscape(BackStoreIdStoreNo) + "')";
             }
             if (!string.IsNullOrEmpty(BackStoreUserIdMakerCode))
             {
-                vWhere += " and BackStoreUserId in (select BackStoreUserId from UsersForMakerCode where MakerCode='" + SqlEscape(BackStoreUserIdMakerCode) + "')";
+                vWhere += " and BackStoreUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlEscape(BackStoreUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(BackStoreUserIdRealName))
             {
-                vWhere += " and BackStoreUserId in (select BackStoreUserId from UsersForRealName where RealName='" + SqlEscape(BackStoreUserIdRealName) + "')";
+                vWhere += " and BackStoreUserId in (select UserId from UserForRealName where RealName='" + SqlEscape(BackStoreUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(OutProductTypeSelect))
             {
@@ -377,11 +377,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(OutStoreIdStoreName))
             {
-                vWhere += " and OutStoreId in (select OutStoreId from StoreHouseForStoreName where StoreName='" + SqlEscape(OutStoreIdStoreName) + "')";
+                vWhere += " and OutStoreId in (select Id from StoreHouse where StoreName='" + SqlEscape(OutStoreIdStoreName) + "')";
             }
             if (!string.IsNullOrEmpty(OutStoreIdStoreNo))
             {
-                vWhere += " and OutStoreId in (select OutStoreId from StoreHouseForStoreNo where StoreNo='" + SqlEscape(OutStoreIdStoreNo) + "')";
+                vWhere += " and OutStoreId in (select Id from StoreHouse where StoreNo='" + SqlEscape(OutStoreIdStoreNo) + "')";
             }
             // Export reads page 1 with a limit of 20000, so at most 20000 rows are exported. The
             // column list has to include every id column that the loop below resolves and removes.

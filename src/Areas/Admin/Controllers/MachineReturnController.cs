@@ -47,11 +47,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(ToStoreNo))
             {
-                swhere = swhere + " and StoreId in (select StoreId from StoreForCode where Code='" + SqlEscape(ToStoreNo) + "')";
+                swhere = swhere + " and ToStoreId in (select StoreId from StoreForCode where Code='" + SqlEscape(ToStoreNo) + "')";
             }
             if (!string.IsNullOrEmpty(ToStoreName))
             {
-                swhere = swhere + " and StoreId in (select StoreId from StoreForName where Name='" + SqlEscape(ToStoreName) + "')";
+                swhere = swhere + " and ToStoreId in (select StoreId from StoreForName where Name='" + SqlEscape(ToStoreName) + "')";
             }
             if (!string.IsNullOrEmpty(AuditStatusSelect) && int.TryParse(AuditStatusSelect, out int auditStatusValue))
             {
@@ -219,11 +219,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(ToStoreNo))
             {
-                swhere = swhere + " and StoreId in (select StoreId from StoreForCode where Code='" + SqlEscape(ToStoreNo) + "')";
+                swhere = swhere + " and ToStoreId in (select StoreId from StoreForCode where Code='" + SqlEscape(ToStoreNo) + "')";
             }
             if (!string.IsNullOrEmpty(ToStoreName))
             {
-                swhere = swhere + " and StoreId in (select StoreId from StoreForName where Name='" + SqlEscape(ToStoreName) + "')";
+                swhere = swhere + " and ToStoreId in (select StoreId from StoreForName where Name='" + SqlEscape(ToStoreName) + "')";
             }
             if (!string.IsNullOrEmpty(AuditStatusSelect) && int.TryParse(AuditStatusSelect, out int auditStatusValue))
             {

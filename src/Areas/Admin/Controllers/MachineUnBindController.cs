@@ -70,17 +70,17 @@ namespace MySystem.Areas.Admin.Controllers
 
 
 
-            // Merchant name and merchant number filters match through the two lookup tables, and
+            // Merchant name and merchant number filters match on the PosMerchantInfo columns, and
             // together they intersect. Backslash is doubled and a single quote becomes two before
             // the value goes inside quotes in the SQL text.
             if (!string.IsNullOrEmpty(MerchantIdMerchantName))
             {
-                DataWhere += " and MerchantId in (select MerchantId from PosMerchantInfoForMerchantName where MerchantName='" + MerchantIdMerchantName.Replace("\\", "\\\\").Replace("'", "''") + "')";
+                DataWhere += " and MerchantId in (select Id from PosMerchantInfo where MerchantName='" + MerchantIdMerchantName.Replace("\\", "\\\\").Replace("'", "''") + "')";
             }//End if
 
             if (!string.IsNullOrEmpty(MerchantIdKqMerNo))
             {
-                DataWhere += " and MerchantId in (select MerchantId from PosMerchantInfoForKqMerNo where KqMerNo='" + MerchantIdKqMerNo.Replace("\\", "\\\\").Replace("'", "''") + "')";
+                DataWhere += " and MerchantId in (select Id from PosMerchantInfo where KqMerNo='" + MerchantIdKqMerNo.Replace("\\", "\\\\").Replace("'", "''") + "')";
             }//End if
 
             AdminContentOther adminCls = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables);
@@ -351,12 +351,12 @@ namespace MySystem.Areas.Admin.Controllers
 
             if (!string.IsNullOrEmpty(MerchantIdMerchantName))
             {
-                DataWhere += " and MerchantId in (select MerchantId from PosMerchantInfoForMerchantName where MerchantName='" + MerchantIdMerchantName.Replace("\\", "\\\\").Replace("'", "''") + "')";
+                DataWhere += " and MerchantId in (select Id from PosMerchantInfo where MerchantName='" + MerchantIdMerchantName.Replace("\\", "\\\\").Replace("'", "''") + "')";
             }//End if
 
             if (!string.IsNullOrEmpty(MerchantIdKqMerNo))
             {
-                DataWhere += " and MerchantId in (select MerchantId from PosMerchantInfoForKqMerNo where KqMerNo='" + MerchantIdKqMerNo.Replace("\\", "\\\\").Replace("'", "''") + "')";
+                DataWhere += " and MerchantId in (select Id from PosMerchantInfo where KqMerNo='" + MerchantIdKqMerNo.Replace("\\", "\\\\").Replace("'", "''") + "')";
             }//End if
 
             AdminContentOther adminCls = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables);

@@ -46,13 +46,13 @@ namespace MySystem.Areas.Admin.Controllers
 
 			string where = " and Status>-1";
 			if(!string.IsNullOrEmpty(MerchantIdMerRealName)){
-				where += " and MerchantId in (select MerchantId from PosMerchantInfoForMerRealName where MerRealName='" + EscapeSql(MerchantIdMerRealName) + "')";
+				where += " and MerchantId in (select Id from PosMerchantInfo where MerRealName='" + EscapeSql(MerchantIdMerRealName) + "')";
 			}
 			if(!string.IsNullOrEmpty(MerchantIdMerchantMobile)){
-				where += " and MerchantId in (select MerchantId from PosMerchantInfoForMerchantMobile where MerchantMobile='" + EscapeSql(MerchantIdMerchantMobile) + "')";
+				where += " and MerchantId in (select Id from PosMerchantInfo where MerchantMobile='" + EscapeSql(MerchantIdMerchantMobile) + "')";
 			}
 			if(!string.IsNullOrEmpty(MerchantIdMerIdcardNo)){
-				where += " and MerchantId in (select MerchantId from PosMerchantInfoForMerIdcardNo where MerIdcardNo='" + EscapeSql(MerchantIdMerIdcardNo) + "')";
+				where += " and MerchantId in (select Id from PosMerchantInfo where MerIdcardNo='" + EscapeSql(MerchantIdMerIdcardNo) + "')";
 			}
 			if(!string.IsNullOrEmpty(UserIdRealName)){
 				where += " and UserId in (select UserId from UserForRealName where RealName='" + EscapeSql(UserIdRealName) + "')";
@@ -212,19 +212,19 @@ namespace MySystem.Areas.Admin.Controllers
 
 			string where = " and Status>-1";
 			if(!string.IsNullOrEmpty(MerchantIdMerRealName)){
-				where += " and MerchantId in (select MerchantId from PosMerchantInfoForMerRealName where MerRealName='" + EscapeSql(MerchantIdMerRealName) + "')";
+				where += " and MerchantId in (select Id from PosMerchantInfo where MerRealName='" + EscapeSql(MerchantIdMerRealName) + "')";
 			}
 			if(!string.IsNullOrEmpty(MerchantIdMerchantMobile)){
-				where += " and MerchantId in (select MerchantId from PosMerchantInfoForMerchantMobile where MerchantMobile='" + EscapeSql(MerchantIdMerchantMobile) + "')";
+				where += " and MerchantId in (select Id from PosMerchantInfo where MerchantMobile='" + EscapeSql(MerchantIdMerchantMobile) + "')";
 			}
 			if(!string.IsNullOrEmpty(MerchantIdMerIdcardNo)){
-				where += " and MerchantId in (select MerchantId from PosMerchantInfoForMerIdcardNo where MerIdcardNo='" + EscapeSql(MerchantIdMerIdcardNo) + "')";
+				where += " and MerchantId in (select Id from PosMerchantInfo where MerIdcardNo='" + EscapeSql(MerchantIdMerIdcardNo) + "')";
 			}
 			if(!string.IsNullOrEmpty(UserIdRealName)){
-				where += " and UserId in (select UserId from UsersForRealName where RealName='" + EscapeSql(UserIdRealName) + "')";
+				where += " and UserId in (select UserId from UserForRealName where RealName='" + EscapeSql(UserIdRealName) + "')";
 			}
 			if(!string.IsNullOrEmpty(UserIdMakerCode)){
-				where += " and UserId in (select UserId from UsersForMakerCode where MakerCode='" + EscapeSql(UserIdMakerCode) + "')";
+				where += " and UserId in (select UserId from UserForMakerCode where MakerCode='" + EscapeSql(UserIdMakerCode) + "')";
 			}
 			Dictionary<string, object> result = new AdminContent(_accessor.HttpContext, SystemPublicFuction.dbtables)
 			.IndexData("MerchantDepositReturns", orders, "Id desc", "0", 1, 20000, where, "MerchantId,AlipayAccountNo,ReturnAmount,OperateMan,UserId", false);

@@ -111,12 +111,12 @@ namespace MySystem.Areas.Admin.Controllers
 			}
 			if(!string.IsNullOrEmpty(StoreNo))
 			{
-				sqlParam += " and StoreId in (select StoreId from StoreForCode where Code='"+SqlEscape(StoreNo)+"')";
+				sqlParam += " and SnStoreId in (select StoreId from StoreForCode where Code='"+SqlEscape(StoreNo)+"')";
 
 			}
 			if (!string.IsNullOrEmpty(StoreName))
 			{
-				sqlParam += " and StoreId in (select StoreId from StoreForName where Name='"+SqlEscape(StoreName)+"')";
+				sqlParam += " and SnStoreId in (select StoreId from StoreForName where Name='"+SqlEscape(StoreName)+"')";
 
 			}
 			// A select value that is not an integer is ignored rather than rejected, so that
@@ -255,12 +255,12 @@ namespace MySystem.Areas.Admin.Controllers
 			}
 			if(!string.IsNullOrEmpty(StoreNo))
 			{
-				sqlParam += " and StoreId in (select StoreId from StoreForCode where Code='"+SqlEscape(StoreNo)+"')";
+				sqlParam += " and SnStoreId in (select StoreId from StoreForCode where Code='"+SqlEscape(StoreNo)+"')";
 
 			}
 			if (!string.IsNullOrEmpty(StoreName))
 			{
-				sqlParam += " and StoreId in (select StoreId from StoreForName where Name='"+SqlEscape(StoreName)+"')";
+				sqlParam += " and SnStoreId in (select StoreId from StoreForName where Name='"+SqlEscape(StoreName)+"')";
 
 			}
 			if(!string.IsNullOrEmpty(MerStatusSelect) && int.TryParse(MerStatusSelect, out int merStatusValue))
@@ -556,12 +556,12 @@ namespace MySystem.Areas.Admin.Controllers
 			}
 			if(!string.IsNullOrEmpty(StoreNo))
 			{
-				sqlParam += " and StoreId in (select StoreId from StoreForCode where Code='"+SqlEscape(StoreNo)+"')";
+				sqlParam += " and SnStoreId in (select StoreId from StoreForCode where Code='"+SqlEscape(StoreNo)+"')";
 
 			}
 			if (!string.IsNullOrEmpty(StoreName))
 			{
-				sqlParam += " and StoreId in (select StoreId from StoreForName where Name='"+SqlEscape(StoreName)+"')";
+				sqlParam += " and SnStoreId in (select StoreId from StoreForName where Name='"+SqlEscape(StoreName)+"')";
 
 			}
 			if(!string.IsNullOrEmpty(MerStatusSelect) && int.TryParse(MerStatusSelect, out int merStatusValue))

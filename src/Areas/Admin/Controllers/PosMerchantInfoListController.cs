@@ -297,11 +297,11 @@ namespace MySystem.Areas.Admin.Controllers
             if (!string.IsNullOrEmpty(StoreNo))
             {
                 // This filters on StoreId while the rows are joined to warehouses by SnStoreId.
-                tiaojian += " and StoreId in (select StoreId from StoreForCode where Code='" + SqlEscape(StoreNo) + "')";
+                tiaojian += " and SnStoreId in (select StoreId from StoreForCode where Code='" + SqlEscape(StoreNo) + "')";
             }
             if (!string.IsNullOrEmpty(StoreName))
             {
-                tiaojian += " and StoreId in (select StoreId from StoreForName where Name='" + SqlEscape(StoreName) + "')";
+                tiaojian += " and SnStoreId in (select StoreId from StoreForName where Name='" + SqlEscape(StoreName) + "')";
             }
             // TryParse lets an empty or non-numeric selection mean no filter on that status.
             if (int.TryParse(MerStatusSelect, out int merStatusValue))
