@@ -55,6 +55,25 @@ namespace MySystem.Tests
             Assert.Equal(id, RedisDbconn.Instance.Get<MerchantForMobile>("MerchantForMobile:" + mobile).MerchantId);
         }
 
+        [Fact]
+        public void StoreAndMerchantNameFiltersFindTheirRows()
+        {
+            string code = "S" + Unique(), name = "N" + Unique();
+            int storeId = new Random().Next(100000000, 900000000);
+            int merchantId, unbindId;
+            using (var db = new WebCMSEntities())
+            {
+                db.StoreForCode.Add(new StoreForCode { Code = code, StoreId = storeId });
+                var mer = db.PosMerchantInfo.Add(new PosMerchantInfo { MerchantName = name, SnStoreId = storeId, CreateDate = DateTime.Now }).Entity;
+                db.SaveChanges();
+                var unbind = db.MachineUnBind.Add(new MachineUnBind { MerchantId = mer.Id, CreateDate = DateTime.Now }).Entity;
+                db.SaveChanges();
+                merchantId = mer.Id; unbindId = unbind.Id;
+            }
+            Assert.Equal(merchantId, (int)Get("PosMerchantInfo/IndexData?StoreNo=" + code)["data"].Single()["Id"]);
+            Assert.Equal(unbindId, (int)Get("MachineUnBind/IndexData?MerchantIdMerchantName=" + name)["data"].Single()["Id"]);
+        }
+
         [Theory]
         [InlineData("PosMerchantInfo")]
         [InlineData("PosMerchantInfoList")]
