@@ -14,11 +14,8 @@ using System.Linq;
 using System.Collections.Generic;
 using LitJson;
 using System.Xml.Serialization;
-using Aliyun.Acs.Core;
-using Aliyun.Acs.Core.Exceptions;
-using Aliyun.Acs.Core.Profile;
 using Newtonsoft.Json;
-using MySystem.Library;
+using Library;
 using Microsoft.Extensions.Logging;
 using System.Web;
 using RabbitMQ.Client;
@@ -114,12 +111,12 @@ namespace MySystem.Areas.Admin.Controllers
 			}
 			if(!string.IsNullOrEmpty(StoreNo))
 			{
-				sqlParam += " and StoreId in (select StoreId from StoreForCode where Code='"+SqlEscape(StoreNo)+"')";
+				sqlParam += " and SnStoreId in (select StoreId from StoreForCode where Code='"+SqlEscape(StoreNo)+"')";
 
 			}
 			if (!string.IsNullOrEmpty(StoreName))
 			{
-				sqlParam += " and StoreId in (select StoreId from StoreForName where Name='"+SqlEscape(StoreName)+"')";
+				sqlParam += " and SnStoreId in (select StoreId from StoreForName where Name='"+SqlEscape(StoreName)+"')";
 
 			}
 			// A select value that is not an integer is ignored rather than rejected, so that
@@ -258,12 +255,12 @@ namespace MySystem.Areas.Admin.Controllers
 			}
 			if(!string.IsNullOrEmpty(StoreNo))
 			{
-				sqlParam += " and StoreId in (select StoreId from StoreForCode where Code='"+SqlEscape(StoreNo)+"')";
+				sqlParam += " and SnStoreId in (select StoreId from StoreForCode where Code='"+SqlEscape(StoreNo)+"')";
 
 			}
 			if (!string.IsNullOrEmpty(StoreName))
 			{
-				sqlParam += " and StoreId in (select StoreId from StoreForName where Name='"+SqlEscape(StoreName)+"')";
+				sqlParam += " and SnStoreId in (select StoreId from StoreForName where Name='"+SqlEscape(StoreName)+"')";
 
 			}
 			if(!string.IsNullOrEmpty(MerStatusSelect) && int.TryParse(MerStatusSelect, out int merStatusValue))
@@ -559,12 +556,12 @@ namespace MySystem.Areas.Admin.Controllers
 			}
 			if(!string.IsNullOrEmpty(StoreNo))
 			{
-				sqlParam += " and StoreId in (select StoreId from StoreForCode where Code='"+SqlEscape(StoreNo)+"')";
+				sqlParam += " and SnStoreId in (select StoreId from StoreForCode where Code='"+SqlEscape(StoreNo)+"')";
 
 			}
 			if (!string.IsNullOrEmpty(StoreName))
 			{
-				sqlParam += " and StoreId in (select StoreId from StoreForName where Name='"+SqlEscape(StoreName)+"')";
+				sqlParam += " and SnStoreId in (select StoreId from StoreForName where Name='"+SqlEscape(StoreName)+"')";
 
 			}
 			if(!string.IsNullOrEmpty(MerStatusSelect) && int.TryParse(MerStatusSelect, out int merStatusValue))
