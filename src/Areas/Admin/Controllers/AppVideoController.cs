@@ -19,7 +19,7 @@ namespace MySystem.Areas.Admin.Controllers
 	[Route("Admin/[controller]/[action]")]
 	public class AppVideoController : BaseController
 	{
-		public AppVideoController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Library.Setting> setting) : base(accessor, logger, setting)
+		public AppVideoController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
 		{
 			OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
 		}

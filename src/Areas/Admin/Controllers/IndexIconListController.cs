@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using MySystem.Library;
 using MySystem.Models;
 using NPOI.HSSF.UserModel;
 using Library;

@@ -63,7 +63,7 @@ namespace MySystem.Areas.Admin.Controllers
             {
                 // These replace the raw ids with display info in place, so the JSON carries that
                 // info instead of the ids.
-                d["ColId"] = RelationClass.GetColInfo(d["ColId"].ToString());
+                d["ColId"] = RelationClass.GetColInfo(int.Parse(Library.function.CheckInt(d["ColId"].ToString())));
                 // int.Parse throws if a row's TemplateId is not numeric.
                 d["TemplateId"] = RelationClass.GetMsgTemplateInfo(int.Parse(d["TemplateId"].ToString()));
 
@@ -257,7 +257,7 @@ namespace MySystem.Areas.Admin.Controllers
             List<Dictionary<string, object>> list1 = result["data"] as List<Dictionary<string, object>>;
             foreach (var d in list1)
             {
-                d["ColId"] = RelationClass.GetColInfo(d["ColId"].ToString());
+                d["ColId"] = RelationClass.GetColInfo(int.Parse(Library.function.CheckInt(d["ColId"].ToString())));
                 d["TemplateId"] = RelationClass.GetMsgTemplateInfo(int.Parse(d["TemplateId"].ToString()));
 
 

@@ -63,7 +63,7 @@ namespace MySystem.Areas.Admin.Controllers
             {
                 // Replaces the raw column id with the display value from GetColInfo; this throws
                 // if a row has a null ColId.
-                m["ColId"] = RelationClass.GetColInfo(m["ColId"].ToString());
+                m["ColId"] = RelationClass.GetColInfo(int.Parse(function.CheckInt(m["ColId"].ToString())));
             }
             return Json(dicData);
         }
@@ -219,7 +219,7 @@ namespace MySystem.Areas.Admin.Controllers
             var results = dicData["data"] as List<Dictionary<string, object>>;
             foreach (Dictionary<string, object> m in results)
             {
-                m["ColId"] = RelationClass.GetColInfo(m["ColId"].ToString());
+                m["ColId"] = RelationClass.GetColInfo(int.Parse(function.CheckInt(m["ColId"].ToString())));
             }
 
             Dictionary<string, object> dicResults = new Dictionary<string, object>();

@@ -6,7 +6,6 @@ using Microsoft.Extensions.Options;
 using MySql;
 using MySql.Data;
 using MySystem.Models;
-using MySystem.Utilities;
 using Newtonsoft.Json;
 using Pomelo.EntityFrameworkCore.MySql.Storage.Internal;
 using System;

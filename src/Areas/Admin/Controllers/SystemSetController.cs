@@ -9,7 +9,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using MySystem.BsModels;
 using MySystem.Models;
-using MySystemLib;
+using SystemSet = MySystem.BsModels.SystemSet;
 using Library;
 
 namespace MySystem.Areas.Admin.Controllers

@@ -8,8 +8,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using MySystem.Areas.Admin.Data;
-using MySystem.Common;
 using MySystem.Models;
 using Microsoft.AspNetCore.Http.Extensions;
 
@@ -43,13 +41,13 @@ namespace MySystem.Areas.Admin.Controllers
 			// ones.
 			string where = " and Status>-1";
             var search = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData(
-				tableName: "UserCenterIconList",
-				filter: filter,
-				order: "Id desc",
-				parent: "0",
+				tableCode: "UserCenterIconList",
+				fieldsSearch: filter,
+				orderBy: "Id desc",
+				flag: "0",
 				page: page,
                 limit: limit,
-                where: where,
+                extraWhere: where,
                 "*",
                 true);
 
@@ -77,9 +75,9 @@ namespace MySystem.Areas.Admin.Controllers
 			// Status 0 is the same value that Close writes, so a new entry starts out disabled
 			// until it is opened.
 			int rtInt = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Add(
-				tableName: "UserCenterIconList",
-				parem: parem,
-				status: 0,
+				tableCode: "UserCenterIconList",
+				fields: parem,
+				id: 0,
 				true);
 
 			AddSysLog(data.Id.ToString(), "UserCenterIconList", "add");
@@ -110,8 +108,8 @@ namespace MySystem.Areas.Admin.Controllers
 			parem.Add("SeoKeyword", data.SeoKeyword);
 			parem.Add("SeoDescription", data.SeoDescription);
 			new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit(
-			tableName: "UserCenterIconList",
-				parem: parem,
+			tableCode: "UserCenterIconList",
+				fields: parem,
 				id: data.Id);
             AddSysLog(data.Id.ToString(), "UserCenterIconList", "update");
             db.SaveChanges();
@@ -135,8 +133,8 @@ namespace MySystem.Areas.Admin.Controllers
 			    // from the cache.
 			    parem.Add("Status", -1);
 			    new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit(
-				    tableName: "UserCenterIconList",
-				    parem: parem,
+				    tableCode: "UserCenterIconList",
+				    fields: parem,
 				    id: id);
 
             }
@@ -157,8 +155,8 @@ namespace MySystem.Areas.Admin.Controllers
 			    Dictionary<string,object> parem = new Dictionary<string, object>() ;
 			    parem.Add("Status", 1);
 			    new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit(
-                    tableName: "UserCenterIconList",
-                    parem: parem,
+                    tableCode: "UserCenterIconList",
+                    fields: parem,
                     id: id);
             }
 			db.SaveChanges();
@@ -175,8 +173,8 @@ namespace MySystem.Areas.Admin.Controllers
 			    Dictionary<string,object> parem = new Dictionary<string, object>() ;
 			    parem.Add("Status", 0);
 			    new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit(
-				    tableName: "UserCenterIconList",
-				    parem: parem,
+				    tableCode: "UserCenterIconList",
+				    fields: parem,
 				    id: id);
             }
 			db.SaveChanges();
@@ -224,13 +222,13 @@ namespace MySystem.Areas.Admin.Controllers
 			// The export reads one page of at most 20000 rows with the same filters and the same
 			// order as the list screen.
 			var search = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData(
-				tableName: "UserCenterIconList",
-				filter: filter,
-				order: "Id desc",
-				parent: "0",
+				tableCode: "UserCenterIconList",
+				fieldsSearch: filter,
+				orderBy: "Id desc",
+				flag: "0",
 				page: 1,
 				limit: 20000,
-				where: where,
+				extraWhere: where,
 				"",
 				false);
 
