@@ -318,10 +318,10 @@ namespace MySystem.Areas.Admin.Controllers
                 }
             }
 
-            // The cached list holds records of every Kind, ordered by Path then FileName, not only
-            // the Kind just scanned.
-            var mList = db.FileUpdateInfo.OrderBy(m => m.Path).ThenBy(m => m.FileName).ToList();
-            RedisDbconn.Instance.AddList("FileUpdateInfo", mList.ToArray());
+            // The cached list holds the records of the Kind just scanned, ordered by Path then FileName.
+            var mList = db.FileUpdateInfo.Where(m => m.SeoKeyword == Kind).OrderBy(m => m.Path).ThenBy(m => m.FileName).ToList();
+            RedisDbconn.Instance.Clear("FileUpdateInfo:" + Kind);
+            RedisDbconn.Instance.AddList("FileUpdateInfo:" + Kind, mList.ToArray());
             return "success";
         }
 

@@ -205,7 +205,7 @@ namespace MySystem.Areas.Admin.Controllers
                 });
             }
 
-            bsdb.SaveChanges();
+            db.SaveChanges();
             return "success";
         }
 
