@@ -21,3 +21,5 @@ CREATE TABLE IF NOT EXISTS Articles (
   Id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
   ColId varchar(64)
 );
+-- MsgPersonal.ReadFlag is a 0/1 flag that the list parses as a number; older databases made it text.
+ALTER TABLE MsgPersonal MODIFY ReadFlag int NOT NULL DEFAULT 0;

@@ -25,7 +25,7 @@ namespace MySystem.Models
         public int	MsgType	{ get; set; }
         public int	PushFlag	{ get; set; }
         public string	PushParam	{ get; set; }
-        public string	ReadFlag	{ get; set; }
+        public int	ReadFlag	{ get; set; }
         public string	Remark	{ get; set; }
         public string	Summary	{ get; set; }
         public int	TemplateId	{ get; set; }

@@ -64,6 +64,7 @@ namespace MySystem.Models
         public virtual DbSet<Merchants> Merchants { get; set; }
         public virtual DbSet<MsgPersonal> MsgPersonal { get; set; }
         public virtual DbSet<MsgPlacardRead> MsgPlacardRead { get; set; }
+        public virtual DbSet<MsgPlacard> MsgPlacard { get; set; }
         public virtual DbSet<MsgTemplate> MsgTemplate { get; set; }
         public virtual DbSet<OpenReward> OpenReward { get; set; }
         public virtual DbSet<OpenRewardDetail> OpenRewardDetail { get; set; }
