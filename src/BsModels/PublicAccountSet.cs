@@ -8,6 +8,8 @@ namespace MySystem.BsModels
     {
         public int Id { get; set; }
 
+        public int Sort { get; set; }
+
         public string AliyunAndroidActivity { get; set; }
 
         public string AliyunAndroidNotifyTitle { get; set; }
