@@ -10,7 +10,6 @@ using System.Linq;
 using System.Web;
 using Microsoft.AspNetCore.Http;
 using MySystem.Models;
-using Library = MySystem.Library;
 
 namespace MySystem.Areas.Admin.Controllers
 {

@@ -7,7 +7,6 @@ using Microsoft.Extensions.Options;
 using Microsoft.Extensions.Logging;
 using MySystem.Models;
 using Library;
-using Aliyun.OSS.Common;
 using Aliyun.OSS;
 using LitJson;
 using NPOI.HSSF.UserModel;

@@ -8,7 +8,6 @@ using Microsoft.AspNetCore.Mvc.ModelBinding;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using MySystem.Filters;
 using MySystem.Models;
 using Library;
 using Microsoft.EntityFrameworkCore;
@@ -16,7 +15,6 @@ using System.Security.Cryptography;
 using LitJson;
 using System.Data;
 using System.IO.Compression;
-using LitJson.Extensions;
 using System.Web;
 namespace MySystem.Areas.Admin.Controllers
 {

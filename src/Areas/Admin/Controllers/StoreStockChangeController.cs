@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using LitJson;
 using System.Web;
 using Aliyun.OSS;
-using Aliyun.OSS.Common;
 
 namespace MySystem.Areas.Admin.Controllers
 {

@@ -8,7 +8,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using MySystemLib;
 using MySystem.Models;
 
 namespace MySystem.Areas.Admin.Controllers

@@ -5,8 +5,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using MySystem.CashModels;
-using MySystem.ReportModels;
-using MySystemLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;
