@@ -137,8 +137,8 @@ namespace MySystem.Areas.Admin.Controllers
             // The ids are turned into text and compared as maker codes, mirroring the posted Add.
             Models.Users model1 = db.Users.Where(m => m.MakerCode == data.FromUserId.ToString()).FirstOrDefault();
             Models.Users model2 = db.Users.Where(m => m.MakerCode == data.ToUserId.ToString()).FirstOrDefault();
-            Dictionary.Add("FromUserId", model1);
-            Dictionary.Add("ToUserId", model2);
+            Dictionary.Add("FromUserId", model1.Id);
+            Dictionary.Add("ToUserId", model2.Id);
             Dictionary.Add("PromissAmount", data.PromissAmount);
             Library.AdminContentOther ac = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables);
             int Id = ac.Add("StoreHouseAmountPromiss", Dictionary, 0, true);
@@ -193,7 +193,7 @@ namespace MySystem.Areas.Admin.Controllers
 
             //-发消息
             RedisDbconn Dbconn = RedisDbconn.Instance;
-            string ListName = "MsgPersonalQueue";
+            string ListName = "Pop:MsgPersonal";
             Models.MsgPersonal MsgModel = new Models.MsgPersonal();
             MsgModel.UserId = companyModel.FromUserId;
             MsgModel.Title = "仓库担保调低";
@@ -201,7 +201,7 @@ namespace MySystem.Areas.Admin.Controllers
             MsgModel.Summary = "已经为创客" + sendModel2.RealName + " " + sendModel2.MakerCode + "进行分仓额度担保调低，担保金额：" + model.PromissAmount.ToString();
             MsgModel.CreateDate = DateTime.Now;
             // The message is pushed to the Redis list only after SaveChanges. A consumer of
-            // MsgPersonalQueue never sees a change that failed to save.
+            // Pop:MsgPersonal never sees a change that failed to save.
             Dbconn.AddList(ListName, JsonConvert.SerializeObject(MsgModel));
             return "success";
         }
@@ -238,7 +238,7 @@ namespace MySystem.Areas.Admin.Controllers
 
             //-发消息
             RedisDbconn Dbconn = RedisDbconn.Instance;
-            string ListName = "MsgPersonalQueue";
+            string ListName = "Pop:MsgPersonal";
             Models.MsgPersonal MsgModel = new Models.MsgPersonal();
             // The notice goes to the guarantor, while the text names the guaranteed member.
             MsgModel.UserId = storep.FromUserId;
