@@ -188,7 +188,7 @@ namespace MySystem.Areas.Admin.Controllers
             db.SaveChanges();
 
             // The row is read again after saving so the message shows the amount now stored.
-            Models.StoreHouseAmountPromiss model = db.StoreHouseAmountPromiss.Where(m => m.Id == data.Id).FirstOrDefault();
+            Models.StoreHouseAmountPromiss model = Microsoft.EntityFrameworkCore.EntityFrameworkQueryableExtensions.AsNoTracking(db.StoreHouseAmountPromiss).Where(m => m.Id == data.Id).FirstOrDefault();
             Models.Users sendModel2 = db.Users.Where(m => m.Id == companyModel.ToUserId).FirstOrDefault();
 
             //-发消息

@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using MySystem.Models;
+using Xunit;
+
+namespace MySystem.Tests
+{
+    [Collection("program")]
+    public class MoneyScreensTests
+    {
+        private readonly HttpClient admin;
+
+        public MoneyScreensTests(ProgramFixture program)
+        {
+            admin = program.Admin();
+        }
+
+        [Fact]
+        public void SycnCreditsTheMakersAccountOnceAndWritesTheLedger()
+        {
+            int userId = 800000000 + new Random().Next(99999999);
+            int id;
+            using (var db = new WebCMSEntities())
+            {
+                var rec = db.SysRechargeRecord.Add(new SysRechargeRecord { UserId = userId, Amount = 25.5m, BizType = 1, CreateDate = DateTime.Now }).Entity;
+                db.SaveChanges();
+                id = rec.Id;
+            }
+            Assert.Equal("success", admin.GetStringAsync("/Admin/SysRechargeRecord/Sycn?Id=" + id + "," + id).Result);
+            Assert.Equal("success", admin.GetStringAsync("/Admin/SysRechargeRecord/Sycn?Id=" + id).Result);
+
+            using (var db = new WebCMSEntities())
+            {
+                var account = db.UserAccount.Single(m => m.Id == userId);
+                Assert.Equal(25.5m, account.BalanceAmount);
+                Assert.Equal(25.5m, account.TotalAmount);
+                var ledger = db.UserAccountRecord.Single(m => m.UserId == userId);
+                Assert.Equal(0m, ledger.BeforeBalanceAmount);
+                Assert.Equal(25.5m, ledger.AfterBalanceAmount);
+                Assert.Equal(1, ledger.ChangeType);
+                Assert.Equal(1, db.SysRechargeRecord.Single(m => m.Id == id).SyncStatus);
+            }
+        }
+
+        [Fact]
+        public void CashImportIsQueuedForExcelHelperAndItsProgressRead()
+        {
+            string path = "/tmp/cash" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".xlsx";
+            string answer = ProgramFixture.Post(admin, "/Admin/UserCashRecord/ImportPost", new Dictionary<string, string> { { "ExcelPath", path } });
+            Assert.StartsWith("success|", answer);
+            string code = answer.Split('|')[1];
+            string item = path + "#cut#UserCashRecord#cut#" + code + "#cut#admin";
+            Assert.Contains(item, RedisDbconn.Instance.GetList<string>("ExcelImportV2", 1, 1000));
+            RedisDbconn.csredis.LRem("ExcelImportV2", 0, item);
+
+            Assert.Equal("0", admin.GetStringAsync("/Admin/UserCashRecord/CheckImport?key=" + code).Result);
+            RedisDbconn.Instance.Set("CheckImport:" + code, "3 / 10|");
+            Assert.Equal("3 / 10", admin.GetStringAsync("/Admin/UserCashRecord/CheckImport?key=" + code).Result);
+            RedisDbconn.Instance.Set("CheckImport:" + code, "success|10");
+            Assert.Equal("success|10", admin.GetStringAsync("/Admin/UserCashRecord/CheckImport?key=" + code).Result);
+        }
+    }
+}

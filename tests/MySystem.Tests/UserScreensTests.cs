@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using MySystem.Models;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace MySystem.Tests
+{
+    [Collection("program")]
+    public class UserScreensTests
+    {
+        private readonly HttpClient admin;
+
+        public UserScreensTests(ProgramFixture program)
+        {
+            admin = program.Admin();
+        }
+
+        private JObject List(string name)
+        {
+            return JObject.Parse(admin.GetStringAsync("/Admin/UserBackKind/IndexData?Name=" + name).Result);
+        }
+
+        private bool Cached(string name)
+        {
+            return RedisDbconn.Instance.GetList<UserBackKind>("UserBackKind", 1, 1000).Any(k => k.Name == name);
+        }
+
+        [Fact]
+        public void FeedbackKindsAreAddedEditedDeletedAndKeptInTheCache()
+        {
+            string name = "Kind" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/UserBackKind/Add", new Dictionary<string, string> { { "Name", name } }));
+            int id = (int)List(name)["data"][0]["Id"];
+            Assert.True(Cached(name));
+
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/UserBackKind/Edit", new Dictionary<string, string> { { "Id", id.ToString() }, { "Name", name + "x" } }));
+            Assert.Equal(1, (int)List(name + "x")["count"]);
+
+            Assert.Equal("success", admin.GetStringAsync("/Admin/UserBackKind/Delete?Id=" + id).Result);
+            Assert.Equal(0, (int)List(name)["count"]);
+            Assert.False(Cached(name + "x"));
+        }
+    }
+}
