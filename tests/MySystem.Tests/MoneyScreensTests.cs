@@ -61,5 +61,32 @@ namespace MySystem.Tests
             RedisDbconn.Instance.Set("CheckImport:" + code, "success|10");
             Assert.Equal("success|10", admin.GetStringAsync("/Admin/UserCashRecord/CheckImport?key=" + code).Result);
         }
+
+        [Fact]
+        public void CashQueuesAPaymentOnceAndCloseRemarkFreezesTheAccount()
+        {
+            string no = "C" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            int id, accountId;
+            using (var db = new WebCMSEntities())
+            {
+                var rec = db.UserCashRecord.Add(new UserCashRecord { CashOrderNo = no, TradeAmount = 10m, CreateDate = DateTime.Now }).Entity;
+                var acc = db.UserAccount.Add(new UserAccount { Id = 800000000 + new Random().Next(99999999) }).Entity;
+                db.SaveChanges();
+                id = rec.Id; accountId = acc.Id;
+            }
+            admin.GetStringAsync("/Admin/UserCashRecord/Cash?Id=" + id).Wait();
+            Assert.Equal("success", admin.GetStringAsync("/Admin/UserCashRecord/Cash?Id=" + id).Result);
+            var queued = RedisDbconn.Instance.GetList<UserCashRecord>("CashPayApplyQueue", 1, 1000).Where(m => m.CashOrderNo == no).ToList();
+            Assert.Single(queued);
+            Assert.Equal(1, queued[0].QueryCount);
+
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/UserAccount/CloseRemark", new Dictionary<string, string> { { "Id", accountId.ToString() }, { "UserId", accountId.ToString() }, { "SeoDescription", "frozen " + no } }));
+            using (var db = new WebCMSEntities())
+            {
+                var acc = db.UserAccount.Single(m => m.Id == accountId);
+                Assert.Equal(1, acc.AccountStatus);
+                Assert.Equal("frozen " + no, acc.SeoDescription);
+            }
+        }
     }
 }

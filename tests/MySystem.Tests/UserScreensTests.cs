@@ -43,5 +43,24 @@ namespace MySystem.Tests
             Assert.Equal(0, (int)List(name)["count"]);
             Assert.False(Cached(name + "x"));
         }
+
+        [Fact]
+        public void RankWhiteListNeedsAKnownMakerOnceAndSetsTheCachedWhiteRank()
+        {
+            string code = "W" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            int userId = 800000000 + new Random().Next(99999999);
+            var form = new Dictionary<string, string> { { "MakerCode", code }, { "Rank", "5" }, { "Status", "1" } };
+            Assert.Equal("创客编号不存在", ProgramFixture.Post(admin, "/Admin/UserRankWhite/Add", form));
+
+            using (var db = new WebCMSEntities())
+            {
+                db.UserForMakerCode.Add(new UserForMakerCode { MakerCode = code, UserId = userId });
+                db.SaveChanges();
+            }
+            RedisDbconn.Instance.Set("UserRank:" + userId, new UserRank { UserId = userId });
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/UserRankWhite/Add", form));
+            Assert.Equal(5, RedisDbconn.Instance.Get<UserRank>("UserRank:" + userId).WhiteRank);
+            Assert.Equal("已添加过此创客编号，请勿重复添加", ProgramFixture.Post(admin, "/Admin/UserRankWhite/Add", form));
+        }
     }
 }
