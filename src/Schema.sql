@@ -21,11 +21,6 @@ CREATE TABLE IF NOT EXISTS Articles (
   Id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
   ColId varchar(64)
 );
-<<<<<<< HEAD
 -- Some admin filters name the user lookups UsersForMakerCode and UsersForRealName.
 CREATE OR REPLACE VIEW UsersForMakerCode AS SELECT * FROM UserForMakerCode;
 CREATE OR REPLACE VIEW UsersForRealName AS SELECT * FROM UserForRealName;
-=======
--- MsgPersonal.ReadFlag is a 0/1 flag that the list parses as a number; older databases made it text.
-ALTER TABLE MsgPersonal MODIFY ReadFlag int NOT NULL DEFAULT 0;
->>>>>>> ctlAB

@@ -253,7 +253,7 @@ namespace MySystem.Areas.Admin.Controllers
             Dictionary<string, string> RelationData = new Dictionary<string, string> { { "ColId", "1" }, { "CreateDate", "3" }, { "TemplateId", "1" }, { "Mobile", "2" }, { "Ip", "2" } };
             // Only page 1 with a limit of 20000 is fetched, so at most 20000 rows are exported.
             // The empty extra condition means the Status>-1 filter is not applied here.
-            Dictionary<string, object> result = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).IndexData("MsgBlackList", RelationData, "Id desc", "0", 1, 20000, "", "Remark", false);
+            Dictionary<string, object> result = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).IndexData("MsgBlackList", RelationData, "Id desc", "0", 1, 20000, "", "ColId,TemplateId,Remark", false);
             List<Dictionary<string, object>> list1 = result["data"] as List<Dictionary<string, object>>;
             foreach (var d in list1)
             {

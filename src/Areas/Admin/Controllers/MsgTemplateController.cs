@@ -215,7 +215,7 @@ namespace MySystem.Areas.Admin.Controllers
             dic.Add("MsgType", "1");
             // The export takes only the first 20000 rows and passes an empty extra condition, so
             // rows with Status -1 are included too.
-            Dictionary<string, object> dicData = new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).IndexData("MsgTemplate", dic, "Id desc", "0", 1, 20000, "", "Content,Remark", false);
+            Dictionary<string, object> dicData = new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).IndexData("MsgTemplate", dic, "Id desc", "0", 1, 20000, "", "ColId,Content,Remark", false);
             var results = dicData["data"] as List<Dictionary<string, object>>;
             foreach (Dictionary<string, object> m in results)
             {
