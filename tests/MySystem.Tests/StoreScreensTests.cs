@@ -41,7 +41,7 @@ namespace MySystem.Tests
             edit["PromissAmount"] = "300";
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/StoreHouseAmountPromiss/Edit", edit));
 
-            var message = RedisDbconn.Instance.GetList<MsgPersonal>("Pop:MsgPersonal", 1, 1000).First(m => m.UserId == fromId);
+            var message = RedisDbconn.Instance.GetList<MsgPersonal>("MsgPersonalQueue", 1, 1000).First(m => m.UserId == fromId);
             Assert.Contains(to, message.Summary);
             Assert.Contains("300", message.Summary);
         }

@@ -193,7 +193,7 @@ namespace MySystem.Areas.Admin.Controllers
 
             //-发消息
             RedisDbconn Dbconn = RedisDbconn.Instance;
-            string ListName = "Pop:MsgPersonal";
+            string ListName = "MsgPersonalQueue";
             Models.MsgPersonal MsgModel = new Models.MsgPersonal();
             MsgModel.UserId = companyModel.FromUserId;
             MsgModel.Title = "仓库担保调低";
@@ -201,7 +201,7 @@ namespace MySystem.Areas.Admin.Controllers
             MsgModel.Summary = "已经为创客" + sendModel2.RealName + " " + sendModel2.MakerCode + "进行分仓额度担保调低，担保金额：" + model.PromissAmount.ToString();
             MsgModel.CreateDate = DateTime.Now;
             // The message is pushed to the Redis list only after SaveChanges. A consumer of
-            // Pop:MsgPersonal never sees a change that failed to save.
+            // MsgPersonalQueue never sees a change that failed to save.
             Dbconn.AddList(ListName, JsonConvert.SerializeObject(MsgModel));
             return "success";
         }
@@ -238,7 +238,7 @@ namespace MySystem.Areas.Admin.Controllers
 
             //-发消息
             RedisDbconn Dbconn = RedisDbconn.Instance;
-            string ListName = "Pop:MsgPersonal";
+            string ListName = "MsgPersonalQueue";
             Models.MsgPersonal MsgModel = new Models.MsgPersonal();
             // The notice goes to the guarantor, while the text names the guaranteed member.
             MsgModel.UserId = storep.FromUserId;
