@@ -1,4 +1,3 @@
-using Aliyun.OSS;
 using LitJson;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;

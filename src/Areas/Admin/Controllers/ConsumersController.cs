@@ -9,7 +9,6 @@ using Microsoft.AspNetCore.Routing;
 using Microsoft.Extensions.Options;
 using System.Data;
 using System.Net.Http;
-using ZKWeb.System.Drawing;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
 #endregion

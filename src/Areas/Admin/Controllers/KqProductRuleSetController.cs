@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using MySystem.Models;
-using Aliyun.OSS;
 using System.Web;
 using Library;
 

@@ -7,7 +7,6 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
 using Library;
-using Library_Admin;
 using MySystem.Models;
 namespace MySystem.Areas.Admin.Controllers
 {

@@ -174,7 +174,7 @@ namespace MySystem.Areas.Admin.Controllers
                 Users users = db.Users.Where(m => m.Id == UserId).FirstOrDefault() ?? new Users();
                 item["UserInfo"] = users.MakerCode + "<br />" + users.RealName;
                 item.Remove("UserId");
-                item["ErpName"] = RelationClass.GetErpCompanysInfo(item["ErpName"].ToString());
+                item["ErpName"] = RelationClass.GetErpCompanysInfo(int.Parse(function.CheckInt(item["ErpName"].ToString())));
                 int PayMode = int.Parse(item["PayMode"].ToString());
                 if (PayMode == 1) item["PayMode"] = "支付宝";
                 if (PayMode == 2) item["PayMode"] = "微信";
@@ -738,7 +738,7 @@ namespace MySystem.Areas.Admin.Controllers
                 item["UserIdMakerCode"] = user.MakerCode;
                 item["UserIdRealName"] = user.RealName;
                 item.Remove("UserId");
-                item["ErpName"] = RelationClass.GetErpCompanysInfo(item["ErpName"].ToString());
+                item["ErpName"] = RelationClass.GetErpCompanysInfo(int.Parse(function.CheckInt(item["ErpName"].ToString())));
                 int PayMode = int.Parse(item["PayMode"].ToString());
                 if (PayMode == 1) item["PayMode"] = "支付宝";
                 if (PayMode == 2) item["PayMode"] = "微信";

@@ -71,9 +71,9 @@ namespace MySystem.Areas.Admin.Controllers
             dynamic indexData = (Dictionary<string, object>)new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData
             (
                 tableCode: "ProductNormItem",
-                condition: condition,
-                sortField: "Id desc", //排序字段
-                sortType: "False", //是否前台传过来的自定义排序
+                fieldsSearch: condition,
+                orderBy: "Id desc", //排序字段
+                flag: "False", //是否前台传过来的自定义排序
                 page: page,
                 limit: limit
             );
@@ -110,9 +110,8 @@ namespace MySystem.Areas.Admin.Controllers
             int id_add = (int)new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Add
             (
                 tableCode: "ProductNormItem", // Type
-                Model: data1,
-                language: 0,
-                Admin: true
+                fields: data1,
+                stamp: true
             );
 
             AddSysLog(id_add + "", "ProductNormItem", "add");
@@ -153,8 +152,8 @@ namespace MySystem.Areas.Admin.Controllers
             new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit
             (
                 tableCode: "ProductNormItem", // Type
-                Model: data1,
-                tableId: data.Id
+                fields: data1,
+                id: data.Id
             );
 
             AddSysLog(data.Id + "", "ProductNormItem", "update");
@@ -183,7 +182,7 @@ namespace MySystem.Areas.Admin.Controllers
                 new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Delete
                 (
                     tableCode: "ProductNormItem", // Type
-                    tableId: id
+                    id: id
                 );
             }
             db.SaveChanges();
@@ -210,8 +209,8 @@ namespace MySystem.Areas.Admin.Controllers
                 new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit
                 (
                     tableCode: "ProductNormItem", // Type
-                    Model: data1,
-                    tableId: id
+                    fields: data1,
+                    id: id
                 );
             }
             db.SaveChanges();
@@ -237,8 +236,8 @@ namespace MySystem.Areas.Admin.Controllers
                 new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit
                 (
                     tableCode: "ProductNormItem", // Type
-                    Model: data1,
-                    tableId: id
+                    fields: data1,
+                    id: id
                 );
             }
             db.SaveChanges();
@@ -257,7 +256,7 @@ namespace MySystem.Areas.Admin.Controllers
             (
                 tableCode: "ProductNormItem", // Type
                 sort: Sort,
-                tableId: Id
+                id: Id
             );
             AddSysLog(Id + "", "ProductNormItem", "sort");
 
@@ -310,9 +309,10 @@ namespace MySystem.Areas.Admin.Controllers
             dynamic indexData = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData
             (
                 tableCode: "ProductNormItem",
-                condition: condition,
-                sortField: "Id desc", //排序字段
-                sortType: "False", //是否前台传过来的自定义排序
+                fieldsSearch: condition,
+                orderBy: "Id desc", //排序字段
+                flag: "False", //是否前台传过来的自定义排序
+                page: 1,
                 limit: 20000
             );
 

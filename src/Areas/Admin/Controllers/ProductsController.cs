@@ -15,7 +15,6 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using Microsoft.Extensions.Primitives;
 using Microsoft.Extensions.Caching.Distributed;
-using Aliyun.OSS;
 using System.Security.Cryptography;
 using System.Web;
 
@@ -27,7 +26,7 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public ProductsController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
+            OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 
         public IActionResult Index(Products data, string right)

@@ -8,7 +8,6 @@ using MySystem.Models;
 using Library;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using System.ServiceModel.Channels;
 using Newtonsoft.Json;
 
 namespace MySystem.Areas.Admin.Controllers

@@ -8,8 +8,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using MySystem.Controllers;
-using MySystem.Library;
+using Library;
 using MySystem.Models;
 
 namespace MySystem.Areas.Admin.Controllers

@@ -5,7 +5,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using MySystem;
-using MySystem.Library;
+using Library;
 using MySystem.Models;
 using System;
 using System.Collections.Generic;

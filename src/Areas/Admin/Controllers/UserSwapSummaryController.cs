@@ -9,7 +9,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using MySystem.Models;
 using Library;
-using MySystemLib;
 using LitJson;
 using System.Data;
 using Microsoft.AspNetCore.Http.Features;
@@ -26,7 +25,7 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public UserSwapSummaryController(IHttpContextAccessor accessor,ILogger<BaseController> logger, IOptions<Setting> setting):base(accessor,logger,setting)
         {
-            OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
+            OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         public IActionResult Index(UserSwapSummary data,string right)
         {

@@ -12,9 +12,6 @@ using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.Extensions.Options;
 using Microsoft.EntityFrameworkCore;
 using Library;
-using Aliyun.OSS;
-using Aliyun.OSS.Common;
-using Aliyun.OSS.Util;
 using MySystem.Models;
 
 namespace MySystem.Areas.Admin.Controllers

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using MySystem.Models;
-using MySystemLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;
