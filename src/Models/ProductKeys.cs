@@ -3,7 +3,7 @@ using System;
 namespace MySystem.Models
 {
     /// <summary>
-    /// Keyword projection with no Id. ColIds and ProductIds are delimited strings held as text, so
+    /// Product keywords. ColIds and ProductIds are delimited strings held as text, so
     /// lookups split them rather than join on them.
     /// </summary>
     public  class ProductKeys
@@ -12,6 +12,16 @@ namespace MySystem.Models
         /// 产品关键字，分类标注，方便查找或搜索
         /// </summary>
         #region Fields
+
+        /// <summary>
+        /// Id
+        /// </summary>
+        public Int32 Id { get; set; }
+
+        /// <summary>
+        /// 排序
+        /// </summary>
+        public Int32 Sort { get; set; }
         
         /// <summary>
         /// Icon:类别名称
