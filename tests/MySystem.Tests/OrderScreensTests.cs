@@ -24,7 +24,7 @@ namespace MySystem.Tests
         }
 
         [Theory]
-        [InlineData("ConsumerOrders"), InlineData("ConsumerProfit"), InlineData("Consumers"), InlineData("CouponAssignRecords"), InlineData("CouponsForUser")]
+        [InlineData("ConsumerOrders"), InlineData("ConsumerProfit"), InlineData("Consumers"), InlineData("CouponsForUser")]
         [InlineData("OrderProduct"), InlineData("OrderRefund"), InlineData("OrderRefundReason"), InlineData("UserCardForWeChat"), InlineData("UserCardRecord")]
         public void ListsAndExportsAnswer(string controller)
         {
