@@ -111,5 +111,35 @@ namespace MySystem.Tests
             Assert.Equal("1", (string)shown["code"]);
             Assert.Contains("已发放", (string)shown["result"]);
         }
+
+        [Fact]
+        public void ApprovedRefundGoesThroughAlipayAndGivesTheCouponBackOnce()
+        {
+            string no = "NO" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            int refundId, orderId, userCouponId;
+            using (var db = new WebCMSEntities())
+            {
+                var coupon = db.Coupons.Add(new Coupons { Name = no, IsReUse = 0 }).Entity;
+                db.SaveChanges();
+                var order = db.Orders.Add(new Orders { OrderNo = no, PayMode = 1, ActualPay = 8m, CouponId = coupon.Id, UserId = coupon.Id }).Entity;
+                db.SaveChanges();
+                db.OrderForNo.Add(new OrderForNo { OrderNo = no, OrderIds = order.Id.ToString() });
+                var userCoupon = db.CouponsForUser.Add(new CouponsForUser { UserId = coupon.Id, CouponId = coupon.Id, IsUse = 1, IsLock = 1 }).Entity;
+                var refund = db.OrderRefund.Add(new OrderRefund { OrderId = order.Id }).Entity;
+                db.SaveChanges();
+                refundId = refund.Id; orderId = order.Id; userCouponId = userCoupon.Id;
+            }
+            Aop.Api.DefaultAopClient.NextAnswers["alipay.trade.refund"] = "{\"code\":\"10000\",\"msg\":\"Success\"}";
+            var form = new Dictionary<string, string> { { "Id", refundId.ToString() }, { "OrderId", orderId.ToString() } };
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/OrderRefund/Edit", form));
+            using (var db = new WebCMSEntities())
+            {
+                Assert.Equal(1, db.OrderRefund.Single(m => m.Id == refundId).Status);
+                Assert.Equal(6, db.Orders.Single(m => m.Id == orderId).Status);
+                var userCoupon = db.CouponsForUser.Single(m => m.Id == userCouponId);
+                Assert.Equal((0UL, 0UL), (userCoupon.IsUse, userCoupon.IsLock));
+            }
+            Assert.Equal("已经处理过了", ProgramFixture.Post(admin, "/Admin/OrderRefund/Edit", form));
+        }
     }
 }
