@@ -30,7 +30,7 @@ namespace MySystem.Tests
             {
                 var top = db.Users.Add(new Users { MakerCode = code + "t" }).Entity;
                 db.SaveChanges();
-                var user = db.Users.Add(new Users { MakerCode = code, RealName = "R" + code, ParentNav = "," + top.Id + ",,9," }).Entity;
+                var user = db.Users.Add(new Users { MakerCode = code, RealName = "R" + code, ParentUserId = top.Id, ParentNav = "," + top.Id + "," }).Entity;
                 db.SaveChanges();
                 db.UserForMakerCode.Add(new UserForMakerCode { MakerCode = code, UserId = user.Id });
                 db.SaveChanges();
