@@ -1,4 +1,5 @@
 using Library;
+using MySystem.Helper;
 using Pomelo.EntityFrameworkCore.MySql.Storage;
 using System;
 using System.Collections.Generic;

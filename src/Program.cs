@@ -64,6 +64,12 @@ namespace MySystem
             services.AddSingleton<IHostedService>(new JobListService("CheckAlipaySignService", CheckAlipaySignService.Instance.Start));
             services.AddSingleton<IHostedService>(new JobListService("CheckWeChatSignService", CheckWeChatSignService.Instance.Start));
             services.AddSingleton<IHostedService>(new JobListService("ConsumerOrdersReturnDoService", ConsumerOrdersReturnDoService.Instance.Start));
+            services.AddSingleton<IHostedService>(new JobListService("ReceiveProfitService", ReceiveProfitService.Instance.Start));
+            services.AddSingleton<IHostedService>(new JobListService("SycnMerchantInfoService", SycnMerchantInfoService.Instance.Start));
+            services.AddSingleton<IHostedService>(new JobListService("SycnTradeRecordService", SycnTradeRecordService.Instance.Start));
+            services.AddSingleton<IHostedService>(new JobListService("SycnFluxRecordService", SycnFluxRecordService.Instance.Start));
+            services.AddSingleton<IHostedService>(new JobListService("SycnStageRwdService", SycnStageRwdService.Instance.Start));
+            services.AddSingleton<IHostedService>(new JobListService("ConsumerOrdersReturnStatService", ConsumerOrdersReturnStatService.Instance.Start));
 
             var app = builder.Build();
             function.WebRootPath = app.Environment.WebRootPath ?? Path.Combine(app.Environment.ContentRootPath, "wwwroot");

@@ -1,5 +1,6 @@
 using Library;
 using MySystem;
+using MySystem.Helper;
 using MySystem.Models;
 using Newtonsoft.Json;
 using System;
@@ -30,10 +31,11 @@ namespace MySystem
                 string Rsp = "success";
                 switch (OrderString)
                 {
-                    // Starts listening for split-account messages through ProfitHelper.
+                    // Starts listening for split-account messages through ProfitHelper. The order
+                    // has no ':', so FileName is the first (only) segment, the whole order string.
                     case "SplitAccount":
                         {
-                            string FileName = OrderString.Split(':')[1];
+                            string FileName = OrderString.Split(':')[0];
                             ProfitHelper.Instance.StartListenSplitAccount();
                         }
                         break;

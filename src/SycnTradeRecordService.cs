@@ -42,8 +42,8 @@ namespace MySystem
                             // Each item must be a JSON object of string pairs, or the loop is
                             // abandoned and no reply is sent.
                             Dictionary<string, string> syncTableData = JsonConvert.DeserializeObject<Dictionary<string, string>>(redisValue);
-                            // Runs once per popped item; the parsed dictionary is not passed on.
-                            ProfitHelper.Instance.StartListenTradeDo();
+                            // Runs once per popped item, with the parsed trade.
+                            ProfitHelper.Instance.StartListenTradeDo(syncTableData);
                         }
                         else
                         {
