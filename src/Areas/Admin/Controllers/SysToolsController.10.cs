@@ -4,20 +4,14 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using MySystem.Models;
 using System.Xml.Serialization;
-using MySystem.Areas.Admin.Models;
-using LitJSON;
 using System.Net.Security;
 using System.Security.Cryptography;
 using Pomelo.EntityFrameworkCore.MySql;
-using MySystemLib;
-using ZKWeb.System.Drawing.Quantizers;
 using System.Data;
 using NPOI.SS.UserModel;
 using NPOI.HSSF.UserModel;
 using NPOI.XSSF.UserModel;
 using Microsoft.AspNetCore.Http;
-using RabbitMQ.Client.Exceptions;
-using MySystem.Areas.Admin.Mr;
 
 namespace MySystem.Areas.Admin.Controllers
 {    /// <summary>

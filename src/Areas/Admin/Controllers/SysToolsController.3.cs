@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Microsoft.AspNetCore.Mvc;
 using MySystem.Models;
-using MySystemLib;
+using Library;
 
 namespace MySystem.Areas.Admin.Controllers
 {

@@ -13,6 +13,7 @@ namespace MySystem.Areas.Admin.Controllers
     /// </summary>
     public partial class SysToolsController : BaseController
     {
+        [NonAction]
         public void AddAct(int posid = 0)
         {
             MySystem.Models.WebCMSEntities o = new MySystem.Models.WebCMSEntities();
@@ -253,6 +254,7 @@ namespace MySystem.Areas.Admin.Controllers
         /// 重新统计
         /// </summary>
         /// <param name="PosSn"></param>
+        [NonAction]
         public void StatTradeAmount(string PosSn)
         {
             // The recount window starts at the first of the current month, but on the 1st it

@@ -5,9 +5,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Library;
 using Newtonsoft.Json;
-using Aliyun.OSS;
 using MySystem.Models;
-using MySystemLib;
 
 namespace MySystem.Areas.Admin.Controllers
 {

@@ -8,7 +8,6 @@ using NPOI.HSSF.UserModel;
 using Microsoft.EntityFrameworkCore;
 using System.Data;
 using MySystem.Models.Status;
-using MySystem.DataHelper;
 using MySystem.Models;
 using CSRedis;
 using System.Security.Cryptography;

@@ -1,12 +1,8 @@
 using MySystem.Models;
-using MySystemLib.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AspNetCore.Mvc;
-using MySystemLib;
-using MySystemLib.Models.UpgradeService;
-using MySystemLib.Models.CrossBorderPaymentModel;
 
 namespace MySystem.Areas.Admin.Controllers
 {
@@ -141,7 +137,7 @@ namespace MySystem.Areas.Admin.Controllers
                     var orderss = db.Orders.FirstOrDefault(m => m.Sort == item.Id && m.Id == item.QueryCount);
                     Dictionary<string, object> msg = new Dictionary<string, object>();
                     msg["ApplyNo"] = item.ApplyNo.ToString();
-                    msg["OrderNo"] = orderss.OrderNo.ToString();
+                    msg["OrderNo"] = orderss?.OrderNo;
                     msg["MakerCode"] = item.ApplyNo.ToString();
                     msg["RealName"] = item.ApplyNo.ToString();
                     msg["ComeSn"] = item.ApplyNo.ToString();
@@ -163,7 +159,7 @@ namespace MySystem.Areas.Admin.Controllers
                     var orderss = db.Orders.FirstOrDefault(m => m.Sort == item.Id && m.Id == item.QueryCount);
                     Dictionary<string, object> msg = new Dictionary<string, object>();
                     msg["ApplyNo"] = item.ApplyNo.ToString();
-                    msg["OrderNo"] = orderss.OrderNo.ToString();
+                    msg["OrderNo"] = orderss?.OrderNo;
                     msg["MakerCode"] = item.ApplyNo.ToString();
                     msg["RealName"] = item.ApplyNo.ToString();
                     msg["ComeSn"] = item.ApplyNo.ToString();
@@ -200,7 +196,7 @@ namespace MySystem.Areas.Admin.Controllers
                     var orderss = db.Orders.FirstOrDefault(m => m.Sort == item.Id && m.Id==item.QueryCount);
                     Dictionary<string, object> msg = new Dictionary<string, object>();
                     msg["ApplyNo"] = item.ApplyNo.ToString();
-                    msg["OrderNo"] = orderss.OrderNo.ToString();
+                    msg["OrderNo"] = orderss?.OrderNo;
                     msg["MakerCode"] = item.ApplyNo.ToString();
                     msg["RealName"] = item.ApplyNo.ToString();
                     msg["ComeSn"] = item.ApplyNo.ToString();
@@ -220,7 +216,7 @@ namespace MySystem.Areas.Admin.Controllers
                     var orderss = db.Orders.FirstOrDefault(m => m.Sort == item.Id && m.Id == item.QueryCount);
                     Dictionary<string, object> msg = new Dictionary<string, object>();
                     msg["ApplyNo"] = item.ApplyNo.ToString();
-                    msg["OrderNo"] = orderss.OrderNo.ToString();
+                    msg["OrderNo"] = orderss?.OrderNo;
                     msg["MakerCode"] = item.ApplyNo.ToString();
                     msg["RealName"] = item.ApplyNo.ToString();
                     msg["ComeSn"] = item.ApplyNo.ToString();
@@ -241,7 +237,7 @@ namespace MySystem.Areas.Admin.Controllers
                     var orderss = db.Orders.FirstOrDefault(m => m.Sort == item.Id && m.Id == item.QueryCount);
                     Dictionary<string, object> msg = new Dictionary<string, object>();
                     msg["ApplyNo"] = item.ApplyNo.ToString();
-                    msg["OrderNo"] = orderss.OrderNo.ToString();
+                    msg["OrderNo"] = orderss?.OrderNo;
                     msg["MakerCode"] = item.ApplyNo.ToString();
                     msg["RealName"] = item.ApplyNo.ToString();
                     msg["ComeSn"] = item.ApplyNo.ToString();

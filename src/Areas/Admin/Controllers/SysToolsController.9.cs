@@ -1,6 +1,5 @@
-using MySystem.Library;
+using Library;
 using MySystem.Models;
-using MySystem.Library.Payment;
 using Microsoft.AspNetCore.Mvc;
 using System;
 using System.Collections.Generic;
@@ -11,12 +10,10 @@ using System.Security.Cryptography;
 
 namespace MySystem.Areas.Admin.Controllers
 {
-    [Area("Admin")]
-    [Route("Admin/[controller]/[action]")]
-    public class SysToolsController : BaseController
+    public partial class SysToolsController : BaseController
     {
         string LiSAgentId = "YOUR_LIS_AGENT_ID";
-        string LiSPrivateKey = "YOUR_LIS_PRIVATE_KEY";
+        string LiSPrivateKey = Library.ConfigurationManager.AppSettings["LiSPrivateKey"];
         string LiSReqUrl = Library.ConfigurationManager.AppSettings["LiSReqUrl"].ToString();
 
 

@@ -1,9 +1,8 @@
 using System;
 using System.Linq;
-using MySystem.Library;
+using Library;
 using Microsoft.AspNetCore.Mvc;
 using MySystem.Models;
-using MySystem.Filters;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using Microsoft.AspNetCore.Http;
@@ -16,10 +15,6 @@ namespace MySystem.Areas.Admin.Controllers
     [Route("Admin/[controller]/[action]")]
     public partial class SysToolsController : BaseController
     {
-        private string LiSAgentId = "YOUR_AGENT_ID";
-        private string LiSPrivateKey = "YOUR_PRIVATE_KEY";
-        private string LiSReqUrl = Library.ConfigurationManager.AppSettings["LiSReqUrl"].ToString();
-
         public SysToolsController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
         }
