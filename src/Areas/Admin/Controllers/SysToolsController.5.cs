@@ -43,7 +43,7 @@ namespace MySystem.Areas.Admin.Controllers
                 return "创客编号不存在";
             }
 
-            var mer = db.PosMerchantInfo.FirstOrDefault(m => m.KqMerNo == PosSn);
+            var mer = db.PosMerchantInfo.FirstOrDefault(m => m.KqSnNo == PosSn);
 
 
             // The terminal and its merchant both go back to the terminal's original buyer, and
