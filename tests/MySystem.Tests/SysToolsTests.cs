@@ -99,6 +99,8 @@ namespace MySystem.Tests
         public void RelationForUserMovesMemberAndRebuildsDownlinePaths()
         {
             var top = User("T"); var other = User("O"); var member = User("M", top); var child = User("C", member);
+            // StatDataService rebuilds the paths of new users within a pass of 200 ms; let it pass over these before the move.
+            System.Threading.Thread.Sleep(1000);
             Assert.Equal("上级创客编号不存在", Post("RelationForUserDo", "MakerCode", member.MakerCode, "ParentMakerCode", "NO" + tag));
             Assert.Equal("success", Post("RelationForUserDo", "MakerCode", member.MakerCode.ToLower(), "ParentMakerCode", other.MakerCode));
             var moved = Row(db => db.Users.First(m => m.Id == member.Id));
