@@ -19,7 +19,7 @@ namespace MySystem.Models
         public string	SeoTitle	{ get; set; }
         public string	SeoKeyword	{ get; set; }
         public string	SeoDescription	{ get; set; }
-        public string	BackStatus	{ get; set; }
-        public string	IsPhoneCallBack	{ get; set; }
+        public int	BackStatus	{ get; set; }
+        public int	IsPhoneCallBack	{ get; set; }
     }
 }

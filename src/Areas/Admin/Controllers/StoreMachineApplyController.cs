@@ -252,7 +252,7 @@ namespace MySystem.Areas.Admin.Controllers
             {
                 WhereTwo += " and UserId in (select UserId from UsersForMakerCode where MakerCode='" + SqlEscape(UserIdMakerCode) + "')";
             }
-            Dictionary<string, object> json = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("StoreMachineApply", WhereInfo, "Id desc", "0", 1, 20000, WhereTwo, "BrandId,ApplyNo,ApplyNum,SendNum,UseAmount,SendMode,ErpCode,UserId", false);
+            Dictionary<string, object> json = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("StoreMachineApply", WhereInfo, "Id desc", "0", 1, 20000, WhereTwo, "BrandId,ApplyNo,ApplyNum,SendNum,UseAmount,SendMode,ErpCode,UserId,Status", false);
 
             List<Dictionary<string, object>> datalist = json["data"] as List<Dictionary<string, object>>;
             foreach (var item in datalist)
