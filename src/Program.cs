@@ -84,7 +84,6 @@ namespace MySystem
             {
                 dbconn.op(File.ReadAllText(Path.Combine(app.Environment.ContentRootPath, "Seed.sql")), bs);
             }
-            OssHelper.Instance.Start();
             StartWorkers();
             app.UseStaticFiles();
             string modules = Path.Combine(app.Environment.ContentRootPath, "node_modules");
@@ -118,6 +117,7 @@ namespace MySystem
             StatDataService.Instance.Start();
             StatStoreDataService.Instance.Start();
             ExcelHelper.Instance.Start();
+            OssHelper.Instance.Start();
         }
         private static int workersStarted;
 
