@@ -368,7 +368,7 @@ namespace MySystem.Areas.Admin.Controllers
 
             // Page 1 with a limit of 20000 caps a single export at 20000 rows. The final false
             // argument differs from the listing calls, which pass true.
-            var output = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("PosCoupons", sort, "Id desc", "0", 1, 20000, str, "FromUserId,ToUserId,OrderNo,BeforeStock,BeforeTotal,BeforeOut,AfterStock,AfterTotal,AfterOut,ChangeCount,ChangeKind", false);
+            var output = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("PosCouponOrders", sort, "Id desc", "0", 1, 20000, str, "FromUserId,ToUserId,OrderNo,BeforeStock,BeforeTotal,BeforeOut,AfterStock,AfterTotal,AfterOut,ChangeCount,ChangeKind", false);
 
             var list = output["data"] as List<Dictionary<string, object>>;
             foreach (var item in list)
