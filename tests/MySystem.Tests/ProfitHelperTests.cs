@@ -35,7 +35,7 @@ namespace MySystem.Tests
             }
             Push("SycnMerchantInfoService", "kq_" + merNo, new KqMerchant { MerNo = merNo, MerSnNo = snNo, ProductType = "1", MerName = "kq", CreateTime = DateTime.Now, MerBindDate = DateTime.Now });
 
-            var info = Until(() => { using (var db = new Models.WebCMSEntities()) return db.PosMerchantInfo.FirstOrDefault(m => m.KqMerNo == merNo); });
+            var info = ProgramFixture.Until(() => { using (var db = new Models.WebCMSEntities()) return db.PosMerchantInfo.FirstOrDefault(m => m.KqMerNo == merNo); });
             Assert.Equal(snNo, info.KqSnNo);
             using (var db = new Models.WebCMSEntities())
             {
@@ -56,7 +56,7 @@ namespace MySystem.Tests
             }
             RedisDbconn.Instance.AddList("SycnMerchantInfoService", JsonConvert.SerializeObject(new JobMqMsg { OrderString = "Sp:" + list + ":Sycn" }));
 
-            Until(() => { using (var db = new SpModels.WebCMSEntities()) return db.KssMerchant.FirstOrDefault(m => m.MerNo == last); });
+            ProgramFixture.Until(() => { using (var db = new SpModels.WebCMSEntities()) return db.KssMerchant.FirstOrDefault(m => m.MerNo == last); });
             using (var db = new SpModels.WebCMSEntities())
             {
                 Assert.Equal(1, db.Merchants.Count(m => m.MerNo == merNo && m.Status == 1));
@@ -81,7 +81,7 @@ namespace MySystem.Tests
             var trade = new KqTradeCallBack { TradeReferNo = refer, MerNo = merNo, TradeSnNo = snNo, ProductType = "2", TradeType = "CREDIT", TradeAmount = 12.5m, CreateTime = DateTime.Now.AddMinutes(-1) };
             Push("SycnTradeRecordService", New(), trade);
 
-            var copy = Until(() => { using (var db = new SpModels.WebCMSEntities()) return db.TradeRecord.FirstOrDefault(m => m.ChannelSerial == refer); });
+            var copy = ProgramFixture.Until(() => { using (var db = new SpModels.WebCMSEntities()) return db.TradeRecord.FirstOrDefault(m => m.ChannelSerial == refer); });
             Assert.Equal(1, copy.Status);
             SycnSpTradeService.Instance.Start(snNo, DateTime.Now.AddDays(-1), DateTime.Now);
             using (var db = new Models.WebCMSEntities())
@@ -96,7 +96,7 @@ namespace MySystem.Tests
             string seq = New();
             Push("SycnFluxRecordService", New(), new KqTradeFlux { KqTradeSeq = seq, MerNo = New(), TradeAmount = 3m });
 
-            var copy = Until(() => { using (var db = new SpModels.WebCMSEntities()) return db.TradeFluxRecord.FirstOrDefault(m => m.KqTradeSeq == seq); });
+            var copy = ProgramFixture.Until(() => { using (var db = new SpModels.WebCMSEntities()) return db.TradeFluxRecord.FirstOrDefault(m => m.KqTradeSeq == seq); });
             Assert.Equal(1, copy.Status);
             Assert.Equal(3m, copy.TradeAmount);
         }
@@ -107,7 +107,7 @@ namespace MySystem.Tests
             string merNo = New();
             Push("SycnStageRwdService", New(), new KssStageRwd { MerNo = merNo, ActNo = "CO32101", MerStdStage = "10", MerStdStatus = "Yes" });
 
-            var rwd = Until(() => { using (var db = new SpModels.WebCMSEntities()) return db.KssStageRwd.FirstOrDefault(m => m.MerNo == merNo); });
+            var rwd = ProgramFixture.Until(() => { using (var db = new SpModels.WebCMSEntities()) return db.KssStageRwd.FirstOrDefault(m => m.MerNo == merNo); });
             Assert.Equal("Yes", rwd.MerStdStatus);
         }
 
@@ -119,7 +119,7 @@ namespace MySystem.Tests
             RedisDbconn.Instance.AddList("SplitAccount", JsonConvert.SerializeObject(record));
             RedisDbconn.Instance.AddList("ReceiveProfitService", JsonConvert.SerializeObject(new JobMqMsg { OrderString = "SplitAccount" }));
 
-            var row = Until(() => { using (var db = new SpModels.WebCMSEntities()) return db.ProfitRecord.FirstOrDefault(m => m.OrderNo == orderNo); });
+            var row = ProgramFixture.Until(() => { using (var db = new SpModels.WebCMSEntities()) return db.ProfitRecord.FirstOrDefault(m => m.OrderNo == orderNo); });
             Assert.Equal("100", row.Amount);
         }
 
@@ -149,21 +149,6 @@ namespace MySystem.Tests
         private static string New()
         {
             return Guid.NewGuid().ToString("N").Substring(0, 20);
-        }
-
-        /// <summary>
-        /// Polls for at most 30 seconds.
-        /// </summary>
-        private static T Until<T>(Func<T> read)
-        {
-            var end = DateTime.Now.AddSeconds(30);
-            T value = read();
-            while (value == null && DateTime.Now < end)
-            {
-                Thread.Sleep(250);
-                value = read();
-            }
-            return value;
         }
     }
 }

@@ -29,6 +29,21 @@ namespace MySystem.Tests
             return answer == "success" ? browser : throw new System.Exception(answer);
         }
 
+        /// <summary>
+        /// Reads until the value is there, for at most 30 seconds: the workers answer in their own time.
+        /// </summary>
+        public static T Until<T>(System.Func<T> read)
+        {
+            var end = System.DateTime.Now.AddSeconds(30);
+            T value = read();
+            while (value == null && System.DateTime.Now < end)
+            {
+                System.Threading.Thread.Sleep(250);
+                value = read();
+            }
+            return value;
+        }
+
         public static string Post(HttpClient browser, string url, Dictionary<string, string> form)
         {
             return browser.PostAsync(url, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;

@@ -52,7 +52,7 @@ namespace MySystem.Tests
             }
             RedisDbconn.Instance.AddList("PosTradeStat", JsonConvert.SerializeObject(new JobMqMsg { StartId = ids.Min(), FinishId = ids.Max() }));
 
-            var total = Until(() => Library.dbconn.dtable("select TradeAmount from PosMerchantTradeSummay where MerchantId=" + merchantId).Rows.Cast<System.Data.DataRow>().Select(r => (decimal?)r[0]).FirstOrDefault());
+            var total = ProgramFixture.Until(() => Library.dbconn.dtable("select TradeAmount from PosMerchantTradeSummay where MerchantId=" + merchantId).Rows.Cast<System.Data.DataRow>().Select(r => (decimal?)r[0]).FirstOrDefault());
             Assert.Equal(12.5m, total);
         }
 
@@ -68,7 +68,7 @@ namespace MySystem.Tests
             string day = DateTime.Now.ToString("yyyy-MM-dd") + " 00:00:00";
             RedisDbconn.Instance.AddList("ResetMerchantTradeQueue", merchantId + "#cut#" + day + "#cut#" + day);
 
-            var total = Until(() => Library.dbconn.dtable("select TradeAmount from PosMerchantTradeSummay where MerchantId=" + merchantId + " and TradeDate='" + DateTime.Now.ToString("yyyyMMdd") + "'").Rows.Cast<System.Data.DataRow>().Select(r => (decimal?)r[0]).FirstOrDefault());
+            var total = ProgramFixture.Until(() => Library.dbconn.dtable("select TradeAmount from PosMerchantTradeSummay where MerchantId=" + merchantId + " and TradeDate='" + DateTime.Now.ToString("yyyyMMdd") + "'").Rows.Cast<System.Data.DataRow>().Select(r => (decimal?)r[0]).FirstOrDefault());
             Assert.Equal(7m, total);
         }
 
@@ -123,21 +123,6 @@ namespace MySystem.Tests
         }
 
         /// <summary>
-        /// Polls until the value is there, for at most 30 seconds (the stat timer looks every 10).
-        /// </summary>
-        private static T Until<T>(Func<T> read)
-        {
-            var end = DateTime.Now.AddSeconds(30);
-            T value = read();
-            while (value == null && DateTime.Now < end)
-            {
-                Thread.Sleep(250);
-                value = read();
-            }
-            return value;
-        }
-
-        /// <summary>
         /// Waits for the reply to one job on a RabbitMQ queue; other messages go back to the queue
         /// when the channel closes.
         /// </summary>
@@ -145,7 +130,7 @@ namespace MySystem.Tests
         {
             var config = RabbitMQClient.Config;
             var factory = new ConnectionFactory { HostName = config.IP, Port = config.Port, UserName = config.UserName, Password = config.Password, VirtualHost = config.VirtualHost };
-            return Until(() =>
+            return ProgramFixture.Until(() =>
             {
                 using (var connection = factory.CreateConnection())
                 using (var channel = connection.CreateModel())
