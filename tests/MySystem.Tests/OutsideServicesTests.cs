@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Aop.Api;
 using Library;
@@ -15,9 +16,49 @@ namespace MySystem.Tests
     [Collection("program")]
     public class OutsideServicesTests
     {
+        private readonly ProgramFixture program;
+
         public OutsideServicesTests(ProgramFixture program)
         {
+            this.program = program;
             _ = program.Services;
+        }
+
+        [Fact]
+        public void UploadGoesThroughOssWhenTheSystemSettingSaysSo()
+        {
+            var admin = program.Admin();
+            Func<string> upload = () =>
+            {
+                var form = new System.Net.Http.MultipartFormDataContent();
+                form.Add(new System.Net.Http.ByteArrayContent(new byte[] { 7, 8, 9 }), "file", "oss.png");
+                return (string)Newtonsoft.Json.Linq.JObject.Parse(admin.PostAsync("/Admin/SystemSet/UploadPhoto", form).Result.Content.ReadAsStringAsync().Result)["Data"];
+            };
+            using (var db = new Models.WebCMSEntities())
+            {
+                var set = db.SystemSet.FirstOrDefault();
+                if (set == null) db.SystemSet.Add(set = new Models.SystemSet());
+                set.UploadOss = 1;
+                db.SaveChanges();
+                try
+                {
+                    string pic = upload();
+                    string stored = function.getPath("/oss/" + OssHelper.Instance.bucketName + "/" + OssHelper.Instance.PathName + pic);
+                    Assert.True(ProgramFixture.Until(() => File.Exists(stored) ? "" : null) != null);
+                    Assert.False(File.Exists(function.getPath(pic)));
+                    var served = admin.GetAsync(new Uri(OssHelper.Instance.SourceHost + pic).AbsolutePath).Result;
+                    Assert.Equal(new byte[] { 7, 8, 9 }, served.Content.ReadAsByteArrayAsync().Result);
+                    File.Delete(stored);
+                }
+                finally
+                {
+                    set.UploadOss = 0;
+                    db.SaveChanges();
+                }
+                string local = upload();
+                Assert.True(File.Exists(function.getPath(local)));
+                Assert.False(File.Exists(function.getPath("/oss/" + OssHelper.Instance.bucketName + "/" + OssHelper.Instance.PathName + local)));
+            }
         }
 
         [Fact]
