@@ -227,7 +227,7 @@ namespace MySystem.Areas.Admin.Controllers
 				where += " and UserId in (select UserId from UserForMakerCode where MakerCode='" + EscapeSql(UserIdMakerCode) + "')";
 			}
 			Dictionary<string, object> result = new AdminContent(_accessor.HttpContext, SystemPublicFuction.dbtables)
-			.IndexData("MerchantDepositReturns", orders, "Id desc", "0", 1, 20000, where, "MerchantId,AlipayAccountNo,ReturnAmount,OperateMan,UserId", false);
+			.IndexData("MerchantDepositReturns", orders, "Id desc", "0", 1, 20000, where, "MerchantId,AlipayAccountNo,ReturnAmount,OperateMan,UserId,Status", false);
 
 			List<Dictionary<string, object>> _data = result["data"] as List<Dictionary<string, object>>;
 

@@ -102,6 +102,9 @@ namespace MySystem.Areas.Admin.Controllers
             function.WriteCookie(_accessor.HttpContext, "SysId", "", -1);
             function.WriteCookie(_accessor.HttpContext, "Role", "", -1);
             function.WriteCookie(_accessor.HttpContext, "IsLogin", "", -1);
+            function.WriteSession(_accessor.HttpContext, "IsLogin", "");
+            function.WriteSession(_accessor.HttpContext, "SysId", "");
+            function.WriteSession(_accessor.HttpContext, "RightInfo", "");
             _accessor.HttpContext.Response.Redirect("/Admin/MerchantManage/Login");
         }
 

@@ -89,7 +89,7 @@ namespace MySystem.Areas.Admin.Controllers
 
 			if(!string.IsNullOrEmpty(MerIdcardNo))
 			{
-				sqlParam += " and MerchantName like '%"+SqlEscape(MerIdcardNo)+"%'";
+				sqlParam += " and MerIdcardNo like '%"+SqlEscape(MerIdcardNo)+"%'";
 			}
 			if(!string.IsNullOrEmpty(MerchantName))
 			{
@@ -235,7 +235,7 @@ namespace MySystem.Areas.Admin.Controllers
 
 			if (!string.IsNullOrEmpty(MerIdcardNo))
 			{
-				sqlParam += " and MerchantName like '%" + SqlEscape(MerIdcardNo) + "%'";
+				sqlParam += " and MerIdcardNo like '%" + SqlEscape(MerIdcardNo) + "%'";
 			}
 			if (!string.IsNullOrEmpty(MerchantName))
 			{

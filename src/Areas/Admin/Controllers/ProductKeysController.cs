@@ -105,9 +105,7 @@ namespace MySystem.Areas.Admin.Controllers
             ViewBag.RightInfo = RightInfo;
             ViewBag.right = right;
 
-            // This loads a single record, or a blank one when the table is empty, so the view
-            // never gets null.
-            ProductKeys model = db.ProductKeys.FirstOrDefault() ?? new ProductKeys();
+            ProductKeys model = db.ProductKeys.FirstOrDefault(m => m.Id == Id) ?? new ProductKeys();
 
             ViewBag.data = model;
             return View();
@@ -122,6 +120,7 @@ namespace MySystem.Areas.Admin.Controllers
             temp.Add("Name", data.Name);
             temp.Add("ProductIds", data.ProductIds);
             temp.Add("ColIds", data.ColIds);
+            new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("ProductKeys", temp, data.Id);
 
             db.SaveChanges();
             return "success";

@@ -140,14 +140,10 @@ namespace MySystem.Areas.Admin.Controllers
                 int id = int.Parse(id_str);
                 new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Delete("ProfitObjectLevelKinds",id);
 
-                // Only the first level with this KindId is queued for removal. These removals are
+                // Every level with this KindId is queued for removal. These removals are
                 // committed together by the single SaveChanges after the loop, separately from the
                 // kind deletes done through AdminContentOther.
-                ProfitObjectLevels pdlevel = db.ProfitObjectLevels.Where(m => m.KindId == id).FirstOrDefault();
-                if(pdlevel != null)
-                {
-                    db.ProfitObjectLevels.Remove(pdlevel);
-                }
+                db.ProfitObjectLevels.RemoveRange(db.ProfitObjectLevels.Where(m => m.KindId == id));
                 
             }
             db.SaveChanges();

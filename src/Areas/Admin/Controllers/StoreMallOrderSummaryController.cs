@@ -269,7 +269,7 @@ namespace MySystem.Areas.Admin.Controllers
             }
             // The export is one page of at most 20000 rows, ordered newest Id first. Any rows
             // beyond that are silently left out.
-            Dictionary<string, object> jsonObj = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("StoreMallOrderSummary", FieldsType, "Id desc", "0", 1, 20000, wherestr, "TradeMonth,StoreId,AgentStoreId,BrandId,UnitPrice,OrderNum,OrderAmt,RefundOrderNum,RefundAmt,SettleStatus,Remark", false);
+            Dictionary<string, object> jsonObj = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("StoreMallOrderSummary", FieldsType, "Id desc", "0", 1, 20000, wherestr, "TradeMonth,StoreId,AgentStoreId,BrandId,UnitPrice,OrderNum,OrderAmt,RefundOrderNum,RefundAmt,SettleStatus,Remark,CreateDate", false);
             var listitem = (List<Dictionary<string, object>>)jsonObj["data"];
             foreach (var item in listitem)
             {

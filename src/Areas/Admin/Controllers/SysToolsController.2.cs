@@ -329,8 +329,9 @@ namespace MySystem.Areas.Admin.Controllers
                     merchant.MerStandardDate = DateTime.Now;
                 }
 
-                // An existing link is never replaced. A new merchant's Id is still unset before
-                // SaveChanges, so the link written here can be the unsaved value.
+                // An existing link is never replaced. A new merchant gets its Id from this first
+                // SaveChanges, before the link copies it.
+                db.SaveChanges();
                 if (pos.BindMerchantId == 0)
                 {
                     pos.BindMerchantId = merchant.Id;

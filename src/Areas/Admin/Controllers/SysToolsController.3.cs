@@ -231,6 +231,7 @@ namespace MySystem.Areas.Admin.Controllers
                 }
 
                 // An existing merchant binding is never overwritten here.
+                db.SaveChanges();
                 if (pos.BindMerchantId == 0)
                 {
                     pos.BindMerchantId = merInfo.Id;

@@ -271,7 +271,7 @@ namespace MySystem.Areas.Admin.Controllers
             AdminContentOther ac = new AdminContentOther(_accessor.HttpContext, PublicFunction.CashTables);
             // The export reads only page 1 with a limit of 20000, so at most 20000 rows are
             // returned. Like the list, it leaves out soft-deleted records.
-            Dictionary<string, object> ajaxData = ac.IndexData("UserIdentity",quickSearchColumnType,"Id desc","0", 1, 20000, quickSearchWhere,"Remark",false);
+            Dictionary<string, object> ajaxData = ac.IndexData("UserIdentity",quickSearchColumnType,"Id desc","0", 1, 20000, quickSearchWhere,"Remark,CheckStatus",false);
 
             var datas = ajaxData["data"] as List<Dictionary<string, object>>;
 
