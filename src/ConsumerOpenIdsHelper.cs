@@ -38,9 +38,7 @@ namespace MySystem
                         var mdata = db.ConsumerOpenIds.FirstOrDefault(m => m.OpenId == PopData.OpenId);
                         if (mdata != null)
                         {
-                            // This only changes the local variable; the tracked row is not given
-                            // the popped values.
-                            mdata = PopData;
+                            db.Entry(mdata).CurrentValues.SetValues(PopData);
                         }
                         else
                         {

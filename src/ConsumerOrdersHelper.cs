@@ -36,7 +36,7 @@ namespace MySystem
                         var mdata = db.ConsumerOrders.FirstOrDefault(m => m.Id == PopData.Id);
                         if (mdata != null)
                         {
-                            mdata = PopData;
+                            db.Entry(mdata).CurrentValues.SetValues(PopData);
                             db.SaveChanges();
                         }
                         else

@@ -36,8 +36,7 @@ namespace MySystem
                         var mdata = db.Consumers.FirstOrDefault(m => m.Id == PopData.Id);
                         if (mdata != null)
                         {
-                            // Reassigning the local variable leaves the tracked row as it was.
-                            mdata = PopData;
+                            db.Entry(mdata).CurrentValues.SetValues(PopData);
                         }
                         else
                         {

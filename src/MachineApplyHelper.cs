@@ -34,7 +34,7 @@ namespace MySystem
                         var mdata = db.MachineApply.FirstOrDefault(m => m.Id == PopData.Id);
                         if (mdata != null)
                         {
-                            mdata = PopData;
+                            db.Entry(mdata).CurrentValues.SetValues(PopData);
                         }
                         else
                         {

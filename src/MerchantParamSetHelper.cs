@@ -36,8 +36,7 @@ namespace MySystem
                         var mdata = db.MerchantParamSet.FirstOrDefault(m => m.Id == PopData.Id);
                         if (mdata != null)
                         {
-                            // Only the local variable changes; the stored row keeps its values.
-                            mdata = PopData;
+                            db.Entry(mdata).CurrentValues.SetValues(PopData);
                         }
                         else
                         {

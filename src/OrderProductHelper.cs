@@ -40,7 +40,7 @@ namespace MySystem
                         var mdata = db.OrderProduct.FirstOrDefault(m => m.Id == PopData.Id);
                         if (mdata != null)
                         {
-                            mdata = PopData;
+                            db.Entry(mdata).CurrentValues.SetValues(PopData);
                         }
                         else
                         {

@@ -35,7 +35,7 @@ namespace MySystem
                         var mdata = db.Orders.FirstOrDefault(m => m.Id == PopData.Id);
                         if (mdata != null)
                         {
-                            mdata = PopData;
+                            db.Entry(mdata).CurrentValues.SetValues(PopData);
                         }
                         else
                         {

@@ -36,8 +36,7 @@ namespace MySystem
                         var mdata = db.PosMachines.FirstOrDefault(m => m.Id == PopData.Id);
                         if (mdata != null)
                         {
-                            // The existing row is not updated from the popped data.
-                            mdata = PopData;
+                            db.Entry(mdata).CurrentValues.SetValues(PopData);
                         }
                         else
                         {

@@ -43,7 +43,7 @@ namespace MySystem
                         var ent = db.Products.FirstOrDefault(m => m.Id == PopData.Id);
                         if (ent != null)
                         {
-                            ent = PopData;
+                            db.Entry(ent).CurrentValues.SetValues(PopData);
                         }
                         else
                         {

@@ -45,7 +45,7 @@ namespace MySystem
 
                         if (Info != null)
                         {
-                            Info = PopData;
+                            db.Entry(Info).CurrentValues.SetValues(PopData);
                         }
                         else
                         {
@@ -139,7 +139,7 @@ namespace MySystem
 
                         if (Info != null)
                         {
-                            Info = PopData;
+                            db.Entry(Info).CurrentValues.SetValues(PopData);
                         }
                         else
                         {

@@ -40,7 +40,7 @@ namespace MySystem
                         var ent = db.TeamApply.FirstOrDefault(m => m.Id == PopData.Id);
                         if (ent != null)
                         {
-                            ent = PopData;
+                            db.Entry(ent).CurrentValues.SetValues(PopData);
                         }
                         else
                         {

@@ -41,7 +41,7 @@ namespace MySystem
                         var ent = db.TeamOfferApply.FirstOrDefault(m => m.Id == PopData.Id);
                         if (ent != null)
                         {
-                            ent = PopData;
+                            db.Entry(ent).CurrentValues.SetValues(PopData);
                         }
                         else
                         {
