@@ -89,12 +89,6 @@ namespace MySystem.Tests
         [Fact]
         public void MerchantQuitEndsTheMerchantsSession()
         {
-            // A merchant logs in with the rights of role 3, which the seed does not make.
-            using (var bs = new MySystem.BsModels.WebCMSEntities())
-            {
-                if (!bs.SysAdminRole.Any(m => m.Id == 3)) bs.SysAdminRole.Add(new MySystem.BsModels.SysAdminRole { Id = 3, Name = "商户", RightInfo = "," });
-                bs.SaveChanges();
-            }
             Add(new Merchants { UserName = "m" + tag, LoginPwd = Library.function.MD532("pw" + tag), Name = "N" + tag });
             var browser = program.Browser();
             var captcha = browser.GetAsync("/Admin/Home/CheckCode").Result;
