@@ -19,7 +19,7 @@ namespace MySystem.BsModels
         public string	SeoTitle	{ get; set; }
         public string	SeoKeyword	{ get; set; }
         public string	SeoDescription	{ get; set; }
-        public string	PlacardId	{ get; set; }
+        public int	PlacardId	{ get; set; }
         public string	ReadFlag	{ get; set; }
         public string	Remark	{ get; set; }
         public int	UserId	{ get; set; }

@@ -19,7 +19,7 @@ namespace MySystem.Models
         public string	SeoTitle	{ get; set; }
         public string	SeoKeyword	{ get; set; }
         public string	SeoDescription	{ get; set; }
-        public string	ActId	{ get; set; }
+        public int	ActId	{ get; set; }
         public DateTime?	EffectEndTime	{ get; set; }
         public DateTime?	EffectStartTime	{ get; set; }
         public string	EnrolMonth	{ get; set; }

@@ -19,5 +19,7 @@ namespace MySystem.Models
         public string	SeoTitle	{ get; set; }
         public string	SeoKeyword	{ get; set; }
         public string	SeoDescription	{ get; set; }
+        public int	ConsumerId	{ get; set; }
+        public int	MerchantId	{ get; set; }
     }
 }

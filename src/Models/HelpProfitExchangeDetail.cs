@@ -20,8 +20,8 @@ namespace MySystem.Models
         public string	SeoKeyword	{ get; set; }
         public string	SeoDescription	{ get; set; }
         public string	ExchangeCode	{ get; set; }
-        public string	PosCouponId	{ get; set; }
-        public string	RecordId	{ get; set; }
+        public int	PosCouponId	{ get; set; }
+        public int	RecordId	{ get; set; }
         public int	UserId	{ get; set; }
     }
 }

@@ -22,5 +22,7 @@ namespace MySystem.Models
         public decimal	StarNum1	{ get; set; }
         public decimal	StarNum2	{ get; set; }
         public decimal	StarNum3	{ get; set; }
+        public int	UserId	{ get; set; }
+        public int	MerchantId	{ get; set; }
     }
 }

@@ -25,5 +25,7 @@ namespace MySystem.Models
         public string	HasPhoto	{ get; set; }
         public string	PhotoList	{ get; set; }
         public string	StarNum	{ get; set; }
+        public int	UserId	{ get; set; }
+        public int	ProductId	{ get; set; }
     }
 }

@@ -23,7 +23,7 @@ namespace MySystem.Models
         public DateTime?	EndDate	{ get; set; }
         public string	ExpiredNumber	{ get; set; }
         public string	LimitCustomerDate	{ get; set; }
-        public string	LimitDateKind	{ get; set; }
+        public int	LimitDateKind	{ get; set; }
         public string	LimitDateVal	{ get; set; }
         public int	MachineCount	{ get; set; }
         public int	ObjectId	{ get; set; }

@@ -21,7 +21,7 @@ namespace MySystem.Models
         public string	SeoDescription	{ get; set; }
         public decimal	AddProfitVal	{ get; set; }
         public string	FloorDiff	{ get; set; }
-        public string	FloorNumber	{ get; set; }
+        public int	FloorNumber	{ get; set; }
         public int	ObjectId	{ get; set; }
         public decimal	Percents	{ get; set; }
     }

@@ -19,8 +19,8 @@ namespace MySystem.Models
         public string	SeoTitle	{ get; set; }
         public string	SeoKeyword	{ get; set; }
         public string	SeoDescription	{ get; set; }
-        public string	BankCardType	{ get; set; }
-        public string	IsHelp	{ get; set; }
+        public int	BankCardType	{ get; set; }
+        public int	IsHelp	{ get; set; }
         public string	Name	{ get; set; }
         public int	ObjectId	{ get; set; }
     }

@@ -19,7 +19,7 @@ namespace MySystem.Models
         public string	SeoTitle	{ get; set; }
         public string	SeoKeyword	{ get; set; }
         public string	SeoDescription	{ get; set; }
-        public string	OperateType	{ get; set; }
+        public int	OperateType	{ get; set; }
         public decimal	AfterAmount	{ get; set; }
         public int	AmountType	{ get; set; }
         public int	ApplyId	{ get; set; }

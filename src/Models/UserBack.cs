@@ -21,5 +21,7 @@ namespace MySystem.Models
         public string	SeoDescription	{ get; set; }
         public int	BackStatus	{ get; set; }
         public int	IsPhoneCallBack	{ get; set; }
+        public int	UserId	{ get; set; }
+        public int	BackKind	{ get; set; }
     }
 }
