@@ -126,7 +126,7 @@ namespace MySystem
         /// </summary>
         public static void CreateTables(string schemaFile)
         {
-            foreach (DbContext db in new DbContext[] { new Models.WebCMSEntities(), new BsModels.WebCMSEntities(), new SpModels.WebCMSEntities(), new CashModels.WebCMSEntities() })
+            foreach (DbContext db in new DbContext[] { new Models.WebCMSEntities(), new BsModels.WebCMSEntities(), new SpModels.WebCMSEntities(), new CashModels.WebCMSEntities(), new PxcModels.WebCMSEntities(), new LannorelModels.WebCMSEntities() })
             {
                 using (db)
                 {
