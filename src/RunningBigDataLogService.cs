@@ -121,17 +121,17 @@ namespace MySystem
         public string Start()
         {
             var itrue = true;
-            var db = new WebCMSEntities();
+            var db = new BsModels.WebCMSEntities();
             var successPopStr = "";
             var index = 0;
             while (itrue)
             {
-                var PopData = new MsgPlacardRead();
+                var PopData = new BsModels.MsgPlacardRead();
                 try
                 {
 
 
-                    PopData = RedisDbconn.Instance.RPop<MsgPlacardRead>("Pop:MsgPlacardRead");
+                    PopData = RedisDbconn.Instance.RPop<BsModels.MsgPlacardRead>("Pop:MsgPlacardRead");
 
                     if (PopData != null)
                     {

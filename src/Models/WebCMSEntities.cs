@@ -67,7 +67,6 @@ namespace MySystem.Models
         public virtual DbSet<MerchantRebateDetail> MerchantRebateDetail { get; set; }
         public virtual DbSet<Merchants> Merchants { get; set; }
         public virtual DbSet<MsgPersonal> MsgPersonal { get; set; }
-        public virtual DbSet<MsgPlacardRead> MsgPlacardRead { get; set; }
         public virtual DbSet<MsgPlacard> MsgPlacard { get; set; }
         public virtual DbSet<MsgTemplate> MsgTemplate { get; set; }
         public virtual DbSet<OpenReward> OpenReward { get; set; }
