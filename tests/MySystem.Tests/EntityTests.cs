@@ -106,11 +106,10 @@ namespace MySystem.Tests
             RedisDbconn.Instance.AddList("PayCallBack", "{\"out_trade_no\":\"" + orderNo + "\",\"transaction_id\":\"T" + orderId + "\",\"total_fee\":\"1\"}");
             RedisDbconn.Instance.AddList("AlipayPayBackService", JsonConvert.SerializeObject(new JobMqMsg { OrderString = "PayCallBack" }));
 
-            ProgramFixture.Until(() =>
+            Assert.Equal("paid", ProgramFixture.Until(() =>
             {
                 using (var db = new WebCMSEntities()) return db.ConsumerOrders.Any(m => m.Id == orderId && m.Status == 1) ? "paid" : null;
-            });
-            using (var db = new WebCMSEntities()) Assert.Equal(1, db.ConsumerOrders.First(m => m.Id == orderId).Status);
+            }));
         }
 
         [Fact]
