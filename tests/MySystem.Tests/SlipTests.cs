@@ -28,7 +28,7 @@ namespace MySystem.Tests
 
         private static T Add<T>(T row) where T : class
         {
-            using var db = new WebCMSEntities();
+            using Microsoft.EntityFrameworkCore.DbContext db = row.GetType().Namespace == "MySystem.BsModels" ? new MySystem.BsModels.WebCMSEntities() : new WebCMSEntities();
             db.Add(row);
             db.SaveChanges();
             return row;
@@ -147,7 +147,8 @@ namespace MySystem.Tests
         [InlineData("MsgPlacardRead", "Pop:MsgPlacardRead", "SeoTitle")]
         public void DrainUpdatesTheRowThatExists(string table, string queue, string column)
         {
-            var type = typeof(Users).Assembly.GetType("MySystem.Models." + table);
+            // The placard receipts are kept in the bs database, where their screen lists them.
+            var type = typeof(Users).Assembly.GetType("MySystem.Models." + table) ?? typeof(Users).Assembly.GetType("MySystem.BsModels." + table);
             var key = type.GetProperty(table == "ConsumerOpenIds" ? "OpenId" : "Id");
             var row = Activator.CreateInstance(type);
             if (key.PropertyType == typeof(string)) key.SetValue(row, "O" + tag);
@@ -159,7 +160,7 @@ namespace MySystem.Tests
 
             Assert.NotNull(ProgramFixture.Until(() =>
             {
-                using var db = new WebCMSEntities();
+                using Microsoft.EntityFrameworkCore.DbContext db = type.Namespace == "MySystem.BsModels" ? new MySystem.BsModels.WebCMSEntities() : new WebCMSEntities();
                 var stored = db.Find(type, key.GetValue(row));
                 return Equals(type.GetProperty(column).GetValue(stored), changed) ? stored : null;
             }));
