@@ -29,8 +29,9 @@ namespace Library
 
         /// <summary>
         /// One page of the table in the layui table shape: code, msg, count and data.
-        /// fieldsSearch maps a column to its search mode (1 like %v%, 2 like v%, 3 date range "a - b",
-        /// 4 equal, 5 like %v); the value is read from the request under the column's name.
+        /// fieldsSearch maps a column to its search mode (1 and any other equal, 2 like v%, 3 date range
+        /// "a - b", 5 like %v, 31 and 32 the lower and upper bound of the column named without its s/e
+        /// prefix); the value is read from the request under the field's name, and "0" filters nothing.
         /// </summary>
         public Dictionary<string, object> IndexData<T>(string tableCode, Dictionary<string, T> fieldsSearch, string orderBy, string flag, int page, int limit, string extraWhere = "", string columns = "*", bool count = true)
         {
@@ -39,13 +40,14 @@ namespace Library
             foreach (var field in fieldsSearch)
             {
                 string value = RequestValue(field.Key);
-                if (string.IsNullOrEmpty(value)) continue;
+                if (string.IsNullOrEmpty(value) || value == "0") continue;
                 string name = "@s" + parameters.Count;
                 switch (field.Value?.ToString())
                 {
-                    case "1": where += " and " + field.Key + " like " + name; value = "%" + value + "%"; break;
                     case "2": where += " and " + field.Key + " like " + name; value = value + "%"; break;
                     case "5": where += " and " + field.Key + " like " + name; value = "%" + value; break;
+                    case "31": where += " and " + field.Key.Substring(1) + ">=" + name; break;
+                    case "32": where += " and " + field.Key.Substring(1) + "<=" + name; break;
                     case "3":
                         string[] range = value.Split(new string[] { " - " }, StringSplitOptions.None);
                         where += " and " + field.Key + ">=" + name + " and " + field.Key + "<=" + name + "e";
@@ -138,12 +140,26 @@ namespace Library
         private Dictionary<string, object> Known<T>(string tableCode, Dictionary<string, T> fields)
         {
             tables.TryGetValue(tableCode, out var columns);
-            return fields.Where(f => columns == null || columns.ContainsKey(f.Key)).ToDictionary(f => f.Key, f => (object)f.Value);
+            var values = new Dictionary<string, object>();
+            foreach (var f in fields)
+            {
+                string column = columns == null ? f.Key : Column(columns, f.Key);
+                if (column != null) values[column] = f.Value;
+            }
+            return values;
         }
 
         private void Stamp(string tableCode, Dictionary<string, object> values, string column, object value)
         {
-            if (!values.ContainsKey(column) && tables.TryGetValue(tableCode, out var columns) && columns.ContainsKey(column)) values[column] = value;
+            if (tables.TryGetValue(tableCode, out var columns) && (column = Column(columns, column)) != null && !values.ContainsKey(column)) values[column] = value;
+        }
+
+        /// <summary>
+        /// The table's own spelling of a column named in any case; null when the table has no such column.
+        /// </summary>
+        private static string Column(Dictionary<string, string> columns, string name)
+        {
+            return columns.Keys.FirstOrDefault(c => string.Equals(c, name, StringComparison.OrdinalIgnoreCase));
         }
 
         private static MySqlParameter[] Parameters(Dictionary<string, object> values)
