@@ -48,7 +48,7 @@ namespace MySystem.Tests
         {
             string page = admin.GetStringAsync("/Admin/UserCashRecord/LeaderIndex?right=1").Result;
             Assert.Contains("url: 'LeaderIndexData'", page);
-            Assert.Contains("$.getJSON('LeaderExportExcel'", page);
+            Assert.Contains("$.get('LeaderExportExcel'", page);
             Assert.NotNull(JObject.Parse(admin.GetStringAsync("/Admin/UserCashRecord/LeaderIndexData?page=1&limit=1").Result)["data"]);
         }
     }

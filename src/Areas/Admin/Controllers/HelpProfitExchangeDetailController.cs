@@ -39,6 +39,7 @@ namespace MySystem.Areas.Admin.Controllers
         {
 
             Dictionary<string, string> PARM = new Dictionary<string, string> { };
+            PARM.Add("RecordId", "1");
 
 
             // Delete marks rows with Status -1, so this base condition hides deleted rows from

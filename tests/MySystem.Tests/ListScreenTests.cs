@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace MySystem.Tests
+{
+    /// <summary>
+    /// The shared list screen (Views/Shared/Index): what its page carries and what its export, import and edit reach.
+    /// </summary>
+    [Collection("program")]
+    public class ListScreenTests
+    {
+        private readonly HttpClient admin;
+
+        public ListScreenTests(ProgramFixture program)
+        {
+            admin = program.Admin();
+        }
+
+        private static string Unique(string prefix)
+        {
+            return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+
+        [Fact]
+        public void OrdersExportAnswersTheServedPathOfTheFileItMade()
+        {
+            string answer = admin.GetStringAsync("/Admin/Orders/ExportExcel").Result;
+            Assert.StartsWith("success|/static/export/", answer);
+            var file = admin.GetAsync(answer.Split('|')[1]).Result;
+            Assert.True(file.IsSuccessStatusCode);
+            Assert.Equal("PK", System.Text.Encoding.ASCII.GetString(file.Content.ReadAsByteArrayAsync().Result, 0, 2));
+        }
+
+        /// <summary>
+        /// The page sends the sheet's rows keyed by the header, the header row itself first; Coupons reads its cells
+        /// by label (jd["名称"]), SysRechargeRecord by position (rows[0]).
+        /// </summary>
+        [Theory]
+        [InlineData("Coupons", "名称,说明,新创客使用,是否公开领取,库存,优惠券类型,商家,商品分类,商品,创客最高等级,创客最低等级,开始使用时间,结束使用时间,是否重复,重复类型,是否一次性使用,公开领取开始时间,公开领取结束时间,公开每人领取数量,公开每人每天领取数量,是否叠加使用,是否与促销活动同时使用,满多少可用,满减数据,过期开始时间,过期结束时间",
+            "{0},x,0,1,100,1,1,1,1,3,1,2025-01-01,2025-12-31,0,0,1,2025-01-01,2025-12-31,1,1,0,0,100,10,2025-01-01,2025-12-31")]
+        [InlineData("SysRechargeRecord", "批次,单号,创客编号,空,类型,产品,金额,备注,操作人", "B1,{0},M001,,1,2,12.5,remark,op")]
+        public void ImportTakesRowsKeyedByTheHeader(string controller, string header, string row)
+        {
+            string value = Unique("imp");
+            string[] labels = header.Split(','), cells = string.Format(row, value).Split(',');
+            var rows = new[] { labels.ToDictionary(l => l, l => l), labels.Select((l, i) => (l, i)).ToDictionary(c => c.l, c => cells[c.i]) };
+            string excel = Uri.EscapeDataString(JsonConvert.SerializeObject(rows));
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/" + controller + "/Import", new Dictionary<string, string> { { "ExcelData", excel } }));
+            using (var db = new MySystem.Models.WebCMSEntities())
+            {
+                Assert.True(controller == "Coupons" ? db.Coupons.Any(m => m.Name == value) : db.SysRechargeRecord.Any(m => m.RechargeRecNo == value && m.BatchCode == "B1" && m.Amount == 12.5m));
+            }
+        }
+
+        /// <summary>
+        /// A child list carries the id it was opened with into its where (and so into Add), whether or not its
+        /// Index action put it into ViewBag; a 0 is no parent.
+        /// </summary>
+        [Theory]
+        [InlineData("ProfitObjectLevelKinds/Index?right=c_4&ObjectId=29", "var parents = {\"ObjectId\":\"29\"}")]
+        [InlineData("ProfitObjectsRule/Index?right=c_9&ObjectId=29", "var parents = {\"ObjectId\":\"29\"}")]
+        [InlineData("UserAccount/Index?right=1", "var parents = {}")]
+        public void ListCarriesItsParentIds(string url, string parents)
+        {
+            Assert.Contains(parents, admin.GetStringAsync("/Admin/" + url).Result);
+        }
+
+        [Fact]
+        public void HelpProfitExchangeDetailListsOnlyItsRecordsRows()
+        {
+            string record = Unique("r"), other = Unique("r");
+            foreach (string id in new[] { record, other })
+                Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/HelpProfitExchangeDetail/Add", new Dictionary<string, string> { { "RecordId", id } }));
+            var rows = JObject.Parse(admin.GetStringAsync("/Admin/HelpProfitExchangeDetail/IndexData?RecordId=" + record).Result)["data"];
+            Assert.Equal(record, (string)rows.Single()["RecordId"]);
+        }
+
+        [Fact]
+        public void ListHasAnInputForEachValueParameterOfIndexData()
+        {
+            Assert.Contains("inputs = [\"MakerCode\",\"RealName\",\"TradeMonthSelect\",\"CreateDateData\"]", admin.GetStringAsync("/Admin/TradeDaySummary/Index?right=e_1").Result);
+        }
+
+        /// <summary>
+        /// Col answers a bare array of rows and its Edit finds the row by ColId, MerchantCol's by ColId and MerchantId:
+        /// the page sends the Edit GET's parameters from the selected row and the parent ids, and the form opens filled.
+        /// </summary>
+        [Theory]
+        [InlineData("Col", "", "[\"ColId\",\"PColId\",\"CurColId\",\"Id\"]")]
+        [InlineData("MerchantCol", "MerchantId", "[\"ColId\",\"PColId\",\"MerchantId\",\"Id\"]")]
+        public void EditOfAColumnOpensFilledFromTheSelectedRow(string controller, string parent, string editKeys)
+        {
+            string name = Unique("Lanmu "), merchant = new Random().Next(100000, 999999).ToString();
+            var parents = parent == "" ? new Dictionary<string, string>() : new Dictionary<string, string> { { parent, merchant } };
+            string query = string.Join("", parents.Select(p => "&" + p.Key + "=" + p.Value));
+            Assert.Contains("editKeys = " + editKeys, admin.GetStringAsync("/Admin/" + controller + "/Index?right=1" + query).Result);
+
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/" + controller + "/Add", new Dictionary<string, string>(parents) { { "ColName", name }, { "PColId", "001" } }));
+            var answer = JToken.Parse(admin.GetStringAsync("/Admin/" + controller + "/IndexData?ColName=" + Uri.EscapeDataString(name) + query).Result);
+            var row = (JObject)(answer is JArray ? answer : answer["data"]).Single();
+            string edit = string.Concat(JsonConvert.DeserializeObject<string[]>(editKeys).Where(k => parents.ContainsKey(k) || row[k] != null).Select(k => "&" + k + "=" + (parents.ContainsKey(k) ? parents[k] : (string)row[k])));
+            Assert.Contains("value=\"" + name + "\"", admin.GetStringAsync("/Admin/" + controller + "/Edit?right=1" + edit).Result);
+        }
+    }
+}
