@@ -73,7 +73,7 @@ namespace MySystem.Tests
         [Fact]
         public void HelpProfitExchangeDetailListsOnlyItsRecordsRows()
         {
-            string record = Unique("r"), other = Unique("r");
+            string record = new Random().Next(1, int.MaxValue).ToString(), other = new Random().Next(1, int.MaxValue).ToString();
             foreach (string id in new[] { record, other })
                 Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/HelpProfitExchangeDetail/Add", new Dictionary<string, string> { { "RecordId", id } }));
             var rows = JObject.Parse(admin.GetStringAsync("/Admin/HelpProfitExchangeDetail/IndexData?RecordId=" + record).Result)["data"];
