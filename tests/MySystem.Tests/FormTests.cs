@@ -168,8 +168,8 @@ namespace MySystem.Tests
                 db.SaveChanges();
                 productId = product.Id; normId = norm.Id;
             }
-            // The list opens the row with its own Id and its ProductId.
-            string page = admin.GetStringAsync("/Admin/ProductNorm/Edit?right=1&Id=" + normId + "&ProductId=" + productId).Result;
+            // The list opens the row with its own Id and MerchantId, the Edit GET's parameters.
+            string page = admin.GetStringAsync("/Admin/ProductNorm/Edit?right=1&Id=" + normId + "&MerchantId=" + merchant).Result;
             Assert.Contains("$.each(" + items + ", function", page);
             Assert.Contains("$.each(" + detail + ", function", page);
             var post = Regex.Match(page, "postAnswer\\('(\\w+)', \\{ Id: '(\\d+)', MerchantId: '(\\d+)'");
