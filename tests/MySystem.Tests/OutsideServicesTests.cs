@@ -58,6 +58,7 @@ namespace MySystem.Tests
                 string local = upload();
                 Assert.True(File.Exists(function.getPath(local)));
                 Assert.False(File.Exists(function.getPath("/oss/" + OssHelper.Instance.bucketName + "/" + OssHelper.Instance.PathName + local)));
+                File.Delete(function.getPath(local));
             }
         }
 
