@@ -324,7 +324,7 @@ namespace MySystem
         /// <returns></returns>
         public string GetOssStatus()
         {
-            MySystem.Models.SystemSet systemSet = db.SystemSet.FirstOrDefault() ?? new MySystem.Models.SystemSet();
+            MySystem.BsModels.SystemSet systemSet = bsdb.SystemSet.FirstOrDefault() ?? new MySystem.BsModels.SystemSet();
             if (systemSet.UploadOss == 1)
             {
                 return "-oss";

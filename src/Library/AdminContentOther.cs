@@ -28,7 +28,8 @@ namespace Library
         }
 
         /// <summary>
-        /// One page of the table in the layui table shape: code, msg, count and data.
+        /// One page of the table in the layui table shape: code, msg, count and data, and search: the searched
+        /// columns and their modes, which the list screen gives an input each.
         /// fieldsSearch maps a column to its search mode (1 and any other equal, 2 like v%, 3 date range
         /// "a - b", 5 like %v, 31 and 32 the lower and upper bound of the column named without its s/e
         /// prefix); the value is read from the request under the field's name, and "0" filters nothing.
@@ -76,6 +77,7 @@ namespace Library
             result.Add("msg", "");
             result.Add("count", Convert.ToInt32(total));
             result.Add("data", data);
+            result.Add("search", fieldsSearch.ToDictionary(f => f.Key, f => f.Value?.ToString()));
             return result;
         }
 

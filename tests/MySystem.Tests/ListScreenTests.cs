@@ -80,6 +80,36 @@ namespace MySystem.Tests
             Assert.Equal(record, (string)rows.Single()["RecordId"]);
         }
 
+        /// <summary>
+        /// IndexData's answer names the columns it searches and their modes; the page gives each one it lacks an
+        /// input, and a full name typed into AppVideo's Name lists just that row.
+        /// </summary>
+        [Fact]
+        public void ListSearchesTheColumnsItsIndexDataNames()
+        {
+            string name = Unique("video ");
+            foreach (string n in new[] { name, name + "x" })
+                Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/AppVideo/Add", new Dictionary<string, string> { { "Name", n } }));
+            var answer = JObject.Parse(admin.GetStringAsync("/Admin/AppVideo/IndexData?Name=" + Uri.EscapeDataString(name)).Result);
+            Assert.Equal("1", (string)answer["search"]["Name"]);
+            Assert.Equal(name, (string)answer["data"].Single()["Name"]);
+            Assert.Contains("$.each(res.search || {}, function (k, mode) { input(k, '', mode); });", admin.GetStringAsync("/Admin/AppVideo/Index?right=1").Result);
+        }
+
+        /// <summary>
+        /// Col's rows carry their Id as id: the page's Delete/Open/Close post it, and Close closes the row.
+        /// </summary>
+        [Fact]
+        public void ColRowButtonsPostTheRowsLowerCaseId()
+        {
+            Assert.Contains("function rowId(r) { return r.Id === undefined ? r.id : r.Id; }", admin.GetStringAsync("/Admin/Col/Index?right=1").Result);
+            string name = Unique("Lanmu ");
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/Col/Add", new Dictionary<string, string> { { "ColName", name }, { "PColId", "001" } }));
+            Func<JToken> row = () => JArray.Parse(admin.GetStringAsync("/Admin/Col/IndexData?ColName=" + Uri.EscapeDataString(name)).Result).Single();
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/Col/Close", new Dictionary<string, string> { { "Id", (string)row()["id"] } }));
+            Assert.Equal("关闭", (string)row()["Status"]);
+        }
+
         [Fact]
         public void ListHasAnInputForEachValueParameterOfIndexData()
         {

@@ -34,32 +34,31 @@ namespace MySystem.Tests
                 form.Add(new System.Net.Http.ByteArrayContent(new byte[] { 7, 8, 9 }), "file", "oss.png");
                 return (string)Newtonsoft.Json.Linq.JObject.Parse(admin.PostAsync("/Admin/SystemSet/UploadPhoto", form).Result.Content.ReadAsStringAsync().Result)["Data"];
             };
-            using (var db = new Models.WebCMSEntities())
+            // the SystemSet screen switches OSS in the bs database's row
+            Action<string> oss = on =>
             {
-                var set = db.SystemSet.FirstOrDefault();
-                if (set == null) db.SystemSet.Add(set = new Models.SystemSet());
-                set.UploadOss = 1;
-                db.SaveChanges();
-                try
-                {
-                    string pic = upload();
-                    string stored = function.getPath("/oss/" + OssHelper.Instance.bucketName + "/" + OssHelper.Instance.PathName + pic);
-                    Assert.True(ProgramFixture.Until(() => File.Exists(stored) ? "" : null) != null);
-                    Assert.False(File.Exists(function.getPath(pic)));
-                    var served = admin.GetAsync(new Uri(OssHelper.Instance.SourceHost + pic).AbsolutePath).Result;
-                    Assert.Equal(new byte[] { 7, 8, 9 }, served.Content.ReadAsByteArrayAsync().Result);
-                    File.Delete(stored);
-                }
-                finally
-                {
-                    set.UploadOss = 0;
-                    db.SaveChanges();
-                }
-                string local = upload();
-                Assert.True(File.Exists(function.getPath(local)));
-                Assert.False(File.Exists(function.getPath("/oss/" + OssHelper.Instance.bucketName + "/" + OssHelper.Instance.PathName + local)));
-                File.Delete(function.getPath(local));
+                using (var bsdb = new BsModels.WebCMSEntities())
+                    Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/SystemSet/Edit", new Dictionary<string, string> { { "Id", bsdb.SystemSet.Select(m => m.Id).FirstOrDefault().ToString() }, { "UploadOss", on } }));
+            };
+            oss("1");
+            try
+            {
+                string pic = upload();
+                string stored = function.getPath("/oss/" + OssHelper.Instance.bucketName + "/" + OssHelper.Instance.PathName + pic);
+                Assert.True(ProgramFixture.Until(() => File.Exists(stored) ? "" : null) != null);
+                Assert.False(File.Exists(function.getPath(pic)));
+                var served = admin.GetAsync(new Uri(OssHelper.Instance.SourceHost + pic).AbsolutePath).Result;
+                Assert.Equal(new byte[] { 7, 8, 9 }, served.Content.ReadAsByteArrayAsync().Result);
+                File.Delete(stored);
             }
+            finally
+            {
+                oss("0");
+            }
+            string local = upload();
+            Assert.True(File.Exists(function.getPath(local)));
+            Assert.False(File.Exists(function.getPath("/oss/" + OssHelper.Instance.bucketName + "/" + OssHelper.Instance.PathName + local)));
+            File.Delete(function.getPath(local));
         }
 
         [Fact]

@@ -39,6 +39,17 @@ namespace MySystem.Tests
         }
 
         [Fact]
+        public void FrameSearchBoxOpensTheMenusNamedByTheWordInTheMainArea()
+        {
+            var admin = program.Admin();
+            string frame = admin.GetStringAsync("/Admin/Home/Index").Result;
+            Assert.Contains("action=\"/Admin/Home/Search\" target=\"main\"", frame);
+            Assert.Contains("name=\"keywords\"", frame);
+            Assert.Contains(">退出</a>", frame);
+            Assert.Contains("href=\"/Admin/BankInfo/Index?right=2_4\"", admin.GetStringAsync("/Admin/Home/Search?keywords=" + Uri.EscapeDataString("银行")).Result);
+        }
+
+        [Fact]
         public void WrongCaptchaAndWrongPasswordGiveTheirMessages()
         {
             Assert.Equal("验证码错误!!", Login("admin", "DEFAULT_ADMIN_PASSWORD", false).Item2);
