@@ -31,7 +31,7 @@ namespace MySystem.Tests
         [Fact]
         public void ActivityAddsListsEditsDeletesAndKeepsItsCache()
         {
-            string name = "Act" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string name = ProgramFixture.Unique("Act");
             Assert.Equal("success", Post("ActivityInfo/Add", new Dictionary<string, string> { { "ActName", name }, { "ActType", "1" }, { "IsTop", "0" }, { "BrandId", "1" } }));
             var found = List("ActivityInfo/IndexData?ActName=" + name);
             Assert.Equal(1, (int)found["count"]);
@@ -50,7 +50,7 @@ namespace MySystem.Tests
         [Fact]
         public void TeamApplyAuditSetsTeamStatusAndListsApprovedTeams()
         {
-            string name = "Team" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string name = ProgramFixture.Unique("Team");
             Assert.Equal("success", Post("TeamApply/Add", new Dictionary<string, string> { { "TeamName", name }, { "TeamNo", name }, { "MaxUserNum", "9" } }));
             var found = List("TeamApply/IndexData?TeamName=" + name);
             int id = (int)found["data"][0]["Id"];
@@ -71,7 +71,7 @@ namespace MySystem.Tests
         [Fact]
         public void TeamOfferAuditMovesBothStatusesTogether()
         {
-            string tag = "Offer" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string tag = ProgramFixture.Unique("Offer");
             Assert.Equal("success", Post("TeamOfferApply/Add", new Dictionary<string, string> { { "SeoTitle", tag } }));
             int id;
             using (var db = new WebCMSEntities()) id = db.TeamOfferApply.First(m => m.SeoTitle == tag).Id;
@@ -90,7 +90,7 @@ namespace MySystem.Tests
         [Fact]
         public void TeamConfigNamesOverlineAndSoftDeletes()
         {
-            string remark = "Cfg" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string remark = ProgramFixture.Unique("Cfg");
             Assert.Equal("success", Post("TeamConfig/Add", new Dictionary<string, string> { { "Remark", remark }, { "OverlineStatus", "1" }, { "MaxUserNum", "20" } }));
             var row = List("TeamConfig/IndexData?limit=1000")["data"].First(r => (string)r["Remark"] == remark);
             Assert.Equal("是", (string)row["OverlineStatusName"]);

@@ -25,7 +25,7 @@ namespace MySystem.Tests
         [Fact]
         public void ListsSearchesAddsEditsSortsDeletesAndExports()
         {
-            string name = "Bank" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string name = ProgramFixture.Unique("Bank");
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/BankInfo/Add", new Dictionary<string, string> { { "BankName", name }, { "BankCode", "B1" } }));
             var found = List("BankName=" + name);
             Assert.Equal(1, (int)found["count"]);

@@ -45,7 +45,7 @@ namespace MySystem.Tests
         [InlineData("Advertisment", "Title", "Advertisment:{id}", "ColId=003001")]
         public void ScreenAddsListsEditsCachesAndDeletes(string controller, string field, string cacheKey, string extra)
         {
-            string value = controller + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string value = ProgramFixture.Unique(controller);
             var form = extra.Split('&', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')).ToDictionary(p => p[0], p => p[1]);
             form[field] = value;
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/" + controller + "/Add", form));
@@ -65,7 +65,7 @@ namespace MySystem.Tests
         [Fact]
         public void ColTakesItsEnglishNameFromTheTranslatorAndRefusesADuplicateInItsBranch()
         {
-            string name = "Lanmu " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string name = ProgramFixture.Unique("Lanmu ");
             string enName = name.Replace(" ", "").ToLower();
             var form = new Dictionary<string, string> { { "ColName", name }, { "PColId", "009" } };
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/Col/Add", form));

@@ -16,7 +16,7 @@ namespace MySystem.Tests
         [Fact]
         public void PageListComesFromTheDatabaseThenFromItsCache()
         {
-            string kind = "test" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string kind = ProgramFixture.Unique("test");
             using (var db = new WebCMSEntities())
             {
                 db.PageUpdateInfo.Add(new PageUpdateInfo { SeoKeyword = kind, SeoTitle = "first", CreateDate = DateTime.Now });

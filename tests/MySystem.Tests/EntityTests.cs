@@ -60,13 +60,13 @@ namespace MySystem.Tests
         [InlineData("MsgPlacardRead", "IndexData")]
         public void RowsAddedAndImportedWithoutTheirIdsAreListed(string screen, string list)
         {
-            AddImportAndList(screen, screen + Guid.NewGuid().ToString("N").Substring(0, 8), list);
+            AddImportAndList(screen, ProgramFixture.Unique(screen), list);
         }
 
         [Fact]
         public void ProfitObjectRowsAddedAndImportedWithoutNumbersAreListedAndSyncedToRedis()
         {
-            string tag = "Po" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string tag = ProgramFixture.Unique("Po");
             foreach (string screen in new[] { "ProfitObjectActivations", "ProfitObjectLevelKinds", "ProfitObjectFloors", "ProfitObjectContinueFloors" })
             {
                 AddImportAndList(screen, tag);
@@ -116,7 +116,7 @@ namespace MySystem.Tests
         public void EveryFilterOnALookupTableRuns()
         {
             // the lookup finds its row: a consumer's profit by the consumer's nickname
-            string nick = "Nick" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string nick = ProgramFixture.Unique("Nick");
             using (var db = new WebCMSEntities())
             {
                 var consumer = db.Consumers.Add(new Consumers { NickName = nick, CreateDate = DateTime.Now }).Entity;

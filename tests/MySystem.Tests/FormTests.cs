@@ -25,11 +25,6 @@ namespace MySystem.Tests
             admin = program.Admin();
         }
 
-        private static string Unique(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
-        }
-
         /// <summary>
         /// Opens a form page and gives the named inputs with the values it holds.
         /// </summary>
@@ -48,7 +43,7 @@ namespace MySystem.Tests
         [Fact]
         public void ActionParametersGetInputs()
         {
-            string code = Unique("M"), code2 = Unique("M");
+            string code = ProgramFixture.Unique("M"), code2 = ProgramFixture.Unique("M");
             int userId, userId2;
             using (var db = new WebCMSEntities())
             {
@@ -101,7 +96,7 @@ namespace MySystem.Tests
         [Fact]
         public void SysAdminEditWithoutPasswordKeepsTheLogin()
         {
-            string name = Unique("a"), password = Unique("p");
+            string name = ProgramFixture.Unique("a"), password = ProgramFixture.Unique("p");
             var form = Form("SysAdmin/Add?right=1");
             form["AdminName"] = name;
             form["Password"] = password;
@@ -123,7 +118,7 @@ namespace MySystem.Tests
         [Fact]
         public void ColAddsUnderItsParentAndEdits()
         {
-            string name = Unique("c");
+            string name = ProgramFixture.Unique("c");
             var form = Form("Col/Add?right=1&PColId=001");
             form["ColName"] = name;
             form["ColEnName"] = name;
@@ -162,7 +157,7 @@ namespace MySystem.Tests
             string detail = "[{\"title\":[{\"name\":\"Red\"}],\"price\":\"9\",\"integral\":\"0\",\"userprice\":\"8\",\"userintegral\":\"0\",\"stock\":\"5\",\"code\":\"c\",\"costprice\":\"1\",\"limitcount\":\"0\"}]";
             using (var db = new WebCMSEntities())
             {
-                var product = db.Products.Add(new Products { ProductName = Unique("P"), MerchantId = merchant, NormJson = items + "#cut#" + detail }).Entity;
+                var product = db.Products.Add(new Products { ProductName = ProgramFixture.Unique("P"), MerchantId = merchant, NormJson = items + "#cut#" + detail }).Entity;
                 db.SaveChanges();
                 var norm = db.ProductNorm.Add(new ProductNorm { ProductId = product.Id, MerchantId = merchant, ColName = "Red" }).Entity;
                 db.SaveChanges();
@@ -187,7 +182,7 @@ namespace MySystem.Tests
         [Fact]
         public void SendOffersTheErpCompanysAndTheListNamesTheChosenOne()
         {
-            string sn = Unique("SN"), erp = Unique("E");
+            string sn = ProgramFixture.Unique("SN"), erp = ProgramFixture.Unique("E");
             int orderId, erpId, lineId;
             using (var db = new WebCMSEntities())
             {

@@ -26,7 +26,7 @@ namespace MySystem.Tests
         [Fact]
         public void ExchangeAddsListsEditsAndDeletes()
         {
-            string count = "c" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string count = ProgramFixture.Unique("c");
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/HelpProfitExchange/Add", new Dictionary<string, string> { { "ExchangeCount", count }, { "UserId", "0" } }));
             int id = (int)Row(count)["Id"];
 

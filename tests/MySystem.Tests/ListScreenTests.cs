@@ -21,11 +21,6 @@ namespace MySystem.Tests
             admin = program.Admin();
         }
 
-        private static string Unique(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
-        }
-
         [Fact]
         public void OrdersExportAnswersTheServedPathOfTheFileItMade()
         {
@@ -46,7 +41,7 @@ namespace MySystem.Tests
         [InlineData("SysRechargeRecord", "批次,单号,创客编号,空,类型,产品,金额,备注,操作人", "B1,{0},M001,,1,2,12.5,remark,op")]
         public void ImportTakesRowsKeyedByTheHeader(string controller, string header, string row)
         {
-            string value = Unique("imp");
+            string value = ProgramFixture.Unique("imp");
             string[] labels = header.Split(','), cells = string.Format(row, value).Split(',');
             var rows = new[] { labels.ToDictionary(l => l, l => l), labels.Select((l, i) => (l, i)).ToDictionary(c => c.l, c => cells[c.i]) };
             string excel = Uri.EscapeDataString(JsonConvert.SerializeObject(rows));
@@ -87,7 +82,7 @@ namespace MySystem.Tests
         [Fact]
         public void ListSearchesTheColumnsItsIndexDataNames()
         {
-            string name = Unique("video ");
+            string name = ProgramFixture.Unique("video ");
             foreach (string n in new[] { name, name + "x" })
                 Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/AppVideo/Add", new Dictionary<string, string> { { "Name", n } }));
             var answer = JObject.Parse(admin.GetStringAsync("/Admin/AppVideo/IndexData?Name=" + Uri.EscapeDataString(name)).Result);
@@ -103,7 +98,7 @@ namespace MySystem.Tests
         public void ColRowButtonsPostTheRowsLowerCaseId()
         {
             Assert.Contains("function rowId(r) { return r.Id === undefined ? r.id : r.Id; }", admin.GetStringAsync("/Admin/Col/Index?right=1").Result);
-            string name = Unique("Lanmu ");
+            string name = ProgramFixture.Unique("Lanmu ");
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/Col/Add", new Dictionary<string, string> { { "ColName", name }, { "PColId", "001" } }));
             Func<JToken> row = () => JArray.Parse(admin.GetStringAsync("/Admin/Col/IndexData?ColName=" + Uri.EscapeDataString(name)).Result).Single();
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/Col/Close", new Dictionary<string, string> { { "Id", (string)row()["id"] } }));
@@ -125,7 +120,7 @@ namespace MySystem.Tests
         [InlineData("MerchantCol", "MerchantId", "[\"ColId\",\"PColId\",\"MerchantId\",\"Id\"]")]
         public void EditOfAColumnOpensFilledFromTheSelectedRow(string controller, string parent, string editKeys)
         {
-            string name = Unique("Lanmu "), merchant = new Random().Next(100000, 999999).ToString();
+            string name = ProgramFixture.Unique("Lanmu "), merchant = new Random().Next(100000, 999999).ToString();
             var parents = parent == "" ? new Dictionary<string, string>() : new Dictionary<string, string> { { parent, merchant } };
             string query = string.Join("", parents.Select(p => "&" + p.Key + "=" + p.Value));
             Assert.Contains("editKeys = " + editKeys, admin.GetStringAsync("/Admin/" + controller + "/Index?right=1" + query).Result);

@@ -20,12 +20,10 @@ namespace MySystem.Tests
 
         private string Post(string url, Dictionary<string, string> form) => ProgramFixture.Post(admin, "/Admin/" + url, form);
 
-        private static string Unique() => Guid.NewGuid().ToString("N").Substring(0, 10);
-
         [Fact]
         public void PosMachineIsListedEditedSentHomeAndDeleted()
         {
-            string sn = "SN" + Unique();
+            string sn = ProgramFixture.Unique("SN");
             int id;
             using (var db = new WebCMSEntities())
             {
@@ -51,7 +49,7 @@ namespace MySystem.Tests
         [Fact]
         public void AuditSendMarksShippedAndCancelReturnsCouponsAndRemovesTheOrder()
         {
-            string code = "C" + Unique();
+            string code = ProgramFixture.Unique("C");
             int userId = new Random().Next(100000000, 900000000);
             int applyId, couponId, orderId;
             using (var db = new WebCMSEntities())
@@ -83,7 +81,7 @@ namespace MySystem.Tests
         [Fact]
         public void RenewAndReturnRefuseAnUnknownMakerCode()
         {
-            var form = new Dictionary<string, string> { { "MakerCode", "NoSuch" + Unique() } };
+            var form = new Dictionary<string, string> { { "MakerCode", ProgramFixture.Unique("NoSuch") } };
             Assert.Equal("创客编号不存在", Post("MachineRenew/Add", form));
             Assert.Equal("创客编号不存在", Post("MachineReturn/Add", form));
         }

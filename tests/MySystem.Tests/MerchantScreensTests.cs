@@ -22,12 +22,10 @@ namespace MySystem.Tests
 
         private JObject Get(string url) => JObject.Parse(admin.GetStringAsync("/Admin/" + url).Result);
 
-        private static string Unique() => Guid.NewGuid().ToString("N").Substring(0, 10);
-
         [Fact]
         public void MerchantClassIsAddedListedSelectedEditedAndDeleted()
         {
-            string name = "Cls" + Unique();
+            string name = ProgramFixture.Unique("Cls");
             string merchantId = new Random().Next(100000000, 900000000).ToString();
             Assert.Equal("success", Post("MerchantClass/Add", new Dictionary<string, string> { { "MerchantId", merchantId }, { "ColName", name } }));
             int id = (int)Get("MerchantClass/IndexData?ColName=" + name)["data"].Single()["Id"];
@@ -44,7 +42,7 @@ namespace MySystem.Tests
         public void MerchantInfoAddCachesTheMerchantByIdAndMobileAndListsItOnceOpened()
         {
             string mobile = "1" + new Random().Next(100000000, 999999999) + "9";
-            Assert.Equal("success", Post("MerchantInfo/Add", new Dictionary<string, string> { { "Name", "M" + Unique() }, { "Mobile", mobile } }));
+            Assert.Equal("success", Post("MerchantInfo/Add", new Dictionary<string, string> { { "Name", ProgramFixture.Unique("M") }, { "Mobile", mobile } }));
             int id;
             using (var db = new WebCMSEntities())
                 id = db.MerchantInfo.Single(m => m.Mobile == mobile).Id;
@@ -58,7 +56,7 @@ namespace MySystem.Tests
         [Fact]
         public void StoreAndMerchantNameFiltersFindTheirRows()
         {
-            string code = "S" + Unique(), name = "N" + Unique();
+            string code = ProgramFixture.Unique("S"), name = ProgramFixture.Unique("N");
             int storeId = new Random().Next(100000000, 900000000);
             int merchantId, unbindId;
             using (var db = new WebCMSEntities())

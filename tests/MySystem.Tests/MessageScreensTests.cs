@@ -23,11 +23,6 @@ namespace MySystem.Tests
             return JObject.Parse(admin.GetStringAsync("/Admin/" + controller + "/IndexData?" + query).Result)["data"];
         }
 
-        private static string Unique()
-        {
-            return new Random().Next(100000000, 199999999).ToString();
-        }
-
         [Theory]
         [InlineData("MsgBlackList", "Mobile", "ColId=1&TemplateId=1")]
         [InlineData("MsgTemplate", "Title", "ColId=1&MsgType=1&TemplateType=1")]
@@ -35,7 +30,7 @@ namespace MySystem.Tests
         [InlineData("MsgPlacardRead", "UserId", "PlacardId=1")]
         public void ScreenAddsListsEditsAndDeletes(string controller, string field, string extra)
         {
-            string value = Unique();
+            string value = ProgramFixture.UniqueNumber();
             var form = extra.Split('&').Select(p => p.Split('=')).ToDictionary(p => p[0], p => p[1]);
             form[field] = value;
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/" + controller + "/Add", form));
@@ -53,10 +48,10 @@ namespace MySystem.Tests
         [Fact]
         public void PersonalMessageGoesToTheMakersCachesAndIsPushed()
         {
-            string code = "M" + Unique();
-            int userId = int.Parse(Unique());
+            string code = "M" + ProgramFixture.UniqueNumber();
+            int userId = int.Parse(ProgramFixture.UniqueNumber());
             RedisDbconn.Instance.Set("UserForMakerCode:" + code, new UserForMakerCode { MakerCode = code, UserId = userId });
-            string title = "T" + Unique();
+            string title = "T" + ProgramFixture.UniqueNumber();
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/MsgPersonal/Add", new Dictionary<string, string> { { "AddKind", "0" }, { "MakerCode", code }, { "Title", title }, { "MsgType", "2" } }));
             var row = List("MsgPersonal", "Title=" + title).Single();
             int id = (int)row["Id"];

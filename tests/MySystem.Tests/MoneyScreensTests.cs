@@ -47,7 +47,7 @@ namespace MySystem.Tests
         [Fact]
         public void CashImportIsQueuedForExcelHelperAndItsProgressRead()
         {
-            string path = "/tmp/cash" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".xlsx";
+            string path = ProgramFixture.Unique("/tmp/cash") + ".xlsx";
             string answer = ProgramFixture.Post(admin, "/Admin/UserCashRecord/ImportPost", new Dictionary<string, string> { { "ExcelPath", path } });
             Assert.StartsWith("success|", answer);
             string code = answer.Split('|')[1];

@@ -35,7 +35,7 @@ namespace MySystem.Tests
         [Fact]
         public void RefundReasonIsAddedFoundEditedAndDeleted()
         {
-            string name = "Why" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string name = ProgramFixture.Unique("Why");
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/OrderRefundReason/Add", new Dictionary<string, string> { { "Name", name } }));
             var row = Get("/Admin/OrderRefundReason/IndexData?Name=" + name)["data"].Single();
             string id = (string)row["Id"];
@@ -85,7 +85,7 @@ namespace MySystem.Tests
             int orderId, parentId, unpaidId;
             using (var db = new WebCMSEntities())
             {
-                var parent = db.Users.Add(new Users { MakerCode = "P" + Guid.NewGuid().ToString("N").Substring(0, 8) }).Entity;
+                var parent = db.Users.Add(new Users { MakerCode = ProgramFixture.Unique("P") }).Entity;
                 db.SaveChanges();
                 var user = db.Users.Add(new Users { ParentUserId = parent.Id }).Entity;
                 for (int i = 0; i < 3; i++) db.PosMachinesTwo.Add(new PosMachinesTwo { UserId = parent.Id, PosSnType = 0 });

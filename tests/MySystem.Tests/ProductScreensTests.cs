@@ -23,11 +23,6 @@ namespace MySystem.Tests
             return JToken.Parse(admin.GetStringAsync(url).Result);
         }
 
-        private static string Unique(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
-        }
-
         [Theory]
         [InlineData("KqProductBrand"), InlineData("KqProductOrgs"), InlineData("KqProductRuleSet"), InlineData("ProductComment"), InlineData("ProductFareAreas")]
         [InlineData("ProductFareTemp"), InlineData("ProductNorm"), InlineData("ProductNormTemp")]
@@ -40,7 +35,7 @@ namespace MySystem.Tests
         [Fact]
         public void NormItemIsAddedFoundClosedSortedEditedAndDeleted()
         {
-            string name = Unique("Norm");
+            string name = ProgramFixture.Unique("Norm");
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/ProductNormItem/Add", new Dictionary<string, string> { { "ColName", name } }));
             var row = Get("/Admin/ProductNormItem/IndexData?ColName=" + name)["data"].Single();
             string id = (string)row["Id"];
@@ -61,7 +56,7 @@ namespace MySystem.Tests
         [Fact]
         public void BrandListIsCachedOnAdd()
         {
-            string name = Unique("Brand");
+            string name = ProgramFixture.Unique("Brand");
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/KqProducts/Add", new Dictionary<string, string> { { "Name", name } }));
             Assert.Single(Get("/Admin/KqProducts/IndexData?Name=" + name)["data"]);
             Assert.Contains(RedisDbconn.Instance.GetList<KqProducts>("KqProductList", 1, 1000), b => b.Name == name);
@@ -74,7 +69,7 @@ namespace MySystem.Tests
             int productId, fareId;
             using (var db = new WebCMSEntities())
             {
-                var product = db.Products.Add(new Products { ProductName = Unique("P"), ColId = "c" + merchant, MerchantId = merchant }).Entity;
+                var product = db.Products.Add(new Products { ProductName = ProgramFixture.Unique("P"), ColId = "c" + merchant, MerchantId = merchant }).Entity;
                 var fare = db.ProductFareTemp.Add(new ProductFareTemp { MerchantId = merchant, Sort = 5, Name = "fare" }).Entity;
                 db.ProductFareTemp.Add(new ProductFareTemp { MerchantId = merchant, Sort = 1, Name = "fare2" });
                 db.SaveChanges();

@@ -31,7 +31,7 @@ namespace MySystem.Tests
         [Fact]
         public void ProfitObjectAddsListsEditsAndDeletes()
         {
-            string name = "Pobj" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string name = ProgramFixture.Unique("Pobj");
             Assert.Equal("success", Post("ProfitObjects/Add", new Dictionary<string, string> { { "Name", name }, { "MaxLevel", "5" } }));
             var row = List("ProfitObjects/IndexData?Name=" + name)["data"][0];
             Assert.Equal("5", (string)row["MaxLevel"]);

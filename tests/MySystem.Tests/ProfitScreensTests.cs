@@ -26,7 +26,7 @@ namespace MySystem.Tests
         [Fact]
         public void ProfitReceivesAddsSearchesEditsAndDeletes()
         {
-            string account = "acc" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string account = ProgramFixture.Unique("acc");
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/ProfitReceives/Add", new Dictionary<string, string> { { "Account", account }, { "Name", "N1" }, { "SubMchid", "M1" } }));
             var found = Get("/Admin/ProfitReceives/IndexData?Account=" + account);
             Assert.Equal(1, (int)found["count"]);

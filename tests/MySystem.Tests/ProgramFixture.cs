@@ -44,6 +44,22 @@ namespace MySystem.Tests
             return value;
         }
 
+        /// <summary>
+        /// The prefix and eight hex digits: a value no other test or run has written.
+        /// </summary>
+        public static string Unique(string prefix)
+        {
+            return prefix + System.Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+
+        /// <summary>
+        /// A nine-digit number, for the columns that hold numbers, that no other test is likely to use.
+        /// </summary>
+        public static string UniqueNumber()
+        {
+            return new System.Random().Next(100000000, 199999999).ToString();
+        }
+
         public static string Post(HttpClient browser, string url, Dictionary<string, string> form)
         {
             return browser.PostAsync(url, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;

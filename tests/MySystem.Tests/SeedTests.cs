@@ -25,8 +25,6 @@ namespace MySystem.Tests
             admin = program.Admin();
         }
 
-        private static string Unique() => Guid.NewGuid().ToString("N").Substring(0, 10);
-
         /// <summary>The menu links of a frame: url → the row's name.</summary>
         private static Dictionary<string, string> Menu(string frame) => Regex.Matches(frame, "<a href=\"([^\"]*\\?right=[^\"]*)\" target=\"main\">([^<]*)</a>").ToDictionary(m => m.Groups[1].Value, m => WebUtility.HtmlDecode(m.Groups[2].Value));
 
@@ -64,7 +62,7 @@ namespace MySystem.Tests
         [Fact]
         public void MerchantLogsInAndSeesOnlyTheMerchantRolesMenuAndHisProducts()
         {
-            string name = "m" + Unique();
+            string name = ProgramFixture.Unique("m");
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/Merchants/Add", new Dictionary<string, string> { { "Name", name }, { "UserName", name }, { "LoginPwd", "p" + name } }));
             int merchantId;
             using (var db = new WebCMSEntities())

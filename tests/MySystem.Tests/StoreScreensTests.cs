@@ -21,7 +21,7 @@ namespace MySystem.Tests
         [Fact]
         public void GuaranteesAreAddedLoweredOnlyAndTheGuarantorIsMessaged()
         {
-            string from = "F" + Guid.NewGuid().ToString("N").Substring(0, 8), to = "T" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string from = ProgramFixture.Unique("F"), to = ProgramFixture.Unique("T");
             int fromId, toId;
             using (var db = new WebCMSEntities())
             {

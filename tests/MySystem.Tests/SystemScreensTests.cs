@@ -28,7 +28,7 @@ namespace MySystem.Tests
         [Fact]
         public void UploadParamsAreListedAndCachedUnderTheButtonKey()
         {
-            string table = "T" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string table = ProgramFixture.Unique("T");
             string key = "btn:" + function.MD5_16(table + "Pic");
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/UploadParams/Add", new Dictionary<string, string> { { "TableName", table }, { "TableEnName", table }, { "ColumnEnName", "Pic" }, { "ParamString", "{width:1},{max_file_size:2}" } }));
             var row = JObject.Parse(Get("/Admin/UploadParams/IndexData?TableName=" + table))["data"].Single();
@@ -44,7 +44,7 @@ namespace MySystem.Tests
         [Fact]
         public void FileAndPageRegistriesBumpVersionsAndFillTheCachesTheirReadersTake()
         {
-            string kind = "k" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string kind = ProgramFixture.Unique("k");
             int fileId, pageId;
             using (var db = new WebCMSEntities())
             {
@@ -82,7 +82,7 @@ namespace MySystem.Tests
             Assert.True(File.Exists(saved));
             File.Delete(saved);
 
-            string name = "ad" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".png";
+            string name = ProgramFixture.Unique("ad") + ".png";
             int id;
             using (var bsdb = new MySystem.BsModels.WebCMSEntities())
                 id = bsdb.SystemSet.Select(m => m.Id).FirstOrDefault();

@@ -28,16 +28,11 @@ namespace MySystem.Tests
             return JObject.Parse(admin.GetStringAsync("/Admin/" + controller + "/IndexData?" + query).Result)["data"];
         }
 
-        private static string Unique()
-        {
-            return new Random().Next(100000000, 199999999).ToString();
-        }
-
         [Fact]
         public void TwoScreensOnTwoDatabasesAtOnceKeepToTheirOwn()
         {
             // MsgBlackList lives only in the bs database, MerchantClass only in the main one.
-            string mobile = Unique(), merchantId = Unique();
+            string mobile = ProgramFixture.UniqueNumber(), merchantId = ProgramFixture.UniqueNumber();
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/MsgBlackList/Add", new Dictionary<string, string> { { "Mobile", mobile }, { "ColId", "1" }, { "TemplateId", "1" } }));
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/MerchantClass/Add", new Dictionary<string, string> { { "MerchantId", merchantId }, { "ColName", "c" + merchantId } }));
 
@@ -53,7 +48,7 @@ namespace MySystem.Tests
         [Fact]
         public void ListOpensWithItsNewRows()
         {
-            string title = "T" + Unique();
+            string title = "T" + ProgramFixture.UniqueNumber();
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/MsgTemplate/Add", new Dictionary<string, string> { { "Title", title }, { "ColId", "1" }, { "MsgType", "1" }, { "TemplateType", "1" } }));
             // The list asks for its data with the where that Index prints, unset numbers as "0".
             string page = admin.GetStringAsync("/Admin/MsgTemplate/Index").Result;
@@ -66,7 +61,7 @@ namespace MySystem.Tests
         [Fact]
         public void ModeOneIsAnEqualMatch()
         {
-            string merchantId = Unique();
+            string merchantId = ProgramFixture.UniqueNumber();
             foreach (string id in new[] { merchantId, merchantId + "3" })
             {
                 Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/MerchantClass/Add", new Dictionary<string, string> { { "MerchantId", id }, { "ColName", "c" + id } }));
@@ -77,10 +72,10 @@ namespace MySystem.Tests
         [Fact]
         public void ModesThirtyOneAndThirtyTwoAreARangeOnTheColumn()
         {
-            int amount = int.Parse(Unique());
+            int amount = int.Parse(ProgramFixture.UniqueNumber());
             foreach (int total in new[] { amount, amount + 10, amount + 20 })
             {
-                Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/UserAccount/Add", new Dictionary<string, string> { { "UserId", Unique() }, { "TotalAmount", total.ToString() } }));
+                Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/UserAccount/Add", new Dictionary<string, string> { { "UserId", ProgramFixture.UniqueNumber() }, { "TotalAmount", total.ToString() } }));
             }
             var rows = List("UserAccount", "sTotalAmount=" + (amount + 5) + "&eTotalAmount=" + (amount + 15));
             Assert.Equal(amount + 10, (decimal)rows.Single()["TotalAmount"]);
@@ -93,8 +88,8 @@ namespace MySystem.Tests
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/PublicAccountSet/Edit", form));
             form["Id"] = (string)List("PublicAccountSet", "").Last()["Id"];
             // The controller writes them as "QQAndroidAppId" and "AliyunAccessKeyID".
-            form["QqAndroidAppId"] = "qq" + Unique();
-            form["AliyunAccessKeyId"] = "ali" + Unique();
+            form["QqAndroidAppId"] = "qq" + ProgramFixture.UniqueNumber();
+            form["AliyunAccessKeyId"] = "ali" + ProgramFixture.UniqueNumber();
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/PublicAccountSet/Edit", form));
             var row = List("PublicAccountSet", "").Single(r => (string)r["Id"] == form["Id"]);
             Assert.Equal(form["QqAndroidAppId"], (string)row["QqAndroidAppId"]);

@@ -25,7 +25,7 @@ namespace MySystem.Tests
 
         private static (int Id, string MakerCode) NewMaker()
         {
-            string code = "M" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string code = ProgramFixture.Unique("M");
             using (var db = new WebCMSEntities())
             {
                 var top = db.Users.Add(new Users { MakerCode = code + "t" }).Entity;

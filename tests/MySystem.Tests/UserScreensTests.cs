@@ -31,7 +31,7 @@ namespace MySystem.Tests
         [Fact]
         public void FeedbackKindsAreAddedEditedDeletedAndKeptInTheCache()
         {
-            string name = "Kind" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string name = ProgramFixture.Unique("Kind");
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/UserBackKind/Add", new Dictionary<string, string> { { "Name", name } }));
             int id = (int)List(name)["data"][0]["Id"];
             Assert.True(Cached(name));
@@ -47,7 +47,7 @@ namespace MySystem.Tests
         [Fact]
         public void RankWhiteListNeedsAKnownMakerOnceAndSetsTheCachedWhiteRank()
         {
-            string code = "W" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string code = ProgramFixture.Unique("W");
             int userId = 800000000 + new Random().Next(99999999);
             var form = new Dictionary<string, string> { { "MakerCode", code }, { "Rank", "5" }, { "Status", "1" } };
             Assert.Equal("创客编号不存在", ProgramFixture.Post(admin, "/Admin/UserRankWhite/Add", form));
