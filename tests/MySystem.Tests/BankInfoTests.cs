@@ -10,10 +10,12 @@ namespace MySystem.Tests
     [Collection("program")]
     public class BankInfoTests
     {
+        private readonly ProgramFixture program;
         private readonly HttpClient admin;
 
         public BankInfoTests(ProgramFixture program)
         {
+            this.program = program;
             admin = program.Admin();
         }
 
@@ -44,6 +46,20 @@ namespace MySystem.Tests
             Assert.Contains(export["Obj"], r => (string)r["BankName"] == name + "x");
 
             Assert.Equal("success", admin.GetStringAsync("/Admin/BankInfo/Delete?Id=" + id).Result);
+            Assert.Equal(0, (int)List("BankName=" + name)["count"]);
+        }
+
+        [Fact]
+        public void WithoutALoginADeleteAnswersTheLoginScriptAndLeavesTheRow()
+        {
+            string name = ProgramFixture.Unique("Bank");
+            ProgramFixture.Post(admin, "/Admin/BankInfo/Add", new Dictionary<string, string> { { "BankName", name } });
+            var delete = new Dictionary<string, string> { { "Id", (string)List("BankName=" + name)["data"][0]["Id"] } };
+
+            Assert.Equal("<script>window.top.location.href='/Admin/Home/Login';</script>", ProgramFixture.Post(program.Browser(), "/Admin/BankInfo/Delete", delete));
+            Assert.Equal(1, (int)List("BankName=" + name)["count"]);
+
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/BankInfo/Delete", delete));
             Assert.Equal(0, (int)List("BankName=" + name)["count"]);
         }
     }

@@ -13,6 +13,7 @@ namespace MySystem.Areas.Admin.Controllers
     using BsModels = MySystem.BsModels;
 
     using Microsoft.AspNetCore.Mvc;
+    using Microsoft.AspNetCore.Mvc.Filters;
 
     using System.Security.Claims;
     using Microsoft.AspNetCore.Http;
@@ -98,6 +99,17 @@ namespace MySystem.Areas.Admin.Controllers
                         _accessor.HttpContext.Response.WriteAsync("<script>window.top.location.href='/Admin/Home/Login';</script>");
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// When the constructor has already answered with the login script, the action does not run.
+        /// </summary>
+        public override void OnActionExecuting(ActionExecutingContext context)
+        {
+            if (Response.HasStarted)
+            {
+                context.Result = new EmptyResult();
             }
         }
 
