@@ -27,11 +27,17 @@ public class ActiveRewardTimer
         {
             // Takes one item from the right end of the list, so at most one job is handled every
             // 30 seconds.
-            var jsonContent = RedisDbconn.Instance.RPop<string>("ActiveReward");
-            if (!string.IsNullOrEmpty(jsonContent))
+            try
             {
-                var jobMsg = JsonConvert.DeserializeObject<JobMqMsg>(jsonContent);
-                StatService.Instance.ActiveReward(jobMsg);
+                var jsonContent = RedisDbconn.Instance.RPop<string>("ActiveReward");
+                if (!string.IsNullOrEmpty(jsonContent))
+                {
+                    var jobMsg = JsonConvert.DeserializeObject<JobMqMsg>(jsonContent);
+                    StatService.Instance.ActiveReward(jobMsg);
+                }
+            }
+            catch (System.Exception)
+            {
             }
 
             // The loop has no exit and ignores shutdown; being a background thread, it ends with
