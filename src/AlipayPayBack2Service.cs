@@ -40,6 +40,9 @@ namespace MySystem
                 {
                     Library.function.WriteLog(DateTime.Now.ToString() + ":" + ex.ToString(), "商城订单支付回调异常");
                 }
+                jobInfo.Status = 0;
+                jobInfo.Msg = ex.Message;
+                RabbitMQClient.Instance.SendMsg(JsonConvert.SerializeObject(jobInfo), "PublicBack");
             }
         }
 
@@ -51,7 +54,14 @@ namespace MySystem
                 string data = RedisDbconn.Instance.RPop<string>("PayCallBack2");
                 if(!string.IsNullOrEmpty(data))
                 {
-                    sloveAlipayCallBack(data);
+                    try
+                    {
+                        sloveAlipayCallBack(data);
+                    }
+                    catch (Exception ex)
+                    {
+                        Library.function.WriteLog(DateTime.Now.ToString() + ":" + data + ":" + ex.ToString(), "商城订单支付回调异常");
+                    }
                 }
                 else
                 {
@@ -150,8 +160,8 @@ namespace MySystem
                                 var beforeTotal = posCoupomFU.TotalNum;
                                 var beforeStock = posCoupomFU.StockNum;
 
-                                posCoupomFU.TotalNum += count;
-                                posCoupomFU.StockNum += count;
+                                posCoupomFU.TotalNum += posCoupons.Count;
+                                posCoupomFU.StockNum += posCoupons.Count;
 
 
                                 var afterOut = posCoupomFU.OutNum;
@@ -164,7 +174,7 @@ namespace MySystem
                                     QueryCount = qcKind,
                                     CreateDate = DateTime.Now,
                                     ChangeKind =1,
-                                    ChangeCount =count,
+                                    ChangeCount =posCoupons.Count,
                                     AfterOut = afterOut,
                                     AfterTotal = afterTotal,
                                     AfterStock = afterStock,
@@ -278,6 +288,11 @@ namespace MySystem
         public void checkOrder(int OrderId)
         {
             WebCMSEntities context = new WebCMSEntities();
+            if (context.Orders.Any(m => m.Id == OrderId && m.Status > 1))
+            {
+                context.Dispose();
+                return;
+            }
 
             var order = context.Orders.FirstOrDefault(m => m.Id == OrderId); 
             if (order != null)
@@ -359,8 +374,8 @@ namespace MySystem
                         var beforeTotal = posCoupomFU.TotalNum;
                         var beforeStock = posCoupomFU.StockNum;
 
-                        posCoupomFU.TotalNum += count;
-                        posCoupomFU.StockNum += count;
+                        posCoupomFU.TotalNum += posCoupons.Count;
+                        posCoupomFU.StockNum += posCoupons.Count;
 
 
                         var afterOut = posCoupomFU.OutNum;
@@ -373,7 +388,7 @@ namespace MySystem
                             QueryCount = qcKind,
                             CreateDate = DateTime.Now,
                             ChangeKind = 1,
-                            ChangeCount = count,
+                            ChangeCount = posCoupons.Count,
                             AfterOut = afterOut,
                             AfterTotal = afterTotal,
                             AfterStock = afterStock,
@@ -392,7 +407,7 @@ namespace MySystem
                     {
                         //先判断是不是全新用户
                         int SelfBuy = context.OrderProduct.Count(m => m.UserId == order.UserId && m.OrderId != OrderId && (m.ProductId == 10 || m.ProductId == 11));
-                        if (SelfBuy == 1)
+                        if (SelfBuy == 0)
                         {
                             //是全新用户的话
                             Users userInfo = context.Users.FirstOrDefault(m => m.Id == order.UserId);
@@ -434,6 +449,7 @@ namespace MySystem
                                         AfterFreezeAmount = afterFreeze,
                                         BeforeBalanceAmount = beforeBalance,
                                         AfterBalanceAmount = afterBalance,
+                                        QueryCount = OrderId
                                     }).Entity;
                                     context.SaveChanges();
                                     RedisDbconn.Instance.Set("UserAccount:" + ParentUserId, useraccountinfo);
@@ -529,8 +545,8 @@ namespace MySystem
                         var beforeTotal = posCoupomFU.TotalNum;
                         var beforeStock = posCoupomFU.StockNum;
 
-                        posCoupomFU.TotalNum += count;
-                        posCoupomFU.StockNum += count;
+                        posCoupomFU.TotalNum += posCoupons.Count;
+                        posCoupomFU.StockNum += posCoupons.Count;
 
 
                         var afterOut = posCoupomFU.OutNum;
@@ -543,7 +559,7 @@ namespace MySystem
                             QueryCount = qcKind,
                             CreateDate = DateTime.Now,
                             ChangeKind = 1,
-                            ChangeCount = count,
+                            ChangeCount = posCoupons.Count,
                             AfterOut = afterOut,
                             AfterTotal = afterTotal,
                             AfterStock = afterStock,
@@ -562,7 +578,7 @@ namespace MySystem
                     {
                         //先判断是不是全新用户
                         int SelfBuy = context.OrderProduct.Count(m => m.UserId == order.UserId && m.OrderId != OrderId && (m.ProductId == 10 || m.ProductId == 11));
-                        if (SelfBuy == 1)
+                        if (SelfBuy == 0)
                         {
                             //是全新用户的话
                             Users userInfo = context.Users.FirstOrDefault(m => m.Id == order.UserId);
