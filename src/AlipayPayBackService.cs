@@ -62,7 +62,7 @@ namespace MySystem
                     if(dborder!=null)
                     {
                         var dbprofile = dbcontent1.ConsumerOrders.FirstOrDefault(m => m.Id == dborder.OrderIds && m.Status == 0);
-                        if (dbprofile != null)
+                        if (dbprofile != null && dbprofile.PayMoney == totalMoney)
                         {
                             dbprofile.Status = 1;
                             dbprofile.UpdateDate = DateTime.Now;

@@ -94,7 +94,7 @@ namespace MySystem.Tests
             int orderId;
             using (var db = new WebCMSEntities())
             {
-                var order = db.ConsumerOrders.Add(new ConsumerOrders { OrderNo = orderNo, CreateDate = DateTime.Now }).Entity;
+                var order = db.ConsumerOrders.Add(new ConsumerOrders { OrderNo = orderNo, PayMoney = 1m, CreateDate = DateTime.Now }).Entity;
                 db.SaveChanges();
                 orderId = order.Id;
             }
