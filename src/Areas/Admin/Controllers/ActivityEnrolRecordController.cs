@@ -231,8 +231,8 @@ namespace MySystem.Areas.Admin.Controllers
 			Dictionary<string, string> searchValue = new Dictionary<string, string>() ;
 			searchValue.Add("CreateDate","3");
 			// The export takes page 1 with a limit of 20000, so at most 20000 rows come back. It
-			// passes no Status condition, so disabled and deleted rows are included.
-			var dict = new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).IndexData("ActivityEnrolRecord", searchValue, "Id desc", "0", 1, 20000,"" ,"ActId,UserId,EnrolMonth,EffectStartTime,EffectEndTime",false);
+			// keeps disabled rows and leaves out logically deleted ones.
+			var dict = new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).IndexData("ActivityEnrolRecord", searchValue, "Id desc", "0", 1, 20000," and Status>-1" ,"ActId,UserId,EnrolMonth,EffectStartTime,EffectEndTime",false);
 			//提取data
 			List<Dictionary<string, object>> DictionaryData = dict["data"] as List<Dictionary<string, object>>;
 			foreach(Dictionary<string,object> row in DictionaryData) {
