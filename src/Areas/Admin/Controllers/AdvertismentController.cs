@@ -146,14 +146,24 @@ namespace MySystem.Areas.Admin.Controllers
 		{
 			string[] Ids = Id.Split(',');
 			AddSysLog(Id, "Advertisment","open");
+			HashSet<string> colIds = new HashSet<string>();
 			foreach(var item in Ids )
 			{
 				int intId=int.Parse(item);
 				Dictionary<string, object> param = new Dictionary<string, object>();
 				param.Add("Status", 1);
 				new Library.AdminContentOther( _accessor.HttpContext,PublicFunction.BsTables).Edit("Advertisment", param, intId);
+				var data = bsdb.Advertisment.FirstOrDefault(m => m.Id == intId);
+				if(data !=null)
+				{
+					colIds.Add(data.ColId);
+				}
 			}
 			bsdb.SaveChanges();
+			foreach(var colId in colIds)
+			{
+				SetRedis(colId);
+			}
 			return "success";
 		}
 		
@@ -161,14 +171,24 @@ namespace MySystem.Areas.Admin.Controllers
 		{
 			string[] Ids = Id.Split(',');
 			AddSysLog(Id, "Advertisment","close");
+			HashSet<string> colIds = new HashSet<string>();
 			foreach(var item in Ids )
 			{
 				int intId=int.Parse(item);
 				Dictionary<string, object> param = new Dictionary<string, object>();
 				param.Add("Status", 0);
 				new Library.AdminContentOther( _accessor.HttpContext,PublicFunction.BsTables).Edit("Advertisment", param, intId);
+				var data = bsdb.Advertisment.FirstOrDefault(m => m.Id == intId);
+				if(data !=null)
+				{
+					colIds.Add(data.ColId);
+				}
 			}
 			bsdb.SaveChanges();
+			foreach(var colId in colIds)
+			{
+				SetRedis(colId);
+			}
 			return "success";
 		}
 		
