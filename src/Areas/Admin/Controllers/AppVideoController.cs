@@ -126,6 +126,7 @@ namespace MySystem.Areas.Admin.Controllers
 					new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("AppVideo", DataList, _Id);
 			}
 			db.SaveChanges();
+			SetRedis();
 			return "success";
 		}
 		public string Close(string Id)
@@ -140,6 +141,7 @@ namespace MySystem.Areas.Admin.Controllers
 					new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("AppVideo", DataList, _Id);
 			}
 			db.SaveChanges();
+			SetRedis();
 			return "success";
 		}
 		/// <summary>
