@@ -148,8 +148,8 @@ namespace MySystem.Areas.Admin.Controllers
             }
             db.SaveChanges();
 
-            // Because SetRedis clears the shared key each time, after this loop the cache holds
-            // only the last VideoId in the list.
+            // SetRedis rebuilds the shared key with every non-deleted row, so all groups stay
+            // cached after this loop.
             foreach (var item in lis)
             {
                 SetRedis(item);
@@ -167,11 +167,12 @@ namespace MySystem.Areas.Admin.Controllers
             {
                 int id = int.Parse(_id);
                 Dictionary<string, object> map = new Dictionary<string, object>();
-                // Status 1 enables the row. Unlike edit and delete, the cache is not rebuilt here.
+                // Status 1 enables the row; the cache is rebuilt after the loop, as edit and delete do.
                 map.Add("Status", 1);
                 new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("AppVideoList", map, id);
             }
             db.SaveChanges();
+            SetRedis(0);
             return "success";
         }
         #endregion
@@ -191,6 +192,7 @@ namespace MySystem.Areas.Admin.Controllers
                 new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("AppVideoList", map, id);
             }
             db.SaveChanges();
+            SetRedis(0);
             return "success";
         }
         #endregion
@@ -261,14 +263,14 @@ namespace MySystem.Areas.Admin.Controllers
 
         #region 设置缓存接口
         /// <summary>
-        /// Rebuilds the single "AppVideoList" cache key from the rows of one VideoId, ordered by
-        /// Sort then Id, both descending. The key is cleared first, so after any call it holds only
-        /// that VideoId's entries and other groups drop out of the cache.
+        /// Rebuilds the single "AppVideoList" cache key from all non-deleted rows, ordered by
+        /// Sort then Id, both descending. The key is cleared first and refilled with every group,
+        /// so no VideoId drops out of the cache.
         /// </summary>
         private void SetRedis(int VideoId)
         {
             RedisDbconn.Instance.Clear("AppVideoList");
-            List<AppVideoList> VideoList = db.AppVideoList.Where(m => m.Status > -1 && m.VideoId == VideoId).OrderByDescending(m => m.Sort).ThenByDescending(m => m.Id).ToList();
+            List<AppVideoList> VideoList = db.AppVideoList.Where(m => m.Status > -1).OrderByDescending(m => m.Sort).ThenByDescending(m => m.Id).ToList();
             foreach (var item in VideoList)
             {
                 RedisDbconn.Instance.AddList("AppVideoList", item);
