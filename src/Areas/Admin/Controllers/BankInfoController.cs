@@ -232,10 +232,10 @@ namespace MySystem.Areas.Admin.Controllers
                         stringfilters.Add("UnitedBankNo","2");
                         stringfilters.Add("UnitedBankName","2");
                         stringfilters.Add("BankNameAbbr","2");
-            // Unlike IndexData on the list page, this call passes no Status condition, so
-            // soft-deleted rows (Status -1) are exported too. At most 20000 rows are returned, on
+            // Like IndexData on the list page, this call passes " and Status>-1", so
+            // soft-deleted rows (Status -1) are left out. At most 20000 rows are returned, on
             // one page.
-            Dictionary<string, object> res = new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).IndexData("BankInfo", stringfilters, "Id desc", "0", 1, 20000, "" , "" ,false);
+            Dictionary<string, object> res = new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).IndexData("BankInfo", stringfilters, "Id desc", "0", 1, 20000, " and Status>-1" , "" ,false);
             List<Dictionary<string, object>> ds = res["data"] as List<Dictionary<string, object>>;
             foreach (Dictionary<string, object> r in ds)
             {
