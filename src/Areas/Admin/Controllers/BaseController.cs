@@ -52,6 +52,7 @@ namespace MySystem.Areas.Admin.Controllers
         public string RightInfo = "";
         public int SysId;
         public int SysRealRole;
+        private bool _denyAdminAccess;
 
         public BaseController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting)
         {
@@ -74,7 +75,7 @@ namespace MySystem.Areas.Admin.Controllers
                 function.WriteSession(_accessor.HttpContext, "RightInfo", "");
                 if (_accessor.HttpContext.Request.Path.Value.ToLower().Contains("admin"))
                 {
-                    _accessor.HttpContext.Response.WriteAsync("<script>window.top.location.href='/Admin/Home/Login';</script>");
+                    _denyAdminAccess = true;
                 }             
             }
             else
@@ -96,21 +97,23 @@ namespace MySystem.Areas.Admin.Controllers
                 {
                     if (!CheckAdminRight())
                     {
-                        _accessor.HttpContext.Response.WriteAsync("<script>window.top.location.href='/Admin/Home/Login';</script>");
+                        _denyAdminAccess = true;
                     }
                 }
             }
         }
 
         /// <summary>
-        /// When the constructor has already answered with the login script, the action does not run.
+        /// When the constructor has refused the request, it is answered with the login script and the action does not run.
         /// </summary>
         public override void OnActionExecuting(ActionExecutingContext context)
         {
-            if (Response.HasStarted)
+            if (_denyAdminAccess)
             {
-                context.Result = new EmptyResult();
+                context.Result = new ContentResult { Content = "<script>window.top.location.href='/Admin/Home/Login';</script>", ContentType = "text/html; charset=utf-8" };
+                return;
             }
+            base.OnActionExecuting(context);
         }
 
         public bool CheckAdminRight()
@@ -186,6 +189,11 @@ namespace MySystem.Areas.Admin.Controllers
             if (!String.IsNullOrEmpty(url))
             {
                 url = url.Substring(0, url.LastIndexOf("/"));
+            }
+
+            if (String.IsNullOrEmpty(url) || url.LastIndexOf("/") <= 0)
+            {
+                return false;
             }
 
             var arrRights = function.GetSession(_accessor.HttpContext, "RightInfo").Split(',');
