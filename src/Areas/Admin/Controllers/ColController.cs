@@ -280,6 +280,7 @@ namespace MySystem.Areas.Admin.Controllers
 
 
 
+            string OldPColId = null;
             Col c = bsdb.Col.Where(m => m.ColId == col.ColId).FirstOrDefault();
             if (c != null)
             {
@@ -293,13 +294,19 @@ namespace MySystem.Areas.Admin.Controllers
                     if (col.ColId.Substring(0, 3) == "001")
                     {
                         //转更新栏目文章关系
-                        dbconn.op("update Articles set ColId='" + SqlEscape(ColId) + "' where ColId='" + SqlEscape(col.ColId) + "'");
+                        dbconn.op("update Articles set ColId=CONCAT('" + SqlEscape(ColId) + "', SUBSTRING(ColId, " + (col.ColId.Length + 1) + ")) where ColId like '" + SqlEscape(col.ColId) + "%'");
                     }
                     else if (col.ColId.Substring(0, 3) == "003")
                     {
                         //转更新栏目广告关系
-                        dbconn.op("update Advertisment set ColId='" + SqlEscape(ColId) + "' where ColId='" + SqlEscape(col.ColId) + "'");
+                        dbconn.op("update Advertisment set ColId=CONCAT('" + SqlEscape(ColId) + "', SUBSTRING(ColId, " + (col.ColId.Length + 1) + ")) where ColId like '" + SqlEscape(col.ColId) + "%'");
                     }
+                    string OldColId = col.ColId;
+                    foreach (Col sub in bsdb.Col.Where(m => m.ColId.StartsWith(OldColId) && m.ColId.Length > OldColId.Length).ToList())
+                    {
+                        sub.ColId = ColId + sub.ColId.Substring(OldColId.Length);
+                    }
+                    OldPColId = OldColId.Substring(0, OldColId.Length - 3);
                     c.ColId = ColId;
                     //转更新栏目父级连接
                     if (!string.IsNullOrEmpty(PColId))
@@ -356,6 +363,10 @@ namespace MySystem.Areas.Admin.Controllers
 
             AddSysLog(col.Id.ToString(), "Col", "update");
             SetRedis(PColId);
+            if (OldPColId != null)
+            {
+                SetRedis(OldPColId);
+            }
 
             return "success";
         }
@@ -370,19 +381,19 @@ namespace MySystem.Areas.Admin.Controllers
             foreach (string BackId in IdArr)
             {
                 int tid = int.Parse(BackId);
-                // Each column's ColId is captured before its row is deleted, because the cache is
+                // Each column's parent ColId is captured before its row is deleted, because the cache is
                 // refreshed after the loop. The list skips duplicates so each key is rebuilt only
                 // once.
                 Col c = bsdb.Col.Where(m => m.Id == tid).FirstOrDefault() ?? new Col();
-                if (!oldcols.Contains(c.ColId))
+                if (c.ColId != null && !oldcols.Contains(c.ColId.Substring(0, c.ColId.Length - 3)))
                 {
-                    oldcols.Add(c.ColId);
+                    oldcols.Add(c.ColId.Substring(0, c.ColId.Length - 3));
                 }
                 new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).Delete("Col", tid);
             }
             bsdb.SaveChanges();
 
-            // SetRedis is given each deleted column's own ColId, so it rebuilds that column's
+            // SetRedis is given each deleted column's parent ColId, so it rebuilds that parent's
             // descendant list.
             foreach (string ColId in oldcols)
             {
@@ -403,6 +414,8 @@ namespace MySystem.Areas.Admin.Controllers
                 Dictionary<string, object> Condition = new Dictionary<string, object>();
                 Condition.Add("Status", 1);
                 new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).Edit("Col", Condition, sid);
+                string ColId = bsdb.Col.Where(m => m.Id == sid).Select(m => m.ColId).FirstOrDefault();
+                if (ColId != null) SetRedis(ColId.Substring(0, ColId.Length - 3));
             }
             bsdb.SaveChanges();
             return "success";
@@ -419,6 +432,8 @@ namespace MySystem.Areas.Admin.Controllers
                 Dictionary<string, object> Condition = new Dictionary<string, object>();
                 Condition.Add("Status", 0);
                 new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).Edit("Col", Condition, sid);
+                string ColId = bsdb.Col.Where(m => m.Id == sid).Select(m => m.ColId).FirstOrDefault();
+                if (ColId != null) SetRedis(ColId.Substring(0, ColId.Length - 3));
             }
             bsdb.SaveChanges();
 
