@@ -466,11 +466,11 @@ namespace MySystem.Areas.Admin.Controllers
                 uids.Add(item.UserId);
             }
             //筛选
-            if (uids.Count > 0)
+            if (uids.Count > 0 || data.TotalOrderMoneyMin > 0 || data.TotalOrderMoneyMax > 0 || data.TotalUseIntegralMin > 0 || data.TotalUseIntegralMax > 0 || data.CurMoneyMin > 0 || data.CurMoneyMax > 0)
             {
-                // The spending, points and balance filter applies only when at least one UserData
-                // row matched. If uids is empty, users is left unfiltered by those conditions
-                // rather than reduced to nobody.
+                // The spending, points and balance filter applies when any bound is set or any
+                // UserData row matched. If a bound is set and uids is empty, users is reduced to
+                // nobody.
                 users = users.Where(m => uids.Contains(m.Id));
             }
             //查询出有指定分组的数组数据
@@ -493,14 +493,14 @@ namespace MySystem.Areas.Admin.Controllers
                 bool bid = true;                
 
                 // A member with a null GroupId is treated as having no groups, so that member
-                // never matches.
+                // never matches a rule that names groups.
                 string[] arrcurgroup = function.CheckNull(item.GroupId).Split(',');                
                 // Group matching is an intersection of comma-separated ids. When the rule's
-                // UserGroupId is empty, arrgroup is empty, so uc is always 0 and no member
-                // receives coupons. Example: rule "3,5" and member "5,8" give uc = 1, so that
+                // UserGroupId is empty, arrgroup is empty and no group restriction applies.
+                // Example: rule "3,5" and member "5,8" give uc = 1, so that
                 // member qualifies.
                 int uc = arrgroup.Intersect(arrcurgroup).Count();
-                if (uc < 1)
+                if (arrgroup.Length > 0 && uc < 1)
                 {
                     bid = false;
                 }
