@@ -242,9 +242,8 @@ namespace MySystem.Areas.Admin.Controllers
             Dictionary<string, string> indexfield = new Dictionary<string, string>();
             indexfield.Add("Tags", "2");
             indexfield.Add("Title", "2");
-            // This call reads at most 20000 rows. It passes no Status condition, unlike IndexData,
-            // which adds Status > -1.
-            Dictionary<string, object> dicdata = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("CustomTagSet", indexfield, "Id desc", "0", 1, 20000,"", "", false);
+            // This call reads at most 20000 rows. Like IndexData, it adds Status > -1.
+            Dictionary<string, object> dicdata = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("CustomTagSet", indexfield, "Id desc", "0", 1, 20000,$@" and Status>-1", "", false);
             List<Dictionary<string, object>> list = dicdata["data"] as List<Dictionary<string, object>>;
 
             foreach (var dicitem in list)
