@@ -369,7 +369,8 @@ namespace MySystem.Areas.Admin.Controllers
                     // Keeps only the part after "/skin/app/{Kind}/" and turns backslashes into
                     // "/", e.g. ".../skin/app/default/css/a.css" becomes "css/a.css", so records
                     // look the same on every platform.
-                    SystemFiles.Add(file.FullName.Substring(file.FullName.IndexOf(systemHtmlFilePath) + systemHtmlFilePath.Length)
+                    string fullName = file.FullName.Replace("\\", "/");
+                    SystemFiles.Add(fullName.Substring(fullName.IndexOf(systemHtmlFilePath) + systemHtmlFilePath.Length)
                         .Replace("\\", "/"));
                 }
                 else
