@@ -43,6 +43,11 @@ namespace MySystem.Areas.Admin.Controllers
 
         public IActionResult Main()
         {
+            //是否登录
+            if (Library.function.GetSession(_accessor.HttpContext, "IsLogin") != "1")
+            {
+                return Redirect("/Admin/Home/Login");
+            }
             //短信发送数量
             var data = db.SystemSet.FirstOrDefault();
             if (data == null) data = new BsModels.SystemSet();
@@ -98,6 +103,11 @@ namespace MySystem.Areas.Admin.Controllers
 
         public IActionResult Search(string keywords = "")
         {
+            //是否登录
+            if (Library.function.GetSession(_accessor.HttpContext, "IsLogin") != "1")
+            {
+                return Redirect("/Admin/Home/Login");
+            }
             //权限列表
             ViewBag.RightInfo = "," + Library.function.GetSession(_accessor.HttpContext, "RightInfo") + ",";
             var menus = db.RightDic.Where(m => m.Name.Contains(keywords) && !string.IsNullOrEmpty(m.Url)).ToList();
@@ -289,6 +299,11 @@ namespace MySystem.Areas.Admin.Controllers
         /// <returns></returns>
         public string AdminInfoPost(Models.SysAdmin data)
         {
+            //是否登录
+            if (Library.function.GetSession(_accessor.HttpContext, "IsLogin") != "1")
+            {
+                return "请先登录";
+            }
             int SysId = int.Parse(Library.function.CheckInt(Library.function.GetCookie(_accessor.HttpContext, "SysId")));
             var data1 = db.SysAdmin.FirstOrDefault(m => m.Id == SysId);
             if (data1 != null)
@@ -303,6 +318,11 @@ namespace MySystem.Areas.Admin.Controllers
         }
         public string MakeData()
         {
+            //是否登录
+            if (Library.function.GetSession(_accessor.HttpContext, "IsLogin") != "1")
+            {
+                return "请先登录";
+            }
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
             var ltable = PublicFunction.MainTables;
             foreach (var item in ltable.Keys)
