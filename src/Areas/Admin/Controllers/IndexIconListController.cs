@@ -159,9 +159,10 @@ namespace MySystem.Areas.Admin.Controllers
                 EditField.Add("Status", 1);
                 new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("IndexIconList", EditField, ID);
             }
-            // The cache is not rebuilt here; since SetRedis keeps Status 0 and 1 alike, toggling
-            // open or closed does not alter the cached set.
+            // The cache is rebuilt here so cached entries carry the new Status; since SetRedis keeps
+            // Status 0 and 1 alike, toggling open or closed does not alter which entries are cached.
             db.SaveChanges();
+            SetRedis();
             return "success";
         }
         /// <summary>
@@ -181,6 +182,7 @@ namespace MySystem.Areas.Admin.Controllers
                 new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("IndexIconList", EditField, ID);
             }
             db.SaveChanges();
+            SetRedis();
             return "success";
         }
         /// <summary>
