@@ -190,9 +190,9 @@ namespace MySystem.Areas.Admin.Controllers
 		{
 			Dictionary <string, string>fields=new Dictionary<string,string>();
 			fields.Add("Name", "2");
-			// Reads one page of up to 20000 rows with no Status filter, so removed brands are
-			// exported too.
-			var returndata = new Library.AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).IndexData("KqProductBrand", fields, "Id desc", "0", 1, 20000, "", "",false);
+			// Reads one page of up to 20000 rows; the Status>-1 filter leaves removed brands out
+			// of the export.
+			var returndata = new Library.AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).IndexData("KqProductBrand", fields, "Id desc", "0", 1, 20000, " and Status>-1", "",false);
 			var list = returndata["data"] as List<Dictionary<string, object>>;
 			foreach(var item in list)
 			{
