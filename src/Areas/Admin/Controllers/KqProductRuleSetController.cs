@@ -364,10 +364,10 @@ namespace MySystem.Areas.Admin.Controllers
         public JsonResult ExportExcel(KqProductRuleSet data)
         {
             Dictionary<string, string> DataDic = new Dictionary<string, string>();
-            // The export passes no status filter, so soft-deleted rows (Status -1) are included
-            // and labelled "关闭" like closed ones. Only the first 20000 rows, newest first, are
+            // The export filters on Status>-1 like the list, so soft-deleted rows are left out.
+            // Only the first 20000 rows, newest first, are
             // returned in a single page.
-            Dictionary<string, object> IndexData = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("KqProductRuleSet", DataDic, "Id desc", "0", 1, 20000, "", "", false);
+            Dictionary<string, object> IndexData = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("KqProductRuleSet", DataDic, "Id desc", "0", 1, 20000, " and Status>-1", "", false);
             List<Dictionary<string, object>> List = IndexData["data"] as List<Dictionary<string, object>>; ;
             foreach (var item in List)
             {
