@@ -198,9 +198,8 @@ namespace MySystem.Areas.Admin.Controllers
                   soso.Add("CreateDate", "3");
                   soso.Add("BackProductType", "1");
                   soso.Add("BackDeviceStatus", "1");
-            // Exports page 1 with up to 20000 rows. Unlike IndexData, it passes no Status
-            // condition.
-            object Results = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("MachineChangeDetail", soso, "Id desc", "0", 1, 20000, "", "", false);
+            // Exports page 1 with up to 20000 rows. Like IndexData, it hides rows with Status -1.
+            object Results = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("MachineChangeDetail", soso, "Id desc", "0", 1, 20000, " and Status>-1", "", false);
             Dictionary<string, object> jsonData = new Dictionary<string, object>();
             List<Dictionary<string, object>> jsonObj = (Results as Dictionary<string, object>)["data"] as List<Dictionary<string, object>>;
             jsonData.Add("Status", "1");
