@@ -129,7 +129,7 @@ namespace MySystem.Areas.Admin.Controllers
             // characters, 25 characters in all. Two requests in the same millisecond differ only
             // by the random part.
             def.Add("ApplyNo", DateTime.Now.ToString("yyyyMMddHHmmssfff") + function.get_Random(8));
-            def.Add("UserId", data.UserId);
+            def.Add("UserId", umo.UserId);
             def.Add("DamagedBrandId", data.DamagedBrandId);
             def.Add("DamagedSnNo", data.DamagedSnNo);
             def.Add("DamagedSnType", data.DamagedSnType);
@@ -318,7 +318,7 @@ namespace MySystem.Areas.Admin.Controllers
             }
             // The export reads page 1 with a limit of 20000, so it never returns more than 20000
             // rows. The final false argument and the explicit column list differ from IndexData.
-            Dictionary<string, object> retdata = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("MachineRenew", AreaSearchDict, "Id desc", "0", 1, 20000, ExStr, "ApplyNo,ApplyDate,UserId,DamagedBrandId,DamagedSnNo,DamagedSnType,ReplaceBrandId,ReplaceSnNo,ReplaceSnType,DeliverBrandId,DeliverSnNo,DemandDesc,AuditStatus,AuditDesc,AuditDate,UpdateMan", false);
+            Dictionary<string, object> retdata = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("MachineRenew", AreaSearchDict, "Id desc", "0", 1, 20000, ExStr, "ApplyNo,ApplyDate,UserId,DamagedBrandId,DamagedSnNo,DamagedSnType,ReplaceBrandId,ReplaceSnNo,ReplaceSnType,DeliverBrandId,DeliverSnNo,DemandDesc,CreateDate,AuditStatus,AuditDesc,AuditDate,UpdateMan", false);
 
             //处理品牌和用户类型
             var RetDataList = retdata["data"] as List<Dictionary<string, object>>;
