@@ -308,7 +308,7 @@ namespace MySystem.Areas.Admin.Controllers
             ConditionDic.Add("AuthType", "1");
 
             //--------------------------------------创建搜索条件结束-------------------
-            Dictionary<string, object> objs = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("MerchantAuth", ConditionDic, "Id desc", "0", 1, 20000, "", "", false);
+            Dictionary<string, object> objs = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("MerchantAuth", ConditionDic, "Id desc", "0", 1, 20000, " and Status>-1", "", false);
             List<Dictionary<string, object>> data1 = objs["data"] as List<Dictionary<string, object>>;
             foreach (Dictionary<string, object> m in data1)
             {
