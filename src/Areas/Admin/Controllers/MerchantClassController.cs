@@ -51,7 +51,7 @@ namespace MySystem.Areas.Admin.Controllers
 			Dictionary<string,string> code=new Dictionary<string,string>(); 
 			
 			// The values "1" and "2" are match codes passed to IndexData. MerchantId and ColName
-			// are given different codes, and ExportExcel uses only the ColName entry.
+			// are given different codes, and ExportExcel uses the same entries.
 			code.Add("MerchantId","1");
 			code.Add("ColName","2");
 
@@ -235,6 +235,7 @@ namespace MySystem.Areas.Admin.Controllers
 		{
 			Dictionary<string,string> code=new Dictionary<string,string>(); 
 			
+			code.Add("MerchantId","1");
 			code.Add("ColName","2");
 
 			AdminContentOther pcc=new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables);
