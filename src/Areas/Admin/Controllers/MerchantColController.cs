@@ -282,12 +282,18 @@ namespace MySystem.Areas.Admin.Controllers
             var model = db.MerchantCol.FirstOrDefault(m => m.MerchantId == MerchantId && m.ColId == col.ColId);
             if (model != null)
             {
-                // A column counts as moved when its current ColId does not start with PColId. This
-                // comparison requires col.ColId to be at least as long as PColId, otherwise
-                // Substring throws. Only a moved column gets a new ColId and ParentId, and ColIds
-                // of its descendants are not rewritten here.
-                if (PColId != col.ColId.Substring(0, PColId.Length))
+                // A column counts as moved when its current ColId is not exactly one segment
+                // below PColId and PColId is not the column itself or inside its subtree. Only a
+                // moved column gets a new ColId and ParentId, and ColIds
+                // of its descendants are rewritten to the new prefix.
+                if ((col.ColId.Length != PColId.Length + 3 || !col.ColId.StartsWith(PColId)) && !PColId.StartsWith(col.ColId))
                 {
+                    string OldColId = model.ColId;
+                    var Children = db.MerchantCol.Where(m => m.MerchantId == MerchantId && m.ColId.StartsWith(OldColId) && m.ColId.Length > OldColId.Length).ToList();
+                    foreach (var child in Children)
+                    {
+                        child.ColId = ColId + child.ColId.Substring(OldColId.Length);
+                    }
                     model.ColId = ColId;
                     if (!string.IsNullOrEmpty(PColId))
                     {
@@ -467,7 +473,7 @@ namespace MySystem.Areas.Admin.Controllers
             wheres.Add("ColName", "2");
             wheres.Add("ColEnName", "2");
             // Export loads at most 20000 rows in one page.
-            Dictionary<string, object> dict = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("Col", wheres, "Id desc", "False", 1, 20000, "", "", false);
+            Dictionary<string, object> dict = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("MerchantCol", wheres, "Id desc", "False", 1, 20000, " and MerchantId=" + MerchantId, "", false);
 
             List<Dictionary<string, object>> Objlist = dict["data"] as List<Dictionary<string, object>>;
 
