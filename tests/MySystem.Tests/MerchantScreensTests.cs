@@ -39,14 +39,14 @@ namespace MySystem.Tests
         }
 
         [Fact]
-        public void MerchantInfoAddCachesTheMerchantByIdAndMobileAndListsItOnceOpened()
+        public void MerchantInfoAddCachesTheMerchantByIdAndMobileAndListsItBeforeAndAfterOpening()
         {
             string mobile = "1" + new Random().Next(100000000, 999999999) + "9";
             Assert.Equal("success", Post("MerchantInfo/Add", new Dictionary<string, string> { { "Name", ProgramFixture.Unique("M") }, { "Mobile", mobile } }));
             int id;
             using (var db = new WebCMSEntities())
                 id = db.MerchantInfo.Single(m => m.Mobile == mobile).Id;
-            Assert.Equal(0, (int)Get("MerchantInfo/IndexData?Mobile=" + mobile)["count"]);
+            Assert.Equal(id, (int)Get("MerchantInfo/IndexData?Mobile=" + mobile)["data"].Single()["Id"]);
             Assert.Equal("success", admin.GetStringAsync("/Admin/MerchantInfo/Open?Id=" + id).Result);
             Assert.Equal(id, (int)Get("MerchantInfo/IndexData?Mobile=" + mobile)["data"].Single()["Id"]);
             Assert.Equal(mobile, RedisDbconn.Instance.Get<MerchantInfo>("MerchantInfo:" + id).Mobile);

@@ -47,7 +47,7 @@ namespace MySystem.Areas.Admin.Controllers
             keyValues.Add("Mobile", "1");
             keyValues.Add("IsAuth", "1");
 
-            var fliter = " and Status>0";
+            var fliter = " and Status>-1";
 
             Dictionary<string, object> json = new Library.AdminContent(_accessor.HttpContext, PublicFunction.MainTables).IndexData("MerchantInfo", keyValues, "Id desc", "0", page, limit, fliter, "*", true);
 
