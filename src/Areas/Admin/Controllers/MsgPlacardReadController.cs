@@ -231,9 +231,9 @@ namespace MySystem.Areas.Admin.Controllers
             SearchData.Add("CreateDate", "3");
             SearchData.Add("UserId", "2");
 
-            // Page 1 with a limit of 20000 caps the export at 20000 rows. The empty filter means
-            // soft-deleted rows are included, unlike IndexData.
-            Dictionary<string, object> Result = new AdminContentOther(_accessor.HttpContext,PublicFunction.BsTables).IndexData("MsgPlacardRead", SearchData, "Id desc", "0", 1, 20000, "", "", false);
+            // Page 1 with a limit of 20000 caps the export at 20000 rows. The Status>-1 filter
+            // excludes soft-deleted rows, as in IndexData.
+            Dictionary<string, object> Result = new AdminContentOther(_accessor.HttpContext,PublicFunction.BsTables).IndexData("MsgPlacardRead", SearchData, "Id desc", "0", 1, 20000, " and Status>-1", "", false);
             List<Dictionary<string, object>> AllData = Result["data"] as List<Dictionary<string, object>>;
             foreach (var item in AllData)
             {
