@@ -306,9 +306,9 @@ namespace MySystem.Areas.Admin.Controllers
             dic.Add("CreateDate", "3");
             dic.Add("Title", "2");
             dic.Add("TemplateId", "1");
-            // Export reads up to 20000 rows from page 1 with no extra status filter, so
-            // soft-deleted rows (Status -1) are included, unlike IndexData.
-            Dictionary<string, object> dicData = new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).IndexData("MsgPush", dic, "Id desc", "0", 1, 20000, "", "",false);
+            // Export reads up to 20000 rows from page 1 with the same status filter as IndexData,
+            // so soft-deleted rows (Status -1) are left out.
+            Dictionary<string, object> dicData = new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).IndexData("MsgPush", dic, "Id desc", "0", 1, 20000, " and Status>-1", "",false);
             List<Dictionary<string, object>> dataList = dicData["data"] as List<Dictionary<string, object>>;
             foreach (Dictionary<string, object> d in dataList)
             {
