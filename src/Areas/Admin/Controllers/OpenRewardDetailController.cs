@@ -462,8 +462,8 @@ UpdateDate=DateTime.Now,
             JsonFields.Add("SnApplyMakerCode", "机具申请创客编号");
             JsonFields.Add("SnApplyRealName", "机具申请创客姓名");
             JsonFields.Add("StandardDate", "商户的激活日期");
-            JsonFields.Add("SnStoreNo", "SN仓库编号");
-            JsonFields.Add("SnStoreName", "SN仓库名称");
+            JsonFields.Add("StoreNo", "SN仓库编号");
+            JsonFields.Add("StoreName", "SN仓库名称");
             JsonFields.Add("MerBuddyType", "商户创客类型");
             JsonFields.Add("RewardType", "奖励类型");
             JsonFields.Add("CreditTradeAmt", "贷记卡交易总金额元)'");
