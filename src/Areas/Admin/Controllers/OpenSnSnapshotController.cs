@@ -130,9 +130,9 @@ namespace MySystem.Areas.Admin.Controllers
                 PayAmtSum = dt.Rows[0][1].ToString();
                 FeeAmtSum = dt.Rows[0][2].ToString();
             }
-            other.Add("PrizeAmt", 0);
-            other.Add("BuyPosCount", 0);
-            other.Add("StadardBuyPosCount", 0);
+            other.Add("PrizeAmt", PrizeAmtSum);
+            other.Add("BuyPosCount", PayAmtSum);
+            other.Add("StadardBuyPosCount", FeeAmtSum);
             result.Add("other", other);
 
             JsonResult jsonResult = Json(result);
