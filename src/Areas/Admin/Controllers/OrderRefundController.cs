@@ -143,8 +143,8 @@ namespace MySystem.Areas.Admin.Controllers
 			field.Add("Status",1);
 			var order=db.Orders.Where(m=>m.Id==data.OrderId).FirstOrDefault();
 			if(order != null){
-				// Order status is set to 6 before the refund call and is saved even when the
-				// refund reply is not a success.
+				// Order status is set to 6 before the refund call and is saved only when the
+				// refund reply is a success.
 				order.Status=6;
 				string status="";
 				var config=db.PublicAccountSet.FirstOrDefault()??new PublicAccountSet();
@@ -157,8 +157,11 @@ namespace MySystem.Areas.Admin.Controllers
 					status=new WeChat.WeChatPublicClass(_accessor.HttpContext).Refund(config.WeChatAppId,config.WeChatMchId,order.OrderNo,order.TradeNo,order.ActualPay,config.WeChatPayKey,Library.function.getPath("/Public/Cert/WeChat/apiclient_cert.p12"));
 				}
 				// A refund is treated as done only when the payment service reply starts with
-				// "success|"; any other reply leaves the coupon untouched, while the order and
-				// request are still marked and saved below.
+				// "success|"; any other reply returns before anything is saved, so the request
+				// can be approved again.
+				if(!status.StartsWith("success|")){
+					return "退款失败";
+				}
 				if(status.StartsWith("success|")){
 					// Counts the order ids sharing this OrderNo; the coupon is released only when
 					// this payment covered a single order, so a refund of one part of a combined
