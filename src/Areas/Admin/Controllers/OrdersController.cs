@@ -728,6 +728,7 @@ namespace MySystem.Areas.Admin.Controllers
             TableFields.Add("PayStatus", "支付状态");
             TableFields.Add("BuyCount", "下单数量");
             TableFields.Add("Remark", "订单备注");
+            NPOI.SS.UserModel.ICellStyle cellStyle = null;
             int curr = 0;
             foreach (var item in list)
             {
@@ -808,7 +809,7 @@ namespace MySystem.Areas.Admin.Controllers
                 {
                     NPOI.SS.UserModel.ICell cell = row1.CreateCell(Ceq);
                     string cellStrVal = (!item.ContainsKey(key) || item[key] == null) ? "" : item[key].ToString();
-                    NPOI.SS.UserModel.ICellStyle style = wb.CreateCellStyle();
+                    NPOI.SS.UserModel.ICellStyle style = cellStyle ?? (cellStyle = wb.CreateCellStyle());
                     //设置底边框;
                     style.BorderBottom = NPOI.SS.UserModel.BorderStyle.Thin;
                     //设置右边框;
@@ -964,6 +965,17 @@ namespace MySystem.Areas.Admin.Controllers
                             int PosCountForAct = db.PosMachinesTwo.Count(m => m.UserId == pUser.ParentUserId && m.ActivationState == 1);
                             if (PosCountForBuy + PosCountForAct >= 3)
                             {
+                                var paidRecord = db.UserAccountRecord.Where(m => m.QueryCount == Id && m.ChangeType == 112).FirstOrDefault();
+                                if (paidRecord == null && order.PayDate != null)
+                                {
+                                    DateTime start = order.PayDate.Value.AddMinutes(-2);
+                                    DateTime end = order.PayDate.Value.AddMinutes(2);
+                                    paidRecord = db.UserAccountRecord.Where(m => m.UserId == pUser.ParentUserId && m.ChangeType == 112 && m.ChangeAmount == 100 && m.CreateDate >= start && m.CreateDate <= end).FirstOrDefault();
+                                }
+                                if (paidRecord != null)
+                                {
+                                    return "奖金已发放";
+                                }
                                 //加钱
                                 var userAccountRecord = db.UserAccount.Where(m => m.Id == pUser.ParentUserId).FirstOrDefault();
                                 if (userAccountRecord == null)
