@@ -347,19 +347,19 @@ namespace MySystem.Areas.Admin.Controllers
             string str = " and Status>-1";
             if (!string.IsNullOrEmpty(FromUserIdMakerCode))
             {
-                str += " and FromUserId in (select FromUserId from UserForMakerCode where MakerCode='" + SqlEscape(FromUserIdMakerCode) + "')";
+                str += " and FromUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlEscape(FromUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(FromUserIdRealName))
             {
-                str += " and FromUserId in (select FromUserId from UserForRealName where RealName='" + SqlEscape(FromUserIdRealName) + "')";
+                str += " and FromUserId in (select UserId from UserForRealName where RealName='" + SqlEscape(FromUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(ToUserIdMakerCode))
             {
-                str += " and ToUserId in (select ToUserId from UserForMakerCode where MakerCode='" + SqlEscape(ToUserIdMakerCode) + "')";
+                str += " and ToUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlEscape(ToUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(ToUserIdRealName))
             {
-                str += " and ToUserId in (select ToUserId from UserForRealName where RealName='" + SqlEscape(ToUserIdRealName) + "')";
+                str += " and ToUserId in (select UserId from UserForRealName where RealName='" + SqlEscape(ToUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(ChangeKindSelect) && IsDigits(ChangeKindSelect))
             {
