@@ -68,11 +68,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(UserIdMakerCode))
             {
-                where += " and BuyUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlEscape(UserIdMakerCode) + "')";
+                where += " and UserId in (select UserId from UserForMakerCode where MakerCode='" + SqlEscape(UserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(UserIdRealName))
             {
-                where += " and BuyUserId in (select UserId from UserForRealName where RealName='" + SqlEscape(UserIdRealName) + "')";
+                where += " and UserId in (select UserId from UserForRealName where RealName='" + SqlEscape(UserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(StoreIdCode))
             {
