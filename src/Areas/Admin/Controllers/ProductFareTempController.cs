@@ -158,16 +158,18 @@ namespace MySystem.Areas.Admin.Controllers
             // Same JSON shape as Add; here each element updates the matching region row or inserts
             // a new one.
             JsonData json = JsonMapper.ToObject(data.SeoDescription);
+            List<string> postedAreas = new List<string>();
             for (int i = 0; i < json.Count; i++)
             {
                 string area = json[i]["area"].ToString();
+                postedAreas.Add(area);
                 decimal firstAmount = decimal.Parse(function.CheckNum(json[i]["firstAmount"].ToString()));
                 decimal firstFee = decimal.Parse(function.CheckNum(json[i]["firstFee"].ToString()));
                 decimal moreAmount = decimal.Parse(function.CheckNum(json[i]["moreAmount"].ToString()));
                 decimal moreFee = decimal.Parse(function.CheckNum(json[i]["moreFee"].ToString()));
                 // A region row is matched on merchant, template and the exact area text; if the
-                // area text changes, a new row is added and the old one is left in place, and rows
-                // for regions no longer posted are never removed.
+                // area text changes, a new row is added, and rows for regions no longer posted are
+                // removed after the loop.
                 ProductFareAreas fareAreas = db.ProductFareAreas.FirstOrDefault(m => m.MerchantId == data.MerchantId &&m.TemplateId==data.Id && m.Areas == area);
                 if (fareAreas == null)
                 {
@@ -194,6 +196,7 @@ namespace MySystem.Areas.Admin.Controllers
                     fareAreas.MoreFee = moreFee;
                 }
             }
+            db.ProductFareAreas.RemoveRange(db.ProductFareAreas.Where(m => m.MerchantId == data.MerchantId && m.TemplateId == data.Id && !postedAreas.Contains(m.Areas)).ToList());
 
             AddSysLog(data.Id.ToString(), "ProductFareTemp", "update");
             db.SaveChanges();
@@ -281,8 +284,9 @@ namespace MySystem.Areas.Admin.Controllers
         //excel导出
         public JsonResult ExportExcel(Models.ProductFareTemp data)
         {
-            // Unlike IndexData, the export filter has no MerchantId entry.
+            // Like IndexData, the export filter includes a MerchantId entry.
             Dictionary<string, string> where = new Dictionary<string, string>();
+            where.Add("MerchantId", "1");
             where.Add("Name", "2");
             where.Add("MeterMode", "1");
             where.Add("TransportMode", "1");
