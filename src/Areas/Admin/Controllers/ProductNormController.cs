@@ -182,10 +182,9 @@ namespace MySystem.Areas.Admin.Controllers
                             // building IdList.
                             db.SaveChanges();
                         }
-                        // Keyed by value name alone, so the same value name in two groups makes
-                        // Add throw, and a repeat within the request has to be unique across the
-                        // whole product.
-                        dic.Add(subname, pni.Id.ToString());
+                        // Keyed by value name alone, so when the same value name appears in two
+                        // groups, or twice in one group, the later Id replaces the earlier one.
+                        dic[subname] = pni.Id.ToString();
 
                     }
 
