@@ -113,6 +113,11 @@ namespace MySystem.Areas.Admin.Controllers
 
 
 
+            if (SysRealRole == 3)
+            {
+                data.MerchantId = Convert.ToInt32(SysId);
+            }
+
             Dictionary<string, object> widgetList = new Dictionary<string, object>();
             widgetList.Add("MerchantId", data.MerchantId);
             widgetList.Add("ProductName", data.ProductName);
@@ -187,6 +192,16 @@ namespace MySystem.Areas.Admin.Controllers
         [HttpPost]
         public string Edit(Products data)
         {
+            if (SysRealRole == 3)
+            {
+                int ownId = Convert.ToInt32(SysId);
+                Products old = db.Products.FirstOrDefault(m => m.Id == data.Id);
+                if (old == null || old.MerchantId != ownId)
+                {
+                    return "无权限操作";
+                }
+                data.MerchantId = ownId;
+            }
 
             Dictionary<string, object> widgetList = new Dictionary<string, object>();
             widgetList.Add("MerchantId", data.MerchantId);
@@ -347,7 +362,12 @@ namespace MySystem.Areas.Admin.Controllers
             widgetDic.Add("MerchantClassId", "1");
 
             AdminContentOther ac = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables);
-            Dictionary<string, object> json = ac.IndexData("Products", widgetDic, "Id desc", "False", 1, 20000, "", "", false);
+            string strWhere = "";
+            if (SysRealRole == 3)
+            {
+                strWhere = strWhere + " and MerchantId=" + SysId.ToString();
+            }
+            Dictionary<string, object> json = ac.IndexData("Products", widgetDic, "Id desc", "False", 1, 20000, strWhere, "", false);
 
             List<Dictionary<string, object>> data1 = json["data"] as List<Dictionary<string, object>>;
 
