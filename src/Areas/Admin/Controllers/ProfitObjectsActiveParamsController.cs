@@ -243,9 +243,9 @@ namespace MySystem.Areas.Admin.Controllers
         {
             Dictionary<string, string> wheres = new Dictionary<string, string>();
             wheres.Add("Name", "2");
-            // Export reads a single page of up to 20000 rows. It passes no Status filter, unlike
-            // IndexData.
-            Dictionary<string, object> jarr = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("ProfitObjectsActiveParams", wheres, "Id desc", "0", 1, 20000, "", "", false);
+            // Export reads a single page of up to 20000 rows. Like IndexData, it hides rows
+            // with Status -1.
+            Dictionary<string, object> jarr = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("ProfitObjectsActiveParams", wheres, "Id desc", "0", 1, 20000, " and Status>-1", "", false);
             List<Dictionary<string, object>> list = jarr["data"] as List<Dictionary<string, object>>;
             foreach (Dictionary<string, object> item in list)
             {
