@@ -261,6 +261,7 @@ namespace MySystem.Areas.Admin.Controllers
         public JsonResult ExportExcel(ProfitObjectsRuleDetails data)
         {
             Dictionary<string, string> whereStr = new Dictionary<string, string>();
+            whereStr.Add("RuleId", "1");
             whereStr.Add("Name", "1");
             whereStr.Add("Code", "1");
             string order = " and Status>-1";
