@@ -596,8 +596,8 @@ namespace MySystem.Areas.Admin.Controllers
 
             // MakerCode becomes a folder name in the marker path. The check rejects "..",
             // backslashes and characters not allowed in file names before any path is built. An
-            // empty MakerCode passes and puts the marker directly in the brand folder.
-            if (!string.IsNullOrEmpty(MakerCode) && (MakerCode.Contains("..") || MakerCode.Contains("\\") || MakerCode.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) >= 0))
+            // empty MakerCode is rejected too, as its marker would land in the brand folder.
+            if (string.IsNullOrEmpty(MakerCode) || MakerCode.Contains("..") || MakerCode.Contains("\\") || MakerCode.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) >= 0)
             {
                 return "创客编号格式不正确";
             }
@@ -646,9 +646,6 @@ namespace MySystem.Areas.Admin.Controllers
             {
                 int UserId = int.Parse(dr["UserId"].ToString());
                 ulong ProfitType = ulong.Parse(dr["ProfitType"].ToString());
-
-                //修改状态
-                Library.OtherMySqlConn.op("update ProfitRewardRecord set CheckStatus=" + OpTypeNext + " where BrandId=" + BrandId + " and TradeMonth='" + date + "' and UserId=" + UserId + " and ProfitType=" + ProfitType);
 
                 // Column 2 is the unnamed sum. With no matching rows there is no group and nothing
                 // is posted. A NULL sum would make decimal.Parse throw here, outside the try
@@ -757,6 +754,9 @@ namespace MySystem.Areas.Admin.Controllers
                     }
                     
                     transaction.Commit();
+
+                    //修改状态
+                    Library.OtherMySqlConn.op("update ProfitRewardRecord set CheckStatus=" + OpTypeNext + " where BrandId=" + BrandId + " and TradeMonth='" + date + "' and UserId=" + UserId + " and ProfitType=" + ProfitType);
                 }
                 catch (Exception ex)
                 {
@@ -764,6 +764,7 @@ namespace MySystem.Areas.Admin.Controllers
                     // loop moves on to the next group, so one bad group does not stop the others.
                     Library.function.WriteLog(DateTime.Now.ToString() + "\n" + UserId.ToString() + "," + ProfitType.ToString() + "," + TradeProfit.ToString() + "\n" + ex.ToString(), "同步到余额异常");
                     transaction.Rollback();
+                    foreach (var entry in dbm.ChangeTracker.Entries().ToList()) entry.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
                 }
             }
             dbm.Dispose();
@@ -788,9 +789,6 @@ namespace MySystem.Areas.Admin.Controllers
             {
                 int UserId = int.Parse(dr["SubsidyUserId"].ToString());
                 decimal TradeProfit = decimal.Parse(dr[1].ToString());
-
-                //修改状态
-                Library.OtherMySqlConn.op("update ProfitSubsidyDetail set Status=" + OpTypeNext + " where BrandId=" + BrandId + " and TradeMonth='" + date + "' and SubsidyUserId=" + Id);
 
                 var transaction = dbm.Database.BeginTransaction();
                 try
@@ -864,6 +862,9 @@ namespace MySystem.Areas.Admin.Controllers
                     }
 
                     transaction.Commit();
+
+                    //修改状态
+                    Library.OtherMySqlConn.op("update ProfitSubsidyDetail set Status=" + OpTypeNext + " where BrandId=" + BrandId + " and TradeMonth='" + date + "' and SubsidyUserId=" + Id);
                 }
                 catch (Exception ex)
                 {
