@@ -382,16 +382,16 @@ namespace MySystem.Areas.Admin.Controllers
             result.Add("Obj", data1);
 
 
-            // Keys map result fields to sheet column titles. SubsidyUserId and MerchantId stay in
-            // this map even though they are removed from each row.
+            // Keys map result fields to sheet column titles. The merchant and subsidy user columns
+            // take the looked-up names, since the raw ids are removed from each row.
             Dictionary<string, object> data11 = new Dictionary<string, object>();
             data11.Add("BrandId", "品牌");
-            data11.Add("MerchantId", "商户");
+            data11.Add("MerchantName", "商户");
             data11.Add("MerNo", "渠道商户编号");
             data11.Add("SnNo", "渠道SN号");
             data11.Add("MerRegTime", "渠道注册时间");
             data11.Add("MerStandardDate", "商户激活时间");
-            data11.Add("SubsidyUserId", "补贴人");
+            data11.Add("RealName", "补贴人");
             data11.Add("SubsidyType", "分润补贴类型");
             data11.Add("CreditTradeAmt", "商户贷记卡交易总金额");
             data11.Add("QrCreditTradeAmt", "商户(云闪付)贷记卡交易总金额");
