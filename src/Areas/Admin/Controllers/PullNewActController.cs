@@ -268,9 +268,9 @@ namespace MySystem.Areas.Admin.Controllers
             searchlist.Add("ProductType", "1");
             searchlist.Add("ProductName", "2");
 
-            // The export reads at most 20000 rows in one page. Unlike IndexData in the listing, it
-            // passes no extra condition.
-            var builtCondition = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("PullNewAct", searchlist, "Id desc", "0", 1, 20000, "", "", false);
+            // The export reads at most 20000 rows in one page. Like IndexData in the listing, it
+            // hides rows with Status -1.
+            var builtCondition = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("PullNewAct", searchlist, "Id desc", "0", 1, 20000, " and Status>-1", "", false);
 
             var tableData = builtCondition["data"] as List<Dictionary<string, object>>;
             foreach (var r in tableData)
