@@ -47,11 +47,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(RecUserIdRealName))
             {
-                where += " and RecUserId in (select RecUserId from UserForRealName where RealName='" + EscapeSqlText(RecUserIdRealName) + "')";
+                where += " and RecUserId in (select UserId from UserForRealName where RealName='" + EscapeSqlText(RecUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(RecUserIdMakerCode))
             {
-                where += " and RecUserId in (select RecUserId from UserForMakerCode where MakerCode='" + EscapeSqlText(RecUserIdMakerCode) + "')";
+                where += " and RecUserId in (select UserId from UserForMakerCode where MakerCode='" + EscapeSqlText(RecUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(RecMallBrandIdSelect))
             {
@@ -263,11 +263,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(RecUserIdRealName))
             {
-                where += " and RecUserId in (select RecUserId from UserForRealName where RealName='" + EscapeSqlText(RecUserIdRealName) + "')";
+                where += " and RecUserId in (select UserId from UserForRealName where RealName='" + EscapeSqlText(RecUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(RecUserIdMakerCode))
             {
-                where += " and RecUserId in (select RecUserId from UserForMakerCode where MakerCode='" + EscapeSqlText(RecUserIdMakerCode) + "')";
+                where += " and RecUserId in (select UserId from UserForMakerCode where MakerCode='" + EscapeSqlText(RecUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(RecMallBrandIdSelect))
             {
