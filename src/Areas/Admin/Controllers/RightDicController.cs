@@ -144,6 +144,9 @@ namespace MySystem.Areas.Admin.Controllers
                     // stored row onto the entry under its new id.
                     model.Url = d.Url;
                     model.RightLevel = d.RightLevel;
+                    model.Icon = d.Icon;
+                    model.Sort = d.Sort;
+                    model.OtherRight = d.OtherRight;
                     // The old row is deleted in the first SaveChanges, and the row with the new id
                     // is added in a second one afterwards.
                     bsdb.RightDic.Remove(d);
@@ -196,7 +199,7 @@ namespace MySystem.Areas.Admin.Controllers
         public string RightSetPost(string Id, string OtherRight, string RightList)
         {
             //删除
-            var q = bsdb.MenuRight.Where(m => m.MenuId.StartsWith(Id));
+            var q = bsdb.MenuRight.Where(m => m.MenuId.StartsWith(Id + "_")).ToList().Where(m => !m.MenuId.Substring(Id.Length + 1).Contains("_")).ToList();
             foreach (var t in q)
             {
                 bsdb.MenuRight.Remove(t);
