@@ -149,6 +149,7 @@ colType.Add("CategoryId", "0");
                 // shows it as deleted.
                 param.Add("Status", -1);
                 new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("ServiceCenter", param, id);
+                ServiceCenterinfo.Status = -1;
 
                 
             }
@@ -158,6 +159,9 @@ colType.Add("CategoryId", "0");
             // statuses.
             foreach (int tmpCategoryId in Categoryidlist) {
                 SetRedis(0, tmpCategoryId);
+            }
+            foreach (string tmpId in aIds) {
+                SetRedis(int.Parse(tmpId), 0);
             }
         
 		return "success";
@@ -175,6 +179,7 @@ colType.Add("CategoryId", "0");
                 Dictionary<string, Object> param = new Dictionary<string, Object>();
                 param.Add("Status", 1);
                 new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("ServiceCenter", param, _id);
+                SetRedis(_id, db.ServiceCenter.Where(m => m.Id == _id).Select(m => m.CategoryId).FirstOrDefault());
             }
             db.SaveChanges();
             return "success";
@@ -191,6 +196,7 @@ colType.Add("CategoryId", "0");
                 Dictionary<string, Object> param = new Dictionary<string, Object>();
                 param.Add("Status", 0);
                 new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("ServiceCenter", param, _id);
+                SetRedis(_id, db.ServiceCenter.Where(m => m.Id == _id).Select(m => m.CategoryId).FirstOrDefault());
             }
             db.SaveChanges();
             return "success";
