@@ -329,7 +329,7 @@ namespace MySystem.Areas.Admin.Controllers
             // shown in the sheet.
             Dictionary<string, object> diclist = new Dictionary<string, object>();
             diclist.Add("MakerCode", "创客编号");
-            diclist.Add("RealName", "创客名称");
+            diclist.Add("MakerName", "创客名称");
             diclist.Add("BrandId", "产品类型");
             diclist.Add("SnNo", "激活SN");
             diclist.Add("SnType", "SN类型");
