@@ -500,13 +500,15 @@ namespace MySystem.Areas.Admin.Controllers
             // including ones skipped because they were already synced.
             AddSysLog(Id, "SysRechargeRecord", "Sycn");
 
+            using var tran = db.Database.BeginTransaction();
             foreach (string Tid in arrId)
             {
                 int oneId = int.Parse(Tid);
 
                 // Only records with SyncStatus 0 are picked up, so an Id already synced, or listed
                 // twice in the same call, is skipped rather than credited again.
-                SysRechargeRecord edit = db.SysRechargeRecord.Where(m => m.Id == oneId && m.SyncStatus==0).FirstOrDefault();
+                int claimed = db.Database.ExecuteSqlRaw("update SysRechargeRecord set SyncStatus=2 where Id={0} and SyncStatus=0", oneId);
+                SysRechargeRecord edit = claimed == 1 ? db.SysRechargeRecord.Where(m => m.Id == oneId).FirstOrDefault() : null;
 
                 if (edit != null)
                 {
@@ -576,6 +578,7 @@ namespace MySystem.Areas.Admin.Controllers
             // The status changes, balance credits and history entries are all written together
             // here, apart from any new account rows saved earlier.
             db.SaveChanges();
+            tran.Commit();
 
             return "success";
         }
