@@ -122,6 +122,7 @@ namespace MySystem.Areas.Admin.Controllers
                                 if (!pd)
                                 {
                                     var rewardUser = o.Users.FirstOrDefault(m => m.Id == pos.BuyUserId) ?? new Users();
+                                    using var tran = o.Database.BeginTransaction();
                                     o.ActiveReward.Add(new ActiveReward
                                     {
                                         CreateDate = DateTime.Now,
@@ -145,9 +146,9 @@ namespace MySystem.Areas.Admin.Controllers
                                         TopUserId = TopUserId,//顶级ID
                                         SeoTitle = rewardUser.RealName,
                                     });
-                                    // The reward row is saved on its own first, so if a later step
-                                    // throws, the reward exists and the duplicate check will block
-                                    // a retry while statistics and balance stay unchanged.
+                                    // The reward row is saved first inside a transaction that is
+                                    // committed only after the balance is saved, so if a step before
+                                    // then throws, nothing is kept and a retry can credit again.
                                     o.SaveChanges();
                                     //更新机具统计数量
                                     var BrandId = pos.BuyUserId.ToString() + "_" + pos.BrandId.ToString();
@@ -205,6 +206,7 @@ namespace MySystem.Areas.Admin.Controllers
                                         AfterBalanceAmount = afterBalanceAmount,
                                     }).Entity;
                                     o.SaveChanges();
+                                    tran.Commit();
 
                                     RedisDbconn.Instance.Set("UserAccount:" + pos.BuyUserId.ToString(), userA);
                                     //累加分润金额(1年)，单位统计
