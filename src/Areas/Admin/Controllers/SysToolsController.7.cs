@@ -159,7 +159,8 @@ namespace MySystem.Areas.Admin.Controllers
 
             WebCMSEntities db = new WebCMSEntities();
            
-            var pos = db.PosMachinesTwo.FirstOrDefault(m => m.PosSn == OldSn);
+            var firstOldSn = oldarr[0];
+            var pos = db.PosMachinesTwo.FirstOrDefault(m => m.PosSn == firstOldSn);
             
             
             var backstore = db.StoreForCode.FirstOrDefault(m => m.Code == BackStoreNo ) ?? new StoreForCode();
@@ -406,6 +407,11 @@ namespace MySystem.Areas.Admin.Controllers
             if (md == null && pos.BrandId != 1 && pos.BrandId != 3)
             {
                 return "商户编号不存在";
+            }
+
+            if (md != null && md.SnId != pos.Id)
+            {
+                return "商户编号和机具不匹配";
             }
 
             // Only the agent who bought the terminal can have it unbound, identified by the maker
