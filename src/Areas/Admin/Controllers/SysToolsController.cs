@@ -43,6 +43,8 @@ namespace MySystem.Areas.Admin.Controllers
             Users user = db.Users.FirstOrDefault(m => m.MakerCode == MakerCode);
             if(user == null)
                 return "创客编号不存在";
+            if (parentuser.Id == user.Id || (parentuser.ParentNav ?? "").Contains("," + user.Id.ToString() + ","))
+                return "上级创客不能是自己或自己的下级";
 
             user.ParentUserId = parentuser.Id;
             // The path is the new upline's path plus its Id wrapped in commas; a parent path ",1,"
