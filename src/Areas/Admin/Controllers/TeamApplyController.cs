@@ -395,9 +395,17 @@ namespace MySystem.Areas.Admin.Controllers
             FieldsSearch.Add("TeamName", "1");
             FieldsSearch.Add("EffectStartDate", "3");
             FieldsSearch.Add("EnterStartDate", "3");
-            // Unlike IndexData, the Status filter is ignored here. The export always covers every
-            // row that is not soft-deleted.
-            string term = " and Status>-1";
+            // As in IndexData, a positive Status filters on that exact status. A Status of 0 or
+            // below covers every row that is not soft-deleted.
+            string term = "";
+            if (data.Status > 0)
+            {
+                term = term + " and Status=" + data.Status;
+            }
+            else
+            {
+                term += " and Status>-1";
+            }
             if (!string.IsNullOrEmpty(UserIdMakerCode))
             {
                 term = term + " and UserId in (select UserId from UsersForMakerCode where MakerCode='" + SqlText(UserIdMakerCode) + "')";
