@@ -49,11 +49,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(TopUserIdMakerCode))
             {
-                Where += " and TopUserId in (select TopUserId from UserForMakerCode where MakerCode='" + SqlString(TopUserIdMakerCode) + "')";
+                Where += " and TopUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlString(TopUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(TopUserIdRealName))
             {
-                Where += " and TopUserId in (select TopUserId from UserForRealName where RealName='" + SqlString(TopUserIdRealName) + "')";
+                Where += " and TopUserId in (select UserId from UserForRealName where RealName='" + SqlString(TopUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(BlackStatusSelect))
             {
@@ -250,11 +250,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(TopUserIdMakerCode))
             {
-                Where += " and TopUserId in (select TopUserId from UserForMakerCode where MakerCode='" + SqlString(TopUserIdMakerCode) + "')";
+                Where += " and TopUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlString(TopUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(TopUserIdRealName))
             {
-                Where += " and TopUserId in (select TopUserId from UserForRealName where RealName='" + SqlString(TopUserIdRealName) + "')";
+                Where += " and TopUserId in (select UserId from UserForRealName where RealName='" + SqlString(TopUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(BlackStatusSelect))
             {
