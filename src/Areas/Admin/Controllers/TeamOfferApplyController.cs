@@ -100,19 +100,19 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(TeamLeaderMakerCode))
             {
-                RoleWhere += " and TeamLeader in (select TeamLeader from UserForMakerCode where MakerCode='" + SqlText(TeamLeaderMakerCode) + "')";
+                RoleWhere += " and TeamLeader in (select UserId from UserForMakerCode where MakerCode='" + SqlText(TeamLeaderMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(TeamLeaderRealName))
             {
-                RoleWhere += " and TeamLeader in (select TeamLeader from UserForRealName where RealName='" + SqlText(TeamLeaderRealName) + "')";
+                RoleWhere += " and TeamLeader in (select UserId from UserForRealName where RealName='" + SqlText(TeamLeaderRealName) + "')";
             }
             if (!string.IsNullOrEmpty(TopUserIdMakerCode))
             {
-                RoleWhere += " and TopUserId in (select TopUserId from UserForMakerCode where MakerCode='" + SqlText(TopUserIdMakerCode) + "')";
+                RoleWhere += " and TopUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlText(TopUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(TopUserIdRealName))
             {
-                RoleWhere += " and TopUserId in (select TopUserId from UserForRealName where RealName='" + SqlText(TopUserIdRealName) + "')";
+                RoleWhere += " and TopUserId in (select UserId from UserForRealName where RealName='" + SqlText(TopUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(TeamApplyStatusSelect))
             {
@@ -519,19 +519,19 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(TeamLeaderMakerCode))
             {
-                RoleWhere += " and TeamLeader in (select TeamLeader from UserForMakerCode where MakerCode='" + SqlText(TeamLeaderMakerCode) + "')";
+                RoleWhere += " and TeamLeader in (select UserId from UserForMakerCode where MakerCode='" + SqlText(TeamLeaderMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(TeamLeaderRealName))
             {
-                RoleWhere += " and TeamLeader in (select TeamLeader from UserForRealName where RealName='" + SqlText(TeamLeaderRealName) + "')";
+                RoleWhere += " and TeamLeader in (select UserId from UserForRealName where RealName='" + SqlText(TeamLeaderRealName) + "')";
             }
             if (!string.IsNullOrEmpty(TopUserIdMakerCode))
             {
-                RoleWhere += " and TopUserId in (select TopUserId from UserForMakerCode where MakerCode='" + SqlText(TopUserIdMakerCode) + "')";
+                RoleWhere += " and TopUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlText(TopUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(TopUserIdRealName))
             {
-                RoleWhere += " and TopUserId in (select TopUserId from UserForRealName where RealName='" + SqlText(TopUserIdRealName) + "')";
+                RoleWhere += " and TopUserId in (select UserId from UserForRealName where RealName='" + SqlText(TopUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(TeamApplyStatusSelect))
             {
