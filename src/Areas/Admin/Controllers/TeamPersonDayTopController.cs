@@ -65,11 +65,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(TopUserIdMakerCode))
             {
-                searchWhere += " and TopUserId in (select TopUserId from UserForMakerCode where MakerCode='" + SqlValue(TopUserIdMakerCode) + "')";
+                searchWhere += " and TopUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlValue(TopUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(TopUserIdRealName))
             {
-                searchWhere += " and TopUserId in (select TopUserId from UserForRealName where RealName='" + SqlValue(TopUserIdRealName) + "')";
+                searchWhere += " and TopUserId in (select UserId from UserForRealName where RealName='" + SqlValue(TopUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(TeamIdTeamNo))
             {
@@ -81,11 +81,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(TeamUserIdMakerCode))
             {
-                searchWhere += " and TeamUserId in (select TeamUserId from UserForMakerCode where MakerCode='" + SqlValue(TeamUserIdMakerCode) + "')";
+                searchWhere += " and TeamUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlValue(TeamUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(TeamUserIdRealName))
             {
-                searchWhere += " and TeamUserId in (select TeamUserId from UserForRealName where RealName='" + SqlValue(TeamUserIdRealName) + "')";
+                searchWhere += " and TeamUserId in (select UserId from UserForRealName where RealName='" + SqlValue(TeamUserIdRealName) + "')";
             }
 
             
@@ -353,11 +353,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(TopUserIdMakerCode))
             {
-                searchWhere += " and TopUserId in (select TopUserId from UserForMakerCode where MakerCode='" + SqlValue(TopUserIdMakerCode) + "')";
+                searchWhere += " and TopUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlValue(TopUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(TopUserIdRealName))
             {
-                searchWhere += " and TopUserId in (select TopUserId from UserForRealName where RealName='" + SqlValue(TopUserIdRealName) + "')";
+                searchWhere += " and TopUserId in (select UserId from UserForRealName where RealName='" + SqlValue(TopUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(TeamIdTeamNo))
             {
@@ -369,11 +369,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(TeamUserIdMakerCode))
             {
-                searchWhere += " and TeamUserId in (select TeamUserId from UserForMakerCode where MakerCode='" + SqlValue(TeamUserIdMakerCode) + "')";
+                searchWhere += " and TeamUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlValue(TeamUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(TeamUserIdRealName))
             {
-                searchWhere += " and TeamUserId in (select TeamUserId from UserForRealName where RealName='" + SqlValue(TeamUserIdRealName) + "')";
+                searchWhere += " and TeamUserId in (select UserId from UserForRealName where RealName='" + SqlValue(TeamUserIdRealName) + "')";
             }
 
             
