@@ -429,12 +429,14 @@ namespace MySystem.Areas.Admin.Controllers
                     col["MerBuddyType"] = "商户型创客";
 
 
-                // Values other than 0 and 1 keep the raw number.
+                // Values other than 0, 1 and 2 keep the raw number.
                 int BankCardType = int.Parse(col["BankCardType"].ToString());
                 if (BankCardType == 0)
-                    col["BankCardType"] = "贷记卡";
-                if (BankCardType == 1)
                     col["BankCardType"] = "借记卡";
+                if (BankCardType == 1)
+                    col["BankCardType"] = "贷记卡";
+                if (BankCardType == 2)
+                    col["BankCardType"] = "准贷记卡";
 
                 // The id columns are needed for the lookups above, then removed so they do not
                 // appear in the sheet.
