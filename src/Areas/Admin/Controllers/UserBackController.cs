@@ -133,6 +133,7 @@ namespace MySystem.Areas.Admin.Controllers
             /// and the list page filters on Status&gt;-1 to hide these rows. An empty or
             /// non-numeric item makes int.Parse throw.
             /// </summary>
+            [HttpPost]
             public string Delete(string Id)
             {
                 var idList = Id.Split(',');
@@ -230,9 +231,8 @@ namespace MySystem.Areas.Admin.Controllers
  queryConditions.Add("IsPhoneCallBack", "1");
  queryConditions.Add("BackStatus", "1");
 
-                // Takes one page of up to 20000 rows with no Status filter, so soft-deleted rows
-                // are included, unlike the list page.
-                var db = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("UserBack",queryConditions, "Id desc", "0", 1, 20000, "", "", false);
+                // Takes one page of up to 20000 rows and, like the list page, leaves soft-deleted rows out.
+                var db = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("UserBack",queryConditions, "Id desc", "0", 1, 20000, " and Status>-1", "", false);
                 var li = db["data"] as List<Dictionary<string, Object>>;
                             foreach (Dictionary<string, object> d in li)
                             {
