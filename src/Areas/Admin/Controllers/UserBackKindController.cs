@@ -160,12 +160,13 @@ namespace MySystem.Areas.Admin.Controllers
             {
                 int _Id = int.Parse(ids);
                 Dictionary<string, object> dicAddOne = new Dictionary<string, object>();
-                // Status 1 marks an enabled row. SetRedis is not called here, so the cached list
-                // keeps its current contents until another action refreshes it.
+                // Status 1 marks an enabled row. SetRedis runs after the save, so the cached list
+                // is rebuilt with the new status.
                 dicAddOne.Add("Status", 1);
                 new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("UserBackKind", dicAddOne, _Id);
             }
             db.SaveChanges();
+            SetRedis();
             return "success";
         }
         /// <summary>
@@ -186,6 +187,7 @@ namespace MySystem.Areas.Admin.Controllers
                 new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("UserBackKind", dicAddOne, _Id);
             }
             db.SaveChanges();
+            SetRedis();
             return "success";
         }
         /// <summary>
