@@ -834,6 +834,10 @@ namespace MySystem.Areas.Admin.Controllers
             UserCashRecord edit = db.UserCashRecord.Where(m => m.Id == Id).FirstOrDefault();
             if (edit != null)
             {
+                if ((edit.TradeType == 3 || edit.TradeType == 4) && edit.Status == 2)
+                {
+                    return "该记录已冲正";
+                }
                 if (edit.TradeType == 3)
                 {
                     edit.Status = 2;
@@ -950,7 +954,7 @@ namespace MySystem.Areas.Admin.Controllers
             {
                 int newid = int.Parse(idc);
                 UserCashRecord edit = db.UserCashRecord.Where(m => m.Id == newid).FirstOrDefault();
-                if (edit != null)
+                if (edit != null && edit.Status != 1)
                 {
                     edit.QueryCount = 0;
                     db.SaveChanges();
