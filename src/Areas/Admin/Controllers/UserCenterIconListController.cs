@@ -160,6 +160,7 @@ namespace MySystem.Areas.Admin.Controllers
                     id: id);
             }
 			db.SaveChanges();
+			SetRedis();
 			return "success";
 		}
 
@@ -178,6 +179,7 @@ namespace MySystem.Areas.Admin.Controllers
 				    id: id);
             }
 			db.SaveChanges();
+			SetRedis();
 			return "success";
 		}
 
