@@ -155,6 +155,7 @@ namespace MySystem.Areas.Admin.Controllers
                 new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("UserLevelSet", rowobj, tmpid);
             }
             db.SaveChanges();
+            SetRedis();
             return "success";
         }
         #endregion
@@ -171,6 +172,7 @@ namespace MySystem.Areas.Admin.Controllers
                 new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("UserLevelSet", rowobj, tmpid);
             }
             db.SaveChanges();
+            SetRedis();
             return "success";
         }
         #endregion
