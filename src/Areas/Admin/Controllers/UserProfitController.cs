@@ -104,9 +104,9 @@ namespace MySystem.Areas.Admin.Controllers
             string[] cardtypearr = data.CardType.Split(new[]{',' }, StringSplitOptions.None);
             foreach (var CardType in cardtypearr)
             {
-                // The duplicate check is on brand and card type only, across all users and all
-                // statuses, including soft-deleted rows.
-                bool exist = db.UserProfit.Any(m => m.CardType==CardType && m.BrandId==data.BrandId);
+                // The duplicate check is on user, brand and card type, ignoring soft-deleted
+                // rows.
+                bool exist = db.UserProfit.Any(m => m.UserId==data.UserId && m.CardType==CardType && m.BrandId==data.BrandId && m.Status>-1);
                 // Returning here does not undo earlier iterations, so with "1,2" a clash on "2"
                 // still leaves the rule for "1" saved.
                 if (exist)
