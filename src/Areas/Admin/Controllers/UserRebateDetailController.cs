@@ -221,9 +221,9 @@ namespace MySystem.Areas.Admin.Controllers
       keywordDic.Add("RebateType", "1");
       keywordDic.Add("RebateRewardNo", "2");
       AdminContentOther adminContent = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables);
-      // The export takes page 1 with a limit of 20000, so at most 20000 rows. Unlike IndexData, it
-      // passes no Status condition.
-      Dictionary<string, object> dic = adminContent.IndexData("UserRebateDetail", keywordDic, "Id desc", "0", 1, 20000, "", "", false);
+      // The export takes page 1 with a limit of 20000, so at most 20000 rows. Like IndexData, it
+      // passes the Status condition.
+      Dictionary<string, object> dic = adminContent.IndexData("UserRebateDetail", keywordDic, "Id desc", "0", 1, 20000, " and Status>-1", "", false);
       var dataList = dic["data"] as List<Dictionary<string, object>>;
       foreach (var item in dataList)
       {
