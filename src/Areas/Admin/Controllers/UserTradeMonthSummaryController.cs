@@ -268,7 +268,7 @@ namespace MySystem.Areas.Admin.Controllers
                 Where = Where + " and CreateDate>='" + MonthStartDT.ToString("yyyy-MM-dd HH:mm:ss") + "' and CreateDate<'" + NextMonthDT.ToString("yyyy-MM-dd HH:mm:ss") + "'";
             }
 
-            Dictionary<string, object> jarr = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("UserTradeMonthSummary", Worder, "Id desc", "0", 1, 20000, Where, "UserId,TradeMonth,BrandId,StatType,TradeAmt,CreditTradeAmt,DebitNotCapTradeAmt,DebitCapTradeAmt",false);
+            Dictionary<string, object> jarr = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("UserTradeMonthSummary", Worder, "Id desc", "0", 1, 20000, Where, "UserId,TradeMonth,BrandId,StatType,TradeAmt,CreditTradeAmt,DebitNotCapTradeAmt,DebitCapTradeAmt,DebitCapTradeNum,CreateDate",false);
             List<Dictionary<string, object>> jarrPage = jarr["data"] as List<Dictionary<string, object>>;
 
             foreach (Dictionary<string, object> itemObj in jarrPage)
