@@ -95,7 +95,17 @@ namespace MySystem.Areas.Admin.Controllers
                 if (sts == 8)
                     d["TradeStatusName"] = "代付处理中";
 
-                d["CashChannel"] = "云汇算";
+                string CashChannel = d["CashChannel"].ToString();
+                if (CashChannel == "CloudAcc")
+                    d["CashChannel"] = "云账户";
+                if (CashChannel == "KuaiQian")
+                    d["CashChannel"] = "快钱";
+                if (CashChannel == "CloudPay")
+                    d["CashChannel"] = "云银付";
+                if (CashChannel == "CloudPayAF")
+                    d["CashChannel"] = "安福灵新";
+                if (CashChannel == "JuHeBa")
+                    d["CashChannel"] = "聚合吧云慧算";
             }
             return Json(json);
         }
