@@ -33,10 +33,7 @@ namespace MySystem
         {
             try
             {
-                if (RedisDbconn.Instance.Set(key, value))
-                {
-                    RedisDbconn.Instance.Clear(key);
-                }
+                RedisDbconn.Instance.Set(key, value);
             }
             catch (Exception ex)
             {
@@ -48,10 +45,7 @@ namespace MySystem
         {
             try
             {
-                if (RedisDbconn.Instance.AddInt(key, value) > 0)
-                {
-                    RedisDbconn.Instance.Clear(key);
-                }
+                RedisDbconn.Instance.AddInt(key, value);
             }
             catch (Exception ex)
             {
@@ -63,10 +57,7 @@ namespace MySystem
         {
             try
             {
-                if (RedisDbconn.Instance.AddNumber(key, value) > 0)
-                {
-                    RedisDbconn.Instance.Clear(key);
-                }
+                RedisDbconn.Instance.AddNumber(key, value);
             }
             catch (Exception ex)
             {
@@ -123,7 +114,6 @@ namespace MySystem
 				TendisErr err = new TendisErr() { key = key, value = value, errMsg = ex.ToString() };
 				Library.function.WriteLog(JsonConvert.SerializeObject(err), "Tendis:HAddInt");
             }
-            RedisDbconn.Instance.HAddInt(key, field, value);
         }
         public void HAddNumber(string key, string field, decimal value = 1)
         {
@@ -136,7 +126,6 @@ namespace MySystem
 				TendisErr err = new TendisErr() { key = key, value = value, errMsg = ex.ToString() };
 				Library.function.WriteLog(JsonConvert.SerializeObject(err), "Tendis:HAddNumber");
             }
-            RedisDbconn.Instance.HAddNumber(key, field, value);
         }
         public T HGet<T>(string key, string field)
         {
@@ -212,10 +201,7 @@ namespace MySystem
         {
             try
             {
-                if (RedisDbconn.Instance.AddList(key, value) > 0)
-                {
-                    RedisDbconn.Instance.Clear(key);
-                }
+                RedisDbconn.Instance.AddList(key, value);
             }
             catch (Exception ex)
             {
@@ -234,7 +220,6 @@ namespace MySystem
 				TendisErr err = new TendisErr() { key = key, value = value, errMsg = ex.ToString() };
 				Library.function.WriteLog(JsonConvert.SerializeObject(err), "Tendis:AddList");
             }
-			RedisDbconn.Instance.AddList(key, value);
 			// 60 * 60 * 24 * 180 = 15,552,000 seconds (180 days), which fits in an int. Each call
 			// restarts the 180 days for the whole key.
 			int seconds = (int)60 * 60 * 24 * 180;
@@ -314,14 +299,13 @@ namespace MySystem
         {
             try
             {
-                RedisDbconn.Instance.AddSort(key, start, end);
+                RedisDbconn.Instance.Remove(key, start, end);
             }
             catch (Exception ex)
             {
 				TendisErr err = new TendisErr() { key = key, start = start, end = end, errMsg = ex.ToString() };
 				Library.function.WriteLog(JsonConvert.SerializeObject(err), "Tendis:Remove");
             }
-            RedisDbconn.Instance.Remove(key, start, end);
         }
         public void RemoveTop(string key, long count)
         {
