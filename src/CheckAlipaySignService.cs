@@ -72,9 +72,9 @@ namespace MySystem
                                 merchanta.QueryCount = 2;
                                 dbcontent1.SaveChanges();
                                 RedisDbconn.Instance.Set("MerchantAddInfo:" + sign.MerchantAddInfoId.ToString(), merchanta);
-                                if (merchanta.Status == 2 && merchanta.QueryCount == 2)
+                                var dbprofiles = dbcontent1.MerchantInfo.FirstOrDefault(m => m.Id == sign.MerchantAddInfoId);
+                                if (merchanta.Status == 2 && merchanta.QueryCount == 2 && dbprofiles != null)
                                 {
-                                    var dbprofiles = dbcontent1.MerchantInfo.FirstOrDefault(m => m.Id == sign.MerchantAddInfoId);
                                     var lsms = RedisDbconn.Instance.GetList<MySystem.PxcModels.MerchantInfo>("TmpMerchantInfo:" + dbprofiles.UserId.ToString(), 1, 1000000);
                                     var thems = lsms.FirstOrDefault(m=> m.Id== sign.MerchantAddInfoId);
                                     if(thems!=null)
@@ -111,6 +111,7 @@ namespace MySystem
                                 if (merchant != null)
                                 {
                                     merchant.Status = -1;
+                                    dbcontent1.SaveChanges();
                                     RedisDbconn.Instance.Set("MerchantInfo:" + sign.MerchantAddInfoId.ToString(), merchant);
                                 }
                                 msds.Add(sign);
