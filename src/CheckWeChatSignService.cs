@@ -68,7 +68,7 @@ namespace MySystem
                             RedisDbconn.Instance.Set("MerchantAddInfo:" + sign.MerchantAddInfoId.ToString(), merchanta);
 
                             var merchant = dbcontent1.MerchantInfo.FirstOrDefault(m => m.Id == sign.MerchantAddInfoId);
-                            if (merchanta.Status == 2 && merchanta.QueryCount == 2)
+                            if (merchant != null && merchanta.Status == 2 && merchanta.QueryCount == 2)
                             {
                                 merchant.Status = 2;
 
@@ -76,7 +76,7 @@ namespace MySystem
 
                             dbcontent1.SaveChanges();
 
-                            if (merchanta.Status == 2 && merchanta.QueryCount == 2)
+                            if (merchant != null && merchanta.Status == 2 && merchanta.QueryCount == 2)
                             {
                                 var lsms = RedisDbconn.Instance.GetList<MySystem.Models.MerchantInfo>("TmpMerchantInfo:" + merchant.UserId.ToString(), 1, 1000000);
                                 var thems = lsms.FirstOrDefault(m => m.Id == sign.MerchantAddInfoId);
@@ -115,6 +115,7 @@ namespace MySystem
                             if (merchant != null)
                             {
                                 merchant.Status = -1;
+                                dbcontent1.SaveChanges();
                                 RedisDbconn.Instance.Set("MerchantInfo:" + sign.MerchantAddInfoId.ToString(), merchant);
                             }
                             msds.Add(sign);
