@@ -26,11 +26,13 @@ namespace MySystem
             while (flag)
             {
                 ConsumerOpenIds PopData = new ConsumerOpenIds();
+                bool popFailed = true;
                 try
                 {
                     // RPop takes items one at a time until the list is empty, and the empty list
                     // ends the loop.
                     PopData = RedisDbconn.Instance.RPop<MySystem.Models.ConsumerOpenIds>("Pop:ConsumerOpenIds");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         // Rows are matched on OpenId, not Id, so a popped record with a known
@@ -72,9 +74,11 @@ namespace MySystem
                     errMsg.Time = DateTime.Now;
                     errMsg.ErrorContent = ex.ToString();
                     function.WriteLog(JsonConvert.SerializeObject(errMsg), "Pop:ConsumerOpenIds:Error");
-                    // After an error the loop goes on popping; the message stays on this error
-                    // text even if later items succeed.
+                    // After an error on a popped item the loop goes on popping; a failed pop or
+                    // final flush ends it. The message stays on this error text even if later
+                    // items succeed.
                     rtnstr = "有异常，请查看Pop:ConsumerOpenIds:Error队列";
+                    if (popFailed || PopData == null) flag = false;
                 }
             }
             db.Dispose();
