@@ -58,6 +58,8 @@ namespace MySystem
                 {
                     bool bo = false;
                     var dbcontent1 = new WebCMSEntities();
+                    try
+                    {
                     if(tmpref.PayMode==1)
                     {
                         string wwf = new AlipayFunction(null).Refund(tmpref.TradeNo, tmpref.RefundMoney.ToString("f2"), "YOUR_ALIPAY_APP_AUTH_TOKEN");
@@ -98,6 +100,15 @@ namespace MySystem
                             dbuserprofit.Status = 1;
                             dbcontent1.SaveChanges();
                         }
+                    }
+                    else
+                    {
+                        function.WriteLog(DateTime.Now.ToString() + ":" + Newtonsoft.Json.JsonConvert.SerializeObject(tmpref), "ConsumerOrdersRefundFail");
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        function.WriteLog(DateTime.Now.ToString() + ":" + Newtonsoft.Json.JsonConvert.SerializeObject(tmpref) + ":" + ex.ToString(), "ConsumerOrdersRefundFail");
                     }
                     dbcontent1.Dispose();
                 }
