@@ -31,7 +31,7 @@ namespace MySystem
 
               string str = jobInfo.OrderString;
               string ordertype  = "";
-                if (str == "")
+                if (!string.IsNullOrEmpty(str) && str.Contains(":"))
                 {
                     //截取
 
