@@ -14,12 +14,11 @@ namespace MySystem
     {
 
         /// <summary>
-        /// Both contexts are static and shared by every DictionaryClass instance and every request,
-        /// so each call reads through the same long-lived context and its change tracker rather
-        /// than a fresh one.
+        /// Each access creates a fresh context, so calls and requests never share a context or its
+        /// change tracker.
         /// </summary>
-        private static Models.WebCMSEntities db = new Models.WebCMSEntities();
-        private static BsModels.WebCMSEntities bsdb = new BsModels.WebCMSEntities();
+        private static Models.WebCMSEntities db { get { return new Models.WebCMSEntities(); } }
+        private static BsModels.WebCMSEntities bsdb { get { return new BsModels.WebCMSEntities(); } }
 
         /// <summary>
         /// col下拉列表
