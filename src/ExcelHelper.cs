@@ -45,13 +45,28 @@ namespace MySystem
                 // RPop takes from the right end of the list. If producers push on the left, jobs
                 // come out oldest first. An empty queue returns null or empty, and the loop waits a
                 // second before it polls again.
-                string Message = RedisDbconn.Instance.RPop<string>("ExcelImportV2");
+                string Message;
+                try
+                {
+                    Message = RedisDbconn.Instance.RPop<string>("ExcelImportV2");
+                }
+                catch (Exception ex)
+                {
+                    function.WriteLog(DateTime.Now.ToString() + ":" + ex.ToString(), "BsServerAdminError");
+                    Thread.Sleep(1000);
+                    continue;
+                }
                 if (!string.IsNullOrEmpty(Message))
                 {
                     // A job message is four fields joined by "#cut#": file path, job type,
                     // progress key, and the operator account id. Messages with fewer than four
-                    // fields throw here, outside any try block.
+                    // fields are logged and skipped.
                     string[] Messages = Message.Split("#cut#");
+                    if (Messages.Length < 4)
+                    {
+                        function.WriteLog(Message, "BsServerAdminError");
+                        continue;
+                    }
 
                     string FilePath = Messages[0];
                     string TypeId = Messages[1];
@@ -129,10 +144,15 @@ namespace MySystem
                                             {
                                                 // Unmatched codes fall back to empty entities with
                                                 // Id 0 rather than null. Later property reads
-                                                // therefore do not throw, and the zero values flow
-                                                // into the new records.
+                                                // therefore do not throw. An unmatched store code is
+                                                // reported and the row is skipped.
                                                 var storefor = _db.StoreForCode.FirstOrDefault(a => a.Code == StoreNo) ?? new MySystem.Models.StoreForCode();
                                                 var store = _db.StoreHouse.FirstOrDefault(a => a.Id == storefor.StoreId) ?? new MySystem.Models.StoreHouse();
+                                                if (store.Id == 0)
+                                                {
+                                                    RedisDbconn.Instance.AddList("ErrList" + OnlyKeyId, "机具" + SnNo + "填写的仓库编号不正确");
+                                                    continue;
+                                                }
                                                 var posadd = _db.PosMachinesTwo.Add(new PosMachinesTwo
                                                 {
                                                     CreateDate = DateTime.Now,
@@ -234,7 +254,7 @@ namespace MySystem
                                                 }
                                                 SuccessCount++;
                                                 // Per-row progress is written as "success count /
-                                                // total rows". After each committed batch it is
+                                                // total rows". After the last batch commits it is
                                                 // replaced with "success|count".
                                                 RedisDbconn.Instance.Set("CheckImport:" + OnlyKeyId, SuccessCount.ToString() + " / " + TotalRows.ToString());
                                             }
@@ -308,7 +328,10 @@ namespace MySystem
                                     // Clears the "StoreHouse" cache entry only after commit. The
                                     // per-store keys were cleared inside the loop, before commit.
                                     RedisDbconn.Instance.Clear("StoreHouse");
-                                    RedisDbconn.Instance.Set("CheckImport:" + OnlyKeyId, "success|" + SuccessCount.ToString());
+                                    if (I >= dt.Rows.Count)
+                                    {
+                                        RedisDbconn.Instance.Set("CheckImport:" + OnlyKeyId, "success|" + SuccessCount.ToString());
+                                    }
                                     // The final progress value is given an expiry, which the
                                     // in-progress values never get. The expiry starts again at
                                     // each committed batch.
@@ -365,9 +388,9 @@ namespace MySystem
                                             var storefor = _db.StoreForCode.FirstOrDefault(a => a.Code == OutStoreNo) ?? new MySystem.Models.StoreForCode();
                                             var storehouse = _db.StoreHouse.FirstOrDefault(a => a.Id == storefor.StoreId) ?? new MySystem.Models.StoreHouse();
                                             // The stock check reads the stored LaveNum. Balances
-                                            // are applied only after the row loop, so earlier rows
-                                            // in the same batch have not lowered it yet.
-                                            if (storehouse.LaveNum > 0)
+                                            // are applied only after the row loop, so rows already
+                                            // taken from this warehouse in the batch are subtracted.
+                                            if (storehouse.LaveNum - StoreDict.Where(kv => kv.Key.StartsWith(storefor.StoreId.ToString() + "_")).Sum(kv => kv.Value) > 0)
                                             {
                                                 var tostorefor = _db.StoreForCode.FirstOrDefault(a => a.Code == StoreNo) ?? new MySystem.Models.StoreForCode();
                                                 var tostore = _db.StoreHouse.FirstOrDefault(a => a.Id == tostorefor.StoreId) ?? new MySystem.Models.StoreHouse();
@@ -376,10 +399,10 @@ namespace MySystem
                                                     var machinefor = _db.MachineForSnNo.FirstOrDefault(a => a.SnNo == SnNo) ?? new MySystem.Models.MachineForSnNo();
                                                     // Only an unassigned warehouse terminal can move:
                                                     // BuyUserId and UserId are 0, and it is not already
-                                                    // in the target warehouse. The query does not check
-                                                    // that it sits in the source warehouse named on the
+                                                    // in the target warehouse. It must also sit in the
+                                                    // source warehouse named on the
                                                     // sheet.
-                                                    var sns = _db.PosMachinesTwo.FirstOrDefault(a => a.Id == machinefor.SnId && a.StoreId != tostore.Id && a.BuyUserId == 0 && a.UserId == 0) ?? new MySystem.Models.PosMachinesTwo();
+                                                    var sns = _db.PosMachinesTwo.FirstOrDefault(a => a.Id == machinefor.SnId && a.StoreId == storefor.StoreId && a.StoreId != tostore.Id && a.BuyUserId == 0 && a.UserId == 0) ?? new MySystem.Models.PosMachinesTwo();
                                                     if (sns.Id > 0)
                                                     {
                                                         // The stock change is recorded against the source
@@ -617,7 +640,10 @@ namespace MySystem
                                     }
                                     _db.SaveChanges();
                                     transaction.Commit();
-                                    RedisDbconn.Instance.Set("CheckImport:" + OnlyKeyId, "success|" + SuccessCount.ToString());
+                                    if (I >= dt.Rows.Count)
+                                    {
+                                        RedisDbconn.Instance.Set("CheckImport:" + OnlyKeyId, "success|" + SuccessCount.ToString());
+                                    }
                                     RedisDbconn.Instance.SetExpire("CheckImport:" + OnlyKeyId, (60000));
                                 }
                                 catch (Exception e)
@@ -669,7 +695,7 @@ namespace MySystem
                                         {
                                             var storefor = _db.StoreForCode.FirstOrDefault(a => a.Code == OutStoreNo) ?? new MySystem.Models.StoreForCode();
                                             var storeouthouse = _db.StoreHouse.FirstOrDefault(a => a.Id == storefor.StoreId) ?? new MySystem.Models.StoreHouse();
-                                            if (storeouthouse.LaveNum > 0)
+                                            if (storeouthouse.LaveNum - StoreDict.Where(kv => kv.Key.StartsWith(storefor.StoreId.ToString() + "_")).Sum(kv => kv.Value) > 0)
                                             {
                                                 // The maker code must map to a user with AuthFlag 1.
                                                 // Otherwise the user resolves to Id 0 and the row is
@@ -680,9 +706,9 @@ namespace MySystem
                                                 {
                                                     var machinefor = _db.MachineForSnNo.FirstOrDefault(a => a.SnNo == SnNo) ?? new MySystem.Models.MachineForSnNo();
                                                     // The terminal must be unassigned (BuyUserId and
-                                                    // UserId both 0). Unlike type 2, its current
-                                                    // warehouse is not checked against the sheet.
-                                                    var sns = _db.PosMachinesTwo.FirstOrDefault(a => a.Id == machinefor.SnId && a.BuyUserId == 0 && a.UserId == 0) ?? new MySystem.Models.PosMachinesTwo();
+                                                    // UserId both 0) and sit in the source
+                                                    // warehouse named on the sheet.
+                                                    var sns = _db.PosMachinesTwo.FirstOrDefault(a => a.Id == machinefor.SnId && a.StoreId == storefor.StoreId && a.BuyUserId == 0 && a.UserId == 0) ?? new MySystem.Models.PosMachinesTwo();
                                                     if (sns.Id > 0)
                                                     {
                                                         // Bind, activation and reward fields are copied from
@@ -908,7 +934,10 @@ namespace MySystem
                                     _db.SaveChanges();
                                     transaction.Commit();
                                     RedisDbconn.Instance.Clear("StoreHouse");
-                                    RedisDbconn.Instance.Set("CheckImport:" + OnlyKeyId, "success|" + SuccessCount.ToString());
+                                    if (I >= dt.Rows.Count)
+                                    {
+                                        RedisDbconn.Instance.Set("CheckImport:" + OnlyKeyId, "success|" + SuccessCount.ToString());
+                                    }
                                     RedisDbconn.Instance.SetExpire("CheckImport:" + OnlyKeyId, (60000));
                                 }
                                 catch (Exception e)
@@ -1040,9 +1069,9 @@ namespace MySystem
                                         }
                                     }
                                     I += Count;
-                                    // The original warehouse loses remaining stock, while its out
-                                    // count stays as stored. Its balance entry records AfterOutNum
-                                    // as Out + n, but only LaveNum is changed on the row.
+                                    // The original warehouse loses remaining stock and its out
+                                    // count rises, matching the After values of its balance
+                                    // entry.
                                     foreach (string key in StoreDict.Keys)
                                     {
                                         string[] Keys = key.Split('_');
@@ -1077,11 +1106,12 @@ namespace MySystem
                                         str7 = str7 + str8;
                                         balancecheck.TransRecordNo = str7;
                                         store.LaveNum -= OpStoreNum;
+                                        store.OutNum += OpStoreNum;
                                         _db.SaveChanges();
                                     }
-                                    // The return warehouse gains remaining stock. Its balance
-                                    // entry records AfterTotalNum as Total + n, but only LaveNum
-                                    // is changed on the row.
+                                    // The return warehouse gains total and remaining stock,
+                                    // matching the After values of its balance
+                                    // entry.
                                     foreach (string key in ToStoreDict.Keys)
                                     {
                                         string[] Keys = key.Split('_');
@@ -1115,12 +1145,16 @@ namespace MySystem
                                         }
                                         str7 = str7 + str8;
                                         balancecheck.TransRecordNo = str7;
+                                        store.TotalNum += OpStoreNum;
                                         store.LaveNum += OpStoreNum;
                                         _db.SaveChanges();
                                     }
                                     _db.SaveChanges();
                                     transaction.Commit();
-                                    RedisDbconn.Instance.Set("CheckImport:" + OnlyKeyId, "success|" + SuccessCount.ToString());
+                                    if (I >= dt.Rows.Count)
+                                    {
+                                        RedisDbconn.Instance.Set("CheckImport:" + OnlyKeyId, "success|" + SuccessCount.ToString());
+                                    }
                                     RedisDbconn.Instance.SetExpire("CheckImport:" + OnlyKeyId, (60000));
                                 }
                                 catch (Exception e)
@@ -1461,7 +1495,10 @@ namespace MySystem
                                     I += Count;
                                     _db.SaveChanges();
                                     transaction.Commit();
-                                    RedisDbconn.Instance.Set("CheckImport:" + OnlyKeyId, "success|" + SuccessCount.ToString());
+                                    if (I >= dt.Rows.Count)
+                                    {
+                                        RedisDbconn.Instance.Set("CheckImport:" + OnlyKeyId, "success|" + SuccessCount.ToString());
+                                    }
                                     RedisDbconn.Instance.SetExpire("CheckImport:" + OnlyKeyId, (60000));
                                 }
                                 catch (Exception e)
@@ -1474,6 +1511,10 @@ namespace MySystem
                                     function.WriteLog(JsonConvert.SerializeObject(_ErrorMsg), "BsServerAdminError");
                                 }
                             }
+                        }
+                        else
+                        {
+                            I = dt.Rows.Count;
                         }
                         // Disposes the batch context after commit or rollback. The next pass opens
                         // a new one.
