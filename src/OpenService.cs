@@ -24,8 +24,8 @@ namespace MySystem
             try
             {
                
-                // CheckData catches its own exceptions and always returns "success", so Status is
-                // always 1 here even after a rollback.
+                // CheckData catches its own exceptions and returns "success" only when the month
+                // was committed; after a rollback it returns the error message and Status is 0.
                 var executeMsg = CheckData();
                 jobInfo.Status = executeMsg == "success" ? 1 : 0;
                 jobInfo.Msg = executeMsg == "success" ? "执行完成" : executeMsg;
@@ -49,6 +49,7 @@ namespace MySystem
             DateTime cday = DateTime.Now.AddMonths(-1);
             String TradeMonth = cday.ToString("yyyyMM");
             WebCMSEntities wdb = new WebCMSEntities();
+            string failMsg = null;
             using (var dbTransaction = wdb.Database.BeginTransaction())
             {
                 try
@@ -56,6 +57,7 @@ namespace MySystem
                     // Only rows with CheckStatus 0 are loaded. Setting it to 1 inside the same
                     // transaction stops a committed month from being credited again on a rerun.
                     List<OpenReward> l = wdb.OpenReward.Where(m => m.TradeMonth == TradeMonth && m.CheckStatus == 0).ToList();
+                    List<Action> cacheWrites = new List<Action>();
                     foreach (OpenReward sub in l)
                     {
                         OpenReward osub = wdb.OpenReward.FirstOrDefault(m => m.Id == sub.Id);
@@ -109,18 +111,22 @@ namespace MySystem
                             AfterBalanceAmount = afterBalanceAmount
                         }).Entity;
                         wdb.SaveChanges();
-                        // The cache is written per row before Commit, and a later rollback does
-                        // not undo these Redis writes.
-                        RedisDbconn.Instance.Set("UserAccount:" + sub.UserId, _UserAccount);
-                        RedisDbconn.Instance.AddList("UserAccountRecord:" + sub.UserId + ":1:" + TradeMonth, _UserAccountRecord);
+                        // The cache writes are queued per row and applied only after Commit.
+                        cacheWrites.Add(() => RedisDbconn.Instance.Set("UserAccount:" + sub.UserId, _UserAccount));
+                        cacheWrites.Add(() => RedisDbconn.Instance.AddList("UserAccountRecord:" + sub.UserId + ":1:" + TradeMonth, _UserAccountRecord));
                     }
                     dbTransaction.Commit();
+                    foreach (Action write in cacheWrites)
+                    {
+                        write();
+                    }
                 }
                 catch (Exception e)
                 {
-                    // A failure on any row rolls back every row of the month. The error goes only
-                    // to the log file and not to the queue.
+                    // A failure on any row rolls back every row of the month. The error goes to
+                    // the log file and its message is returned to the caller.
                     dbTransaction.Rollback();
+                    failMsg = e.Message;
 
                     var err = new ErrorMsg();
                     err.Time = DateTime.Now;
@@ -129,7 +135,7 @@ namespace MySystem
                 }
             }
             wdb.Dispose();
-            var res = "success";
+            var res = failMsg ?? "success";
             return res;
         }
 
