@@ -51,21 +51,21 @@ namespace MySystem
                 {
                     if (dirInfo.GetFiles().Length > 0)
                     {
-                        // An exception ends this pass. The failing entry's queue file is not
-                        // deleted, so it is tried again on the next pass one second later, along
-                        // with the entries after it.
-                        try
+                        // An exception ends only the current entry. The failing entry's queue file is not
+                        // deleted, so it is tried again on the next pass one second later, while
+                        // the entries after it are still tried in this pass.
+                        foreach (FileInfo dir1 in dirInfo.GetFiles())
                         {
-                            foreach (FileInfo dir1 in dirInfo.GetFiles())
+                            try
                             {
                                 string FileFullName = dir + dir1.Name;//文件相对文件夹位置
                                 string filedata = function.ReadInstance("/OSSTempFiles/" + dir1.Name);
                                 ScanQueue(filedata, FileFullName, client);
                             }
-                        }
-                        catch (Exception ex)
-                        {
-                            function.WriteLog(ex.ToString(), "OSS上传队列异常");
+                            catch (Exception ex)
+                            {
+                                function.WriteLog(ex.ToString(), "OSS上传队列异常");
+                            }
                         }
                     }
                 }
@@ -136,9 +136,9 @@ namespace MySystem
                     if (m1.Success)
                     {
                         string userid = m1.Value.Replace("src=\"", "").Replace("\"", "");
-                        if (!userid.StartsWith("http"))
+                        if (userid.Length > 0 && !userid.StartsWith("http"))
                         {
-                            content = content.Replace(userid, Instance.SourceHost + userid);//替换OSS开头的图片路径,本地图片替换为oss的图片
+                            content = content.Replace(m1.Value, "src=\"" + Instance.SourceHost + userid + "\"");//替换OSS开头的图片路径,本地图片替换为oss的图片
                         }
                     }
 
