@@ -113,11 +113,15 @@ namespace MySystem
             if (!string.IsNullOrEmpty(rightdic.OtherRight))
             {
                 // Each OtherRight line is "code_title". For example, Id "0101" with the line
-                // "export_Export" gives id "0101_export" and title "Export". A line without '_'
-                // throws.
+                // "export_Export" gives id "0101_export" and title "Export". Blank lines are
+                // skipped; any other line without '_' throws.
                 string[] othervalues = rightdic.OtherRight.Split('\n');
                 foreach (string id in othervalues)
                 {
+                    if (string.IsNullOrWhiteSpace(id))
+                    {
+                        continue;
+                    }
                     string[] sm = id.Split('_');
                     jsonstr += "{title: '" + sm[1] + "', id: '" + Id + "_" + sm[0] + "'},";
                 }
