@@ -41,6 +41,7 @@ namespace MySystem
             int i = 0;
             while (flag)
             {
+                int start = i;
                 try
                 {
                     // Table names cannot be bound as parameters, so callers must pass a known
@@ -156,6 +157,11 @@ namespace MySystem
                     // On an error i keeps its value, so the next pass fetches again from after the
                     // last row that had i set.
                     RedisDbconn.Instance.AddList(table + ":Error", em);
+                    if (i == start)
+                    {
+                        flag = false;
+                        msg = ex.Message;
+                    }
                 }
             }
             // The connection string is cleared so later users of OtherMySqlConn cannot reach the
