@@ -231,6 +231,7 @@ namespace MySystem
             // Clear treats the key as a pattern, so any other key matching it is deleted too. If
             // the list held only the removed item, the new array is empty.
             Clear(key);
+            list.Reverse();
             AddList(key, list.ToArray());
         }
 
@@ -256,11 +257,11 @@ namespace MySystem
         /// <returns></returns>  
         public List<T> GetSort<T>(string key, int pageNum = 1, int pageSize = 10)
         {
-            // The page numbers are used as score bounds, not positions. Page 2 of size 10 asks for
-            // scores 10 to 20 inclusive, so items scored exactly 20 also appear on page 3.
+            // The page numbers are used as positions in score order. Page 2 of size 10 asks for
+            // ranks 10 to 19 inclusive.
             var start = (pageNum - 1) * pageSize;
             var end = (start + pageSize);
-            var list = csredis.ZRangeByScore(key, start, end);
+            var list = csredis.ZRange(key, start, end - 1);
             var result = new List<T>();
             foreach (var item in list)
             {
@@ -282,9 +283,8 @@ namespace MySystem
         {
             var start = (pageNum - 1) * pageSize;
             var end = (start + pageSize);
-            // Bounds are passed high then low for the reversed range. It uses the same score
-            // window as GetSort, returned from high score to low.
-            var list = csredis.ZRevRangeByScore(key, end, start);
+            // The page numbers are used as positions from the highest score down, like GetSort.
+            var list = csredis.ZRevRange(key, start, end - 1);
             var result = new List<T>();
             foreach (var item in list)
             {
