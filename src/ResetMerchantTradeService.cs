@@ -36,7 +36,17 @@ namespace MySystem
         {
             while (true)
             {
-                var TaskInfo = RedisDbconn.Instance.RPop<string>("ResetMerchantTradeQueue");
+                string TaskInfo;
+                try
+                {
+                    TaskInfo = RedisDbconn.Instance.RPop<string>("ResetMerchantTradeQueue");
+                }
+                catch (Exception ex)
+                {
+                    function.WriteLog(DateTime.Now.ToString() + ":" + ex.ToString(), "重置商户交易额异常");
+                    Thread.Sleep(5000);
+                    continue;
+                }
                 if (!string.IsNullOrEmpty(TaskInfo))
                 {
                     try
