@@ -1,4 +1,5 @@
 using Library;
+using MySql.Data.MySqlClient;
 using MySystem.LannorelModels;
 using Newtonsoft.Json;
 using System;
@@ -43,10 +44,9 @@ namespace MySystem
             string EndTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             // Looks back two days from now. A row is counted once, because the update below sets
             // QueryCount to 1 and the select only takes 0.
-            var dt = Library.dbconn.dtable("select UserId,BrandId,MerStandardDate from PosMerchantInfo where MerStandardDate>='" + StartTime + "' and MerStandardDate<'" + EndTime + "' and QueryCount=0");
-            // The update runs right after the read and before any counting, so if counting fails
-            // partway, the rows already marked are never picked up again.
-            Library.dbconn.op("update PosMerchantInfo set QueryCount=1 where MerStandardDate>='" + StartTime + "' and MerStandardDate<'" + EndTime + "' and QueryCount=0");
+            var dt = Library.dbconn.dtable("select Id,UserId,BrandId,MerStandardDate from PosMerchantInfo where MerStandardDate>='" + StartTime + "' and MerStandardDate<'" + EndTime + "' and QueryCount=0");
+            // Each row read is marked only after its counters are added, so if counting fails
+            // partway, the rows not yet marked are picked up again on the next run.
             foreach (DataRow dr in dt.Rows)
             {
                 DateTime MerStandardDate = DateTime.Parse(dr["MerStandardDate"].ToString());
@@ -95,6 +95,7 @@ namespace MySystem
                         UserId = 0;
                     }
                 }
+                Library.dbconn.op("update PosMerchantInfo set QueryCount=1 where Id=@Id", ConfigurationManager.AppSettings["SqlConnStr"], new MySqlParameter("@Id", dr["Id"]));
             }
             db.Dispose();
         }
