@@ -31,7 +31,7 @@ namespace MySystem
                     // Only the second segment is used, so "Sp:FluxQueue:Sycn" gives "FluxQueue". A
                     // key containing ':' would be cut short.
                     var redisQueueKeyName = order.Split(':')[1];
-                    var excStatus = "";
+                    var excStatus = "success";
                     var haveData = true;
                     while (haveData)
                     {
@@ -40,8 +40,19 @@ namespace MySystem
                         var data = TendisDbconn.Instance.RPop<string>(redisQueueKeyName);
                         if (!string.IsNullOrEmpty(data))
                         {
-                            var addLogList = JsonConvert.DeserializeObject<Dictionary<string, string>>(data);
-                            ProfitHelper.Instance.StartListenFluxDo(addLogList);
+                            try
+                            {
+                                var addLogList = JsonConvert.DeserializeObject<Dictionary<string, string>>(data);
+                                ProfitHelper.Instance.StartListenFluxDo(addLogList);
+                            }
+                            catch (Exception recEx)
+                            {
+                                var errData = new Dictionary<string, string>();
+                                errData.Add("ErrTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+                                errData.Add("ErrMsg", data + ":" + recEx.ToString());
+                                TendisDbconn.Instance.AddList("public_err", errData);
+                                excStatus = recEx.Message;
+                            }
                         }
                         else
                         {
