@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Data;
 using MySystem.Models;
+using Microsoft.EntityFrameworkCore;
 
 namespace MySystem
 {
@@ -35,7 +36,17 @@ namespace MySystem
             {
                 // Each job is one queue entry shaped "month#cut#type#cut#user". RPop removes the
                 // entry before it is processed, so a job that throws is logged and not retried.
-                var str = RedisDbconn.Instance.RPop<string>("SycnHelpProfitQueue");
+                string str;
+                try
+                {
+                    str = RedisDbconn.Instance.RPop<string>("SycnHelpProfitQueue");
+                }
+                catch (Exception ex)
+                {
+                    Library.function.WriteLog(DateTime.Now.ToString() + ":" + ex.ToString(), "同步助利宝分润数据异常");
+                    Thread.Sleep(60000);
+                    continue;
+                }
                 // An empty queue costs one pop per minute. A non-empty queue is drained with no
                 // pause between jobs.
                 if (!string.IsNullOrEmpty(str))
@@ -104,6 +115,7 @@ namespace MySystem
             Library.function.WriteLog("数量:"+data.Rows.Count.ToString(), "同步助力宝分润数据");
 
             int i = 0;
+            string failed = "";
             foreach (DataRow dr in data.Rows)
             {
                 i++;
@@ -162,12 +174,17 @@ namespace MySystem
                 {
                     Library.function.WriteLog(DateTime.Now.ToString()+"\n"+UserId.ToString()+","+changamount.ToString()+"\n"+ex.ToString(), "同步助利宝分润异常");
                     transaction.Rollback();
+                    foreach (var entry in service.ChangeTracker.Entries().ToList())
+                    {
+                        entry.State = EntityState.Detached;
+                    }
+                    failed += " and not (UserId=" + UserId.ToString() + " and RewardType=" + changType.ToString() + ")";
                 }
 
                 Library.function.WriteLog(i.ToString(), "同步补贴数据");
             }
-            // Moves every status 1 row of the month to 2 once the loop ends.
-            string update = "update HelpProfitReward set Status=2 where Status=1 and TradeMonth='" + EscapeSql(month) + "'";
+            // Moves the month's status 1 rows to 2 once the loop ends, except rows whose credit failed.
+            string update = "update HelpProfitReward set Status=2 where Status=1 and TradeMonth='" + EscapeSql(month) + "'" + failed;
             var rd= Library.OtherMySqlConn.dtable(update);
             service.Dispose();
         }
