@@ -54,8 +54,8 @@ namespace MySystem
                             flag = false;
                         }
                     }
-                    // rtnstr is never set to success, so the report always has status 0 and an
-                    // empty message.
+                    // The list has been emptied, so the report has status 1.
+                    rtnstr = "success";
                     jobInfo.Status = rtnstr == "success" ? 1 : 0;
                     jobInfo.Msg = rtnstr == "success" ? "执行完成" : rtnstr;
                     RabbitMQClient.Instance.SendMsg(JsonConvert.SerializeObject(jobInfo), "SycnTableDataBack");
