@@ -1,4 +1,5 @@
 using Library;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Storage;
 using MySystem.Models;
 using RabbitMQ.Client;
@@ -44,7 +45,17 @@ namespace MySystem
                 // A job string has the form "BrandId#cut#month#cut#type#cut#SysUserName". RPop
                 // takes from the tail, so if producers push to the head, jobs are handled in
                 // arrival order.
-                string result = RedisDbconn.Instance.RPop<string>("SycnProfitQueue2");
+                string result;
+                try
+                {
+                    result = RedisDbconn.Instance.RPop<string>("SycnProfitQueue2");
+                }
+                catch (Exception ex)
+                {
+                    Library.function.WriteLog(DateTime.Now.ToString() + ":" + ex.ToString(), "同步分润数据异常");
+                    Thread.Sleep(1000 * 60);
+                    continue;
+                }
                 if (!string.IsNullOrEmpty(result))
                 {
                     try
@@ -169,6 +180,7 @@ namespace MySystem
             // Version=0 picks only staged rows that have not been credited yet. Each row becomes
             // its own balance credit with its own ledger record.
             var dt = OtherMySqlConn.dtable("select UserId,DirectFlag,ProfitAmount from ProfitRecord where BrandId=" + BrandId.ToString()+ " and SeoTitle='" + date + "' and Version=0 and UserId>0");
+            string failed = "";
             Library.function.WriteLog("分润:" + BrandId.ToString() + ":" + dt.Rows.Count.ToString(), "同步分润数据");
             int k = 0;
             foreach (DataRow dr in dt.Rows)
@@ -227,13 +239,15 @@ namespace MySystem
                 {
                     Library.function.WriteLog(DateTime.Now.ToString() + "\n" + UserId.ToString() + "," + ProfitAmount.ToString() + "\n" + ex.ToString(), "同步到余额异常");
                     trans.Rollback();
+                    foreach (var entry in db.ChangeTracker.Entries().ToList()) entry.State = EntityState.Detached;
+                    failed += " and not (UserId=" + UserId.ToString() + " and DirectFlag=" + DirectFlag.ToString() + ")";
                 }
                 Library.function.WriteLog(k.ToString(), "同步分润数据");
             }
 
-            // Sets Version=1 on every staged row for the month, including rows whose credit was
-            // rolled back above, so those rows are not retried.
-            OtherMySqlConn.dtable("update ProfitRecord set Version=1 where BrandId=" + BrandId.ToString() + " and SeoTitle='" + date + "' and Version=0 and UserId>0");
+            // Sets Version=1 on the staged rows for the month, except rows whose credit was
+            // rolled back above, so those rows are retried.
+            OtherMySqlConn.dtable("update ProfitRecord set Version=1 where BrandId=" + BrandId.ToString() + " and SeoTitle='" + date + "' and Version=0 and UserId>0" + failed);
 
             db.Dispose();
         }
@@ -291,6 +305,7 @@ namespace MySystem
             // This reads the Status=1 rows that DoSubsidyProfit summed, so a type 1 job only finds
             // work after a type 0 job for the same brand and month has run.
             var dt = OtherMySqlConn.dtable("select SubsidyUserId,sum(SubsidyProfitRate) from ProfitSubsidyDetail where Status=1 and BrandId=" + BrandId.ToString() + " and TradeMonth='" + date + "' GROUP BY SubsidyUserId");
+            string failed = "";
             Library.function.WriteLog("补贴:" + BrandId.ToString() + ":" + dt.Rows.Count.ToString(), "同步补贴数据");
             int k = 0;
             foreach (DataRow dr in dt.Rows)
@@ -346,11 +361,13 @@ namespace MySystem
                 {
                     Library.function.WriteLog(DateTime.Now.ToString() + "\n" + UserId.ToString() + "," + ProfitAmount.ToString() + "\n" + ex.ToString(), "同步到补贴异常");
                     trans.Rollback();
+                    foreach (var entry in db.ChangeTracker.Entries().ToList()) entry.State = EntityState.Detached;
+                    failed += " and SubsidyUserId<>" + UserId.ToString();
                 }
                 Library.function.WriteLog(k.ToString(), "同步补贴数据");
             }
-            // Moves rows to Status 2 after the loop, whether or not every credit committed.
-            OtherMySqlConn.dtable("update ProfitSubsidyDetail set Status=2 where Status=1 and BrandId=" + BrandId.ToString() + " and TradeMonth='" + date + "'");
+            // Moves rows to Status 2 after the loop, except those of users whose credit was rolled back.
+            OtherMySqlConn.dtable("update ProfitSubsidyDetail set Status=2 where Status=1 and BrandId=" + BrandId.ToString() + " and TradeMonth='" + date + "'" + failed);
 
             db.Dispose();
         }
@@ -376,6 +393,7 @@ namespace MySystem
             // Credits one amount per user and RewardType, and RewardType is written as the ledger
             // ChangeType.
             var dt = OtherMySqlConn.dtable("select UserId,RewardType,sum(CreditRewardAmount),sum(CreditTradeAmt) from HelpProfitReward where Status=1 and TradeMonth='" + month + "' GROUP BY UserId,RewardType");
+            string failed = "";
             Library.function.WriteLog("数量:" + dt.Rows.Count.ToString(), "同步助力宝分润数据");
             int k = 0;
             foreach(DataRow dr in dt.Rows)
@@ -418,7 +436,7 @@ namespace MySystem
                         AfterFreezeAmount = AfterFreezeAmount,            //变更后可冻结的金额
                         BeforeBalanceAmount = BeforeBalanceAmount,          //变更前账户可用金额
                         AfterBalanceAmount = AfterBalanceAmount,           //变更后账户可用金额
-                        Remark = u.RealName.Substring(0,1) + "**:"+DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd") + "交易" + brandTradeAmt.ToString("f2")
+                        Remark = (string.IsNullOrEmpty(u.RealName) ? "" : u.RealName.Substring(0,1)) + "**:"+DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd") + "交易" + brandTradeAmt.ToString("f2")
                     }).Entity;
                     db.SaveChanges();
 
@@ -429,11 +447,13 @@ namespace MySystem
                 {
                     Library.function.WriteLog(DateTime.Now.ToString() + "\n" + UserId.ToString() + "," + ProfitAmount.ToString() + "\n" + ex.ToString(), "同步助利宝分润异常");
                     trans.Rollback();
+                    foreach (var entry in db.ChangeTracker.Entries().ToList()) entry.State = EntityState.Detached;
+                    failed += " and not (UserId=" + UserId.ToString() + " and RewardType=" + RewardType.ToString() + ")";
                 }
                 Library.function.WriteLog(k.ToString(), "同步补贴数据");
             }
-            // Set to 2 after the loop, whether or not every credit succeeded.
-            OtherMySqlConn.dtable("update HelpProfitReward set Status=2 where Status=1 and TradeMonth='" + month + "'");
+            // Set to 2 after the loop, except rows whose credit was rolled back.
+            OtherMySqlConn.dtable("update HelpProfitReward set Status=2 where Status=1 and TradeMonth='" + month + "'" + failed);
 
             db.Dispose();
         }
