@@ -93,10 +93,10 @@ namespace MySystem
                                     // Saved before the link is set, because Mach.Id is only
                                     // assigned once the row is inserted.
                                     pxc.SaveChanges();
-                                    // This link is saved by the save after the loop, not inside
-                                    // the transaction, so it survives even when this record's
-                                    // transaction rolled back.
+                                    // This link is saved inside the transaction, so it is rolled
+                                    // back together with the merchant row.
                                     pos.BindMerchantId = Mach.Id;
+                                    pxc.SaveChanges();
 
                                     var sp = WebCMSEntities.Merchants.Where(m => m.Id == Mer.Id).FirstOrDefault();
                                     if (sp != null)
