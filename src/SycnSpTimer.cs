@@ -19,7 +19,14 @@ public class SycnSpTimer : BackgroundService
 
             await Task.Delay(timespan).ContinueWith(tsk =>
             {
-                DoWorks();
+                try
+                {
+                    DoWorks();
+                }
+                catch (Exception)
+                {
+                    // A failed pass is skipped; polling continues on the next cycle.
+                }
             });
         }
     }
