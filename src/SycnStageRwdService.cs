@@ -48,6 +48,7 @@ namespace MySystem
                             haveData = false;
                         }
                     }
+                    excStatus = "success";
                     jobInfo.Status = excStatus == "success" ? 1 : 0;
                     jobInfo.Msg = excStatus == "success" ? "执行完成" : excStatus;
                     // Sent to the same reply queue as the flux job.
