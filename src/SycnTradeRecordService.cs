@@ -50,7 +50,8 @@ namespace MySystem
                             isBreak = false;
                         }
                     }
-                    // logArr stays empty, so every reply carries status 0 and an empty message.
+                    logArr = "success";
+                    // Once the list is drained, the reply carries status 1 and the completion message.
                     jobInfo.Status = logArr == "success" ? 1 : 0;
                     jobInfo.Msg = logArr == "success" ? "执行完成" : logArr;
                     // The reply goes to the SycnTableDataBack queue only when the order string
