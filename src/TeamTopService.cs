@@ -21,6 +21,8 @@ public class TeamTopService : BackgroundService
             await Task.Delay(timespan).ContinueWith(tsk =>
             {
                 var myContainer = new WebCMSEntities();
+                try
+                {
 
                 var count = myContainer.TeamPersonDayTop;
                 var topList = count.Select(m => new { m.Id, m.ActMerNum}).OrderByDescending(m=>m.ActMerNum).ToList();
@@ -47,7 +49,15 @@ public class TeamTopService : BackgroundService
                     RedisDbconn.Instance.AddList("TeamDayTop", info.Id);
                 }
 
-                myContainer.Dispose();
+                }
+                catch (Exception)
+                {
+                    // A failed rebuild is retried on the next hourly run.
+                }
+                finally
+                {
+                    myContainer.Dispose();
+                }
             });
         }
     }
