@@ -20,7 +20,14 @@ public class TimerStatTimer : BackgroundService
             // job.
             await Task.Delay(timespan).ContinueWith(tsk =>
             {
-                DoWorks();
+                try
+                {
+                    DoWorks();
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex);
+                }
             });
         }
     }
