@@ -21,9 +21,21 @@ public class TradeStatTimer2
     {
         while (true)
         {
-            var tjmsg = MySystem.RedisDbconn.Instance.RPop<string>("TradeStatQueueTest");
+            string tjmsg;
+            try
+            {
+                tjmsg = MySystem.RedisDbconn.Instance.RPop<string>("TradeStatQueueTest");
+            }
+            catch (Exception emsg)
+            {
+                Library.function.WriteLog(DateTime.Now.ToString() + "\n" + emsg.ToString(), "统计交易额异常2");
+                Thread.Sleep(5000);
+                continue;
+            }
             if (!string.IsNullOrEmpty(tjmsg))
             {
+                try
+                {
                 JsonData tjData = JsonMapper.ToObject(tjmsg);
                 string DateString = tjData["DateString"].ToString();
                 int UserId = int.Parse(tjData["UserId"].ToString());
@@ -216,6 +228,11 @@ public class TradeStatTimer2
                 }
                 dbTran.Dispose();
                 dbConn.Dispose();
+                }
+                catch (Exception emsg)
+                {
+                    Library.function.WriteLog(DateTime.Now.ToString() + "\n" + tjmsg + "\n" + emsg.ToString(), "统计交易额异常2");
+                }
             }
             else
             {
