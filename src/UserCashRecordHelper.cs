@@ -2,6 +2,7 @@ using Library;
 using Newtonsoft.Json;
 using MySystem.Models;
 using System;
+using System.Collections.Generic;
 
 namespace MySystem
 {
@@ -27,28 +28,33 @@ namespace MySystem
             WebCMSEntities db = new WebCMSEntities();
             string msg = "";
             int k = 0;
+            List<UserCashRecord> pending = new List<UserCashRecord>();
             while (flag)
             {
                 UserCashRecord PopData = new Models.UserCashRecord();
+                bool popFailed = true;
                 try
                 {
                     // The pop removes the record from Redis before the database write.
                     PopData = RedisDbconn.Instance.RPop<UserCashRecord>("Pop:UserCashRecord");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         db.UserCashRecord.Add(PopData);
+                        pending.Add(PopData);
                         if (k >= 20)
                         {
                             k = 0;
                             db.SaveChanges();
+                            pending.Clear();
                         }
                         if (string.IsNullOrEmpty(msg)) msg = "success";
                     }
                     else
                     {
                         // All cash-out records from this run are saved here in one call.
-                        db.SaveChanges();
                         flag = false;
+                        db.SaveChanges();
                     }
                 }
                 catch (Exception ex)
@@ -59,6 +65,8 @@ namespace MySystem
                     em.Time = DateTime.Now;
                     em.ErrorContent = ex.ToString();
                     function.WriteLog(JsonConvert.SerializeObject(em), "Pop:UserCashRecord:Error");
+                    if (popFailed) flag = false;
+                    if (!flag) function.WriteLog(JsonConvert.SerializeObject(pending), "Pop:UserCashRecord:Error");
                     msg = "有异常，请查看Pop:UserCashRecord:Error队列";
                 }
             }
