@@ -30,11 +30,13 @@ namespace MySystem
             while (flag)
             {
                 UserMachineData PopData = new Models.UserMachineData();
+                bool popFailed = true;
                 try
                 {
                     // Records are processed one at a time and saved after each, unlike the batched
                     // workers.
                     PopData = RedisDbconn.Instance.RPop<UserMachineData>("Pop:UserMachineData");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         // IdBrand is the match key, so at most one row per IdBrand is updated.
@@ -78,6 +80,9 @@ namespace MySystem
                     em.ErrorContent = ex.ToString();
                     function.WriteLog(JsonConvert.SerializeObject(em), "Pop:UserMachineData:Error");
                     msg = "有异常，请查看Pop:UserMachineData:Error队列";
+                    db.Dispose();
+                    db = new WebCMSEntities();
+                    if (popFailed) flag = false;
                 }
             }
             db.Dispose();
