@@ -27,9 +27,11 @@ namespace MySystem
             while (flag)
             {
                 ConsumerOrders PopData = new ConsumerOrders();
+                bool popFailed = true;
                 try
                 {
                     PopData = RedisDbconn.Instance.RPop<ConsumerOrders>("Pop:ConsumerOrders");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         // Orders are matched on Id; an existing one is not queued a second time.
@@ -67,6 +69,7 @@ namespace MySystem
                     // The popped item is logged with the error; since it has already left the
                     // queue, the log is the only record of it.
                     rtnstr = "有异常，请查看Pop:ConsumerOrders:Error队列";
+                    if (popFailed || PopData == null) flag = false;
                 }
             }
             db.Dispose();

@@ -27,10 +27,12 @@ namespace MySystem
             while (flag)
             {
                 Consumers PopData = new Consumers();
+                bool popFailed = true;
                 try
                 {
                     // A null pop means the list is empty and ends the job.
                     PopData = RedisDbconn.Instance.RPop<MySystem.Models.Consumers>("Pop:Consumers");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         var mdata = db.Consumers.FirstOrDefault(m => m.Id == PopData.Id);
@@ -71,6 +73,7 @@ namespace MySystem
                     // The return value is this error text if any item failed, success if all
                     // succeeded, or empty if nothing was queued.
                     rtnstr = "有异常，请查看Pop:Consumers:Error队列";
+                    if (popFailed || PopData == null) flag = false;
                 }
             }
             db.Dispose();

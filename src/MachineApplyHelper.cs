@@ -26,9 +26,11 @@ namespace MySystem
             while (flag)
             {
                 MachineApply PopData = new MachineApply();
+                bool popFailed = true;
                 try
                 {
                     PopData = RedisDbconn.Instance.RPop<MySystem.Models.MachineApply>("Pop:MachineApply");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         var mdata = db.MachineApply.FirstOrDefault(m => m.Id == PopData.Id);
@@ -66,6 +68,7 @@ namespace MySystem
                     function.WriteLog(JsonConvert.SerializeObject(errMsg), "Pop:MachineApply:Error");
                     // The returned text points to the error log named above.
                     rtnstr = "有异常，请查看Pop:MachineApply:Error队列";
+                    if (popFailed || PopData == null) flag = false;
                 }
             }
             db.Dispose();

@@ -27,10 +27,12 @@ namespace MySystem
             while (flag)
             {
                 MerchantParamSet PopData = new MerchantParamSet();
+                bool popFailed = true;
                 try
                 {
                     // An empty list gives null and ends the loop.
                     PopData = RedisDbconn.Instance.RPop<MySystem.Models.MerchantParamSet>("Pop:MerchantParamSet");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         var mdata = db.MerchantParamSet.FirstOrDefault(m => m.Id == PopData.Id);
@@ -71,6 +73,7 @@ namespace MySystem
                     // Once set, this error text is what the method returns even if later items
                     // succeed.
                     rtnstr = "有异常，请查看Pop:MerchantParamSet:Error队列";
+                    if (popFailed || PopData == null) flag = false;
                 }
             }
             db.Dispose();

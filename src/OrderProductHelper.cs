@@ -30,11 +30,13 @@ namespace MySystem
             while (flag)
             {
                 OrderProduct PopData = new OrderProduct();
+                bool popFailed = true;
                 try
                 {
                     // Each item leaves the queue before it is stored, so items that fail are kept
                     // only in the error log.
                     PopData = RedisDbconn.Instance.RPop<MySystem.Models.OrderProduct>("Pop:OrderProduct");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         var mdata = db.OrderProduct.FirstOrDefault(m => m.Id == PopData.Id);
@@ -70,6 +72,7 @@ namespace MySystem
                     errMsg.ErrorContent = ex.ToString();
                     function.WriteLog(JsonConvert.SerializeObject(errMsg), "Pop:OrderProduct:Error");
                     rtnstr = "有异常，请查看Pop:OrderProduct:Error队列";
+                    if (popFailed || PopData == null) flag = false;
                 }
             }
             db.Dispose();

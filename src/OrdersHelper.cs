@@ -26,10 +26,12 @@ namespace MySystem
             while (flag)
             {
                 Orders PopData = new Orders();
+                bool popFailed = true;
                 try
                 {
                     // Stops at the first empty pop.
                     PopData = RedisDbconn.Instance.RPop<MySystem.Models.Orders>("Pop:Orders");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         var mdata = db.Orders.FirstOrDefault(m => m.Id == PopData.Id);
@@ -67,6 +69,7 @@ namespace MySystem
                     function.WriteLog(JsonConvert.SerializeObject(errMsg), "Pop:Orders:Error");
                     // This message replaces success and is returned to the caller.
                     rtnstr = "有异常，请查看Pop:Orders:Error队列";
+                    if (popFailed || PopData == null) flag = false;
                 }
             }
             db.Dispose();

@@ -28,9 +28,11 @@ namespace MySystem
             while (flag)
             {
                 PosMachines PopData = new PosMachines();
+                bool popFailed = true;
                 try
                 {
                     PopData = RedisDbconn.Instance.RPop<MySystem.Models.PosMachines>("Pop:PosMachines");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         var mdata = db.PosMachines.FirstOrDefault(m => m.Id == PopData.Id);
@@ -66,6 +68,7 @@ namespace MySystem
                     function.WriteLog(JsonConvert.SerializeObject(errMsg), "Pop:PosMachines:Error");
                     // This error text is what the method returns, even if later items were stored.
                     rtnstr = "有异常，请查看Pop:PosMachines:Error队列";
+                    if (popFailed || PopData == null) flag = false;
                 }
             }
             db.Dispose();

@@ -33,11 +33,13 @@ namespace MySystem
             while (flag)
             {
                 Products PopData = new Models.Products();
+                bool popFailed = true;
                 try
                 {
                     // RPop takes from the right end of the list, so each record is removed from
                     // Redis before it is written.
                     PopData = RedisDbconn.Instance.RPop<Products>("Pop:Products");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         var ent = db.Products.FirstOrDefault(m => m.Id == PopData.Id);
@@ -76,6 +78,7 @@ namespace MySystem
                     em.ErrorContent = ex.ToString();
                     function.WriteLog(JsonConvert.SerializeObject(em), "Pop:Products:Error");
                     msg = "有异常，请查看Pop:Products:Error队列";
+                    if (popFailed || PopData == null) flag = false;
                 }
             }
             // The context is created per run and disposed here, so tracked entities do not carry

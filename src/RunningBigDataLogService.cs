@@ -33,11 +33,13 @@ namespace MySystem
             while (itrue)
             {
                 var PopData = new MsgPersonal();
+                bool popFailed = true;
                 try
                 {
 
 
                     PopData = RedisDbconn.Instance.RPop<MsgPersonal>("MsgPersonalQueue");
+                    popFailed = false;
 
                     if (PopData != null)
                     {
@@ -85,6 +87,7 @@ namespace MySystem
                     // Once set, this error text is kept even if later items succeed, because
                     // "success" is only written over an empty string.
                     successPopStr = "有异常，请查看Pop:MsgPersonal:Error队列";
+                    if (popFailed || PopData == null) itrue = false;
                 }
 
             }
@@ -127,11 +130,13 @@ namespace MySystem
             while (itrue)
             {
                 var PopData = new BsModels.MsgPlacardRead();
+                bool popFailed = true;
                 try
                 {
 
 
                     PopData = RedisDbconn.Instance.RPop<BsModels.MsgPlacardRead>("Pop:MsgPlacardRead");
+                    popFailed = false;
 
                     if (PopData != null)
                     {
@@ -176,6 +181,7 @@ namespace MySystem
                     function.WriteLog(JsonConvert.SerializeObject(errMsg), "Pop:MsgPlacardRead:Error");
 
                     successPopStr = "有异常，请查看Pop:MsgPlacardRead:Error队列";
+                    if (popFailed || PopData == null) itrue = false;
                 }
 
             }

@@ -32,9 +32,11 @@ namespace MySystem
             while (flag)
             {
                 StoreChangeHistory PopData = new Models.StoreChangeHistory();
+                bool popFailed = true;
                 try
                 {
                     PopData = RedisDbconn.Instance.RPop<StoreChangeHistory>("Pop:StoreChangeHistory");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         // Adds stay pending until the flush on the empty pop, which saves the
@@ -63,6 +65,7 @@ namespace MySystem
                     em.ErrorContent = ex.ToString();
                     function.WriteLog(JsonConvert.SerializeObject(em), "Pop:StoreChangeHistory:Error");
                     msg = "有异常，请查看Pop:StoreChangeHistory:Error队列";
+                    if (popFailed || PopData == null) flag = false;
                 }
             }
             db.Dispose();

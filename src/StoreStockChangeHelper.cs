@@ -36,9 +36,11 @@ namespace MySystem
             while (flag)
             {
                 StoreStockChange PopData = new Models.StoreStockChange();
+                bool popFailed = true;
                 try
                 {
                     PopData = RedisDbconn.Instance.RPop<StoreStockChange>("Pop:StoreStockChange");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         // Records are only tracked here. The flush below writes them in one call.
@@ -67,6 +69,7 @@ namespace MySystem
                     em.ErrorContent = ex.ToString();
                     function.WriteLog(JsonConvert.SerializeObject(em), "Pop:StoreStockChange:Error");
                     msg = "有异常，请查看Pop:StoreStockChange:Error队列";
+                    if (popFailed || PopData == null) flag = false;
                 }
             }
             db.Dispose();

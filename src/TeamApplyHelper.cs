@@ -30,10 +30,12 @@ namespace MySystem
             while (flag)
             {
                 TeamApply PopData = new Models.TeamApply();
+                bool popFailed = true;
                 try
                 {
                     // The pop removes the record from Redis before it reaches the database.
                     PopData = RedisDbconn.Instance.RPop<TeamApply>("Pop:TeamApply");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         // One query per record to decide between insert and existing row.
@@ -70,6 +72,7 @@ namespace MySystem
                     em.ErrorContent = ex.ToString();
                     function.WriteLog(JsonConvert.SerializeObject(em), "Pop:TeamApply:Error");
                     msg = "有异常，请查看Pop:TeamApply:Error队列";
+                    if (popFailed || PopData == null) flag = false;
                 }
             }
             db.Dispose();

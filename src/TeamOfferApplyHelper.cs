@@ -30,11 +30,13 @@ namespace MySystem
             while (flag)
             {
                 TeamOfferApply PopData = new Models.TeamOfferApply();
+                bool popFailed = true;
                 try
                 {
                     // The pop is destructive, so a record that later fails is recoverable only
                     // from the error log.
                     PopData = RedisDbconn.Instance.RPop<TeamOfferApply>("Pop:TeamOfferApply");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         // Looks up an existing row by Id to choose between insert and update.
@@ -71,6 +73,7 @@ namespace MySystem
                     em.ErrorContent = ex.ToString();
                     function.WriteLog(JsonConvert.SerializeObject(em), "Pop:TeamOfferApply:Error");
                     msg = "有异常，请查看Pop:TeamOfferApply:Error队列";
+                    if (popFailed || PopData == null) flag = false;
                 }
             }
             db.Dispose();

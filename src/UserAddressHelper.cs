@@ -30,10 +30,12 @@ namespace MySystem
             while (flag)
             {
                 UserAddress PopData = new Models.UserAddress();
+                bool popFailed = true;
                 try
                 {
                     // Each record is removed from Redis as it is popped.
                     PopData = RedisDbconn.Instance.RPop<UserAddress>("Pop:UserAddress");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         // An Id match means the address already exists. Otherwise it is added.
@@ -70,6 +72,7 @@ namespace MySystem
                     em.ErrorContent = ex.ToString();
                     function.WriteLog(JsonConvert.SerializeObject(em), "Pop:UserAddress:Error");
                     msg = "有异常，请查看Pop:UserAddress:Error队列";
+                    if (popFailed || PopData == null) flag = false;
                 }
             }
             db.Dispose();

@@ -30,10 +30,12 @@ namespace MySystem
             while (flag)
             {
                 UserBack PopData = new Models.UserBack();
+                bool popFailed = true;
                 try
                 {
                     // The record is removed from Redis on pop.
                     PopData = RedisDbconn.Instance.RPop<UserBack>("Pop:UserBack");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         db.UserBack.Add(PopData);
@@ -60,6 +62,7 @@ namespace MySystem
                     em.ErrorContent = ex.ToString();
                     function.WriteLog(JsonConvert.SerializeObject(em), "Pop:UserBack:Error");
                     msg = "有异常，请查看Pop:UserBack:Error队列";
+                    if (popFailed || PopData == null) flag = false;
                 }
             }
             db.Dispose();

@@ -29,10 +29,12 @@ namespace MySystem
             while (flag)
             {
                 UserLoginRecord PopData = new Models.UserLoginRecord();
+                bool popFailed = true;
                 try
                 {
                     // The record is removed from Redis on pop.
                     PopData = RedisDbconn.Instance.RPop<UserLoginRecord>("Pop:UserLoginRecord");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         db.UserLoginRecord.Add(PopData);
@@ -59,6 +61,7 @@ namespace MySystem
                     em.ErrorContent = ex.ToString();
                     function.WriteLog(JsonConvert.SerializeObject(em), "Pop:UserLoginRecord:Error");
                     msg = "有异常，请查看Pop:UserLoginRecord:Error队列";
+                    if (popFailed || PopData == null) flag = false;
                 }
             }
             db.Dispose();

@@ -29,10 +29,12 @@ namespace MySystem
             while (flag)
             {
                 UserStoreChange PopData = new Models.UserStoreChange();
+                bool popFailed = true;
                 try
                 {
                     // The record is removed from Redis on pop.
                     PopData = RedisDbconn.Instance.RPop<UserStoreChange>("Pop:UserStoreChange");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         db.UserStoreChange.Add(PopData);
@@ -59,6 +61,7 @@ namespace MySystem
                     em.ErrorContent = ex.ToString();
                     function.WriteLog(JsonConvert.SerializeObject(em), "Pop:UserStoreChange:Error");
                     msg = "有异常，请查看Pop:UserStoreChange:Error队列";
+                    if (popFailed || PopData == null) flag = false;
                 }
             }
             db.Dispose();

@@ -30,10 +30,12 @@ namespace MySystem
             while (flag)
             {
                 Users PopData = new Models.Users();
+                bool popFailed = true;
                 try
                 {
                     // The pop removes the user record from Redis before it is written.
                     PopData = RedisDbconn.Instance.RPop<Users>("Pop:Users");
+                    popFailed = false;
                     if (PopData != null)
                     {
                         // An Id match selects the existing user. Otherwise the popped record is
@@ -71,6 +73,7 @@ namespace MySystem
                     em.ErrorContent = ex.ToString();
                     function.WriteLog(JsonConvert.SerializeObject(em), "Pop:Users:Error");
                     msg = "有异常，请查看Pop:Users:Error队列";
+                    if (popFailed || PopData == null) flag = false;
                 }
             }
             db.Dispose();
