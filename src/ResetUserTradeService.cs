@@ -37,7 +37,17 @@ namespace MySystem
         {
             while (true)
             {
-                var TaskInfo = RedisDbconn.Instance.RPop<string>("ResetUserTradeQueue");
+                string TaskInfo;
+                try
+                {
+                    TaskInfo = RedisDbconn.Instance.RPop<string>("ResetUserTradeQueue");
+                }
+                catch (Exception ex)
+                {
+                    function.WriteLog(DateTime.Now.ToString() + ":" + ex.ToString(), "重置创客交易额异常");
+                    Thread.Sleep(5000);
+                    continue;
+                }
                 if (!string.IsNullOrEmpty(TaskInfo))
                 {
                     try

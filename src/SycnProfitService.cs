@@ -36,7 +36,17 @@ namespace MySystem
         {
             while (true)
             {
-                var TaskInfo = RedisDbconn.Instance.RPop<string>("SycnProfitQueue");
+                string TaskInfo;
+                try
+                {
+                    TaskInfo = RedisDbconn.Instance.RPop<string>("SycnProfitQueue");
+                }
+                catch (Exception ex)
+                {
+                    function.WriteLog(DateTime.Now.ToString() + ":" + ex.ToString(), "同步分润数据异常");
+                    Thread.Sleep(5000);
+                    continue;
+                }
                 if (!string.IsNullOrEmpty(TaskInfo))
                 {
                     try
