@@ -44,7 +44,8 @@ namespace MySystem
                             flag = false;
                         }
                     }
-                    // rtnstr stays empty, so the report carries status 0 and an empty message.
+                    // The list has been emptied, so the report has status 1.
+                    rtnstr = "success";
                     jobInfo.Status = rtnstr == "success" ? 1 : 0;
                     jobInfo.Msg = rtnstr == "success" ? "执行完成" : rtnstr;
                     RabbitMQClient.Instance.SendMsg(JsonConvert.SerializeObject(jobInfo), "SycnTableDataBack");
