@@ -120,13 +120,8 @@ namespace MySystem
                 int UserId = int.Parse(dr["UserId"].ToString());
                 ulong ProfitType = ulong.Parse(dr["ProfitType"].ToString());
 
-                //更新此金额已执行
-                OtherMySqlConn.op("update ProfitRewardRecord set CheckStatus=" + opType_sycnprofitrecord + " where BrandId=" + BrandId + " and TradeMonth='" + date_sql + "' and UserId=" + UserId + " and ProfitType=" + ProfitType + "");
-
                 decimal profit = decimal.Parse(dr[2].ToString());
 
-                // The CheckStatus update above runs outside this transaction. A rollback here does
-                // not restore it.
                 var trans = db.Database.BeginTransaction();
 
                 try
@@ -227,12 +222,16 @@ namespace MySystem
                     #endregion
 
                     trans.Commit();
+
+                    //更新此金额已执行
+                    OtherMySqlConn.op("update ProfitRewardRecord set CheckStatus=" + opType_sycnprofitrecord + " where BrandId=" + BrandId + " and TradeMonth='" + date_sql + "' and UserId=" + UserId + " and ProfitType=" + ProfitType + "");
                 }
                 catch (Exception ex)
                 {
                     function.WriteLog(DateTime.Now.ToString() + "\n" + UserId + "," + ProfitType + "," + profit + "\n" + ex.ToString(), "同步到余额异常");
 
                     trans.Rollback();
+                    foreach (var entry in db.ChangeTracker.Entries().ToList()) entry.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
                 }
 
                 function.WriteLog(i.ToString(), "同步分润数据");
@@ -355,11 +354,6 @@ namespace MySystem
 
                 decimal profit = decimal.Parse(dr[1].ToString());
 
-                //更新此金额已执行
-                OtherMySqlConn.op("update ProfitSubsidyDetail set Status=" + opType_sycnprofitrecord + " where BrandId=" + BrandId + " and TradeMonth='" + date_sql + "' and SubsidyUserId=" + UserId + "");
-
-                // The Status update above runs outside this transaction and is not undone by a
-                // rollback.
                 var trans = db.Database.BeginTransaction();
 
                 try
@@ -433,12 +427,16 @@ namespace MySystem
                     #endregion
 
                     trans.Commit();
+
+                    //更新此金额已执行
+                    OtherMySqlConn.op("update ProfitSubsidyDetail set Status=" + opType_sycnprofitrecord + " where BrandId=" + BrandId + " and TradeMonth='" + date_sql + "' and SubsidyUserId=" + UserId + "");
                 }
                 catch (Exception ex)
                 {
                     function.WriteLog(DateTime.Now.ToString() + "\n" + UserId + "," + profit + "\n" + ex.ToString(), "同步到补贴异常");
 
                     trans.Rollback();
+                    foreach (var entry in db.ChangeTracker.Entries().ToList()) entry.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
                 }
 
                 function.WriteLog(i.ToString(), "同步分润数据");
