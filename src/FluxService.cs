@@ -23,8 +23,8 @@ namespace MySystem
         {
             try
             {
-                // CheckFlux swallows its exceptions and always returns "success", so "FluxBack"
-                // gets Status 1 even after a rollback.
+                // CheckFlux swallows its exceptions and returns "success" only when the month was
+                // committed; after a rollback "FluxBack" gets the error message and Status 0.
                 var executeMsg = CheckFlux();
                 jobInfo.Status = executeMsg == "success" ? 1 : 0;
                 jobInfo.Msg = executeMsg == "success" ? "执行完成" : executeMsg;
@@ -44,11 +44,13 @@ namespace MySystem
             DateTime cday = DateTime.Now.AddMonths(-1);
             String TradeMonth = cday.ToString("yyyyMM");
             WebCMSEntities wdb = new WebCMSEntities();
+            string failMsg = null;
             using (var dbTransaction = wdb.Database.BeginTransaction())
             {
                 try
                 {
                     List<FluxProfitSummary> l = wdb.FluxProfitSummary.Where(m => m.TradeMonth == TradeMonth && m.CheckStatus == 0).ToList();
+                    List<Action> cacheWrites = new List<Action>();
                     foreach (FluxProfitSummary sub in l)
                     {
                         int userId = sub.UserId;
@@ -114,6 +116,9 @@ namespace MySystem
                                 AfterBalanceAmount = afterBalanceAmount
                             }).Entity;
                             wdb.SaveChanges();
+                            // The cache writes are queued per row and made only after Commit.
+                            cacheWrites.Add(() =>
+                            {
                             RedisDbconn.Instance.Set("UserAccount:" + sub.UserId, _UserAccount);
                             // The per-device cache entry is updated only if it already exists. Its
                             // FluxProfit is overwritten with this summary's amount, not added to
@@ -131,6 +136,7 @@ namespace MySystem
                             // HAddNumber adds up the amounts when the same user and brand appear
                             // in more than one summary.
                             RedisDbconn.Instance.HAddNumber("TmpFluxProfit", sub.UserId + "_" + sub.BrandId+"_"+cday.ToString("yyyy年MM月")+"_"+ cday.ToString("yyyyMM"), summaryProfit);
+                            });
 
                         }
                         else
@@ -143,6 +149,11 @@ namespace MySystem
                             // record changes are made for them.
                             RedisDbconn.Instance.AddList("FluxServiceWarning", err);
                         }
+                    }
+                    dbTransaction.Commit();
+                    foreach (Action write in cacheWrites)
+                    {
+                        write();
                     }
                     // The hash is read back after the loop, so each user and brand gets one list
                     // entry with the month's combined profit.
@@ -165,16 +176,14 @@ namespace MySystem
                         };
                         RedisDbconn.Instance.AddList("FluxProfitSummary:" + _UserId + ":" + _BrandId, tradeProfitItem);
                     }
-                    // The hash is cleared before Commit. If Commit throws, the summary list
-                    // entries already pushed stay in Redis while the database rolls back.
                     RedisDbconn.Instance.Clear("TmpFluxProfit");
-                    dbTransaction.Commit();
                 }
                 catch (Exception e)
                 {
                     // Any exception undoes every database change for the month, including
-                    // CheckStatus flags. Redis writes made earlier in the run remain.
+                    // CheckStatus flags. The queued Redis writes are dropped.
                     dbTransaction.Rollback();
+                    failMsg = e.Message;
 
                     var err = new ErrorMsg();
                     err.Time = DateTime.Now;
@@ -183,7 +192,7 @@ namespace MySystem
                 }
             }
             wdb.Dispose();
-            var res = "success";
+            var res = failMsg ?? "success";
             return res;
 
         }

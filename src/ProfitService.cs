@@ -62,8 +62,9 @@ namespace MySystem
             string TradeMonth = dt.ToString("yyyyMM");
 
             WebCMSEntities WebDb = new WebCMSEntities();
+            string failMsg = null;
             // All database writes for every record share one transaction, so a failure undoes the
-            // whole batch. Redis writes made along the way are not part of it and stay.
+            // whole batch. The per-record Redis writes are queued and made after Commit.
             using (var transaction = WebDb.Database.BeginTransaction())
             {
                 try
@@ -71,6 +72,7 @@ namespace MySystem
                     // Only records with CheckStatus 0 are taken. Each matched one is set to 1, so
                     // after a commit a rerun will not credit it again.
                     List<ProfitRewardRecord> ProfitRewardData = WebDb.ProfitRewardRecord.Where(m => m.TradeMonth == TradeMonth && m.CheckStatus == 0).ToList();
+                    List<Action> cacheWrites = new List<Action>();
                     //同步分润
                     foreach (var sub in ProfitRewardData)
                     {
@@ -162,6 +164,8 @@ namespace MySystem
                             }).Entity;
                             WebDb.SaveChanges();
 
+                            cacheWrites.Add(() =>
+                            {
                             RedisDbconn.Instance.Set("UserAccount:" + userAccount.UserId, userAccount);
                             var redisKey = "UserMachineData:" + sub.UserId.ToString() + "_" + _BrandId.ToString();
                             UserMachineData UserTrade = RedisDbconn.Instance.Get<UserMachineData>(redisKey);
@@ -178,6 +182,7 @@ namespace MySystem
                             // "7_3_<label>_yyyyMM". It is later split on '_', so no part may
                             // contain an underscore. Same-key amounts add up.
                             RedisDbconn.Instance.HAddNumber("TmpTradeProfit", sub.UserId.ToString() + "_" + _BrandId.ToString() + "_" + dt.ToString("yyyy年MM月") + "分润_" + dt.ToString("yyyyMM"), TradeProfit);
+                            });
                         }
                         else
                         {
@@ -185,9 +190,14 @@ namespace MySystem
                             RedisDbconn.Instance.AddList("ProfitServiceWarning", err);
                         }
                     }
+                    transaction.Commit();
+                    foreach (Action write in cacheWrites)
+                    {
+                        write();
+                    }
 
                     // Turns the accumulated per-user, per-brand totals into TradeProfit list
-                    // entries. This happens before the commit.
+                    // entries. This happens after the commit.
                     var MonthTradeData = RedisDbconn.Instance.HGetAll<decimal>("TmpTradeProfit");
                     foreach (var dicKey in MonthTradeData.Keys)
                     {
@@ -201,18 +211,18 @@ namespace MySystem
                     }
                     // The hash is emptied so the next run starts its totals from zero.
                     RedisDbconn.Instance.Clear("TmpTradeProfit");
-                    transaction.Commit();
                 }
                 catch (Exception ex)
                 {
                     transaction.Rollback();
+                    failMsg = ex.Message;
                     ErrorMsg err = new ErrorMsg { Time = DateTime.Now, ErrorContent = ex.ToString() };
                     function.WriteLog(JsonConvert.SerializeObject(err), "ProfitServiceError");
                 }
             }
 
             WebDb.Dispose();
-            return "success";
+            return failMsg ?? "success";
         }
     }
 }

@@ -61,7 +61,8 @@ namespace MySystem
             string TradeMonth = dt.ToString("yyyyMM");
 
             WebCMSEntities WebDb = new WebCMSEntities();
-            // One transaction covers all rebate rows. Redis writes are outside it.
+            string failMsg = null;
+            // One transaction covers all rebate rows. Redis writes are queued and made after Commit.
             using (var transaction = WebDb.Database.BeginTransaction())
             {
                 try
@@ -69,6 +70,7 @@ namespace MySystem
                     // Only SyncStatus 0 rows are taken. Each is set to 1 as it is processed, so
                     // after a commit a rerun skips it.
                     List<MerchantRebateDetail> MerchantRebateData = WebDb.MerchantRebateDetail.Where(m => m.TradeMonth == TradeMonth && m.SyncStatus == 0).ToList();
+                    List<Action> cacheWrites = new List<Action>();
                     foreach (var sub in MerchantRebateData)
                     {
                         // SN, then machine, then user are resolved through Redis. A missing key
@@ -131,22 +133,27 @@ namespace MySystem
                         }).Entity;
                         WebDb.SaveChanges();
 
-                        RedisDbconn.Instance.Set("UserAccount:" + userAccount.UserId, userAccount);
+                        cacheWrites.Add(() => RedisDbconn.Instance.Set("UserAccount:" + userAccount.UserId, userAccount));
                         // Pushed to the same per-user monthly change list the profit job uses.
-                        RedisDbconn.Instance.AddList("UserAccountRecord:" + ChildUser.Id.ToString() + ":1:" + TradeMonth, CreatorTradeRecord);
+                        cacheWrites.Add(() => RedisDbconn.Instance.AddList("UserAccountRecord:" + ChildUser.Id.ToString() + ":1:" + TradeMonth, CreatorTradeRecord));
                     }
                     transaction.Commit();
+                    foreach (Action write in cacheWrites)
+                    {
+                        write();
+                    }
                 }
                 catch (Exception ex)
                 {
                     transaction.Rollback();
+                    failMsg = ex.Message;
                     ErrorMsg err = new ErrorMsg { Time = DateTime.Now, ErrorContent = ex.ToString() };
                     function.WriteLog(JsonConvert.SerializeObject(err), "StandardServiceError");
                 }
             }
 
             WebDb.Dispose();
-            return "success";
+            return failMsg ?? "success";
         }
     }
 }
