@@ -127,11 +127,12 @@ namespace MySystem.Areas.Admin.Controllers
                 int ItemId = int.Parse(item);
                 Dictionary<string, object> pars = new Dictionary<string, object>();
                 // Status 1 enables the row; it stays in the cache either way since only -1 is
-                // excluded, so the cache is not refreshed here.
+                // excluded, and the cache is rebuilt below so it carries the new Status.
                 pars.Add("Status", 1);
                 new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("KqProducts", pars, ItemId);
             }
             db.SaveChanges();
+            SetRedis();
             return "success";
         }
         public string Close(string Id)
@@ -148,6 +149,7 @@ namespace MySystem.Areas.Admin.Controllers
                 new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("KqProducts", pars, ItemId);
             }
             db.SaveChanges();
+            SetRedis();
             return "success";
         }
         public string Sort(int Id, int Sort)
