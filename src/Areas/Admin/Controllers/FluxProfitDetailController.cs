@@ -241,7 +241,7 @@ namespace MySystem.Areas.Admin.Controllers
             fieldlike.Add("FluxOrderNo", "2");
             fieldlike.Add("TradeOrderNo", "2");
 
-            var WebData = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("FluxProfitDetail", fieldlike, "Id desc", "0", 1, 20000, "",
+            var WebData = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("FluxProfitDetail", fieldlike, "Id desc", "0", 1, 20000, " and Status>-1",
                 "TradeDate,UserId,TopUserId,MerchantId,MerNo,SnNo,ProfitType,FluxOrderNo,TradeOrderNo,TradeAmt,FluxFeeAmt,FluxStartDate,FluxEndDate,FluxProfitAmt,MerUserType", false);
             List<Dictionary<string, object>> lstData = WebData["data"] as List<Dictionary<string, object>>;
             foreach (Dictionary<string, object> item in lstData)

@@ -204,9 +204,9 @@ namespace MySystem.Areas.Admin.Controllers
         {
             Dictionary<string, string> InputsFields = new Dictionary<string, string>();
             InputsFields.Add("Name", "2");
-            // Exports one page of up to 20000 rows with no Status filter, so soft-deleted rows are
-            // included, unlike the list view.
-            Dictionary<string, object> list = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("KqProductOrgs", InputsFields, "Id desc", "0", 1, 20000, "", "", false);
+            // Exports one page of up to 20000 rows; like the list view, Status>-1 leaves
+            // soft-deleted rows out.
+            Dictionary<string, object> list = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("KqProductOrgs", InputsFields, "Id desc", "0", 1, 20000, " and Status>-1", "", false);
             List<Dictionary<string, object>> ObjList = list["data"] as List<Dictionary<string, object>>;
             foreach (Dictionary<string, object> data11 in ObjList)
             {

@@ -226,13 +226,14 @@ namespace MySystem.Areas.Admin.Controllers {
         /// <returns></returns>
         public JsonResult ExportExcel(MySystem.Models.MachineApplyDetail data) {
             Dictionary<string, string> fields = new Dictionary<string, string>();
+            fields.Add("ApplyId", "1");
             fields.Add("ApplyNo", "2");
             fields.Add("CreateDate", "3");
             fields.Add("ProductType", "1");
             fields.Add("DeviceStatus", "1");
-            // Unlike IndexData, no Status filter is passed, so soft-deleted rows are exported too.
+            // Like IndexData, the Status>-1 filter leaves soft-deleted rows out.
             // At most 20000 rows are returned, as page 1 of size 20000.
-            Dictionary<string, object> jsondata = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("MachineApplyDetail", fields, "Id desc", "0", 1, 20000, "", "", false);
+            Dictionary<string, object> jsondata = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("MachineApplyDetail", fields, "Id desc", "0", 1, 20000, " and Status>-1", "", false);
             List<Dictionary<string, object>> list = jsondata["data"] as List<Dictionary<string, object>>;
             foreach (Dictionary<string, object> item in list) {
                 // Same UserId lookup as IndexData; a row with a missing or non-numeric UserId

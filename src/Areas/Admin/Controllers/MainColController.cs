@@ -286,9 +286,9 @@ namespace MySystem.Areas.Admin.Controllers
             Dictionary<string, string> prop = new Dictionary<string, string>();
                                                 prop.Add("ColName", "2");//普通文本框
                                                 prop.Add("ColEnName", "2");//普通文本框
-            		// Fetches page 1 with up to 20000 rows, with no Status filter, so soft-deleted
-            		// rows are included; the false flag differs from IndexData's true.
-            		Dictionary<string,object> rd = new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).IndexData("Col", prop, "Id desc", "0", 1, 20000, "", "ColEnName,Recommend",false);
+            		// Fetches page 1 with up to 20000 rows; like IndexData, Status>-1 leaves
+            		// soft-deleted rows out; the false flag differs from IndexData's true.
+            		Dictionary<string,object> rd = new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).IndexData("Col", prop, "Id desc", "0", 1, 20000, " and Status>-1", "ColEnName,Recommend",false);
             //自定义处理
             List<Dictionary<string, object>> DicList = rd["data"] as List<Dictionary<string, object>>;
 				foreach (Dictionary<string, object> d in DicList)

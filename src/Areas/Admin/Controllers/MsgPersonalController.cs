@@ -422,7 +422,7 @@ namespace MySystem.Areas.Admin.Controllers
            
 
             // The export reads page 1 with a limit of 20000, so at most 20000 rows are returned.
-            Dictionary< string, object > pager = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("MsgPersonal", fieldsearch, "Id desc", "0", 1, 20000, "", "", false);
+            Dictionary< string, object > pager = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("MsgPersonal", fieldsearch, "Id desc", "0", 1, 20000, " and Status>-1", "", false);
             List<Dictionary<string, object>> dic = pager["data"] as List<Dictionary<string, object>>;
             foreach (var dic_item in dic)
             {

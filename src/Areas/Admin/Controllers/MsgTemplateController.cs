@@ -213,9 +213,9 @@ namespace MySystem.Areas.Admin.Controllers
             dic.Add("ColId", "1");
             dic.Add("TemplateType", "1");
             dic.Add("MsgType", "1");
-            // The export takes only the first 20000 rows and passes an empty extra condition, so
-            // rows with Status -1 are included too.
-            Dictionary<string, object> dicData = new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).IndexData("MsgTemplate", dic, "Id desc", "0", 1, 20000, "", "ColId,Content,Remark", false);
+            // The export takes only the first 20000 rows and, like IndexData, leaves out rows
+            // with Status -1.
+            Dictionary<string, object> dicData = new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).IndexData("MsgTemplate", dic, "Id desc", "0", 1, 20000, " and Status>-1", "ColId,Content,Remark", false);
             var results = dicData["data"] as List<Dictionary<string, object>>;
             foreach (Dictionary<string, object> m in results)
             {

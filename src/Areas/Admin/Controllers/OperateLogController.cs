@@ -226,9 +226,9 @@ namespace MySystem.Areas.Admin.Controllers
                     { "CreateDate", "3" },
                     { "OperateMan", "2" }
              };
-            // The export is one page capped at 20000 rows with no Status filter, so soft-deleted
-            // entries are included. Only TableEnName and OperateMan are selected.
-            Dictionary<string, object> retVal = new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).IndexData("OperateLog", where, "Id desc", "0", 1, 20000, "", "TableEnName,OperateMan", false);
+            // The export is one page capped at 20000 rows; like IndexData, it leaves soft-deleted
+            // entries out. Only TableEnName and OperateMan are selected.
+            Dictionary<string, object> retVal = new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).IndexData("OperateLog", where, "Id desc", "0", 1, 20000, " and Status>-1", "TableEnName,OperateMan", false);
             var dictList = retVal["data"] as List<Dictionary<string, object>>;
             foreach (var dict in dictList) {
             }

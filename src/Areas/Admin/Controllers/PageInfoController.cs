@@ -256,9 +256,9 @@ namespace MySystem.Areas.Admin.Controllers
             var Condition = new Dictionary<string, string>();
             Condition.Add("Title", "2");
             Condition.Add("ColId", "1");
-            // Up to 20000 rows in one page, with no status filter, so rows marked removed are
-            // exported too.
-            var jsonObj = new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).IndexData("PageInfo", Condition, "Id desc", "0", 1, 20000, "", "", false);
+            // Up to 20000 rows in one page; like IndexData, Status>-1 leaves rows marked removed
+            // out.
+            var jsonObj = new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).IndexData("PageInfo", Condition, "Id desc", "0", 1, 20000, " and Status>-1", "", false);
             var jola = jsonObj["data"] as List<Dictionary<string, object>>;
             foreach (var j in jola)
             {

@@ -249,7 +249,7 @@ namespace MySystem.Areas.Admin.Controllers
             fields.Add("Role", "1");
             fields.Add("LastLoginDate", "3");
 
-            Dictionary<string, object> rs = new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).IndexData("SysAdmin", fields, "Id desc", "0", 1, 20000, "", "", false);
+            Dictionary<string, object> rs = new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).IndexData("SysAdmin", fields, "Id desc", "0", 1, 20000, " and Status>-1", "", false);
 
             List<Dictionary<string, object>> rsData = rs["data"] as List<Dictionary<string, object>>;
             foreach (Dictionary<string, object> m in rsData)

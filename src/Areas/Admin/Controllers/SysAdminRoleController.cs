@@ -195,7 +195,7 @@ namespace MySystem.Areas.Admin.Controllers
             Dictionary<string, string> Condition = new Dictionary<string, string>();
             Condition.Add("Name", "2");
             // Fetches page 1 with a limit of 20000, so the export holds at most 20000 rows.
-            Dictionary<string, object> Res = new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).IndexData("SysAdminRole", Condition, "Id desc", "0", 1, 20000, "" ,"" , false);
+            Dictionary<string, object> Res = new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).IndexData("SysAdminRole", Condition, "Id desc", "0", 1, 20000, " and Status>-1" ,"" , false);
             List<Dictionary<string, object>> Result = (List<Dictionary<string, object>>)Res["data"];
             foreach (Dictionary<string, object> item in Result)
             {

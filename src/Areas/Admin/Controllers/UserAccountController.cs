@@ -300,7 +300,7 @@ namespace MySystem.Areas.Admin.Controllers
             dic.Add("eTotalAmount", "32");
             dic.Add("AccountStatus", "1");
             var retData = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables)
-                .IndexData("UserAccount", dic, "Id desc", "0", 1, 20000, "", "", false);
+                .IndexData("UserAccount", dic, "Id desc", "0", 1, 20000, " and Status>-1", "", false);
             var jarr = retData["data"] as List<Dictionary<string, object>>;
             foreach (var item in jarr)
             {

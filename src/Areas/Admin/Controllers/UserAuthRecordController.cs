@@ -219,9 +219,9 @@ namespace MySystem.Areas.Admin.Controllers
             Types.Add("BankName", "2");
             Types.Add("BankMobile", "2");
             Types.Add("AuthType", "1");
-            // Fetches page 1 with a limit of 20000, so at most 20000 rows are exported. The
-            // condition string is empty, so rows with Status -1 are included, unlike IndexData.
-            var res = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("UserAuthRecord", Types, "Id desc", "0", 1, 20000, "", "", false);
+            // Fetches page 1 with a limit of 20000, so at most 20000 rows are exported. Like
+            // IndexData, the condition leaves out rows with Status -1.
+            var res = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("UserAuthRecord", Types, "Id desc", "0", 1, 20000, " and Status>-1", "", false);
             List<Dictionary<string, object>> list = res["data"] as List<Dictionary<string, object>>;
             foreach (var item in list)
             {

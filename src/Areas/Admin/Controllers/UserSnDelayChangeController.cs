@@ -259,7 +259,7 @@ namespace MySystem.Areas.Admin.Controllers
         	
 		    var opt = new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables);
 
-		    var data2 = opt.IndexData("UserSnDelayChange",dataList,"Id desc","0",1,20000,"","",false);
+		    var data2 = opt.IndexData("UserSnDelayChange",dataList,"Id desc","0",1,20000," and Status>-1","",false);
             var jsonDt = data2["data"] as List<Dictionary<string,object>>;
             //重新组织参数
             foreach(var a in jsonDt)
