@@ -297,6 +297,7 @@ namespace MySystem.Areas.Admin.Controllers
         {
 
             Dictionary<string, string> PARM = new Dictionary<string, string> { };
+            PARM.Add("RecordId", "1");
             PARM.Add("CreateDate", "3");
             PARM.Add("ExchangeCode", "1");
 

@@ -400,6 +400,7 @@ namespace MySystem.Areas.Admin.Controllers
         public JsonResult ExportExcel(PreSendStockDetail data, string StoreIdStoreName, string StoreIdStoreNo, string BrandIdSelect, string ToUserIdMakerCode, string ToUserIdRealName, string ToStoreIdStoreNo, string ToStoreIdStoreName, string SourceStoreIdStoreNo, string SourceStoreIdStoreName, string FromUserIdMakerCode, string FromUserIdRealName, string FromStoreIdStoreNo, string FromStoreIdStoreName)
         {
             Dictionary<string, string> dicOperationType = new Dictionary<string, string>();
+            dicOperationType.Add("StoreId", "1");  //文本
             dicOperationType.Add("CreateDate", "3");  //日期型
 
            

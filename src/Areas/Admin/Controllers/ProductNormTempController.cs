@@ -281,10 +281,11 @@ namespace MySystem.Areas.Admin.Controllers
         {
             Dictionary<string, string> choose = new Dictionary<string, string>();
             
+            choose.Add("MerchantId", "1");
             choose.Add("Name", "2");
 
             // Export reads page 1 with a page size of 20000, so at most 20000 rows are returned.
-            // Unlike the list, it does not filter by MerchantId.
+            // Like the list, it filters by MerchantId.
             Dictionary<string, object> layuiDic = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("ProductNormTemp", choose, "Id desc", "False", 1, 20000, "", "", false);
             List<Dictionary<string, object>> Items = layuiDic["data"] as List<Dictionary<string, object>>;
 

@@ -180,8 +180,9 @@ namespace MySystem.Areas.Admin.Controllers
         public JsonResult ExportExcel(ProfitObjectContinueFloors data)
         {
             Dictionary<string, string> ListRel = new Dictionary<string, string>();
-            // Export uses no filter and a single page of up to 20000 rows, so rows past that count
-            // are not exported.
+            ListRel.Add("ObjectId", "1");
+            // Export uses the list's ObjectId filter and a single page of up to 20000 rows, so
+            // rows past that count are not exported.
             Dictionary<string, object> Result = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("ProfitObjectContinueFloors", ListRel, "Id desc", "0", 1, 20000, "", "", false);
             List<Dictionary<string, object>> Data = Result["data"] as List<Dictionary<string, object>>;
 

@@ -300,6 +300,7 @@ namespace MySystem.Areas.Admin.Controllers
         {
 
             Dictionary<string,string> Op = new Dictionary<string,string>();			
+			Op.Add("ObjectId","1");
 
 			// This reads a single page of up to 20000 rows, so any rows beyond 20000 are left out
 			// of the export.

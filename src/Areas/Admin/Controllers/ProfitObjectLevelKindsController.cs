@@ -218,6 +218,7 @@ namespace MySystem.Areas.Admin.Controllers
         public JsonResult ExportExcel(ProfitObjectLevelKinds data)
         {
             Dictionary<string, string> where = new Dictionary<string, string>();
+            where.Add("ObjectId", "1");//上级对象ID
             where.Add("Name", "2");
             // Page 1 with a limit of 20000 caps the export at 20000 rows, newest Id first.
             Dictionary<string, object> obj = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("ProfitObjectLevelKinds",where,"Id desc","0",1,20000,"","",false);

@@ -205,6 +205,7 @@ return View();
         public JsonResult ExportExcel(ProfitObjectLevels data)
         {
             Dictionary<string, string> where = new Dictionary<string, string>();
+            where.Add("KindId", "1");
             where.Add("Name", "2");
             
             var AdminContentOther = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables);

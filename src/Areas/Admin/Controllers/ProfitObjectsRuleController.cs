@@ -213,6 +213,7 @@ namespace MySystem.Areas.Admin.Controllers
         public JsonResult ExportExcel(ProfitObjectsRule data)
         {
             Dictionary<string, string> Searchs = new Dictionary<string, string>();
+            Searchs.Add("ObjectId", "1");
             Searchs.Add("Name", "1");
             Searchs.Add("Code", "1");
             string whereString = " and Status>-1";
