@@ -58,19 +58,19 @@ namespace MySystem.Areas.Admin.Controllers
             {
                 // Text filters are quoted and escaped with SqlEscape because the value is placed
                 // inside a single-quoted literal.
-                sqlWhere += " and FromUserId in (select FromUserId from UserForMakerCode where MakerCode='" + SqlEscape(FromUserIdMakerCode) + "')";
+                sqlWhere += " and FromUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlEscape(FromUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(FromUserIdRealName))
             {
-                sqlWhere += " and FromUserId in (select FromUserId from UserForRealName where RealName='" + SqlEscape(FromUserIdRealName) + "')";
+                sqlWhere += " and FromUserId in (select UserId from UserForRealName where RealName='" + SqlEscape(FromUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(ToUserIdMakerCode))
             {
-                sqlWhere += " and ToUserId in (select ToUserId from UserForMakerCode where MakerCode='" + SqlEscape(ToUserIdMakerCode) + "')";
+                sqlWhere += " and ToUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlEscape(ToUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(ToUserIdRealName))
             {
-                sqlWhere += " and ToUserId in (select ToUserId from UserForRealName where RealName='" + SqlEscape(ToUserIdRealName) + "')";
+                sqlWhere += " and ToUserId in (select UserId from UserForRealName where RealName='" + SqlEscape(ToUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(ChangeKindSelect))
             {
@@ -258,19 +258,19 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(FromUserIdMakerCode))
             {
-                sqlWhere += " and FromUserId in (select FromUserId from UserForMakerCode where MakerCode='" + SqlEscape(FromUserIdMakerCode) + "')";
+                sqlWhere += " and FromUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlEscape(FromUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(FromUserIdRealName))
             {
-                sqlWhere += " and FromUserId in (select FromUserId from UserForRealName where RealName='" + SqlEscape(FromUserIdRealName) + "')";
+                sqlWhere += " and FromUserId in (select UserId from UserForRealName where RealName='" + SqlEscape(FromUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(ToUserIdMakerCode))
             {
-                sqlWhere += " and ToUserId in (select ToUserId from UserForMakerCode where MakerCode='" + SqlEscape(ToUserIdMakerCode) + "')";
+                sqlWhere += " and ToUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlEscape(ToUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(ToUserIdRealName))
             {
-                sqlWhere += " and ToUserId in (select ToUserId from UserForRealName where RealName='" + SqlEscape(ToUserIdRealName) + "')";
+                sqlWhere += " and ToUserId in (select UserId from UserForRealName where RealName='" + SqlEscape(ToUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(ChangeKindSelect))
             {

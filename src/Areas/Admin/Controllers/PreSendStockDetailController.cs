@@ -89,12 +89,12 @@ namespace MySystem.Areas.Admin.Controllers
 
             if (!String.IsNullOrEmpty(ToUserIdMakerCode))
             {
-                strWhere += " and ToUserId in (select ToUserId from UsersForMakerCode where MakerCode='" + SqlValue(ToUserIdMakerCode) + "')";
+                strWhere += " and ToUserId in (select UserId from UsersForMakerCode where MakerCode='" + SqlValue(ToUserIdMakerCode) + "')";
             }
 
             if (!String.IsNullOrEmpty(ToUserIdRealName))
             {
-                strWhere += " and ToUserId in (select ToUserId from UsersForRealName where RealName='" + SqlValue(ToUserIdRealName) + "')";
+                strWhere += " and ToUserId in (select UserId from UsersForRealName where RealName='" + SqlValue(ToUserIdRealName) + "')";
             }
 
             if (!String.IsNullOrEmpty(ToStoreIdStoreNo))
@@ -119,12 +119,12 @@ namespace MySystem.Areas.Admin.Controllers
 
             if (!String.IsNullOrEmpty(FromUserIdMakerCode))
             {
-                strWhere += " and FromUserId in (select FromUserId from UsersForMakerCode where MakerCode='" + SqlValue(FromUserIdMakerCode) + "')";
+                strWhere += " and FromUserId in (select UserId from UsersForMakerCode where MakerCode='" + SqlValue(FromUserIdMakerCode) + "')";
             }
 
             if (!String.IsNullOrEmpty(FromUserIdRealName))
             {
-                strWhere += " and FromUserId in (select FromUserId from UsersForRealName where RealName='" + SqlValue(FromUserIdRealName) + "')";
+                strWhere += " and FromUserId in (select UserId from UsersForRealName where RealName='" + SqlValue(FromUserIdRealName) + "')";
             }
 
             if (!String.IsNullOrEmpty(FromStoreIdStoreNo))
@@ -433,12 +433,12 @@ namespace MySystem.Areas.Admin.Controllers
 
             if (!String.IsNullOrEmpty(ToUserIdMakerCode))
             {
-                strWhere += " and ToUserId in (select ToUserId from UsersForMakerCode where MakerCode='" + SqlValue(ToUserIdMakerCode) + "')";
+                strWhere += " and ToUserId in (select UserId from UsersForMakerCode where MakerCode='" + SqlValue(ToUserIdMakerCode) + "')";
             }
 
             if (!String.IsNullOrEmpty(ToUserIdRealName))
             {
-                strWhere += " and ToUserId in (select ToUserId from UsersForRealName where RealName='" + SqlValue(ToUserIdRealName) + "')";
+                strWhere += " and ToUserId in (select UserId from UsersForRealName where RealName='" + SqlValue(ToUserIdRealName) + "')";
             }
 
             if (!String.IsNullOrEmpty(ToStoreIdStoreNo))
@@ -463,12 +463,12 @@ namespace MySystem.Areas.Admin.Controllers
 
             if (!String.IsNullOrEmpty(FromUserIdMakerCode))
             {
-                strWhere += " and FromUserId in (select FromUserId from UsersForMakerCode where MakerCode='" + SqlValue(FromUserIdMakerCode) + "')";
+                strWhere += " and FromUserId in (select UserId from UsersForMakerCode where MakerCode='" + SqlValue(FromUserIdMakerCode) + "')";
             }
 
             if (!String.IsNullOrEmpty(FromUserIdRealName))
             {
-                strWhere += " and FromUserId in (select FromUserId from UsersForRealName where RealName='" + SqlValue(FromUserIdRealName) + "')";
+                strWhere += " and FromUserId in (select UserId from UsersForRealName where RealName='" + SqlValue(FromUserIdRealName) + "')";
             }
 
             if (!String.IsNullOrEmpty(FromStoreIdStoreNo))

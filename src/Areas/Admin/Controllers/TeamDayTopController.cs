@@ -39,10 +39,10 @@ namespace MySystem.Areas.Admin.Controllers
             // result together.
             string strWhere = " and Status>-1";
             if (!string.IsNullOrEmpty(TopUserIdMakerCode)){
-                strWhere += " and TopUserId in (select TopUserId from UserForMakerCode where MakerCode='" + EscapeSql(TopUserIdMakerCode) + "')";
+                strWhere += " and TopUserId in (select UserId from UserForMakerCode where MakerCode='" + EscapeSql(TopUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(TopUserIdRealName)){
-                strWhere += " and TopUserId in (select TopUserId from UsersForRealName where RealName='" + EscapeSql(TopUserIdRealName) + "')";
+                strWhere += " and TopUserId in (select UserId from UsersForRealName where RealName='" + EscapeSql(TopUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(TeamIdTeamNo)){
                 strWhere += " and TeamId in (select TeamId from TeamApplyForTeamNo where TeamNo='" + EscapeSql(TeamIdTeamNo) + "')";
@@ -51,10 +51,10 @@ namespace MySystem.Areas.Admin.Controllers
                 strWhere += " and TeamId in (select TeamId from TeamApplyForTeamName where TeamName='" + EscapeSql(TeamIdTeamName) + "')";
             }
             if (!string.IsNullOrEmpty(TeamUserIdMakerCode)){
-                strWhere += " and TeamUserId in (select TeamUserId from UserForMakerCode where MakerCode='" + EscapeSql(TeamUserIdMakerCode) + "')";
+                strWhere += " and TeamUserId in (select UserId from UserForMakerCode where MakerCode='" + EscapeSql(TeamUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(TeamUserIdRealName)){
-                strWhere += " and TeamUserId in (select TeamUserId from UsersForRealName where RealName='" + EscapeSql(TeamUserIdRealName) + "')";
+                strWhere += " and TeamUserId in (select UserId from UsersForRealName where RealName='" + EscapeSql(TeamUserIdRealName) + "')";
             }
             Dictionary<string, object> Data = new Library.AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).IndexData("TeamDayTop", Order, "Id desc", "0", page, limit, strWhere);
                     List<Dictionary<string, object>> lstData = Data["data"] as List<Dictionary<string, object>>;
@@ -219,10 +219,10 @@ namespace MySystem.Areas.Admin.Controllers
             Order.Add("TeamStartDate","3");
             string strWhere = " and Status>-1";
             if (!string.IsNullOrEmpty(TopUserIdMakerCode)){
-                strWhere += " and TopUserId in (select TopUserId from UserForMakerCode where MakerCode='" + EscapeSql(TopUserIdMakerCode) + "')";
+                strWhere += " and TopUserId in (select UserId from UserForMakerCode where MakerCode='" + EscapeSql(TopUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(TopUserIdRealName)){
-                strWhere += " and TopUserId in (select TopUserId from UsersForRealName where RealName='" + EscapeSql(TopUserIdRealName) + "')";
+                strWhere += " and TopUserId in (select UserId from UsersForRealName where RealName='" + EscapeSql(TopUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(TeamIdTeamNo)){
                 strWhere += " and TeamId in (select TeamId from TeamApplyForTeamNo where TeamNo='" + EscapeSql(TeamIdTeamNo) + "')";
@@ -231,10 +231,10 @@ namespace MySystem.Areas.Admin.Controllers
                 strWhere += " and TeamId in (select TeamId from TeamApplyForTeamName where TeamName='" + EscapeSql(TeamIdTeamName) + "')";
             }
             if (!string.IsNullOrEmpty(TeamUserIdMakerCode)){
-                strWhere += " and TeamUserId in (select TeamUserId from UserForMakerCode where MakerCode='" + EscapeSql(TeamUserIdMakerCode) + "')";
+                strWhere += " and TeamUserId in (select UserId from UserForMakerCode where MakerCode='" + EscapeSql(TeamUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(TeamUserIdRealName)){
-                strWhere += " and TeamUserId in (select TeamUserId from UsersForRealName where RealName='" + EscapeSql(TeamUserIdRealName) + "')";
+                strWhere += " and TeamUserId in (select UserId from UsersForRealName where RealName='" + EscapeSql(TeamUserIdRealName) + "')";
             }
             // Up to 20000 rows are read in a single page, and only the listed columns are
             // selected. These are the three id columns needed for lookup plus the three columns
