@@ -108,11 +108,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(StoreUserIdMakerCode))
             {
-                strWhere += " and StoreUserId in (select StoreUserId from UserForMakerCode where MakerCode='" + SqlEscape(StoreUserIdMakerCode) + "')";
+                strWhere += " and StoreUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlEscape(StoreUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(StoreUserIdRealName))
             {
-                strWhere += " and StoreUserId in (select StoreUserId from UserForRealName where RealName='" + SqlEscape(StoreUserIdRealName) + "')";
+                strWhere += " and StoreUserId in (select UserId from UserForRealName where RealName='" + SqlEscape(StoreUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(ErpCode))
             {
@@ -295,11 +295,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(StoreUserIdMakerCode))
             {
-                strWhere += " and StoreUserId in (select StoreUserId from UserForMakerCode where MakerCode='" + SqlEscape(StoreUserIdMakerCode) + "')";
+                strWhere += " and StoreUserId in (select UserId from UserForMakerCode where MakerCode='" + SqlEscape(StoreUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(StoreUserIdRealName))
             {
-                strWhere += " and StoreUserId in (select StoreUserId from UserForRealName where RealName='" + SqlEscape(StoreUserIdRealName) + "')";
+                strWhere += " and StoreUserId in (select UserId from UserForRealName where RealName='" + SqlEscape(StoreUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(PayStatusSelect))
             {
@@ -683,11 +683,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(StoreUserIdMakerCode))
             {
-                strWhere += " and StoreUserId in (select StoreUserId from UsersForMakerCode where MakerCode='" + SqlEscape(StoreUserIdMakerCode) + "')";
+                strWhere += " and StoreUserId in (select UserId from UsersForMakerCode where MakerCode='" + SqlEscape(StoreUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(StoreUserIdRealName))
             {
-                strWhere += " and StoreUserId in (select StoreUserId from UsersForRealName where RealName='" + SqlEscape(StoreUserIdRealName) + "')";
+                strWhere += " and StoreUserId in (select UserId from UsersForRealName where RealName='" + SqlEscape(StoreUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(PayStatusSelect))
             {

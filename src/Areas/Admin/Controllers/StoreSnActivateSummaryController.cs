@@ -47,11 +47,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(AgentStoreIdStoreNo))
             {
-                strWhere += " and AgentStoreId in (select AgentStoreId from StoreForCode where Code='" + SafeSqlString(AgentStoreIdStoreNo) + "')";
+                strWhere += " and AgentStoreId in (select StoreId from StoreForCode where Code='" + SafeSqlString(AgentStoreIdStoreNo) + "')";
             }
             if (!string.IsNullOrEmpty(AgentStoreIdStoreName))
             {
-                strWhere += " and AgentStoreId in (select AgentStoreId from StoreForName where Name='" + SafeSqlString(AgentStoreIdStoreName) + "')";
+                strWhere += " and AgentStoreId in (select StoreId from StoreForName where Name='" + SafeSqlString(AgentStoreIdStoreName) + "')";
             }
             if (!string.IsNullOrEmpty(BrandIdSelect))
             {
@@ -232,11 +232,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(AgentStoreIdStoreNo))
             {
-                strWhere += " and AgentStoreId in (select AgentStoreId from StoreForCode where Code='" + SafeSqlString(AgentStoreIdStoreNo) + "')";
+                strWhere += " and AgentStoreId in (select StoreId from StoreForCode where Code='" + SafeSqlString(AgentStoreIdStoreNo) + "')";
             }
             if (!string.IsNullOrEmpty(AgentStoreIdStoreName))
             {
-                strWhere += " and AgentStoreId in (select AgentStoreId from StoreForName where Name='" + SafeSqlString(AgentStoreIdStoreName) + "')";
+                strWhere += " and AgentStoreId in (select StoreId from StoreForName where Name='" + SafeSqlString(AgentStoreIdStoreName) + "')";
             }
             if (!string.IsNullOrEmpty(BrandIdSelect))
             {

@@ -100,11 +100,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(TopUserIdMakerCode))
             {
-                term = term + " and TopUserId in (select TopUserId from UsersForMakerCode where MakerCode='" + SqlText(TopUserIdMakerCode) + "')";
+                term = term + " and TopUserId in (select UserId from UsersForMakerCode where MakerCode='" + SqlText(TopUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(TopUserIdRealName))
             {
-                term = term + " and TopUserId in (select TopUserId from UsersForRealName where RealName='" + SqlText(TopUserIdRealName) + "')";
+                term = term + " and TopUserId in (select UserId from UsersForRealName where RealName='" + SqlText(TopUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(TeamStatusSelect))
             {
@@ -424,11 +424,11 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(TopUserIdMakerCode))
             {
-                term = term + " and TopUserId in (select TopUserId from UsersForMakerCode where MakerCode='" + SqlText(TopUserIdMakerCode) + "')";
+                term = term + " and TopUserId in (select UserId from UsersForMakerCode where MakerCode='" + SqlText(TopUserIdMakerCode) + "')";
             }
             if (!string.IsNullOrEmpty(TopUserIdRealName))
             {
-                term = term + " and TopUserId in (select TopUserId from UsersForRealName where RealName='" + SqlText(TopUserIdRealName) + "')";
+                term = term + " and TopUserId in (select UserId from UsersForRealName where RealName='" + SqlText(TopUserIdRealName) + "')";
             }
             if (!string.IsNullOrEmpty(TeamStatusSelect))
             {
