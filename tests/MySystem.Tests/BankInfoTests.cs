@@ -47,6 +47,7 @@ namespace MySystem.Tests
 
             Assert.Equal("success", admin.GetStringAsync("/Admin/BankInfo/Delete?Id=" + id).Result);
             Assert.Equal(0, (int)List("BankName=" + name)["count"]);
+            Assert.Empty(JObject.Parse(admin.GetStringAsync("/Admin/BankInfo/ExportExcel?BankName=" + name).Result)["Obj"]);
         }
 
         [Fact]

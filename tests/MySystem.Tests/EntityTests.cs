@@ -88,21 +88,25 @@ namespace MySystem.Tests
         }
 
         [Fact]
-        public void APaidCallbackFindsTheConsumerOrderByItsNumberAndMarksItPaid()
+        public void APaidCallbackFindsTheConsumerOrderByItsNumberAndMarksItPaidOnlyForItsAmount()
         {
             string orderNo = "CO" + Guid.NewGuid().ToString("N");
-            int orderId;
+            int orderId, dearerId;
             using (var db = new WebCMSEntities())
             {
                 var order = db.ConsumerOrders.Add(new ConsumerOrders { OrderNo = orderNo, PayMoney = 1m, CreateDate = DateTime.Now }).Entity;
+                var dearer = db.ConsumerOrders.Add(new ConsumerOrders { OrderNo = orderNo + "D", PayMoney = 2m, CreateDate = DateTime.Now }).Entity;
                 db.SaveChanges();
                 orderId = order.Id;
+                dearerId = dearer.Id;
             }
             using (var pxc = new PxcModels.WebCMSEntities())
             {
                 pxc.ConsumerOrderForNo.Add(new PxcModels.ConsumerOrderForNo { OrderNo = orderNo, OrderIds = orderId });
+                pxc.ConsumerOrderForNo.Add(new PxcModels.ConsumerOrderForNo { OrderNo = orderNo + "D", OrderIds = dearerId });
                 pxc.SaveChanges();
             }
+            RedisDbconn.Instance.AddList("PayCallBack", "{\"out_trade_no\":\"" + orderNo + "D\",\"transaction_id\":\"T" + dearerId + "\",\"total_fee\":\"1\"}");
             RedisDbconn.Instance.AddList("PayCallBack", "{\"out_trade_no\":\"" + orderNo + "\",\"transaction_id\":\"T" + orderId + "\",\"total_fee\":\"1\"}");
             RedisDbconn.Instance.AddList("AlipayPayBackService", JsonConvert.SerializeObject(new JobMqMsg { OrderString = "PayCallBack" }));
 
@@ -110,6 +114,24 @@ namespace MySystem.Tests
             {
                 using (var db = new WebCMSEntities()) return db.ConsumerOrders.Any(m => m.Id == orderId && m.Status == 1) ? "paid" : null;
             }));
+            using (var db = new WebCMSEntities()) Assert.Equal(0, db.ConsumerOrders.Single(m => m.Id == dearerId).Status);
+        }
+
+        [Fact]
+        public void AMakerCodeFilterKeepsOnlyThatMakersRows()
+        {
+            int userId = 800000000 + new Random().Next(99999999);
+            string code = ProgramFixture.Unique("MC");
+            int id;
+            using (var db = new WebCMSEntities())
+            {
+                var row = db.PullNewDetail.Add(new PullNewDetail { RecUserId = userId, CreateDate = DateTime.Now }).Entity;
+                db.PullNewDetail.Add(new PullNewDetail { RecUserId = userId + 1, CreateDate = DateTime.Now });
+                db.UserForMakerCode.Add(new UserForMakerCode { MakerCode = code, UserId = userId });
+                db.SaveChanges();
+                id = row.Id;
+            }
+            Assert.Equal(id, (int)List("PullNewDetail/IndexData?RecUserIdMakerCode=" + code)["data"].Single()["Id"]);
         }
 
         [Fact]

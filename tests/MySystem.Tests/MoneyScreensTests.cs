@@ -63,6 +63,24 @@ namespace MySystem.Tests
         }
 
         [Fact]
+        public void ReduceGivesALeaderCashOutBackOnce()
+        {
+            int userId = 800000000 + new Random().Next(99999999);
+            int id;
+            using (var db = new WebCMSEntities())
+            {
+                db.UserAccount.Add(new UserAccount { Id = userId, UserId = userId });
+                var rec = db.UserCashRecord.Add(new UserCashRecord { UserId = userId, TradeType = 3, TradeAmount = 5m, CreateDate = DateTime.Now }).Entity;
+                db.SaveChanges();
+                id = rec.Id;
+            }
+            Assert.Equal("success", admin.GetStringAsync("/Admin/UserCashRecord/ReduceDo?Id=" + id).Result);
+            Assert.Equal("该记录已冲正", admin.GetStringAsync("/Admin/UserCashRecord/ReduceDo?Id=" + id).Result);
+            using (var db = new WebCMSEntities())
+                Assert.Equal(5m, db.UserAccount.Single(m => m.Id == userId).LeaderBalanceAmount);
+        }
+
+        [Fact]
         public void CashQueuesAPaymentOnceAndCloseRemarkFreezesTheAccount()
         {
             string no = "C" + Guid.NewGuid().ToString("N").Substring(0, 12);

@@ -101,6 +101,7 @@ namespace MySystem.Tests
             Assert.Equal("0", (string)Get("/Admin/Orders/Prize100?Id=" + orderId)["code"]);
 
             Assert.Equal("success", admin.GetStringAsync("/Admin/Orders/AddPrize100?Id=" + orderId).Result);
+            Assert.Equal("奖金已发放", admin.GetStringAsync("/Admin/Orders/AddPrize100?Id=" + orderId).Result);
             using (var db = new WebCMSEntities())
             {
                 Assert.Equal(100m, db.UserAccount.Single(m => m.Id == parentId).BalanceAmount);
@@ -129,8 +130,12 @@ namespace MySystem.Tests
                 db.SaveChanges();
                 refundId = refund.Id; orderId = order.Id; userCouponId = userCoupon.Id;
             }
-            Aop.Api.DefaultAopClient.NextAnswers["alipay.trade.refund"] = "{\"code\":\"10000\",\"msg\":\"Success\"}";
             var form = new Dictionary<string, string> { { "Id", refundId.ToString() }, { "OrderId", orderId.ToString() } };
+            Aop.Api.DefaultAopClient.NextAnswers["alipay.trade.refund"] = "{\"code\":\"40004\",\"msg\":\"Business Failed\"}";
+            Assert.Equal("退款失败", ProgramFixture.Post(admin, "/Admin/OrderRefund/Edit", form));
+            using (var db = new WebCMSEntities())
+                Assert.Equal((0, 0), (db.OrderRefund.Single(m => m.Id == refundId).Status, db.Orders.Single(m => m.Id == orderId).Status));
+            Aop.Api.DefaultAopClient.NextAnswers["alipay.trade.refund"] = "{\"code\":\"10000\",\"msg\":\"Success\"}";
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/OrderRefund/Edit", form));
             using (var db = new WebCMSEntities())
             {

@@ -30,6 +30,8 @@ namespace MySystem.Tests
         [Fact]
         public void LoginPageAndFrameShowTheMenu()
         {
+            var main = program.Browser().GetAsync("/Admin/Home/Main").Result;
+            Assert.Equal("/Admin/Home/Login", main.Headers.Location.ToString());
             string page = program.Browser().GetStringAsync("/Admin/Home/Login").Result;
             Assert.Contains("/Admin/Home/CheckCode", page);
             Assert.Contains("/lib/layui/layui.js", page);

@@ -102,6 +102,7 @@ namespace MySystem.Tests
             // StatDataService rebuilds the paths of new users within a pass of 200 ms; let it pass over these before the move.
             System.Threading.Thread.Sleep(1000);
             Assert.Equal("上级创客编号不存在", Post("RelationForUserDo", "MakerCode", member.MakerCode, "ParentMakerCode", "NO" + tag));
+            Assert.Equal("上级创客不能是自己或自己的下级", Post("RelationForUserDo", "MakerCode", member.MakerCode, "ParentMakerCode", child.MakerCode));
             Assert.Equal("success", Post("RelationForUserDo", "MakerCode", member.MakerCode.ToLower(), "ParentMakerCode", other.MakerCode));
             var moved = Row(db => db.Users.First(m => m.Id == member.Id));
             Assert.Equal(other.Id, moved.ParentUserId);

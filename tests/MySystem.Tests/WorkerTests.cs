@@ -50,6 +50,7 @@ namespace MySystem.Tests
                 db.SaveChanges();
                 ids = trades.Select(m => m.Id).ToArray();
             }
+            RedisDbconn.Instance.AddList("PosTradeStat", "not a job");
             RedisDbconn.Instance.AddList("PosTradeStat", JsonConvert.SerializeObject(new JobMqMsg { StartId = ids.Min(), FinishId = ids.Max() }));
 
             var total = ProgramFixture.Until(() => Library.dbconn.dtable("select TradeAmount from PosMerchantTradeSummay where MerchantId=" + merchantId).Rows.Cast<System.Data.DataRow>().Select(r => (decimal?)r[0]).FirstOrDefault());
