@@ -11,7 +11,7 @@ using Xunit;
 namespace MySystem.Tests
 {
     /// <summary>
-    /// The slips of issue 24, each through the action that showed it.
+    /// Slips found in the screens and workers, each through the action that showed it.
     /// </summary>
     [Collection("program")]
     public class SlipTests
