@@ -222,7 +222,7 @@ namespace MySystem
             }
 			// 60 * 60 * 24 * 180 = 15,552,000 seconds (180 days), which fits in an int. Each call
 			// restarts the 180 days for the whole key.
-			int seconds = (int)60 * 60 * 24 * 180;
+			int seconds = 60 * 60 * 24 * 180;
 			RedisDbconn.Instance.SetExpire(key , seconds); 
         }
         //读取列表
@@ -270,7 +270,7 @@ namespace MySystem
             RedisDbconn.Instance.AddSort(key, value, score);
 			// The expiry is set after the add so that it also covers a key the add has just
 			// created.
-			int seconds = (int)60 * 60 * 24 * 180;
+			int seconds = 60 * 60 * 24 * 180;
 			RedisDbconn.Instance.SetExpire(key , seconds); 
         }
         //读取排序集合

@@ -125,7 +125,7 @@ namespace MySystem
                             // to.
                             if (userAccount == null)
                             {
-                                userAccount = WebDb.UserAccount.Add(new UserAccount { CreateDate = DateTime.Now, UserId = sub.UserId, UserProperty = 0, UserType = 2 }).Entity;
+                                userAccount = WebDb.UserAccount.Add(new UserAccount { CreateDate = DateTime.Now, UserId = sub.UserId, UserProperty = 0, UserType = (int)TypeEnum.UserType.EndUser }).Entity;
                                 WebDb.SaveChanges();
                             }
                             // Balances are snapshotted before and after the change, so the ledger

@@ -1,3 +1,4 @@
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -20,7 +21,7 @@ namespace MySystem.Tests
         public async Task GetAnswersTheQueryString()
         {
             var response = await program.Browser().GetAsync("/g/api?query=" + System.Uri.EscapeDataString("{__typename}"));
-            Assert.Equal(200, (int)response.StatusCode);
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Equal("Query", (string)JObject.Parse(await response.Content.ReadAsStringAsync())["data"]["__typename"]);
         }
 
@@ -28,7 +29,7 @@ namespace MySystem.Tests
         public async Task PostAnswersTheBody()
         {
             var response = await program.Browser().PostAsync("/g/api", new StringContent("{ __schema { queryType { name } } }", Encoding.UTF8, "application/graphql"));
-            Assert.Equal(200, (int)response.StatusCode);
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Equal("Query", (string)JObject.Parse(await response.Content.ReadAsStringAsync())["data"]["__schema"]["queryType"]["name"]);
         }
 
@@ -36,7 +37,7 @@ namespace MySystem.Tests
         public async Task OtherPathsPassOn()
         {
             var response = await program.Browser().GetAsync("/g/other?query=" + System.Uri.EscapeDataString("{__typename}"));
-            Assert.Equal(404, (int)response.StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -18,7 +19,7 @@ namespace MySystem.Tests
         public async Task StartAnswersAndJoinsRedis()
         {
             var response = await program.Browser().GetAsync("/no-such-page");
-            Assert.Equal(404, (int)response.StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
             string key = "StartTests:" + Guid.NewGuid().ToString("N");
             RedisDbconn.Instance.AddList(key, "first");
             RedisDbconn.Instance.AddList(key, "second");

@@ -189,7 +189,7 @@ namespace MySystem.Areas.Admin.Controllers
                 // Soft delete: Status -1 keeps the row but IndexData excludes it through
                 // Status>-1.
                 prop.Add("Status", -1);
-                bool delectrue = new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).Edit("Col", prop, Idint) > 0;
+                new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).Edit("Col", prop, Idint);
             }
             db.SaveChanges();
             return "success";
@@ -209,7 +209,7 @@ namespace MySystem.Areas.Admin.Controllers
                 int Idint = int.Parse(id);
 	    		Dictionary<string, object> prop = new Dictionary<string, object>();//value可传入匿名类、model
                 prop.Add("Status", 1);
-                bool delectrue = new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).Edit("Col", prop, Idint) > 0;
+                new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).Edit("Col", prop, Idint);
             }
             db.SaveChanges();
             return "success";
@@ -230,7 +230,7 @@ namespace MySystem.Areas.Admin.Controllers
                 int Idint = int.Parse(id);
 	    		Dictionary<string, object> prop = new Dictionary<string, object>();//value可传入匿名类、model
                 prop.Add("Status", 0);
-                bool delectrue = new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).Edit("Col", prop, Idint) > 0;
+                new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).Edit("Col", prop, Idint);
             }
             db.SaveChanges();
             return "success";
@@ -245,7 +245,7 @@ namespace MySystem.Areas.Admin.Controllers
         {
             // Sort writes through AdminContentOther and no SaveChanges follows, unlike the other
             // actions.
-            bool edittrue = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Sort("Col", Sort, Id) > 0;
+            new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Sort("Col", Sort, Id);
             AddSysLog(Id.ToString(), "Col", "sort");
             return "success";
         }

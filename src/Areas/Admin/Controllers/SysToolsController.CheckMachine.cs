@@ -164,7 +164,7 @@ namespace MySystem.Areas.Admin.Controllers
 
             // Turnover needed to activate is 1000, or 5000 for brand 6; the check is inclusive, so
             // exactly 1000 passes.
-            var limitAmount = (decimal)1000;
+            var limitAmount = 1000m;
             if (pos.BrandId == 6)
             {
                 limitAmount = 5000;

@@ -12,6 +12,7 @@ using System;
 using System.Net.Http;
 using System.Xml.Serialization;
 using Microsoft.EntityFrameworkCore;
+using MySystem.Models.Status;
 
 namespace MySystem.Areas.Admin.Controllers
 {
@@ -273,7 +274,7 @@ namespace MySystem.Areas.Admin.Controllers
                 
                 
                 // Status -1 marks the replaced terminal as no longer usable.
-                oldpos.Status = -1;//原机具不可用
+                oldpos.Status = (int)PosStatus.Trouble;//原机具不可用
 
                 // The merchant-number mapping is pointed at the new terminal so that lookups by
                 // merchant number reach it.
