@@ -64,7 +64,7 @@ namespace MySystem.Areas.Admin.Controllers
         {
 
             Dictionary<string, string> condition = new Dictionary<string, string>();
-            // The list is filtered on ColName with the fixed value "2", not on the incoming data.
+            // ColName is searched with mode "2", a prefix match on the value the page sends.
             condition.Add("ColName", "2");
             // IndexData returns a dictionary whose "data" entry holds the page of rows; page is
             // 1-based and limit defaults to 30.
@@ -304,7 +304,7 @@ namespace MySystem.Areas.Admin.Controllers
         {
             Dictionary<string, string> condition = new Dictionary<string, string>();
             condition.Add("ColName", "2");
-            // Uses the same fixed ColName filter as IndexData, with a cap of 20000 rows and no
+            // Uses the same ColName prefix search as IndexData, with a cap of 20000 rows and no
             // page argument.
             dynamic indexData = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData
             (

@@ -46,8 +46,8 @@ namespace MySystem.Areas.Admin.Controllers
 
         public JsonResult IndexData(ProfitObjectActivations data, int page = 1, int limit = 30)
         {
-            // The list is always filtered to ObjectId 1, whatever ObjectId the page was opened
-            // with.
+            // The list is filtered to the ObjectId the page was opened with; "1" is the
+            // equality search mode.
             var where = new Dictionary<string, string> { };
             where.Add("ObjectId", "1");
 
