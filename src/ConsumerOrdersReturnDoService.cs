@@ -62,8 +62,8 @@ namespace MySystem
                     {
                     if(tmpref.PayMode==1)
                     {
-                        string wwf = new AlipayFunction(null).Refund(tmpref.TradeNo, tmpref.RefundMoney.ToString("f2"), "YOUR_ALIPAY_APP_AUTH_TOKEN");
-                        var data2 = LitJson.JsonMapper.ToObject(wwf);
+                        string refundReply = new AlipayFunction(null).Refund(tmpref.TradeNo, tmpref.RefundMoney.ToString("f2"), "YOUR_ALIPAY_APP_AUTH_TOKEN");
+                        var data2 = LitJson.JsonMapper.ToObject(refundReply);
                         if(data2["alipay_trade_refund_response"]["code"].ToString()=="10000")
                         {
                             bo = true;

@@ -518,16 +518,16 @@ namespace MySystem
             // BindingState other than 0 or 1 falls in neither count. Uses its own context.
             MySystem.Models.WebCMSEntities db = new MySystem.Models.WebCMSEntities() { };
             string IdBrand = Id.ToString() + "_" + BrandId.ToString();
-            MySystem.Models.UserMachineData uuu =  db.UserMachineData.Where(m => m.IdBrand == IdBrand).FirstOrDefault();
-            if (uuu == null)
+            MySystem.Models.UserMachineData machineData =  db.UserMachineData.Where(m => m.IdBrand == IdBrand).FirstOrDefault();
+            if (machineData == null)
             {
-                uuu = db.UserMachineData.Add(new Models.UserMachineData() { IdBrand= IdBrand }).Entity;
+                machineData = db.UserMachineData.Add(new Models.UserMachineData() { IdBrand= IdBrand }).Entity;
                 // The new row is saved before counting, so it exists even if a later step throws.
                 db.SaveChanges();
             }
-            uuu.BindCount = db.PosMachinesTwo.Where(m => m.Status > -1 && m.BuyUserId == Id && m.BrandId == BrandId && m.BindingState == 1).Count();
-            uuu.UnBindCount = db.PosMachinesTwo.Where(m => m.Status > -1 && m.BuyUserId == Id && m.BrandId == BrandId && m.BindingState == 0).Count();
-            uuu.TotalMachineCount = uuu.BindCount + uuu.UnBindCount;
+            machineData.BindCount = db.PosMachinesTwo.Where(m => m.Status > -1 && m.BuyUserId == Id && m.BrandId == BrandId && m.BindingState == 1).Count();
+            machineData.UnBindCount = db.PosMachinesTwo.Where(m => m.Status > -1 && m.BuyUserId == Id && m.BrandId == BrandId && m.BindingState == 0).Count();
+            machineData.TotalMachineCount = machineData.BindCount + machineData.UnBindCount;
             db.SaveChanges();
             db.Dispose();
         }

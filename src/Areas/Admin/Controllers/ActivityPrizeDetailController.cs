@@ -150,11 +150,11 @@ namespace MySystem.Areas.Admin.Controllers
         {
             string[] Ids = Id.Split(',');
             AddSysLog(Id,"ActivityPrizeDetail", "del");
-            foreach (string Idi in Ids)
+            foreach (string idText in Ids)
             {
-                int Idj = Int32.Parse(Idi);
+                int id = Int32.Parse(idText);
                 Dictionary<string, object> dic = new Dictionary<string, object> { { "Status", -1 } };
-                var res = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("ActivityPrizeDetail", dic, Idj);
+                var res = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("ActivityPrizeDetail", dic, id);
             }
             db.SaveChanges();
             return "success";
@@ -164,11 +164,11 @@ namespace MySystem.Areas.Admin.Controllers
         {
             string[] Ids = Id.Split(',');
             AddSysLog(Id, "ActivityPrizeDetail", "open");
-            foreach (string Idi in Ids)
+            foreach (string idText in Ids)
             {
-                int Idj = Int32.Parse(Idi);
+                int id = Int32.Parse(idText);
                 Dictionary<string, object> dic = new Dictionary<string, object> { { "Status", 1 } };
-                var res = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("ActivityPrizeDetail", dic, Idj);
+                var res = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("ActivityPrizeDetail", dic, id);
 
             }
             db.SaveChanges();
@@ -179,11 +179,11 @@ namespace MySystem.Areas.Admin.Controllers
         {
             string[] Ids = Id.Split(',');
             AddSysLog(Id, "ActivityPrizeDetail", "close");
-            foreach (string Idi in Ids)
+            foreach (string idText in Ids)
             {
-                int Idj = Int32.Parse(Idi);
+                int id = Int32.Parse(idText);
                 Dictionary<string, object> dic = new Dictionary<string, object> { { "Status", 0 } };
-                var res = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("ActivityPrizeDetail", dic, Idj);
+                var res = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("ActivityPrizeDetail", dic, id);
 
             }
             db.SaveChanges();

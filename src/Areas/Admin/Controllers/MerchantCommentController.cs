@@ -226,18 +226,18 @@ namespace MySystem.Areas.Admin.Controllers
             Dictionary<string, object> o = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("MerchantComment", SearchField, "Id desc", "False", 1, 20000, "", "", false);
             var list = o["data"] as List<Dictionary<string, object>>;
 
-            Dictionary<string, object> ojb = new Dictionary<string, object>();
-            ojb.Add("Status", "1");
+            Dictionary<string, object> result = new Dictionary<string, object>();
+            result.Add("Status", "1");
             // The filename uses the server's local time. Its colons are not allowed in Windows
             // filenames, so the client may have to change them.
-            ojb.Add("Info", "Excel报表-"+DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss")+".xlsx");
-            ojb.Add("Obj", list);
+            result.Add("Info", "Excel报表-"+DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss")+".xlsx");
+            result.Add("Obj", list);
             Dictionary<string, object> fields = new Dictionary<string, object>();
             // Fields is left empty and holds no column mapping.
-            ojb.Add("Fields", fields);
+            result.Add("Fields", fields);
 
             AddSysLog("0", "MerchantComment", "ExportExcel");
-            return Json(ojb);
+            return Json(result);
         }
 
     }

@@ -130,9 +130,9 @@ namespace MySystem.Areas.Admin.Controllers
             // unknown code falls back to an empty UserForMakerCode, so its UserId is the default
             // value.
             string[] arrMakerCode = MakerCode.Split(',');
-            foreach(var dzm in arrMakerCode)
+            foreach(var makerCode in arrMakerCode)
             {
-                UserForMakerCode codeData = RedisDbconn.Instance.Get<UserForMakerCode>("UserForMakerCode:" + dzm) ?? new UserForMakerCode();
+                UserForMakerCode codeData = RedisDbconn.Instance.Get<UserForMakerCode>("UserForMakerCode:" + makerCode) ?? new UserForMakerCode();
 
                 // AddKind 0 sends one message to the member owning the code. Any other value sends
                 // one message to each id in that member's ParentNav chain, and not to the member.

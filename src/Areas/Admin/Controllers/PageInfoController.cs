@@ -64,8 +64,8 @@ namespace MySystem.Areas.Admin.Controllers
             // Lists page rows that are not marked removed, newest id first, one page of the given
             // size at a time.
             var jsonObj = new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).IndexData("PageInfo", Condition, "Id desc", "0", page, limit, " and Status>-1", "*", true);
-            var jola = jsonObj["data"] as List<Dictionary<string, object>>;
-            foreach (var j in jola)
+            var pageRows = jsonObj["data"] as List<Dictionary<string, object>>;
+            foreach (var j in pageRows)
             {
 
             }
@@ -259,15 +259,15 @@ namespace MySystem.Areas.Admin.Controllers
             // Up to 20000 rows in one page; like IndexData, Status>-1 leaves rows marked removed
             // out.
             var jsonObj = new AdminContentOther(_accessor.HttpContext, PublicFunction.BsTables).IndexData("PageInfo", Condition, "Id desc", "0", 1, 20000, " and Status>-1", "", false);
-            var jola = jsonObj["data"] as List<Dictionary<string, object>>;
-            foreach (var j in jola)
+            var pageRows = jsonObj["data"] as List<Dictionary<string, object>>;
+            foreach (var j in pageRows)
             {
             }
             var forJson = new Dictionary<string, object>();
             forJson.Add("Status", "1");
             // The file name carries the current local time, so each export gets its own name.
             forJson.Add("Info", "Excel报表-" + DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss") + ".xlsx");
-            forJson.Add("Obj", jola);
+            forJson.Add("Obj", pageRows);
             var forField = new Dictionary<string, object>();
             forJson.Add("Fields", forField);
             AddSysLog("0", "PageInfo", "ExportExcel");

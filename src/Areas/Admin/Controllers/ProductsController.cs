@@ -118,48 +118,48 @@ namespace MySystem.Areas.Admin.Controllers
                 data.MerchantId = Convert.ToInt32(SysId);
             }
 
-            Dictionary<string, object> widgetList = new Dictionary<string, object>();
-            widgetList.Add("MerchantId", data.MerchantId);
-            widgetList.Add("ProductName", data.ProductName);
-            widgetList.Add("Details", data.Details);
-            widgetList.Add("Contents", data.Contents);
-            widgetList.Add("Stock", data.Stock);
-            widgetList.Add("BuyCount", data.BuyCount);
-            widgetList.Add("DetailPicPath", data.DetailPicPath);
-            widgetList.Add("ColId", data.ColId);
-            widgetList.Add("CommentCount", data.CommentCount);
-            widgetList.Add("GoodPercent", data.GoodPercent);
-            widgetList.Add("IsRecommend", data.IsRecommend);
-            widgetList.Add("IsRecommend2", data.IsRecommend2);
-            widgetList.Add("IsRecommend3", data.IsRecommend3);
-            widgetList.Add("StartDate", data.StartDate);
-            widgetList.Add("EndDate", data.EndDate);
-            widgetList.Add("IsLimit", data.IsLimit);
-            widgetList.Add("SourcePrice", data.SourcePrice);
-            widgetList.Add("Price", data.Price);
-            widgetList.Add("Integral", data.Integral);
-            widgetList.Add("MemberPrice", data.MemberPrice);
-            widgetList.Add("UserIntegral", data.UserIntegral);
-            widgetList.Add("PublishDate", data.PublishDate);
-            widgetList.Add("CostPrice", data.CostPrice);
-            widgetList.Add("FareTemplateId", data.FareTemplateId);
-            widgetList.Add("LimitCount", data.LimitCount);
-            widgetList.Add("KeyWord", data.KeyWord);
-            widgetList.Add("MerchantClassId", data.MerchantClassId);
-            widgetList.Add("ShareDetail", data.ShareDetail);
-            widgetList.Add("ListPicPath", data.ListPicPath);
-            widgetList.Add("MerchantColId", data.MerchantColId);
-            widgetList.Add("Title", data.Title);
-            widgetList.Add("Title2", data.Title2);
+            Dictionary<string, object> fields = new Dictionary<string, object>();
+            fields.Add("MerchantId", data.MerchantId);
+            fields.Add("ProductName", data.ProductName);
+            fields.Add("Details", data.Details);
+            fields.Add("Contents", data.Contents);
+            fields.Add("Stock", data.Stock);
+            fields.Add("BuyCount", data.BuyCount);
+            fields.Add("DetailPicPath", data.DetailPicPath);
+            fields.Add("ColId", data.ColId);
+            fields.Add("CommentCount", data.CommentCount);
+            fields.Add("GoodPercent", data.GoodPercent);
+            fields.Add("IsRecommend", data.IsRecommend);
+            fields.Add("IsRecommend2", data.IsRecommend2);
+            fields.Add("IsRecommend3", data.IsRecommend3);
+            fields.Add("StartDate", data.StartDate);
+            fields.Add("EndDate", data.EndDate);
+            fields.Add("IsLimit", data.IsLimit);
+            fields.Add("SourcePrice", data.SourcePrice);
+            fields.Add("Price", data.Price);
+            fields.Add("Integral", data.Integral);
+            fields.Add("MemberPrice", data.MemberPrice);
+            fields.Add("UserIntegral", data.UserIntegral);
+            fields.Add("PublishDate", data.PublishDate);
+            fields.Add("CostPrice", data.CostPrice);
+            fields.Add("FareTemplateId", data.FareTemplateId);
+            fields.Add("LimitCount", data.LimitCount);
+            fields.Add("KeyWord", data.KeyWord);
+            fields.Add("MerchantClassId", data.MerchantClassId);
+            fields.Add("ShareDetail", data.ShareDetail);
+            fields.Add("ListPicPath", data.ListPicPath);
+            fields.Add("MerchantColId", data.MerchantColId);
+            fields.Add("Title", data.Title);
+            fields.Add("Title2", data.Title2);
 
-            widgetList.Add("SeoTitle", data.SeoTitle);
-            widgetList.Add("SeoKeyword", data.SeoKeyword);
-            widgetList.Add("SeoDescription", data.SeoDescription);
+            fields.Add("SeoTitle", data.SeoTitle);
+            fields.Add("SeoKeyword", data.SeoKeyword);
+            fields.Add("SeoDescription", data.SeoDescription);
 
 
             AdminContentOther ac = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables);
 
-            int Id = ac.Add("Products", widgetList, 0, true);
+            int Id = ac.Add("Products", fields, 0, true);
 
             AddSysLog(Id.ToString(), "Products", "add");
 
@@ -203,46 +203,46 @@ namespace MySystem.Areas.Admin.Controllers
                 data.MerchantId = ownId;
             }
 
-            Dictionary<string, object> widgetList = new Dictionary<string, object>();
-            widgetList.Add("MerchantId", data.MerchantId);
-            widgetList.Add("ProductName", data.ProductName);
-            widgetList.Add("Details", data.Details);
-            widgetList.Add("Contents", data.Contents);
-            widgetList.Add("Stock", data.Stock);
-            widgetList.Add("BuyCount", data.BuyCount);
-            widgetList.Add("DetailPicPath", data.DetailPicPath);
-            widgetList.Add("ColId", data.ColId);
-            widgetList.Add("CommentCount", data.CommentCount);
-            widgetList.Add("GoodPercent", data.GoodPercent);
-            widgetList.Add("IsRecommend", data.IsRecommend);
-            widgetList.Add("IsRecommend2", data.IsRecommend2);
-            widgetList.Add("IsRecommend3", data.IsRecommend3);
-            widgetList.Add("StartDate", data.StartDate);
-            widgetList.Add("EndDate", data.EndDate);
-            widgetList.Add("IsLimit", data.IsLimit);
-            widgetList.Add("SourcePrice", data.SourcePrice);
-            widgetList.Add("Price", data.Price);
-            widgetList.Add("Integral", data.Integral);
-            widgetList.Add("MemberPrice", data.MemberPrice);
-            widgetList.Add("UserIntegral", data.UserIntegral);
-            widgetList.Add("PublishDate", data.PublishDate);
-            widgetList.Add("CostPrice", data.CostPrice);
-            widgetList.Add("FareTemplateId", data.FareTemplateId);
-            widgetList.Add("LimitCount", data.LimitCount);
-            widgetList.Add("KeyWord", data.KeyWord);
-            widgetList.Add("MerchantClassId", data.MerchantClassId);
-            widgetList.Add("ShareDetail", data.ShareDetail);
-            widgetList.Add("ListPicPath", data.ListPicPath);
-            widgetList.Add("MerchantColId", data.MerchantColId);
-            widgetList.Add("Title", data.Title);
-            widgetList.Add("Title2", data.Title2);
+            Dictionary<string, object> fields = new Dictionary<string, object>();
+            fields.Add("MerchantId", data.MerchantId);
+            fields.Add("ProductName", data.ProductName);
+            fields.Add("Details", data.Details);
+            fields.Add("Contents", data.Contents);
+            fields.Add("Stock", data.Stock);
+            fields.Add("BuyCount", data.BuyCount);
+            fields.Add("DetailPicPath", data.DetailPicPath);
+            fields.Add("ColId", data.ColId);
+            fields.Add("CommentCount", data.CommentCount);
+            fields.Add("GoodPercent", data.GoodPercent);
+            fields.Add("IsRecommend", data.IsRecommend);
+            fields.Add("IsRecommend2", data.IsRecommend2);
+            fields.Add("IsRecommend3", data.IsRecommend3);
+            fields.Add("StartDate", data.StartDate);
+            fields.Add("EndDate", data.EndDate);
+            fields.Add("IsLimit", data.IsLimit);
+            fields.Add("SourcePrice", data.SourcePrice);
+            fields.Add("Price", data.Price);
+            fields.Add("Integral", data.Integral);
+            fields.Add("MemberPrice", data.MemberPrice);
+            fields.Add("UserIntegral", data.UserIntegral);
+            fields.Add("PublishDate", data.PublishDate);
+            fields.Add("CostPrice", data.CostPrice);
+            fields.Add("FareTemplateId", data.FareTemplateId);
+            fields.Add("LimitCount", data.LimitCount);
+            fields.Add("KeyWord", data.KeyWord);
+            fields.Add("MerchantClassId", data.MerchantClassId);
+            fields.Add("ShareDetail", data.ShareDetail);
+            fields.Add("ListPicPath", data.ListPicPath);
+            fields.Add("MerchantColId", data.MerchantColId);
+            fields.Add("Title", data.Title);
+            fields.Add("Title2", data.Title2);
 
-            widgetList.Add("SeoTitle", data.SeoTitle);
-            widgetList.Add("SeoKeyword", data.SeoKeyword);
-            widgetList.Add("SeoDescription", data.SeoDescription);
+            fields.Add("SeoTitle", data.SeoTitle);
+            fields.Add("SeoKeyword", data.SeoKeyword);
+            fields.Add("SeoDescription", data.SeoDescription);
 
             AdminContentOther ac = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables);
-            ac.Edit("Products", widgetList, data.Id);
+            ac.Edit("Products", fields, data.Id);
 
             AddSysLog(data.Id.ToString(), "Products", "update");
             db.SaveChanges();
@@ -261,11 +261,11 @@ namespace MySystem.Areas.Admin.Controllers
 
             AddSysLog(Id.ToString(), "Products", "del");
 
-            foreach (string ada in IdArr)
+            foreach (string idText in IdArr)
             {
-                int adaId = int.Parse(ada);
+                int id = int.Parse(idText);
                 AdminContentOther ac = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables);
-                ac.Delete("Products", adaId);
+                ac.Delete("Products", id);
             }
 
             db.SaveChanges();
@@ -281,13 +281,13 @@ namespace MySystem.Areas.Admin.Controllers
 
             AddSysLog(Id.ToString(), "Products", "open");
 
-            foreach (string ada in IdArr)
+            foreach (string idText in IdArr)
             {
-                int adaId = int.Parse(ada);
+                int id = int.Parse(idText);
                 AdminContentOther ac = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables);
-                Dictionary<string, object> widgetList = new Dictionary<string, object>();
-                widgetList.Add("Status", 1);
-                ac.Edit("Products", widgetList, adaId);
+                Dictionary<string, object> fields = new Dictionary<string, object>();
+                fields.Add("Status", 1);
+                ac.Edit("Products", fields, id);
             }
 
             db.SaveChanges();
@@ -303,13 +303,13 @@ namespace MySystem.Areas.Admin.Controllers
 
             AddSysLog(Id.ToString(), "Products", "close");
 
-            foreach (string ada in IdArr)
+            foreach (string idText in IdArr)
             {
-                int adaId = int.Parse(ada);
+                int id = int.Parse(idText);
                 AdminContentOther ac = new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables);
-                Dictionary<string, object> widgetList = new Dictionary<string, object>();
-                widgetList.Add("Status", 0);
-                ac.Edit("Products", widgetList, adaId);
+                Dictionary<string, object> fields = new Dictionary<string, object>();
+                fields.Add("Status", 0);
+                ac.Edit("Products", fields, id);
             }
 
 

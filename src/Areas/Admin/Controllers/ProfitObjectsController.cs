@@ -322,8 +322,8 @@ namespace MySystem.Areas.Admin.Controllers
 //同步到缓存
   public string SyncRedis()
   {
-    var yfs=db.ProfitObjects.ToList();
-    foreach(var obj in yfs)
+    var profitObjects=db.ProfitObjects.ToList();
+    foreach(var obj in profitObjects)
     {
       RedisDbconn.Instance.Set("pobj"+obj.Id.ToString(),obj);
       //所引持续级别

@@ -211,12 +211,12 @@ namespace MySystem.Areas.Admin.Controllers
             string[] arrId = Id.Split(',');
             // The log entry is written once for the whole id list, before any row is changed.
             AddSysLog(Id,"ProfitSubsidyDetail","del");
-            foreach(string eve in arrId)
+            foreach(string idText in arrId)
             {
-                int eveId = int.Parse(eve);
+                int rowId = int.Parse(idText);
                 Dictionary<string, object> data = new Dictionary<string, object>();
                 data.Add("Status", -1);
-                new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).Edit("ProfitSubsidyDetail", data, eveId);
+                new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).Edit("ProfitSubsidyDetail", data, rowId);
             }
 
             db.SaveChanges();
@@ -233,12 +233,12 @@ namespace MySystem.Areas.Admin.Controllers
             // Same id-list rules as Delete. Setting Status 1 puts the rows back in the open state.
             string[] arrId = Id.Split(',');
             AddSysLog(Id,"ProfitSubsidyDetail","open");
-            foreach (string eve in arrId)
+            foreach (string idText in arrId)
             {
-                int eveId = int.Parse(eve);
+                int rowId = int.Parse(idText);
                 Dictionary<string, object> data = new Dictionary<string, object>();
                 data.Add("Status", 1);
-                new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).Edit("ProfitSubsidyDetail", data, eveId);
+                new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).Edit("ProfitSubsidyDetail", data, rowId);
             }
 
             db.SaveChanges();
@@ -255,12 +255,12 @@ namespace MySystem.Areas.Admin.Controllers
             // rows because it only excludes -1.
             string[] arrId = Id.Split(',');
             AddSysLog(Id,"ProfitSubsidyDetail","close");
-            foreach (string eve in arrId)
+            foreach (string idText in arrId)
             {
-                int eveId = int.Parse(eve);
+                int rowId = int.Parse(idText);
                 Dictionary<string, object> data = new Dictionary<string, object>();
                 data.Add("Status", 0);
-                new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).Edit("ProfitSubsidyDetail", data, eveId);
+                new AdminContentOther(_accessor.HttpContext,PublicFunction.MainTables).Edit("ProfitSubsidyDetail", data, rowId);
             }
 
             db.SaveChanges();

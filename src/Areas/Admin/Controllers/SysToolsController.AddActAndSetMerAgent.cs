@@ -16,19 +16,19 @@ namespace MySystem.Areas.Admin.Controllers
         [NonAction]
         public void AddAct(int posid = 0)
         {
-            MySystem.Models.WebCMSEntities o = new MySystem.Models.WebCMSEntities();
+            MySystem.Models.WebCMSEntities webDb = new MySystem.Models.WebCMSEntities();
             // Only activated terminals with a non-empty reward figure qualify; any other id falls
             // through and the method does nothing.
-            MySystem.Models.PosMachinesTwo pos = o.PosMachinesTwo.FirstOrDefault(m => m.ActivationState == 1 && !string.IsNullOrEmpty(m.SeoKeyword) && m.Id == posid);
+            MySystem.Models.PosMachinesTwo pos = webDb.PosMachinesTwo.FirstOrDefault(m => m.ActivationState == 1 && !string.IsNullOrEmpty(m.SeoKeyword) && m.Id == posid);
             if (pos != null)
             {
-                var merchant = o.PosMerchantInfo.FirstOrDefault(m => m.Id == pos.BindMerchantId);
+                var merchant = webDb.PosMerchantInfo.FirstOrDefault(m => m.Id == pos.BindMerchantId);
                 if (merchant != null)
                 {
                     string Nav = "";
                     if (pos.BuyUserId > 0)
                     {
-                        var user = o.Users.FirstOrDefault(m => m.Id == pos.BuyUserId);
+                        var user = webDb.Users.FirstOrDefault(m => m.Id == pos.BuyUserId);
                         if (user != null)
                         {
                             Nav = user.ParentNav;
@@ -118,12 +118,12 @@ namespace MySystem.Areas.Admin.Controllers
                                 // same terminal can still receive a different amount (such as the
                                 // 40 bonus) but never the same amount twice; calling this again
                                 // for a terminal already credited changes nothing.
-                                var pd = o.ActiveReward.Any(m => m.KqSnNo == pos.PosSn && m.RewardAmount == prize);
+                                var pd = webDb.ActiveReward.Any(m => m.KqSnNo == pos.PosSn && m.RewardAmount == prize);
                                 if (!pd)
                                 {
-                                    var rewardUser = o.Users.FirstOrDefault(m => m.Id == pos.BuyUserId) ?? new Users();
-                                    using var tran = o.Database.BeginTransaction();
-                                    o.ActiveReward.Add(new ActiveReward
+                                    var rewardUser = webDb.Users.FirstOrDefault(m => m.Id == pos.BuyUserId) ?? new Users();
+                                    using var tran = webDb.Database.BeginTransaction();
+                                    webDb.ActiveReward.Add(new ActiveReward
                                     {
                                         CreateDate = DateTime.Now,
                                         UpdateDate = DateTime.Now,
@@ -149,37 +149,37 @@ namespace MySystem.Areas.Admin.Controllers
                                     // The reward row is saved first inside a transaction that is
                                     // committed only after the balance is saved, so if a step before
                                     // then throws, nothing is kept and a retry can credit again.
-                                    o.SaveChanges();
+                                    webDb.SaveChanges();
                                     //更新机具统计数量
                                     var BrandId = pos.BuyUserId.ToString() + "_" + pos.BrandId.ToString();
-                                    var data = o.UserMachineData.FirstOrDefault(m => m.IdBrand == BrandId);
+                                    var data = webDb.UserMachineData.FirstOrDefault(m => m.IdBrand == BrandId);
                                     if (data == null)
                                     {
                                         // A missing statistics row is created and saved first so
                                         // the increment below applies to a tracked entity.
-                                        data = o.UserMachineData.Add(new UserMachineData
+                                        data = webDb.UserMachineData.Add(new UserMachineData
                                         {
                                             IdBrand = BrandId,
                                         }).Entity;
-                                        o.SaveChanges();
+                                        webDb.SaveChanges();
                                     }
                                     data.ActProfit += prize;
-                                    o.SaveChanges();
+                                    webDb.SaveChanges();
                                     // The cache copy is written only after the database save, so
                                     // it mirrors the committed total.
                                     RedisDbconn.Instance.Set("UserMachineData:" + BrandId, data);
                                     //更新账户金额(机具)
-                                    var userA = o.UserAccount.FirstOrDefault(m => m.Id == pos.BuyUserId);
+                                    var userA = webDb.UserAccount.FirstOrDefault(m => m.Id == pos.BuyUserId);
                                     if (userA == null)
                                     {
                                         // The account row uses the user id as its own key,
                                         // matching the lookup by Id above.
-                                        userA = o.UserAccount.Add(new UserAccount
+                                        userA = webDb.UserAccount.Add(new UserAccount
                                         {
                                             Id = (int)pos.BuyUserId,
                                             UserId = (int)pos.BuyUserId,
                                         }).Entity;
-                                        o.SaveChanges();
+                                        webDb.SaveChanges();
                                     }
                                     //账户余额记录
                                     var beforeTotalAmount = userA.TotalAmount;
@@ -190,7 +190,7 @@ namespace MySystem.Areas.Admin.Controllers
                                     var afterTotalAmount = userA.TotalAmount;
                                     var afterFreezeAmount = userA.FreezeAmount;
                                     var afterBalanceAmount = userA.BalanceAmount;
-                                    var record = o.UserAccountRecord.Add(new UserAccountRecord
+                                    var record = webDb.UserAccountRecord.Add(new UserAccountRecord
                                     {
                                         CreateDate = DateTime.Now,
                                         UpdateDate = DateTime.Now,
@@ -205,7 +205,7 @@ namespace MySystem.Areas.Admin.Controllers
                                         BeforeBalanceAmount = beforeBalanceAmount,
                                         AfterBalanceAmount = afterBalanceAmount,
                                     }).Entity;
-                                    o.SaveChanges();
+                                    webDb.SaveChanges();
                                     tran.Commit();
 
                                     RedisDbconn.Instance.Set("UserAccount:" + pos.BuyUserId.ToString(), userA);
@@ -249,7 +249,7 @@ namespace MySystem.Areas.Admin.Controllers
                 }
             }
             // Dispose is skipped if any step above throws.
-            o.Dispose();
+            webDb.Dispose();
         }
 
         /// <summary>

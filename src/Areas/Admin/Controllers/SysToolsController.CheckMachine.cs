@@ -188,13 +188,13 @@ namespace MySystem.Areas.Admin.Controllers
                     pos.ActivationTime = DateTime.Now;
 
                     //更新商户激活状态
-                    var mxx = db.PosMerchantInfo.FirstOrDefault(m => m.Id == pos.BindMerchantId);
+                    var boundMerchant = db.PosMerchantInfo.FirstOrDefault(m => m.Id == pos.BindMerchantId);
                     // The merchant is marked active in memory here and saved with the machine by
                     // the SaveChanges below.
-                    if (pos.ActivationState == 1 && mxx != null)
+                    if (pos.ActivationState == 1 && boundMerchant != null)
                     {
-                        mxx.ActiveStatus = 1;
-                        mxx.MerStandardDate = DateTime.Now;
+                        boundMerchant.ActiveStatus = 1;
+                        boundMerchant.MerStandardDate = DateTime.Now;
                     }
                 }
                 else if (pos.CreditTrade >= limitAmount && pos.ActivationState == 1)

@@ -26,55 +26,55 @@ namespace MySystem.Areas.Admin.Controllers
         [HttpPost]
         public Dictionary<string, string> Prize100Do(string MakerCode)
         {
-            Dictionary<string, string> db = new Dictionary<string, string>();
+            Dictionary<string, string> answer = new Dictionary<string, string>();
             string result = "";
 
-            UserForMakerCode forMakerCode = this.db.UserForMakerCode.FirstOrDefault(m => m.MakerCode == MakerCode);
+            UserForMakerCode forMakerCode = db.UserForMakerCode.FirstOrDefault(m => m.MakerCode == MakerCode);
             if (forMakerCode == null)
             {
                 result += "创客编号不存在\n";
-                db.Add("code", "1");
-                db.Add("result", result);
-                return db;
+                answer.Add("code", "1");
+                answer.Add("result", result);
+                return answer;
             }
 
             // Only paid orders of exactly 600 count; exactly one must exist, so a member with two
             // such orders is treated as no longer a first order.
-            int buyCount = this.db.Orders.Count(m => m.UserId == forMakerCode.UserId && m.PayStatus == 1 && m.TotalPrice == 600);
+            int buyCount = db.Orders.Count(m => m.UserId == forMakerCode.UserId && m.PayStatus == 1 && m.TotalPrice == 600);
             if (buyCount == 0)
             {
                 result += "该创客未下单\n";
-                db.Add("code", "1");
-                db.Add("result", result);
-                return db;
+                answer.Add("code", "1");
+                answer.Add("result", result);
+                return answer;
             }
             if (buyCount > 1)
             {
                 result += "该创客已不是首笔下单\n";
-                db.Add("code", "1");
-                db.Add("result", result);
-                return db;
+                answer.Add("code", "1");
+                answer.Add("result", result);
+                return answer;
             }
 
             // The fallback Orders has PayStatus 0 and is caught by the check below.
-            Orders order = this.db.Orders.FirstOrDefault(m => m.UserId == forMakerCode.UserId && m.PayStatus == 1 && m.TotalPrice == 600) ?? new Orders();
+            Orders order = db.Orders.FirstOrDefault(m => m.UserId == forMakerCode.UserId && m.PayStatus == 1 && m.TotalPrice == 600) ?? new Orders();
             if (order.PayStatus < 1)
             {
                 result += "未付款\n";
-                db.Add("code", "1");
-                db.Add("result", result);
-                return db;
+                answer.Add("code", "1");
+                answer.Add("result", result);
+                return answer;
             }
 
-            Users user = this.db.Users.FirstOrDefault(m => m.Id == order.UserId) ?? new Users();
-            Users puser = this.db.Users.FirstOrDefault(m => m.Id == user.ParentUserId) ?? new Users();
+            Users user = db.Users.FirstOrDefault(m => m.Id == order.UserId) ?? new Users();
+            Users puser = db.Users.FirstOrDefault(m => m.Id == user.ParentUserId) ?? new Users();
 
             result += "订单号：" + order.OrderNo + "\n";
             result += "下单创客\n创客编号：" + user.MakerCode + "，姓名：" + user.RealName + "，手机号：" + user.Mobile + "\n";
             result += "上级创客\n创客编号：" + puser.MakerCode + "，姓名：" + puser.RealName + "，手机号：" + puser.Mobile + "\n";
 
-            int jgDf = this.db.PosMachinesTwo.Count(m => m.UserId == puser.Id && m.PosSnType == 0);
-            int jgJh = this.db.PosMachinesTwo.Count(m => m.UserId == puser.Id && m.ActivationState == 1);
+            int jgDf = db.PosMachinesTwo.Count(m => m.UserId == puser.Id && m.PosSnType == 0);
+            int jgJh = db.PosMachinesTwo.Count(m => m.UserId == puser.Id && m.ActivationState == 1);
             // Direct upline qualifies with at least three machines counting both purchased
             // (PosSnType 0) and activated ones; one machine in both states counts twice.
             if (jgDf + jgJh >= 3)
@@ -83,29 +83,29 @@ namespace MySystem.Areas.Admin.Controllers
                 int ToUserId = 0;
                 // QueryCount holds the order Id on bonus records (ChangeType 112) written by
                 // DirectPrize, so this finds a bonus tied directly to this order.
-                UserAccountRecord jl = this.db.UserAccountRecord.FirstOrDefault(m => m.QueryCount == order.Id && m.ChangeType == 112);
+                UserAccountRecord jl = db.UserAccountRecord.FirstOrDefault(m => m.QueryCount == order.Id && m.ChangeType == 112);
                 if (jl == null)
                 {
                     // A bonus paid to someone other than the direct upline, or outside this
                     // window, is not detected here.
                     var start = order.PayDate.Value.AddMinutes(-2);
                     var end = order.PayDate.Value.AddMinutes(2);
-                    jl = this.db.UserAccountRecord.FirstOrDefault(m => m.UserId == puser.Id && m.ChangeType == 112 && m.ChangeAmount == 100 && m.CreateDate >= start && m.CreateDate <= end);
+                    jl = db.UserAccountRecord.FirstOrDefault(m => m.UserId == puser.Id && m.ChangeType == 112 && m.ChangeAmount == 100 && m.CreateDate >= start && m.CreateDate <= end);
                 }
                 if (jl != null)
                 {
                     t = "已发放(发放时间:" + jl.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss") + ")";
                     ToUserId = jl.UserId;
-                    db.Add("code", "1");
+                    answer.Add("code", "1");
                 }
                 else
                 {
                     // Only when no bonus was found is the order Id returned with code 0, which
                     // lets the page offer a reissue through AddPrize100.
-                    db.Add("id", order.Id.ToString());
-                    db.Add("code", "0");
+                    answer.Add("id", order.Id.ToString());
+                    answer.Add("code", "0");
                 }
-                Users tuser = this.db.Users.FirstOrDefault(m => m.Id == ToUserId) ?? new Users();
+                Users tuser = db.Users.FirstOrDefault(m => m.Id == ToUserId) ?? new Users();
                 result += "是否发放：" + t + "\n";
 
                 result += "应该发放对象\n创客编号：" + puser.MakerCode + "，姓名：" + puser.RealName + "，手机号：" + puser.Mobile + "\n";
@@ -114,10 +114,10 @@ namespace MySystem.Areas.Admin.Controllers
             else
             {
                 result += "上级创客未满足条件\n购买机：" + jgDf + "台，激活机：" + jgJh + "台\n";
-                db.Add("code", "1");
+                answer.Add("code", "1");
             }
-            db.Add("result", result);
-            return db;
+            answer.Add("result", result);
+            return answer;
         }
 
 
