@@ -75,10 +75,7 @@ namespace MySystem.Tests
             Assert.DoesNotContain("/Admin/Home/Login", bank);
             Assert.Contains("data-op=\"add\"", bank);
             Assert.DoesNotContain("data-op=\"edit\"", bank);
-            // BaseController writes the redirect script first; the page that follows fails on the started response, so read only the start.
-            var lacked = user.GetAsync("/Admin/SysAdmin/Index?right=1_6", HttpCompletionOption.ResponseHeadersRead).Result.Content.ReadAsStreamAsync().Result;
-            var start = new byte[64];
-            Assert.Contains("window.top.location.href='/Admin/Home/Login'", System.Text.Encoding.UTF8.GetString(start, 0, lacked.Read(start, 0, 64)));
+            Assert.Equal("<script>window.top.location.href='/Admin/Home/Login';</script>", user.GetStringAsync("/Admin/SysAdmin/Index?right=1_6").Result);
 
             Assert.Equal("旧密码不正确", ProgramFixture.Post(user, "/Admin/Home/LoginPasswordPost", new Dictionary<string, string> { { "OldPassword", "x" }, { "NewPassword", "n" + tag }, { "NewPassword2", "n" + tag } }));
             Assert.Equal("success", ProgramFixture.Post(user, "/Admin/Home/LoginPasswordPost", new Dictionary<string, string> { { "OldPassword", "p" + tag }, { "NewPassword", "n" + tag }, { "NewPassword2", "n" + tag } }));
