@@ -81,7 +81,7 @@ namespace MySystem.Areas.Admin.Controllers
             db.SaveChanges();
             // The cache is rebuilt only after SaveChanges, so the new row is read back from the
             // database and included.
-            SetRedis(data.VideoId);
+            SetRedis();
             return "success";
         }
         #endregion
@@ -114,7 +114,7 @@ namespace MySystem.Areas.Admin.Controllers
             new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("AppVideoList", map, data.Id);
             AddSysLog(data.Id.ToString(), "AppVideoList", "update");
             db.SaveChanges();
-            SetRedis(data.VideoId);
+            SetRedis();
             return "success";
         }
         #endregion
@@ -125,21 +125,11 @@ namespace MySystem.Areas.Admin.Controllers
             string[] ids = Id.Split(',');
             // The raw comma-separated Id string is logged as one entry before any row is changed.
             AddSysLog(Id, "AppVideoList", "del");
-            List<int> lis = new List<int>();
             foreach (var _id in ids)
             {
                 // int.Parse throws on an empty or non-numeric item, so "1,,2" or a trailing comma
                 // fails the whole request partway, after the log entry above was written.
                 int id = int.Parse(_id);
-                // An Id with no row falls back to an empty entity, so its default VideoId is still
-                // added to the refresh list.
-                var model = db.AppVideoList.Where(m => m.Id == id).FirstOrDefault() ?? new AppVideoList();
-                // Collects each distinct VideoId touched so the cache is rebuilt once per group
-                // rather than once per row.
-                if (!lis.Contains(model.VideoId))
-                {
-                    lis.Add(model.VideoId);
-                }
                 Dictionary<string, object> map = new Dictionary<string, object>();
                 //采用更新Status的方式，不直接删除
                 map.Add("Status", -1);
@@ -149,11 +139,8 @@ namespace MySystem.Areas.Admin.Controllers
             db.SaveChanges();
 
             // SetRedis rebuilds the shared key with every non-deleted row, so all groups stay
-            // cached after this loop.
-            foreach (var item in lis)
-            {
-                SetRedis(item);
-            }
+            // cached.
+            SetRedis();
             return "success";
         }
         #endregion
@@ -172,7 +159,7 @@ namespace MySystem.Areas.Admin.Controllers
                 new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("AppVideoList", map, id);
             }
             db.SaveChanges();
-            SetRedis(0);
+            SetRedis();
             return "success";
         }
         #endregion
@@ -192,7 +179,7 @@ namespace MySystem.Areas.Admin.Controllers
                 new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("AppVideoList", map, id);
             }
             db.SaveChanges();
-            SetRedis(0);
+            SetRedis();
             return "success";
         }
         #endregion
@@ -267,7 +254,7 @@ namespace MySystem.Areas.Admin.Controllers
         /// Sort then Id, both descending. The key is cleared first and refilled with every group,
         /// so no VideoId drops out of the cache.
         /// </summary>
-        private void SetRedis(int VideoId)
+        private void SetRedis()
         {
             RedisDbconn.Instance.Clear("AppVideoList");
             List<AppVideoList> VideoList = db.AppVideoList.Where(m => m.Status > -1).OrderByDescending(m => m.Sort).ThenByDescending(m => m.Id).ToList();
