@@ -33,7 +33,7 @@ namespace MySystem.Tests
         private void AddImportAndList(string screen, string tag, string list = "IndexData")
         {
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/" + screen + "/Add", new Dictionary<string, string> { { "SeoTitle", tag } }));
-            string excel = Uri.EscapeDataString("[{\"A\":\"title\"},{\"A\":\"" + tag + "\"}]");
+            string excel = Uri.EscapeDataString("[{\"ActId\":\"ActId\",\"SeoTitle\":\"SeoTitle\",\"SeoKeyword\":\"SeoKeyword\",\"SeoDescription\":\"SeoDescription\"},{\"ActId\":\"0\",\"SeoTitle\":\"" + tag + "\",\"SeoKeyword\":\"\",\"SeoDescription\":\"\"}]");
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/" + screen + "/Import", new Dictionary<string, string> { { "ExcelData", excel } }));
             var answer = admin.GetAsync("/Admin/" + screen + "/" + list).Result;
             Assert.Equal(HttpStatusCode.OK, answer.StatusCode);

@@ -53,6 +53,30 @@ namespace MySystem.Tests
         }
 
         /// <summary>
+        /// Import reads from each row the fields that the screen's Add saves, under their names (the export's
+        /// column names): the row's value lands in the named column and in SeoTitle.
+        /// </summary>
+        [Theory]
+        [InlineData("ActivityEnrolRecord", "SeoTitle", "ActId,SeoTitle,SeoKeyword,SeoDescription", "3,{0},k,d")]
+        [InlineData("IndexIconList", "Title", "Icon,Title,Url,SeoTitle,SeoKeyword,SeoDescription", "i.png,{0},/u,{0},k,d")]
+        [InlineData("MachineChangeDetail", "Remark", "ChangeId,BackProductType,Remark,SeoTitle,SeoKeyword,SeoDescription", "5,1,{0},{0},k,d")]
+        [InlineData("MerchantClass", "ColName", "MerchantId,ColName,SeoTitle,SeoKeyword,SeoDescription", "7,{0},{0},k,d")]
+        [InlineData("MerchantParamSet", "IsAll", "IsAll,MinPayMoney,GetPercent,ProfitDays,DiviPercent,DiviPersons,SeoTitle,SeoKeyword,SeoDescription", "{0},10,5,7,3,2,{0},k,d")]
+        [InlineData("MsgPush", "Title", "ClientType,Url,Title,Details,IsSilent,Devices,TemplateId,AutoPushDate,Mobiles,SeoTitle,SeoKeyword,SeoDescription", "1,/u,{0},x,0,d,2,,138,{0},k,d")]
+        [InlineData("MsgTemplate", "Title", "Title,ColId,TemplateType,MsgType,SeoTitle,SeoKeyword,SeoDescription", "{0},1,1,2,{0},k,d")]
+        [InlineData("OpenReward", "SeoTitle", "SeoTitle,SeoKeyword,SeoDescription", "{0},k,d")]
+        [InlineData("OrderProduct", "ProductName", "ProductName,ProductPrice,ProductCount,TotalPrice,TotalIntegral,ProductPhoto,NormDetail,SeoTitle,SeoKeyword,SeoDescription", "{0},9.9,2,19.8,0,p.png,n,{0},k,d")]
+        public void ImportStoresTheFieldsThatAddTakes(string controller, string column, string header, string row)
+        {
+            string value = ProgramFixture.Unique("imp");
+            string[] labels = header.Split(','), cells = string.Format(row, value).Split(',');
+            var rows = new[] { labels.ToDictionary(l => l, l => l), labels.Select((l, i) => (l, i)).ToDictionary(c => c.l, c => cells[c.i]) };
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/" + controller + "/Import", new Dictionary<string, string> { { "ExcelData", Uri.EscapeDataString(JsonConvert.SerializeObject(rows)) } }));
+            string connection = Library.ConfigurationManager.AppSettings[controller.StartsWith("Msg") ? "BsSqlConnStr" : "SqlConnStr"];
+            Assert.Equal(1, Library.dbconn.dtable("select Id from " + controller + " where SeoTitle=@v and " + column + "=@v", connection, new MySql.Data.MySqlClient.MySqlParameter("@v", value)).Rows.Count);
+        }
+
+        /// <summary>
         /// A child list carries the id it was opened with into its where (and so into Add), whether or not its
         /// Index action put it into ViewBag; a 0 is no parent.
         /// </summary>

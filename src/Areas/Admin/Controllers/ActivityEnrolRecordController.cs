@@ -214,7 +214,8 @@ namespace MySystem.Areas.Admin.Controllers
 				LitJson.JsonData item = (data as LitJson.JsonData)[i];
 				//保存到数据库
 				db.ActivityEnrolRecord.Add(new ActivityEnrolRecord() {
- CreateDate = DateTime.Now, UpdateDate = DateTime.Now 
+ CreateDate = DateTime.Now, UpdateDate = DateTime.Now ,
+ ActId = int.Parse(item["ActId"].ToString()), SeoTitle = item["SeoTitle"].ToString(), SeoKeyword = item["SeoKeyword"].ToString(), SeoDescription = item["SeoDescription"].ToString()
 				});
 				// Each row is saved on its own, so a failure keeps all rows inserted before it.
 				db.SaveChanges();

@@ -214,6 +214,12 @@ namespace MySystem.Areas.Admin.Controllers
                 IndexIconList data = new IndexIconList();
                 data.CreateDate = DateTime.Now;
                 data.UpdateDate = DateTime.Now;
+                data.Icon = dr["Icon"].ToString();
+                data.Title = dr["Title"].ToString();
+                data.Url = dr["Url"].ToString();
+                data.SeoTitle = dr["SeoTitle"].ToString();
+                data.SeoKeyword = dr["SeoKeyword"].ToString();
+                data.SeoDescription = dr["SeoDescription"].ToString();
                 db.IndexIconList.Add(data);
                 // Saving inside the loop commits each row on its own, so a failure partway leaves
                 // the earlier rows in the table.

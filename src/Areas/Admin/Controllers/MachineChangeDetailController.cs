@@ -183,7 +183,13 @@ namespace MySystem.Areas.Admin.Controllers
                     db.MachineChangeDetail.Add(new MachineChangeDetail
                     {
                         CreateDate = DateTime.Now,
-                        UpdateDate = DateTime.Now
+                        UpdateDate = DateTime.Now,
+                        ChangeId = int.Parse(jd1["ChangeId"].ToString()),
+                        BackProductType = int.Parse(jd1["BackProductType"].ToString()),
+                        Remark = jd1["Remark"].ToString(),
+                        SeoTitle = jd1["SeoTitle"].ToString(),
+                        SeoKeyword = jd1["SeoKeyword"].ToString(),
+                        SeoDescription = jd1["SeoDescription"].ToString()
                     });
                     // Saves once per row, so rows before a failing one stay inserted.
                     db.SaveChanges();

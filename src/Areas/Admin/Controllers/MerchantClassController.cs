@@ -216,7 +216,12 @@ namespace MySystem.Areas.Admin.Controllers
 				JsonData jd2 = jd[i];
 				db.MerchantClass.Add(new MySystem.Models.MerchantClass{ 
 					CreateDate = DateTime.Now, 
-					UpdateDate = DateTime.Now
+					UpdateDate = DateTime.Now,
+					MerchantId = int.Parse(jd2["MerchantId"].ToString()),
+					ColName = jd2["ColName"].ToString(),
+					SeoTitle = jd2["SeoTitle"].ToString(),
+					SeoKeyword = jd2["SeoKeyword"].ToString(),
+					SeoDescription = jd2["SeoDescription"].ToString()
 				});
 				
 				// Calling SaveChanges inside the loop commits each row on its own. A failure

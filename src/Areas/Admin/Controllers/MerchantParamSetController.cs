@@ -201,6 +201,15 @@ namespace MySystem.Areas.Admin.Controllers
                 {
                     CreateDate = DateTime.Now,
                     UpdateDate = DateTime.Now,
+                    IsAll = row["IsAll"].ToString(),
+                    MinPayMoney = row["MinPayMoney"].ToString(),
+                    GetPercent = row["GetPercent"].ToString(),
+                    ProfitDays = row["ProfitDays"].ToString(),
+                    DiviPercent = row["DiviPercent"].ToString(),
+                    DiviPersons = row["DiviPersons"].ToString(),
+                    SeoTitle = row["SeoTitle"].ToString(),
+                    SeoKeyword = row["SeoKeyword"].ToString(),
+                    SeoDescription = row["SeoDescription"].ToString(),
                 });
                 // Saves after each row, so rows before a failure stay stored.
                 db.SaveChanges();

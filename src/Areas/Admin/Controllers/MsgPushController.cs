@@ -281,11 +281,21 @@ namespace MySystem.Areas.Admin.Controllers
             for (int i = 1; i < jd.Count; i++)
             {
                 JsonData _jd = jd[i];
-                // Each row is saved with only the two dates set; the fields of _jd are read into a
-                // local and not mapped onto the entity.
                 bsdb.MsgPush.Add(new MsgPush { 
                     CreateDate=DateTime.Now,
-                    UpdateDate = DateTime.Now
+                    UpdateDate = DateTime.Now,
+                    ClientType = _jd["ClientType"].ToString(),
+                    Url = _jd["Url"].ToString(),
+                    Title = _jd["Title"].ToString(),
+                    Details = _jd["Details"].ToString(),
+                    IsSilent = ulong.Parse(_jd["IsSilent"].ToString()),
+                    Devices = _jd["Devices"].ToString(),
+                    TemplateId = int.Parse(_jd["TemplateId"].ToString()),
+                    AutoPushDate = DateTime.TryParse(_jd["AutoPushDate"].ToString(), out DateTime autoPushDate) ? autoPushDate : (DateTime?)null,
+                    Mobiles = _jd["Mobiles"].ToString(),
+                    SeoTitle = _jd["SeoTitle"].ToString(),
+                    SeoKeyword = _jd["SeoKeyword"].ToString(),
+                    SeoDescription = _jd["SeoDescription"].ToString()
                 });
                 // SaveChanges runs once per row, so a failure partway leaves the earlier rows in
                 // the table.

@@ -213,7 +213,7 @@ namespace MySystem.Areas.Admin.Controllers
             for (var i = 1; i < jsonObject.Count; i++)
             {
                 LitJson.JsonData jsonInfo = jsonObject[i];
-                db.OpenReward.Add(new OpenReward { CreateDate = DateTime.Now, UpdateDate = DateTime.Now });
+                db.OpenReward.Add(new OpenReward { CreateDate = DateTime.Now, UpdateDate = DateTime.Now, SeoTitle = jsonInfo["SeoTitle"].ToString(), SeoKeyword = jsonInfo["SeoKeyword"].ToString(), SeoDescription = jsonInfo["SeoDescription"].ToString() });
                 // Saved once per row, so rows added before a failure stay in the table.
                 db.SaveChanges();
             }

@@ -216,6 +216,16 @@ namespace MySystem.Areas.Admin.Controllers
                 OrderProduct data = new OrderProduct();
                 data.CreateDate = DateTime.Now;
                 data.UpdateDate = DateTime.Now;
+                data.ProductName = rowitem["ProductName"].ToString();
+                data.ProductPrice = rowitem["ProductPrice"].ToString();
+                data.ProductCount = int.Parse(rowitem["ProductCount"].ToString());
+                data.TotalPrice = decimal.Parse(rowitem["TotalPrice"].ToString());
+                data.TotalIntegral = int.Parse(rowitem["TotalIntegral"].ToString());
+                data.ProductPhoto = rowitem["ProductPhoto"].ToString();
+                data.NormDetail = rowitem["NormDetail"].ToString();
+                data.SeoTitle = rowitem["SeoTitle"].ToString();
+                data.SeoKeyword = rowitem["SeoKeyword"].ToString();
+                data.SeoDescription = rowitem["SeoDescription"].ToString();
                 // Each row is saved on its own, so a failure partway through leaves the earlier
                 // rows stored.
                 db.OrderProduct.Add(data);
