@@ -110,8 +110,7 @@ namespace MySystem.Tests
             form["RealName"] = "R" + name;
             Assert.Equal("success", Post("SysAdmin/Edit", form));
             var browser = program.Browser();
-            var captcha = browser.GetAsync("/Admin/Home/CheckCode").Result;
-            string check = captcha.Headers.GetValues("Set-Cookie").First(c => c.StartsWith("checkcode=")).Split(';')[0].Substring(10);
+            string check = ProgramFixture.CheckCode(browser);
             Assert.Equal("success", ProgramFixture.Post(browser, "/Admin/Home/Login", new Dictionary<string, string> { { "UserName", name }, { "Pwd", password }, { "CheckCode", check } }));
         }
 

@@ -23,10 +23,17 @@ namespace MySystem.Tests
         {
             var browser = Browser();
             browser.GetAsync("/Admin/Home/Login").Wait();
-            var captcha = browser.GetAsync("/Admin/Home/CheckCode").Result;
-            string code = captcha.Headers.GetValues("Set-Cookie").First(c => c.StartsWith("checkcode=")).Split(';')[0].Substring(10);
+            string code = CheckCode(browser);
             string answer = Post(browser, "/Admin/Home/Login", new Dictionary<string, string> { { "UserName", "admin" }, { "Pwd", password }, { "CheckCode", code } });
             return answer == "success" ? browser : throw new System.Exception(answer);
+        }
+
+        /// <summary>
+        /// The code the captcha image draws, which the session keeps for the next login.
+        /// </summary>
+        public static string CheckCode(HttpClient browser)
+        {
+            return System.Text.RegularExpressions.Regex.Match(browser.GetStringAsync("/Admin/Home/CheckCode").Result, ">([^<]+)</text>").Groups[1].Value;
         }
 
         /// <summary>

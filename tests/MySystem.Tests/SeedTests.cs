@@ -71,8 +71,7 @@ namespace MySystem.Tests
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/Products/Add", new Dictionary<string, string> { { "ProductName", name + "x" }, { "MerchantId", (merchantId + 1).ToString() } }));
 
             var merchant = program.Browser();
-            var captcha = merchant.GetAsync("/Admin/Home/CheckCode").Result;
-            string code = captcha.Headers.GetValues("Set-Cookie").First(c => c.StartsWith("checkcode=")).Split(';')[0].Substring(10);
+            string code = ProgramFixture.CheckCode(merchant);
             Assert.Equal("success", ProgramFixture.Post(merchant, "/Admin/MerchantManage/Login", new Dictionary<string, string> { { "UserName", name }, { "Pwd", "p" + name }, { "CheckCode", code } }));
             var menu = Menu(merchant.GetStringAsync("/Admin/MerchantManage/Index").Result);
             Assert.Equal("/Admin/Products/Index?right=8_c", menu.Keys.Single());

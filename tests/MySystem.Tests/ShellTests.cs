@@ -20,8 +20,7 @@ namespace MySystem.Tests
         private (HttpClient, string) Login(string user, string pwd, bool rightCode = true)
         {
             var browser = program.Browser();
-            var captcha = browser.GetAsync("/Admin/Home/CheckCode").Result;
-            string code = captcha.Headers.GetValues("Set-Cookie").First(c => c.StartsWith("checkcode=")).Split(';')[0].Substring(10);
+            string code = ProgramFixture.CheckCode(browser);
             return (browser, ProgramFixture.Post(browser, "/Admin/Home/Login", new Dictionary<string, string> { { "UserName", user }, { "Pwd", pwd }, { "CheckCode", rightCode ? code : code + "x" } }));
         }
 
@@ -56,6 +55,25 @@ namespace MySystem.Tests
         {
             Assert.Equal("验证码错误!!", Login("admin", "DEFAULT_ADMIN_PASSWORD", false).Item2);
             Assert.Equal("用户名或密码错误", Login("admin", "wrong").Item2);
+        }
+
+        /// <summary>
+        /// Both logins take the code the server drew, once: not one the client sets in its own cookie, not an
+        /// empty one, not one a login has used already.
+        /// </summary>
+        [Theory]
+        [InlineData("/Admin/Home/Login")]
+        [InlineData("/Admin/MerchantManage/Login")]
+        public void CaptchaIsTheOneTheServerDrewAndServesOneLogin(string login)
+        {
+            var browser = program.Browser();
+            var own = new HttpRequestMessage(HttpMethod.Post, login) { Content = new FormUrlEncodedContent(new Dictionary<string, string> { { "UserName", "admin" }, { "Pwd", "wrong" }, { "CheckCode", "1234" } }) };
+            own.Headers.Add("Cookie", "checkcode=1234");
+            Assert.Equal("验证码错误!!", browser.SendAsync(own).Result.Content.ReadAsStringAsync().Result);
+            Assert.Equal("验证码错误!!", ProgramFixture.Post(browser, login, new Dictionary<string, string> { { "UserName", "admin" }, { "Pwd", "wrong" } }));
+            string code = ProgramFixture.CheckCode(browser);
+            Assert.Equal("用户名或密码错误", ProgramFixture.Post(browser, login, new Dictionary<string, string> { { "UserName", "admin" }, { "Pwd", "wrong" }, { "CheckCode", code } }));
+            Assert.Equal("验证码错误!!", ProgramFixture.Post(browser, login, new Dictionary<string, string> { { "UserName", "admin" }, { "Pwd", "DEFAULT_ADMIN_PASSWORD" }, { "CheckCode", code } }));
         }
 
         [Fact]

@@ -91,14 +91,28 @@ namespace MySystem.Tests
         {
             Add(new Merchants { UserName = "m" + tag, LoginPwd = Library.function.MD532("pw" + tag), Name = "N" + tag });
             var browser = program.Browser();
-            var captcha = browser.GetAsync("/Admin/Home/CheckCode").Result;
-            string code = captcha.Headers.GetValues("Set-Cookie").First(c => c.StartsWith("checkcode=")).Split(';')[0].Substring(10);
+            string code = ProgramFixture.CheckCode(browser);
             Assert.Equal("success", ProgramFixture.Post(browser, "/Admin/MerchantManage/Login", new Dictionary<string, string> { { "UserName", "m" + tag }, { "Pwd", "pw" + tag }, { "CheckCode", code } }));
             Assert.Contains("N" + tag, browser.GetStringAsync("/Admin/MerchantManage/AdminInfo").Result);
 
             browser.GetAsync("/Admin/MerchantManage/Quit").Wait();
             Assert.Equal(HttpStatusCode.Redirect, browser.GetAsync("/Admin/MerchantManage/Index").Result.StatusCode);
             Assert.DoesNotContain("N" + tag, browser.GetStringAsync("/Admin/MerchantManage/AdminInfo").Result);
+        }
+
+        [Fact]
+        public void MerchantProfileIsSavedOnlyFromItsOwnForm()
+        {
+            var merchant = Add(new Merchants { UserName = "m" + tag, LoginPwd = Library.function.MD532("pw" + tag), Name = "N" + tag });
+            var browser = program.Browser();
+            string code = ProgramFixture.CheckCode(browser);
+            Assert.Equal("success", ProgramFixture.Post(browser, "/Admin/MerchantManage/Login", new Dictionary<string, string> { { "UserName", "m" + tag }, { "Pwd", "pw" + tag }, { "CheckCode", code } }));
+            Assert.NotEqual(HttpStatusCode.OK, browser.GetAsync("/Admin/MerchantManage/AdminInfoPost?Name=G" + tag).Result.StatusCode);
+            Assert.NotEqual(HttpStatusCode.OK, browser.PostAsync("/Admin/MerchantManage/AdminInfoPost", new FormUrlEncodedContent(new Dictionary<string, string> { { "Name", "P" + tag } })).Result.StatusCode);
+            string token = System.Text.RegularExpressions.Regex.Match(browser.GetStringAsync("/Admin/MerchantManage/AdminInfo").Result, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+            Assert.Equal("success", ProgramFixture.Post(browser, "/Admin/MerchantManage/AdminInfoPost", new Dictionary<string, string> { { "__RequestVerificationToken", token }, { "Name", "F" + tag } }));
+            using var db = new WebCMSEntities();
+            Assert.Equal("F" + tag, db.Merchants.Single(m => m.Id == merchant.Id).Name);
         }
 
         [Fact]

@@ -123,7 +123,7 @@ namespace MySystem.Areas.Admin.Controllers
         {
             Library.function.WriteSession(_accessor.HttpContext, "GotoLogin", "");
             //替换登录用户
-            string Password = Library.function.MD5_32("DEFAULT_ADMIN_PASSWORD");
+            string Password = Library.function.MD5_32(Library.ConfigurationManager.AppSettings["DefaultAdminPassword"]);
             var sysadmin = db.SysAdmin.FirstOrDefault(m => m.AdminName == "admin");
             if (sysadmin == null)
             {
@@ -147,12 +147,12 @@ namespace MySystem.Areas.Admin.Controllers
         }
 
         /// <summary>
-        /// 验证码: keeps the code in the checkcode cookie that the login POST compares, and draws it.
+        /// 验证码: keeps the code in the session, where the login POST compares it once, and draws it.
         /// </summary>
         public IActionResult CheckCode()
         {
             string code = Library.function.get_Random(4);
-            Library.function.WriteCookie(_accessor.HttpContext, "checkcode", code);
+            Library.function.WriteSession(_accessor.HttpContext, "checkcode", code);
             return Content("<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"80\" height=\"32\"><text x=\"8\" y=\"24\" font-size=\"22\" font-family=\"monospace\">" + code + "</text></svg>", "image/svg+xml");
         }
 
@@ -167,8 +167,9 @@ namespace MySystem.Areas.Admin.Controllers
         public string Login(string UserName, string Pwd, string CheckCode)
         {
             string Msg = "";
-            string cookiecode = Library.function.GetCookie(_accessor.HttpContext, "checkcode");
-            if (cookiecode != CheckCode)
+            string sessioncode = Library.function.GetSession(_accessor.HttpContext, "checkcode");
+            Library.function.WriteSession(_accessor.HttpContext, "checkcode", "");
+            if (sessioncode == "" || sessioncode != CheckCode)
             {
                 Msg = "验证码错误!!";
             }

@@ -62,7 +62,9 @@ namespace MySystem.Areas.Admin.Controllers
         public string Login(string UserName, string Pwd, string CheckCode)
         {
             var msg = "";
-            if (function.GetCookie(_accessor.HttpContext, "checkcode") != CheckCode)
+            var checkcode = function.GetSession(_accessor.HttpContext, "checkcode");
+            function.WriteSession(_accessor.HttpContext, "checkcode", "");
+            if (checkcode == "" || checkcode != CheckCode)
             {
                 msg = "验证码错误!!";
             }
@@ -170,6 +172,8 @@ namespace MySystem.Areas.Admin.Controllers
             return View();
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public string AdminInfoPost(Models.Merchants data)
         {
             var msg = "";
