@@ -53,27 +53,27 @@ namespace MySystem.Tests
         }
 
         /// <summary>
-        /// Import reads from each row the fields that the screen's Add saves, under their names (the export's
-        /// column names): the row's value lands in the named column and in SeoTitle.
+        /// Import reads each row's fields under the names the screen's export gives them: its titles, or, where it
+        /// writes every column untitled, the names of the fields that Add saves. The row's value lands in the column.
         /// </summary>
         [Theory]
-        [InlineData("ActivityEnrolRecord", "SeoTitle", "ActId,SeoTitle,SeoKeyword,SeoDescription", "3,{0},k,d")]
-        [InlineData("IndexIconList", "Title", "Icon,Title,Url,SeoTitle,SeoKeyword,SeoDescription", "i.png,{0},/u,{0},k,d")]
-        [InlineData("MachineChangeDetail", "Remark", "ChangeId,BackProductType,Remark,SeoTitle,SeoKeyword,SeoDescription", "5,1,{0},{0},k,d")]
-        [InlineData("MerchantClass", "ColName", "MerchantId,ColName,SeoTitle,SeoKeyword,SeoDescription", "7,{0},{0},k,d")]
-        [InlineData("MerchantParamSet", "IsAll", "IsAll,MinPayMoney,GetPercent,ProfitDays,DiviPercent,DiviPersons,SeoTitle,SeoKeyword,SeoDescription", "{0},10,5,7,3,2,{0},k,d")]
-        [InlineData("MsgPush", "Title", "ClientType,Url,Title,Details,IsSilent,Devices,TemplateId,AutoPushDate,Mobiles,SeoTitle,SeoKeyword,SeoDescription", "1,/u,{0},x,0,d,2,,138,{0},k,d")]
-        [InlineData("MsgTemplate", "Title", "Title,ColId,TemplateType,MsgType,SeoTitle,SeoKeyword,SeoDescription", "{0},1,1,2,{0},k,d")]
-        [InlineData("OpenReward", "SeoTitle", "SeoTitle,SeoKeyword,SeoDescription", "{0},k,d")]
-        [InlineData("OrderProduct", "ProductName", "ProductName,ProductPrice,ProductCount,TotalPrice,TotalIntegral,ProductPhoto,NormDetail,SeoTitle,SeoKeyword,SeoDescription", "{0},9.9,2,19.8,0,p.png,n,{0},k,d")]
-        public void ImportStoresTheFieldsThatAddTakes(string controller, string column, string header, string row)
+        [InlineData("ActivityEnrolRecord", "EnrolMonth", "活动,创客,报名有效月份,报名有效开始时间,报名有效结束时间", "a,u,{0},2026-01-01,")]
+        [InlineData("IndexIconList", "Title", "Icon,Title,Url,SeoTitle,SeoKeyword,SeoDescription", "i.png,{0},/u,t,k,d")]
+        [InlineData("MachineChangeDetail", "Remark", "ChangeId,BackProductType,Remark,SeoTitle,SeoKeyword,SeoDescription", "5,1,{0},t,k,d")]
+        [InlineData("MerchantClass", "ColName", "MerchantId,ColName,SeoTitle,SeoKeyword,SeoDescription", "7,{0},t,k,d")]
+        [InlineData("MerchantParamSet", "IsAll", "IsAll,MinPayMoney,GetPercent,ProfitDays,DiviPercent,DiviPersons,SeoTitle,SeoKeyword,SeoDescription", "{0},10,5,7,3,2,t,k,d")]
+        [InlineData("MsgPush", "Title", "ClientType,Url,Title,Details,IsSilent,Devices,TemplateId,AutoPushDate,Mobiles,SeoTitle,SeoKeyword,SeoDescription", "1,/u,{0},x,0,d,模板,,138,t,k,d")]
+        [InlineData("MsgTemplate", "Content", "内容,注释", "{0},r")]
+        [InlineData("OpenReward", "RewardMerCount", "奖励创客编号,达标日期,贷记卡交易总金额(元),借记卡交易总金额(元),贷记卡交易奖励金额(元),借记记卡交易奖励金额(元),达标商户数", "M1,2026-01-01,1,2,3,4,{0}")]
+        [InlineData("OrderProduct", "ProductName", "ProductName,ProductPrice,ProductCount,TotalPrice,TotalIntegral,ProductPhoto,NormDetail,SeoTitle,SeoKeyword,SeoDescription", "{0},9.9,2,19.8,,p.png,n,t,k,d")]
+        public void ImportStoresTheColumnsThatTheExportWrites(string controller, string column, string header, string row)
         {
-            string value = ProgramFixture.Unique("imp");
+            string value = ProgramFixture.UniqueNumber();
             string[] labels = header.Split(','), cells = string.Format(row, value).Split(',');
             var rows = new[] { labels.ToDictionary(l => l, l => l), labels.Select((l, i) => (l, i)).ToDictionary(c => c.l, c => cells[c.i]) };
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/" + controller + "/Import", new Dictionary<string, string> { { "ExcelData", Uri.EscapeDataString(JsonConvert.SerializeObject(rows)) } }));
             string connection = Library.ConfigurationManager.AppSettings[controller.StartsWith("Msg") ? "BsSqlConnStr" : "SqlConnStr"];
-            Assert.Equal(1, Library.dbconn.dtable("select Id from " + controller + " where SeoTitle=@v and " + column + "=@v", connection, new MySql.Data.MySqlClient.MySqlParameter("@v", value)).Rows.Count);
+            Assert.Equal(1, Library.dbconn.dtable("select Id from " + controller + " where " + column + "=@v", connection, new MySql.Data.MySqlClient.MySqlParameter("@v", value)).Rows.Count);
         }
 
         /// <summary>

@@ -184,8 +184,8 @@ namespace MySystem.Areas.Admin.Controllers
                     {
                         CreateDate = DateTime.Now,
                         UpdateDate = DateTime.Now,
-                        ChangeId = int.Parse(jd1["ChangeId"].ToString()),
-                        BackProductType = int.Parse(jd1["BackProductType"].ToString()),
+                        ChangeId = int.Parse(function.CheckInt(jd1["ChangeId"].ToString())),
+                        BackProductType = int.Parse(function.CheckInt(jd1["BackProductType"].ToString())),
                         Remark = jd1["Remark"].ToString(),
                         SeoTitle = jd1["SeoTitle"].ToString(),
                         SeoKeyword = jd1["SeoKeyword"].ToString(),

@@ -217,7 +217,7 @@ namespace MySystem.Areas.Admin.Controllers
 				db.MerchantClass.Add(new MySystem.Models.MerchantClass{ 
 					CreateDate = DateTime.Now, 
 					UpdateDate = DateTime.Now,
-					MerchantId = int.Parse(jd2["MerchantId"].ToString()),
+					MerchantId = int.Parse(function.CheckInt(jd2["MerchantId"].ToString())),
 					ColName = jd2["ColName"].ToString(),
 					SeoTitle = jd2["SeoTitle"].ToString(),
 					SeoKeyword = jd2["SeoKeyword"].ToString(),

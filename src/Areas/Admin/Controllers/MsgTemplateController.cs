@@ -197,13 +197,8 @@ namespace MySystem.Areas.Admin.Controllers
                 {
                     CreateDate = DateTime.Now,
                     UpdateDate= DateTime.Now,
-                    Title = item["Title"].ToString(),
-                    ColId = item["ColId"].ToString(),
-                    TemplateType = int.Parse(item["TemplateType"].ToString()),
-                    MsgType = int.Parse(item["MsgType"].ToString()),
-                    SeoTitle = item["SeoTitle"].ToString(),
-                    SeoKeyword = item["SeoKeyword"].ToString(),
-                    SeoDescription = item["SeoDescription"].ToString()
+                    Content = item["内容"].ToString(),
+                    Remark = item["注释"].ToString()
                 });
                 // Saves once per row, so a failure partway through leaves the earlier rows stored
                 // and the import log entry unwritten.

@@ -218,9 +218,9 @@ namespace MySystem.Areas.Admin.Controllers
                 data.UpdateDate = DateTime.Now;
                 data.ProductName = rowitem["ProductName"].ToString();
                 data.ProductPrice = rowitem["ProductPrice"].ToString();
-                data.ProductCount = int.Parse(rowitem["ProductCount"].ToString());
-                data.TotalPrice = decimal.Parse(rowitem["TotalPrice"].ToString());
-                data.TotalIntegral = int.Parse(rowitem["TotalIntegral"].ToString());
+                data.ProductCount = int.Parse(function.CheckInt(rowitem["ProductCount"].ToString()));
+                data.TotalPrice = decimal.Parse(function.CheckNum(rowitem["TotalPrice"].ToString()));
+                data.TotalIntegral = int.Parse(function.CheckInt(rowitem["TotalIntegral"].ToString()));
                 data.ProductPhoto = rowitem["ProductPhoto"].ToString();
                 data.NormDetail = rowitem["NormDetail"].ToString();
                 data.SeoTitle = rowitem["SeoTitle"].ToString();
