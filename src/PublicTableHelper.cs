@@ -32,8 +32,8 @@ namespace MySystem
         public string Start(string table)
         {
             bool flag = true;
-            // OtherMySqlConn.connstr is a shared static field, so concurrent runs against
-            // different sources would overwrite each other's connection string.
+            // OtherMySqlConn.connstr is kept per run (async flow), so this points only this run's
+            // raw SQL at the Pxc1 source; concurrent runs keep their own connection string.
             OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["Pxc1SqlConnStr"].ToString();
             string msg = "success";
             // i is the highest Id copied so far. Each query fetches only rows above it, so a pass
@@ -164,8 +164,8 @@ namespace MySystem
                     }
                 }
             }
-            // The connection string is cleared so later users of OtherMySqlConn cannot reach the
-            // source by accident.
+            // The connection string is cleared so later OtherMySqlConn calls in this run cannot reach
+            // the source by accident.
             OtherMySqlConn.connstr = "";
             return msg;
         }

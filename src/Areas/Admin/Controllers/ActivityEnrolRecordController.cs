@@ -22,8 +22,8 @@ namespace MySystem.Areas.Admin.Controllers
 		///</summary>
 		public ActivityEnrolRecordController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
 		{
-			// This assigns a static connection string on every request, so every user of
-			// OtherMySqlConn in the process shares the value last read from "SqlConnStr".
+			// This sets the current request's connection string from "SqlConnStr" on every request,
+			// so its raw SQL and AdminContentOther calls use it; other requests are not affected.
 			Library.OtherMySqlConn.connstr=Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
 		}
 		

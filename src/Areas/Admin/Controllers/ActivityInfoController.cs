@@ -21,8 +21,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public ActivityInfoController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Sets a shared static connection string on every request, so all users of
-            // OtherMySqlConn take it from SqlConnStr.
+            // Sets this request's connection string from SqlConnStr on every request, so its raw SQL
+            // and AdminContentOther calls use that database; other requests are not affected.
             Library.OtherMySqlConn.connstr =Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();//本地
         }
         /// <summary>

@@ -18,8 +18,8 @@ namespace MySystem.Areas.Admin.Controllers
 	public class AdvertismentController : BaseController {
 		public AdvertismentController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting):base(accessor,logger,setting)
 		{
-			// The shared static connection string is set again on every controller construction,
-			// before any library call uses it.
+			// This request's connection string is set on every controller construction, before any
+			// library call uses it; other requests are not affected.
 			Library.OtherMySqlConn.connstr =Library.ConfigurationManager.AppSettings["BsSqlConnStr"].ToString();
 		}
 		

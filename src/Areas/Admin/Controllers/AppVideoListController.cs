@@ -16,8 +16,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public AppVideoListController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Sets a static connection string, shared by every instance, on each controller
-            // construction.
+            // Sets the connection string for the current request only, on each controller
+            // construction; other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

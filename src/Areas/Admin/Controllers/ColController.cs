@@ -23,8 +23,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public ColController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // The shared raw-SQL connection string is set from configuration each time the
-            // controller is constructed, before any action runs.
+            // This request's raw-SQL connection string is set from configuration each time the
+            // controller is constructed, before any action runs; other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["BsSqlConnStr"].ToString();
         }
         public IActionResult Index(Col data, string right, string CurColId)

@@ -24,8 +24,8 @@ namespace MySystem.Areas.Admin.Controllers
         /// </summary>    
         public CouponAssignRecordsController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // The shared connection string is a static value, reset each time the controller is
-            // built.
+            // The connection string is kept per request and set each time the controller is built;
+            // other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

@@ -22,8 +22,8 @@ namespace MySystem.Areas.Admin.Controllers
         #region 构造
         public CustomTagSetController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
 		{
-            // The connection string lives in a static field, so every controller instance
-            // overwrites it for all users on each request.
+            // The connection string is kept per request, so each controller instance sets it for
+            // its own request only; other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
 
         }

@@ -20,8 +20,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public ErpCompanysController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This sets a static connection string on every controller construction, and it is
-            // shared by every request.
+            // This sets the connection string on every controller construction, for the current
+            // request only; other requests are not affected.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

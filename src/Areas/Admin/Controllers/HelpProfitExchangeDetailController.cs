@@ -19,8 +19,8 @@ namespace MySystem.Areas.Admin.Controllers
         public HelpProfitExchangeDetailController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting)
                        : base(accessor, logger, setting)
         {
-            // Sets the shared static connection string on every controller construction, from the
-            // SqlConnStr setting.
+            // Sets this request's connection string on every controller construction, from the
+            // SqlConnStr setting; other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         /// <summary>

@@ -20,8 +20,8 @@ namespace MySystem.Areas.Admin.Controllers
         public HelpProfitMerTradeSummayController(IHttpContextAccessor accessor, ILogger<MySystem.Areas.Admin.Controllers.BaseController> logger, IOptions<Setting> setting)
             : base(accessor, logger, setting)
         {
-              // Sets the shared static connection string that OtherMySqlConn.dtable uses for the
-              // total query in IndexData.
+              // Sets this request's connection string, which OtherMySqlConn.dtable uses for the
+              // total query in IndexData; other requests are not affected.
               Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

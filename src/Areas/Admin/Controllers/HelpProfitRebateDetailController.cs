@@ -26,8 +26,8 @@ namespace MySystem.Areas.Admin.Controllers
             ILogger<BaseController> logger,
             IOptions<Setting> setting) : base(accessor,logger,setting)
         {
-            // Runs on every request, since a controller is created per request, resetting the
-            // shared static connection string from SqlConnStr.
+            // Runs on every request, since a controller is created per request, setting that
+            // request's own connection string from SqlConnStr; other requests are not affected.
             global::Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();//设置新连接字符串
         }
         

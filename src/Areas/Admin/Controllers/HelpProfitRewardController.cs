@@ -25,8 +25,8 @@ namespace MySystem.Areas.Admin.Controllers
             ILogger<BaseController> logger, IOptions<Setting> setting
         ) : base(accessor, logger, setting) {
 
-            // This assigns a static connection string on every controller instance, so all users
-            // of OtherMySqlConn share the value.
+            // This sets the connection string on every controller instance, for the current request
+            // only; other requests using OtherMySqlConn are not affected.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

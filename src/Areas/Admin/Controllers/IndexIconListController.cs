@@ -24,8 +24,8 @@ namespace MySystem.Areas.Admin.Controllers
         /// </summary>
         public IndexIconListController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Sets a static connection string on every construction, so every request overwrites
-            // the value shared across all instances.
+            // Sets the connection string on every construction, for the current request only;
+            // other requests keep their own value.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         /// <summary>

@@ -17,8 +17,8 @@ namespace MySystem.Areas.Admin.Controllers
         //引入配置
         public KqProductBrandController(Microsoft.AspNetCore.Http.IHttpContextAccessor accessor, ILogger<BaseController> logger,IOptions<Setting> setting):base(accessor, logger,setting)
 		{
-			// The connection string is set on a static field every time the controller is built,
-			// so all users of that field share it.
+			// The connection string is set every time the controller is built and is kept for the
+			// current request only; other requests are not affected.
 			Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

@@ -19,8 +19,8 @@ namespace MySystem.Areas.Admin.Controllers
 
         public KqProductOrgsController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Sets a static connection string on every construction, so it applies to all users of
-            // OtherMySqlConn.
+            // Sets the connection string on every construction; it applies only to this request's
+            // OtherMySqlConn and AdminContentOther calls.
             OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         //列表

@@ -17,8 +17,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public KqProductRuleSetController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This assigns a static connection string each time the controller is built. Every
-            // request shares it, and a missing "SqlConnStr" setting throws during construction.
+            // This sets the current request's connection string each time the controller is built.
+            // Other requests are unaffected; a missing "SqlConnStr" setting throws during construction.
             Library.OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

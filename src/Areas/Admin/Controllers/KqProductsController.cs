@@ -16,8 +16,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public KqProductsController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Points the shared OtherMySqlConn at the configured connection string on every
-            // request before any action runs.
+            // Points this request's OtherMySqlConn at the configured connection string on every
+            // request before any action runs; other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

@@ -23,8 +23,8 @@ namespace MySystem.Areas.Admin.Controllers
         public MachineApplyController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
 
-            // The raw SQL helper uses a static connection string, so every new controller sets it
-            // for all users of the helper.
+            // The raw SQL helper keeps its connection string per request, so every new controller
+            // sets it for its own request only.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
 
         }

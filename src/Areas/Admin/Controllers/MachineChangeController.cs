@@ -20,8 +20,8 @@ namespace MySystem.Areas.Admin.Controllers
         //方法和类名同名的构造方法是类的构造方法
         public MachineChangeController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // The static connection string is set on every controller construction, so it applies
-            // to all later uses of OtherMySqlConn.
+            // This request's connection string is set on every controller construction, so it applies
+            // to this request's later uses of OtherMySqlConn; other requests are not affected.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

@@ -20,8 +20,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public MachineChangeDetailController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Runs on every controller construction, resetting the static connection string from
-            // the SqlConnStr app setting.
+            // Runs on every controller construction, setting this request's connection string from
+            // the SqlConnStr app setting; other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         // GET: Admin/MachineChangeDetail

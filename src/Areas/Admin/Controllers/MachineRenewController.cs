@@ -16,8 +16,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public MachineRenewController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // The static connection string is set again on every controller construction, so it
-            // follows the current SqlConnStr setting.
+            // This request's connection string is set on every controller construction, so it
+            // follows the current SqlConnStr setting; other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         #region 首页视图

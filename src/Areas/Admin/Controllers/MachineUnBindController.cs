@@ -17,8 +17,8 @@ namespace MySystem.Areas.Admin.Controllers
         public MachineUnBindController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting)
             : base(accessor, logger, setting)//将接口参数传给基类BaseController构造函数处理
         {
-            // The connection string from app settings is assigned to a static field on every
-            // controller construction, so it applies process-wide.
+            // The connection string from app settings is set on every controller construction and
+            // applies to the current request only.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
 
         }//End Sub

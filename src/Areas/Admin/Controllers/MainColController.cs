@@ -23,8 +23,8 @@ namespace MySystem.Areas.Admin.Controllers
         /// </summary>
         public MainColController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Each construction overwrites the static connection string shared through
-            // OtherMySqlConn, so every request resets it from the SqlConnStr app setting.
+            // Each construction sets this request's OtherMySqlConn connection string, so every
+            // request sets its own from the SqlConnStr app setting.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         /// <summary>

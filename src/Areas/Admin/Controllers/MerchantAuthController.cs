@@ -19,8 +19,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public MerchantAuthController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This sets a static connection string on every controller construction, so it applies
-            // to every user of OtherMySqlConn in the process.
+            // This sets the connection string on every controller construction; it applies only to
+            // this request's OtherMySqlConn and AdminContentOther calls.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

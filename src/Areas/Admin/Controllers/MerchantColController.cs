@@ -16,8 +16,8 @@ namespace MySystem.Areas.Admin.Controllers
     public class MerchantColController : BaseController
     {
         /// <summary>
-        /// The connection string is assigned to a static field on every construction, so every
-        /// controller instance shares the last value read from configuration.
+        /// The connection string is set from configuration on every construction, for the
+        /// current request only; other requests are not affected.
         /// </summary>
         public MerchantColController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {

@@ -13,8 +13,8 @@ namespace MySystem.Areas.Admin.Controllers
     public class MerchantCommentController : BaseController
     {
         /// <summary>
-        /// The static connection string is set again every time a controller instance is built, so
-        /// it affects every user of OtherMySqlConn.
+        /// This request's connection string is set every time a controller instance is built, so
+        /// it affects only this request's OtherMySqlConn calls.
         /// </summary>
         public MerchantCommentController( IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {

@@ -17,8 +17,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public MerchantRebateDetailController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This replaces a shared static connection string on every request. The totals query
-            // in IndexData reads that value.
+            // This sets the current request's connection string on every request. The totals query
+            // in IndexData reads that value; other requests are not affected.
             Library.OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString(); //赋新连接 
         }
 

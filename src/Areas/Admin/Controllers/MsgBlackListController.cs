@@ -19,8 +19,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public MsgBlackListController(Microsoft.AspNetCore.Http.IHttpContextAccessor accessor, Microsoft.Extensions.Logging.ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This assigns a static connection string on every request, so the value is shared by
-            // all requests and all controllers that read it.
+            // This sets the connection string on every request, for that request only; other
+            // requests and controllers that read it are not affected.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["BsSqlConnStr"].ToString();
         }
 

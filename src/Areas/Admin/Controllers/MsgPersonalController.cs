@@ -16,8 +16,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public MsgPersonalController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // The constructor assigns a static connection string, so every controller instance
-            // rewrites the same shared value.
+            // The constructor sets the connection string for the current request only; other
+            // requests are not affected.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

@@ -21,8 +21,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public MsgPushController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Points the shared connection string at the BsSqlConnStr setting each time the
-            // controller is built; it is a static field, so all users of OtherMySqlConn see it.
+            // Points this request's connection string at the BsSqlConnStr setting each time the
+            // controller is built; it is kept per request, so other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["BsSqlConnStr"].ToString();
         }
 

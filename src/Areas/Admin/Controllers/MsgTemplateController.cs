@@ -20,8 +20,8 @@ namespace MySystem.Areas.Admin.Controllers
         public MsgTemplateController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting)
         : base(accessor, logger, setting)
         {
-            // Sets a static connection string, which every instance of this controller shares;
-            // each request overwrites it.
+            // Sets the connection string for the current request; each request sets its own and
+            // does not affect the others.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["BsSqlConnStr"].ToString();
         }
 

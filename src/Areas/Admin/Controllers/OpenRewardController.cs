@@ -19,8 +19,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public OpenRewardController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This sets a static connection string, so it is reassigned on every request that
-            // builds this controller.
+            // This sets the connection string for the current request, on every request that
+            // builds this controller; other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
 		}
         public IActionResult Index(OpenReward data, string right)

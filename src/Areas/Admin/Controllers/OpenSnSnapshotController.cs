@@ -18,8 +18,8 @@ namespace MySystem.Areas.Admin.Controllers
         public OpenSnSnapshotController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
 
-            // The connection string is held in a static, so every new controller instance
-            // overwrites it for all users of OtherMySqlConn.
+            // The connection string is kept per request, so every new controller instance
+            // sets it for its own request's OtherMySqlConn calls only.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

@@ -27,8 +27,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public OperateLogController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This assigns a static connection string, so it affects every user of OtherMySqlConn,
-            // not just this controller.
+            // This sets the connection string for the current request only; other requests using
+            // OtherMySqlConn are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["BsSqlConnStr"].ToString();
         }
 

@@ -15,8 +15,8 @@ namespace MySystem.Areas.Admin.Controllers
         public OperateRightListController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<MySystem.Setting> setting)
             : base(accessor, logger, setting)
         {
-            // Every controller instance sets this shared static connection string from the
-            // "BsSqlConnStr" setting before any action runs.
+            // Every controller instance sets this request's connection string from the
+            // "BsSqlConnStr" setting before any action runs; other requests are not affected.
             Library.OtherMySqlConn.connstr=Library.ConfigurationManager.AppSettings["BsSqlConnStr"].ToString();
         
         }

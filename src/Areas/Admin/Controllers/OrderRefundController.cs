@@ -16,8 +16,8 @@ namespace MySystem.Areas.Admin.Controllers
 	public class OrderRefundController : BaseController
 	{
 		/// <summary>
-		/// The shared MySQL connection string is taken from the SqlConnStr setting each time the
-		/// controller is created.
+		/// This request's MySQL connection string is taken from the SqlConnStr setting each time the
+		/// controller is created; other requests are not affected.
 		/// </summary>
 		public OrderRefundController(IHttpContextAccessor accessor, Microsoft.Extensions.Logging.ILogger<BaseController> logger,IOptions<Setting> setting) : base(accessor, logger, setting)
 		{

@@ -19,8 +19,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public OrderRefundReasonController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // The connection string is a static field, so every controller instance overwrites it
-            // for all callers.
+            // The connection string is kept per request, so every controller instance sets it for
+            // its own request only.
             OtherMySqlConn.connstr =ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         public IActionResult Index(OrderRefundReason data, string right)

@@ -20,8 +20,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public PageInfoController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Sets a shared static connection string each time a controller instance is built; it
-            // is read from the BsSqlConnStr setting.
+            // Sets this request's connection string each time a controller instance is built; it
+            // is read from the BsSqlConnStr setting. Other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["BsSqlConnStr"].ToString();
         }
 

@@ -19,8 +19,8 @@ namespace MySystem.Areas.Admin.Controllers
         private List<string> SystemFiles;
         public PageUpdateInfoController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Every controller instance points the shared connection string at the configured
-            // SqlConnStr before any action runs.
+            // Every controller instance points this request's connection string at the configured
+            // SqlConnStr before any action runs; other requests are not affected.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString(); 
         }
 

@@ -15,8 +15,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public PosCouponOrdersController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This assigns a static connection string on every controller construction, so it is
-            // shared across requests.
+            // This sets the connection string on every controller construction, for the current
+            // request only; it is not shared across requests.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         public IActionResult Index(PosCouponOrders data, string right)

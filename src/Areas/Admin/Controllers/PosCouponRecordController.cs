@@ -20,8 +20,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public PosCouponRecordController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Every instance of this controller sets the shared static connection string from the
-            // SqlConnStr setting before any action runs.
+            // Every instance of this controller sets this request's connection string from the
+            // SqlConnStr setting before any action runs; other requests are not affected.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

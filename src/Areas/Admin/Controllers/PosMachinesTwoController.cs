@@ -31,8 +31,8 @@ namespace MySystem.Areas.Admin.Controllers
         public PosMachinesTwoController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting)
             : base(accessor, logger, setting)
         {
-            // Sets a static connection string on every controller construction, so it is shared by
-            // all requests that use OtherMySqlConn.
+            // Sets the connection string on every controller construction, for the current request
+            // only; other requests that use OtherMySqlConn keep their own.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
          

@@ -17,8 +17,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public PosMerchantInfoListController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Sets a static connection string on each controller construction, which affects every
-            // user of OtherMySqlConn in the process.
+            // Sets the connection string on each controller construction, which affects only this
+            // request's OtherMySqlConn and AdminContentOther calls.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
 
         }

@@ -18,8 +18,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public ProductCommentController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This assigns a static field on every construction, so every request shares the last
-            // value set.
+            // This sets the connection string on every construction, for the current request only;
+            // other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         public IActionResult Index(ProductComment data, string right)

@@ -18,8 +18,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public ProductFareAreasController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This sets a static connection string on every controller construction, so it affects
-            // all users of OtherMySqlConn.
+            // This sets the connection string on every controller construction; it affects only
+            // this request's OtherMySqlConn calls.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

@@ -17,8 +17,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public ProductFareTempController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Sets the shared connection string for every instance each time this controller is
-            // constructed.
+            // Sets the current request's connection string each time this controller is
+            // constructed; other requests are not affected.
             Library.OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         //信息列表

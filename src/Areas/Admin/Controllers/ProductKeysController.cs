@@ -18,8 +18,8 @@ namespace MySystem.Areas.Admin.Controllers
 
         public ProductKeysController(IHttpContextAccessor accessor, Microsoft.Extensions.Logging.ILogger<BaseController> logger, Microsoft.Extensions.Options.IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This sets a static connection string on each controller construction, so every
-            // request rewrites the shared value before any action runs.
+            // This sets the connection string on each controller construction, so every request
+            // sets its own value before any action runs; other requests are not affected.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

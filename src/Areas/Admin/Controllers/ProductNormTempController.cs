@@ -27,8 +27,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public ProductNormTempController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This sets a static connection string each time the controller is constructed, and
-            // the value is shared by the whole process.
+            // This sets the connection string each time the controller is constructed, and the
+            // value is kept for the current request only.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

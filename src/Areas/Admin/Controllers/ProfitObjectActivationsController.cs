@@ -22,8 +22,8 @@ namespace MySystem.Areas.Admin.Controllers
         {
 
 
-            // The shared connection string is reset from app settings on every request, since the
-            // controller is created per request.
+            // This request's connection string is set from app settings on every request, since the
+            // controller is created per request; other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

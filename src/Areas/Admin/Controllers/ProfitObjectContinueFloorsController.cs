@@ -14,8 +14,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public ProfitObjectContinueFloorsController(IHttpContextAccessor accessor, Microsoft.Extensions.Logging.ILogger<BaseController> logger, Microsoft.Extensions.Options.IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Sets a static connection string, so every instance of this controller shares the
-            // same value.
+            // Sets the connection string for the current request only; other requests and
+            // instances are not affected.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         //显示列表界面

@@ -23,9 +23,9 @@ namespace MySystem.Areas.Admin.Controllers
 
         public ProfitObjectFloorsController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This static connection string is shared process-wide and reassigned from
-            // configuration each time the controller is constructed, so every request overwrites
-            // it with the same setting value.
+            // This connection string is kept per request and set from configuration each time
+            // the controller is constructed, so every request sets its own from the same setting;
+            // other requests are not affected.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

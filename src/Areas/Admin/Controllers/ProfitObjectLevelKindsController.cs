@@ -17,8 +17,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public ProfitObjectLevelKindsController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This runs for every request the controller handles and overwrites a static
-            // connection string shared by all users of OtherMySqlConn.
+            // This runs for every request the controller handles and sets that request's own
+            // OtherMySqlConn connection string; other requests are not affected.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

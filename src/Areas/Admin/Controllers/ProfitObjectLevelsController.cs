@@ -25,8 +25,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public ProfitObjectLevelsController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Every request to this controller sets the shared static connection string again from
-            // app settings.
+            // Every request to this controller sets its own connection string from app settings;
+            // other requests are not affected.
             Library.OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         public IActionResult Index(ProfitObjectLevels data,string right, string KindId) {

@@ -23,8 +23,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public ProfitObjectsActiveParamsController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // The connection string lives in a static field, so every controller instance
-            // overwrites the same value on each request.
+            // The connection string is kept per request, so every controller instance sets it
+            // for its own request only.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         /// <summary>

@@ -27,8 +27,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public ProfitObjectsController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting):base(accessor,logger,setting)
         {
-             // Set the shared MySQL connection string from settings each time a controller is
-             // created.
+             // Set this request's MySQL connection string from settings each time a controller is
+             // created; other requests are not affected.
              Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
           
  

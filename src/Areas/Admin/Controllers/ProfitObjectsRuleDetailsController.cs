@@ -21,8 +21,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public ProfitObjectsRuleDetailsController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This assigns a static connection string, so every request that builds this
-            // controller resets it for the whole process from the "SqlConnStr" setting.
+            // This sets the connection string for the current request, so every request that builds
+            // this controller sets its own from the "SqlConnStr" setting.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

@@ -14,8 +14,8 @@ namespace MySystem.Areas.Admin.Controllers
     public class PublicAccountSetController : BaseController
     {
         public PublicAccountSetController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting) {
-            // This assigns a static field, so every controller instance resets the connection
-            // string that all other users of Library.OtherMySqlConn share.
+            // This sets the connection string for the current request, so every controller instance
+            // sets its own; other requests using Library.OtherMySqlConn are not affected.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["BsSqlConnStr"].ToString();
         }
 

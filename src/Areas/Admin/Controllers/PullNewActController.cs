@@ -18,8 +18,8 @@ namespace MySystem.Areas.Admin.Controllers
         Microsoft.Extensions.Options.IOptions<Setting> setting)
         : base(accessor, logger, setting)
         {
-            // The connection string is written to a static field each time the controller is
-            // constructed, so every request resets it from the SqlConnStr app setting.
+            // The connection string is set for the current request each time the controller is
+            // constructed, so every request sets its own from the SqlConnStr app setting.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         /// <summary>

@@ -17,8 +17,8 @@ namespace MySystem.Areas.Admin.Controllers
         public PullNewDetailController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting)
             : base(accessor, logger, setting)
         {
-            // This sets a static connection string, so every controller that uses OtherMySqlConn
-            // shares it. Each new instance assigns it again.
+            // This sets the connection string for the current request only; other requests are
+            // not affected. Each new instance assigns it again.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

@@ -18,8 +18,8 @@ namespace MySystem.Areas.Admin.Controllers
         //构造函数
         public RightDicController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // The shared static connection string is set again each time the controller is
-            // constructed.
+            // This request's connection string is set each time the controller is
+            // constructed; other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["BsSqlConnStr"].ToString();
         }
 

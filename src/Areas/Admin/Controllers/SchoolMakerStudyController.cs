@@ -22,8 +22,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public SchoolMakerStudyController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Sets a static connection string on every request, so it is shared by all instances
-            // of this controller.
+            // Sets the connection string on every request, for that request only; other instances
+            // of this controller are not affected.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

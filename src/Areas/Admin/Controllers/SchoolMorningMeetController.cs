@@ -24,8 +24,8 @@ namespace MySystem.Areas.Admin.Controllers
         /// </summary>
         public SchoolMorningMeetController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // The static connection string is reset on every request, since each controller
-            // instance is built per request.
+            // This request's connection string is set on every request, since each controller
+            // instance is built per request; other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

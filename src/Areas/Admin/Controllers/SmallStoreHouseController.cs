@@ -26,8 +26,8 @@ namespace MySystem.Areas.Admin.Controllers
             : base(accessor, logger, setting)
         {
         
-            // Sets a static connection string on every controller construction; all users of
-            // OtherMySqlConn share this value.
+            // Sets the connection string on every controller construction; only this request's
+            // OtherMySqlConn calls use this value.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         

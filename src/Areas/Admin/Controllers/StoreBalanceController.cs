@@ -19,8 +19,8 @@ namespace MySystem.Areas.Admin.Controllers
         public StoreBalanceController(Microsoft.AspNetCore.Http.IHttpContextAccessor accessor, ILogger<BaseController> logger, Microsoft.Extensions.Options.IOptions<Setting> setting)
             : base(accessor, logger,setting)
         {
-            // The static connection string is set on every construction, and the total queries in
-            // IndexData use it.
+            // This request's connection string is set on every construction, and the total queries in
+            // IndexData use it; other requests are not affected.
             Library.OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"] + "";
 
         }

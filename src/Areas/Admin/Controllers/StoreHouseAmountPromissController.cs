@@ -19,8 +19,8 @@ namespace MySystem.Areas.Admin.Controllers
         public StoreHouseAmountPromissController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting)
             : base(accessor, logger, setting)
         {
-            // This sets a static connection string shared by every request, so each new controller
-            // instance overwrites it with the same configured value.
+            // This sets the connection string for the current request only, so each new controller
+            // instance sets its own request's value from the same setting.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

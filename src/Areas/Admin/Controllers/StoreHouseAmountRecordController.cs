@@ -21,8 +21,8 @@ namespace MySystem.Areas.Admin.Controllers
 
         public StoreHouseAmountRecordController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This assigns a static connection string each time the controller is constructed, so
-            // every request resets it for all users of OtherMySqlConn.
+            // This sets the connection string each time the controller is constructed, so every
+            // request sets its own for its OtherMySqlConn calls; other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

@@ -25,8 +25,8 @@ namespace MySystem.Areas.Admin.Controllers
         public StoreMallOrderSummaryController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting)
             : base(accessor, logger, setting)
         {
-            // The connection string is stored in a static field, so every request that builds this
-            // controller overwrites one value shared by all threads.
+            // The connection string is kept per request, so every request that builds this
+            // controller sets its own value; other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

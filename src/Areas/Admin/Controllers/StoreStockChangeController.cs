@@ -23,8 +23,8 @@ namespace MySystem.Areas.Admin.Controllers
         public StoreStockChangeController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting)
         : base(accessor, logger, setting)
         {
-            // This sets a static connection string each time the controller is constructed, so it
-            // is shared by every request.
+            // This sets the connection string each time the controller is constructed, for the
+            // current request only.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         #endregion

@@ -17,7 +17,7 @@ namespace MySystem.Areas.Admin.Controllers
     public class StoreSwapSnController : BaseController
     {
         /// <summary>
-        /// Every request sets the shared static connection string from app settings. It throws if
+        /// Every request sets its own connection string from app settings. It throws if
         /// the SqlConnStr key is missing.
         /// </summary>
         public StoreSwapSnController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)

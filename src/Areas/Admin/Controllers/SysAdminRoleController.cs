@@ -19,8 +19,8 @@ namespace MySystem.Areas.Admin.Controllers
     public class SysAdminRoleController : BaseController
     {
         public SysAdminRoleController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting) {
-            // Runs on every request, so each new controller instance rewrites this static
-            // connection string from configuration.
+            // Runs on every request, so each new controller instance sets that request's
+            // connection string from configuration; other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["BsSqlConnStr"].ToString();
         }
 

@@ -22,8 +22,8 @@ namespace MySystem.Areas.Admin.Controllers
     public class SystemSetController : BaseController
     {
         /// <summary>
-        /// The connection string is a static field, so every request to this controller rewrites
-        /// the shared value from the BsSqlConnStr app setting.
+        /// The connection string is kept per request, so every request to this controller sets
+        /// its own value from the BsSqlConnStr app setting.
         /// </summary>
         public SystemSetController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {

@@ -20,8 +20,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public TeamApplyController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This assigns a static connection string on every request. The value is shared by all
-            // users of Library.OtherMySqlConn, not just this controller.
+            // This sets the connection string on every request. The value is kept for this request
+            // only; other requests using Library.OtherMySqlConn are not affected.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

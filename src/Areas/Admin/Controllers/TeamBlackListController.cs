@@ -18,8 +18,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         
         /// <summary>
-        /// Each construction overwrites the static OtherMySqlConn connection string, which affects
-        /// every other user of it.
+        /// Each construction sets the OtherMySqlConn connection string for the current request
+        /// only; other requests are not affected.
         /// </summary>
         public TeamBlackListController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger,setting)
         {

@@ -19,8 +19,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public TeamConfigController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // The connection string is written to a static field on every controller construction,
-            // so it applies to all other users of OtherMySqlConn.
+            // The connection string is set on every controller construction, for the current
+            // request only; other requests using OtherMySqlConn are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

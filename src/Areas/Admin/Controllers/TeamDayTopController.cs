@@ -19,8 +19,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public TeamDayTopController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // The static connection string is replaced on every controller construction, so all
-            // users of OtherMySqlConn share the last value set.
+            // This request's connection string is set on every controller construction; other
+            // requests using OtherMySqlConn keep their own value.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 		public IActionResult Index(TeamDayTop data, string right)

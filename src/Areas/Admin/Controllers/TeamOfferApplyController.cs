@@ -21,8 +21,8 @@ namespace MySystem.Areas.Admin.Controllers
     {   //组队申请
 
         /// <summary>
-        /// The connection string is read on every controller construction and assigned to a static
-        /// field, so it affects all users of OtherMySqlConn.
+        /// The connection string is read on every controller construction and kept for the current
+        /// request, so it affects only this request's OtherMySqlConn calls.
         /// </summary>
         public TeamOfferApplyController(Microsoft.AspNetCore.Http.IHttpContextAccessor accessor,
             Microsoft.Extensions.Logging.ILogger<BaseController> logger,

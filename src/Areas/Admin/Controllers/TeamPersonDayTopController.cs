@@ -16,8 +16,8 @@ namespace MySystem.Areas.Admin.Controllers
     public class TeamPersonDayTopController : BaseController
     {
 		public TeamPersonDayTopController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger,setting) {
-            // The shared static connection string is reset from configuration on every controller
-            // construction, affecting all users of OtherMySqlConn.
+            // This request's connection string is set from configuration on every controller
+            // construction, affecting only this request's OtherMySqlConn calls.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

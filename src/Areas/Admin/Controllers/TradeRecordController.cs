@@ -18,8 +18,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public TradeRecordController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This sets a static connection string, so every user of OtherMySqlConn shares it. It
-            // must be set before the raw total queries in IndexData run.
+            // This sets the connection string for the current request only; other requests are not
+            // affected. It must be set before the raw total queries in IndexData run.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

@@ -20,8 +20,8 @@ namespace MySystem.Areas.Admin.Controllers
 
 		public UploadParamsController(IHttpContextAccessor accessor, ILogger<BaseController> logger,IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-			// The connection string is stored in a static field, so each controller instance sets
-			// it for the whole process.
+			// The connection string is kept per request, so each controller instance sets
+			// it for its own request only.
 			Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["BsSqlConnStr"].ToString();
 		}
 

@@ -23,8 +23,8 @@ namespace MySystem.Areas.Admin.Controllers
         public UserAddressController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting)
             : base(accessor, logger, setting)
         {
-            // This assigns a static field, so every controller instance resets the connection
-            // string for all users of OtherMySqlConn.
+            // This sets the connection string for the current request, so every controller instance
+            // sets it only for its own request's OtherMySqlConn calls.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
 		}
         public IActionResult Index(Models.UserAddress data, string right)

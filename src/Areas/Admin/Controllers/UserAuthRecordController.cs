@@ -17,8 +17,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public UserAuthRecordController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Assigns the shared static connection string every time the controller is
-            // constructed.
+            // Assigns this request's connection string every time the controller is
+            // constructed; other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         public IActionResult Index(UserAuthRecord data, string right)

@@ -16,8 +16,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public UserBackKindController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Sets a shared static connection string each time the controller is built, so every
-            // instance uses the SqlConnStr setting.
+            // Sets this request's connection string each time the controller is built, so every
+            // instance uses the SqlConnStr setting for its own request.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

@@ -19,7 +19,7 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public UserBalanceTopController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Sets a static connection string shared by every request, taken from the SqlConnStr
+            // Sets the connection string for the current request only, taken from the SqlConnStr
             // setting on each controller construction.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }

@@ -20,8 +20,8 @@ namespace MySystem.Areas.Admin.Controllers
 	{
 		public UserCenterIconListController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
 		{
-			// The shared static connection string is reassigned every time the controller is
-			// constructed.
+			// This request's connection string is set every time the controller is
+			// constructed; other requests are not affected.
 			Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
 		}
 

@@ -18,8 +18,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public UserIdentityController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This assigns a static connection string each time the controller is constructed, so
-            // the value is shared by all requests.
+            // This sets the connection string each time the controller is constructed, and the
+            // value is kept for the current request only.
             OtherMySqlConn.connstr =ConfigurationManager.AppSettings["CashSqlConnStr"].ToString();
         }
         public IActionResult Index(UserIdentity data, string right)

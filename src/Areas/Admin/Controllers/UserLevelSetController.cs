@@ -16,8 +16,8 @@ namespace MySystem.Areas.Admin.Controllers
         public UserLevelSetController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting)
             : base(accessor, logger, setting)
         {
-            // This static connection string is reassigned on every controller construction, so it
-            // is shared by all requests.
+            // This request's connection string is set on every controller construction; it is not
+            // shared with other requests.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         #region Index

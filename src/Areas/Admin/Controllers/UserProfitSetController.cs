@@ -14,9 +14,9 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public UserProfitSetController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Every construction overwrites the static connection string shared by all users of
-            // Library.OtherMySqlConn, so the last controller built decides which database that
-            // class talks to.
+            // Every construction sets the connection string for the current request, so this
+            // request's Library.OtherMySqlConn and AdminContentOther calls use that database;
+            // other requests are not affected.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

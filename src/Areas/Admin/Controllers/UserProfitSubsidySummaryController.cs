@@ -28,8 +28,8 @@ namespace MySystem.Areas.Admin.Controllers
         /// <param name="setting">Setting.</param>
         public UserProfitSubsidySummaryController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This assigns a static field, so every request overwrites the connection string
-            // shared by all users of OtherMySqlConn.
+            // This sets the connection string for the current request only, so every request
+            // sets its own for its OtherMySqlConn calls.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
         /// <summary>

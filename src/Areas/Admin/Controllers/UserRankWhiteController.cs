@@ -11,7 +11,7 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public UserRankWhiteController(Microsoft.AspNetCore.Http.IHttpContextAccessor accessor, Microsoft.Extensions.Logging.ILogger<BaseController> logger, Microsoft.Extensions.Options.IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // The connection string is static and shared, and it is reassigned on every request
+            // The connection string is kept per request, and it is set on every request
             // that builds this controller.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }

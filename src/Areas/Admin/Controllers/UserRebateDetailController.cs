@@ -17,8 +17,8 @@ namespace MySystem.Areas.Admin.Controllers
     public UserRebateDetailController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting)
       : base(accessor, logger, setting)
     {
-            // The connection string is assigned to a static field on every controller
-            // construction, so it is shared by all requests.
+            // The connection string is set on every controller construction, for the current
+            // request only; it is not shared with other requests.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
     }
 

@@ -23,8 +23,8 @@ namespace MySystem.Areas.Admin.Controllers
         public UserSnActInfoController(Microsoft.AspNetCore.Http.IHttpContextAccessor accessor, Microsoft.Extensions.Logging.ILogger<BaseController> logger, Microsoft.Extensions.Options.IOptions<Setting> setting)
             : base(accessor, logger, setting)
         {
-            // Sets a static connection string, so every request overwrites the value shared by all
-            // users of OtherMySqlConn.
+            // Sets the connection string for the current request, so each request has its own value
+            // for its OtherMySqlConn calls; other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

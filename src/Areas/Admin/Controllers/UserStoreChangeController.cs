@@ -18,8 +18,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public UserStoreChangeController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // This assigns a static connection string on every controller construction, so the
-            // count queries in IndexData run on whatever "SqlConnStr" holds at that moment.
+            // This sets the current request's connection string on every controller construction, so
+            // its count queries in IndexData run on whatever "SqlConnStr" holds at that moment.
             Library.OtherMySqlConn.connstr= ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

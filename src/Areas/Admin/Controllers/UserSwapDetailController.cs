@@ -21,7 +21,7 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public UserSwapDetailController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // Sets a static connection string shared across the process each time this controller
+            // Sets the connection string for the current request only each time this controller
             // is built.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }

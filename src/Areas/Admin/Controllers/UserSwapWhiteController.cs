@@ -22,8 +22,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public UserSwapWhiteController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // The static connection string is set again on every controller construction, from the
-            // SqlConnStr app setting.
+            // This request's connection string is set on every controller construction, from the
+            // SqlConnStr app setting; other requests are not affected.
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }
 

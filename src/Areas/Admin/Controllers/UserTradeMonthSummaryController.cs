@@ -19,7 +19,7 @@ namespace MySystem.Areas.Admin.Controllers
     {
         public UserTradeMonthSummaryController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
-            // OtherMySqlConn.connstr is static and shared by all its callers, so it is set again
+            // OtherMySqlConn.connstr is kept per request, so it is set for this request
             // each time this controller is created.
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
         }

@@ -24,8 +24,8 @@ namespace MySystem.Areas.Admin.Controllers
     {
 
         /// <summary>
-        /// Every request resets the shared connection string to the cash database before any data
-        /// call runs.
+        /// Every request sets its own connection string to the cash database before any data
+        /// call runs; other requests are not affected.
         /// </summary>
         public WithdrawRecordController(IHttpContextAccessor accessor, ILogger<BaseController> logger, IOptions<Setting> setting) : base(accessor, logger, setting)
         {
