@@ -157,6 +157,16 @@ namespace MySystem.Areas.Admin.Controllers
         }
 
         /// <summary>
+        /// Whether the code is the one CheckCode drew for this session; the drawn code is cleared, so it serves one login.
+        /// </summary>
+        public static bool TakeCheckCode(Microsoft.AspNetCore.Http.HttpContext context, string code)
+        {
+            string sessioncode = Library.function.GetSession(context, "checkcode");
+            Library.function.WriteSession(context, "checkcode", "");
+            return sessioncode != "" && sessioncode == code;
+        }
+
+        /// <summary>
         /// 登录
         /// </summary>
         /// <param name="UserName"></param>
@@ -167,9 +177,7 @@ namespace MySystem.Areas.Admin.Controllers
         public string Login(string UserName, string Pwd, string CheckCode)
         {
             string Msg = "";
-            string sessioncode = Library.function.GetSession(_accessor.HttpContext, "checkcode");
-            Library.function.WriteSession(_accessor.HttpContext, "checkcode", "");
-            if (sessioncode == "" || sessioncode != CheckCode)
+            if (!TakeCheckCode(_accessor.HttpContext, CheckCode))
             {
                 Msg = "验证码错误!!";
             }

@@ -62,9 +62,7 @@ namespace MySystem.Areas.Admin.Controllers
         public string Login(string UserName, string Pwd, string CheckCode)
         {
             var msg = "";
-            var checkcode = function.GetSession(_accessor.HttpContext, "checkcode");
-            function.WriteSession(_accessor.HttpContext, "checkcode", "");
-            if (checkcode == "" || checkcode != CheckCode)
+            if (!HomeController.TakeCheckCode(_accessor.HttpContext, CheckCode))
             {
                 msg = "验证码错误!!";
             }
