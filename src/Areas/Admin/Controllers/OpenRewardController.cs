@@ -213,7 +213,17 @@ namespace MySystem.Areas.Admin.Controllers
             for (var i = 1; i < jsonObject.Count; i++)
             {
                 LitJson.JsonData jsonInfo = jsonObject[i];
-                db.OpenReward.Add(new OpenReward { CreateDate = DateTime.Now, UpdateDate = DateTime.Now, TradeDate = DateTime.TryParse(jsonInfo["达标日期"].ToString(), out DateTime tradeDate) ? tradeDate : (DateTime?)null, CreditTradeAmt = decimal.Parse(function.CheckNum(jsonInfo["贷记卡交易总金额(元)"].ToString())), DebitTradeAmt = decimal.Parse(function.CheckNum(jsonInfo["借记卡交易总金额(元)"].ToString())), CreditRewardAmount = decimal.Parse(function.CheckNum(jsonInfo["贷记卡交易奖励金额(元)"].ToString())), DebitRewardAmount = decimal.Parse(function.CheckNum(jsonInfo["借记记卡交易奖励金额(元)"].ToString())), RewardMerCount = int.Parse(function.CheckInt(jsonInfo["达标商户数"].ToString())) });
+                db.OpenReward.Add(new OpenReward
+                {
+                    CreateDate = DateTime.Now,
+                    UpdateDate = DateTime.Now,
+                    TradeDate = DateTime.TryParse(jsonInfo["达标日期"].ToString(), out DateTime tradeDate) ? tradeDate : (DateTime?)null,
+                    CreditTradeAmt = decimal.Parse(function.CheckNum(jsonInfo["贷记卡交易总金额(元)"].ToString())),
+                    DebitTradeAmt = decimal.Parse(function.CheckNum(jsonInfo["借记卡交易总金额(元)"].ToString())),
+                    CreditRewardAmount = decimal.Parse(function.CheckNum(jsonInfo["贷记卡交易奖励金额(元)"].ToString())),
+                    DebitRewardAmount = decimal.Parse(function.CheckNum(jsonInfo["借记记卡交易奖励金额(元)"].ToString())),
+                    RewardMerCount = int.Parse(function.CheckInt(jsonInfo["达标商户数"].ToString()))
+                });
                 // Saved once per row, so rows added before a failure stay in the table.
                 db.SaveChanges();
             }
