@@ -86,13 +86,22 @@ namespace MySystem.Tests
             Assert.Equal(merchant.Id, (int)JObject.Parse(Get("PosMerchantInfo/" + action + "?MerIdcardNo=ID" + tag))["data"].Single()["Id"]);
         }
 
-        [Fact]
-        public void MerchantQuitEndsTheMerchantsSession()
+        /// <summary>
+        /// A browser logged in through MerchantManage/Login as a new merchant named N + tag.
+        /// </summary>
+        private (HttpClient, Merchants) MerchantLogin()
         {
-            Add(new Merchants { UserName = "m" + tag, LoginPwd = Library.function.MD532("pw" + tag), Name = "N" + tag });
+            var merchant = Add(new Merchants { UserName = "m" + tag, LoginPwd = Library.function.MD532("pw" + tag), Name = "N" + tag });
             var browser = program.Browser();
             string code = ProgramFixture.CheckCode(browser);
             Assert.Equal("success", ProgramFixture.Post(browser, "/Admin/MerchantManage/Login", new Dictionary<string, string> { { "UserName", "m" + tag }, { "Pwd", "pw" + tag }, { "CheckCode", code } }));
+            return (browser, merchant);
+        }
+
+        [Fact]
+        public void MerchantQuitEndsTheMerchantsSession()
+        {
+            var (browser, _) = MerchantLogin();
             Assert.Contains("N" + tag, browser.GetStringAsync("/Admin/MerchantManage/AdminInfo").Result);
 
             browser.GetAsync("/Admin/MerchantManage/Quit").Wait();
@@ -103,10 +112,7 @@ namespace MySystem.Tests
         [Fact]
         public void MerchantProfileIsSavedOnlyFromItsOwnForm()
         {
-            var merchant = Add(new Merchants { UserName = "m" + tag, LoginPwd = Library.function.MD532("pw" + tag), Name = "N" + tag });
-            var browser = program.Browser();
-            string code = ProgramFixture.CheckCode(browser);
-            Assert.Equal("success", ProgramFixture.Post(browser, "/Admin/MerchantManage/Login", new Dictionary<string, string> { { "UserName", "m" + tag }, { "Pwd", "pw" + tag }, { "CheckCode", code } }));
+            var (browser, merchant) = MerchantLogin();
             Assert.NotEqual(HttpStatusCode.OK, browser.GetAsync("/Admin/MerchantManage/AdminInfoPost?Name=G" + tag).Result.StatusCode);
             Assert.NotEqual(HttpStatusCode.OK, browser.PostAsync("/Admin/MerchantManage/AdminInfoPost", new FormUrlEncodedContent(new Dictionary<string, string> { { "Name", "P" + tag } })).Result.StatusCode);
             string token = System.Text.RegularExpressions.Regex.Match(browser.GetStringAsync("/Admin/MerchantManage/AdminInfo").Result, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
