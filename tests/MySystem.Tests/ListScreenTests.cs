@@ -66,6 +66,14 @@ namespace MySystem.Tests
         [InlineData("MsgTemplate", "Content", "内容,注释", "{0},r")]
         [InlineData("OpenReward", "RewardMerCount", "奖励创客编号,达标日期,贷记卡交易总金额(元),借记卡交易总金额(元),贷记卡交易奖励金额(元),借记记卡交易奖励金额(元),达标商户数", "M1,2026-01-01,1,2,3,4,{0}")]
         [InlineData("OrderProduct", "ProductName", "ProductName,ProductPrice,ProductCount,TotalPrice,TotalIntegral,ProductPhoto,NormDetail,SeoTitle,SeoKeyword,SeoDescription", "{0},9.9,2,19.8,,p.png,n,t,k,d")]
+        [InlineData("ProductFareAreas", "Areas", "Areas,FirstAmount,FirstFee,MoreAmount,MoreFee,SeoTitle,SeoKeyword,SeoDescription", "{0},1,10,1,5,t,k,d")]
+        [InlineData("ProfitObjectLevels", "Name", "KindId,LevelNumber,Name,Percents,AddProfitVal,LevelDiff,SeoTitle,SeoKeyword,SeoDescription", "3,1,{0},0.5,1,0,t,k,d")]
+        [InlineData("ProfitReceiveRecord", "OutOrderNo", "MerchantId,SubMchid,AppId,SubAppId,Account,Name,CustomRelation,TransactionId,OutOrderNo,Amount,Description,UnfreezeUnsplit,SeoTitle,SeoKeyword,SeoDescription", "7,s,a,sa,acc,n,c,tx,{0},9.9,x,1,t,k,d")]
+        [InlineData("ServiceCenter", "Title", "Title,SubTitle,Content,SeoTitle,SeoKeyword,SeoDescription", "{0},s,c,t,k,d")]
+        [InlineData("UserBack", "SeoTitle", "SeoTitle,SeoKeyword,SeoDescription", "{0},k,d")]
+        [InlineData("UserCenterIconList", "Title", "Icon,Title,Url,SeoTitle,SeoKeyword,SeoDescription", "i.png,{0},/u,t,k,d")]
+        [InlineData("UserRank", "TradeAmt", "创客编号,创客名称,当前等级名称,统计月份,团队交易总额（万）,修改时间", "M1,n,L1,202601,{0},2026-01-01")]
+        [InlineData("MainCol", "ColEnName", "英文名", "{0}")]
         public void ImportStoresTheColumnsThatTheExportWrites(string controller, string column, string header, string row)
         {
             string value = ProgramFixture.UniqueNumber();
@@ -73,7 +81,7 @@ namespace MySystem.Tests
             var rows = new[] { labels.ToDictionary(l => l, l => l), labels.Select((l, i) => (l, i)).ToDictionary(c => c.l, c => cells[c.i]) };
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/" + controller + "/Import", new Dictionary<string, string> { { "ExcelData", Uri.EscapeDataString(JsonConvert.SerializeObject(rows)) } }));
             string connection = Library.ConfigurationManager.AppSettings[controller.StartsWith("Msg") ? "BsSqlConnStr" : "SqlConnStr"];
-            Assert.Equal(1, Library.dbconn.dtable("select Id from " + controller + " where " + column + "=@v", connection, new MySql.Data.MySqlClient.MySqlParameter("@v", value)).Rows.Count);
+            Assert.Equal(1, Library.dbconn.dtable("select Id from " + (controller == "MainCol" ? "Col" : controller) + " where " + column + "=@v", connection, new MySql.Data.MySqlClient.MySqlParameter("@v", value)).Rows.Count);
         }
 
         /// <summary>

@@ -264,12 +264,13 @@ namespace MySystem.Areas.Admin.Controllers
             for (int i = 1; i < jsonData.Count; i++)
             {
                 LitJson.JsonData obj = jsonData[i];
-                // Only the two dates are set from this loop; obj is read but none of its values
-                // are copied into the new Col.
+                // The export titles only ColEnName (英文名), so that is the one value read back
+                // from obj; the two dates are set here.
                 db.Col.Add(new Col
                 {
                                     CreateDate=DateTime.Now,
                                     UpdateDate=DateTime.Now,
+                                    ColEnName=obj["英文名"].ToString(),
                 });
                 // Saving inside the loop commits each row on its own, so a failure part way keeps
                 // the rows already saved.

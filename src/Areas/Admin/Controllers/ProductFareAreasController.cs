@@ -194,14 +194,20 @@ namespace MySystem.Areas.Admin.Controllers
             // import.
             for (int i = 1; i < jsonArray.Count; i++)
             {
-                // Only the creation and update dates are set on the new record; no cell values
-                // from this row are copied into it.
                 LitJson.JsonData jsonInfo = jsonArray[i];
                 ProductFareAreas model = new ProductFareAreas();
                 //创建日期
                 model.CreateDate = DateTime.Now;
                 //更新日期
                 model.UpdateDate = DateTime.Now;
+                model.Areas = jsonInfo["Areas"].ToString();
+                model.FirstAmount = decimal.Parse(function.CheckNum(jsonInfo["FirstAmount"].ToString()));
+                model.FirstFee = decimal.Parse(function.CheckNum(jsonInfo["FirstFee"].ToString()));
+                model.MoreAmount = decimal.Parse(function.CheckNum(jsonInfo["MoreAmount"].ToString()));
+                model.MoreFee = decimal.Parse(function.CheckNum(jsonInfo["MoreFee"].ToString()));
+                model.SeoTitle = jsonInfo["SeoTitle"].ToString();
+                model.SeoKeyword = jsonInfo["SeoKeyword"].ToString();
+                model.SeoDescription = jsonInfo["SeoDescription"].ToString();
                 db.ProductFareAreas.Add(model);
                 // Each row is saved on its own, so an exception partway through leaves the earlier
                 // rows already stored.

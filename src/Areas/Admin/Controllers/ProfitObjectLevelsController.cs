@@ -180,8 +180,8 @@ return View();
             return "success";
         }
         /// <summary>
-        /// Each imported row only receives creation and update timestamps. The parsed item is never
-        /// copied into the new entity, so the row's cell values are not stored.
+        /// Each imported row is stored with its cell values, read under the field names the export
+        /// writes, plus creation and update timestamps.
         /// </summary>
         public string Import(string ExcelData) {
             ExcelData = HttpUtility.UrlDecode(ExcelData);
@@ -193,7 +193,16 @@ return View();
                 JsonData item = json[i];
                 db.ProfitObjectLevels.Add(new ProfitObjectLevels{
                     CreateDate = DateTime.Now,
-                    UpdateDate = DateTime.Now
+                    UpdateDate = DateTime.Now,
+                    KindId = int.Parse(function.CheckInt(item["KindId"].ToString())),
+                    LevelNumber = int.Parse(function.CheckInt(item["LevelNumber"].ToString())),
+                    Name = item["Name"].ToString(),
+                    Percents = decimal.Parse(function.CheckNum(item["Percents"].ToString())),
+                    AddProfitVal = decimal.Parse(function.CheckNum(item["AddProfitVal"].ToString())),
+                    LevelDiff = ulong.Parse(function.CheckInt(item["LevelDiff"].ToString())),
+                    SeoTitle = item["SeoTitle"].ToString(),
+                    SeoKeyword = item["SeoKeyword"].ToString(),
+                    SeoDescription = item["SeoDescription"].ToString()
                 });
                 // Saving inside the loop writes each row in its own round trip. If a later row
                 // fails, the rows before it stay committed.

@@ -280,7 +280,22 @@ namespace MySystem.Areas.Admin.Controllers
                 JsonData TempData = jsonData[i];
                 db.ProfitReceiveRecord.Add(new ProfitReceiveRecord()
                 {
-                    CreateDate = DateTime.Now, UpdateDate = DateTime.Now
+                    CreateDate = DateTime.Now, UpdateDate = DateTime.Now,
+                    MerchantId = int.Parse(function.CheckInt(TempData["MerchantId"].ToString())),
+                    SubMchid = TempData["SubMchid"].ToString(),
+                    AppId = TempData["AppId"].ToString(),
+                    SubAppId = TempData["SubAppId"].ToString(),
+                    Account = TempData["Account"].ToString(),
+                    Name = TempData["Name"].ToString(),
+                    CustomRelation = TempData["CustomRelation"].ToString(),
+                    TransactionId = TempData["TransactionId"].ToString(),
+                    OutOrderNo = TempData["OutOrderNo"].ToString(),
+                    Amount = decimal.Parse(function.CheckNum(TempData["Amount"].ToString())),
+                    Description = TempData["Description"].ToString(),
+                    UnfreezeUnsplit = ulong.Parse(function.CheckInt(TempData["UnfreezeUnsplit"].ToString())),
+                    SeoTitle = TempData["SeoTitle"].ToString(),
+                    SeoKeyword = TempData["SeoKeyword"].ToString(),
+                    SeoDescription = TempData["SeoDescription"].ToString()
                 });
                 // Saving inside the loop commits each row on its own, so a failure partway through
                 // leaves the earlier rows in the table.

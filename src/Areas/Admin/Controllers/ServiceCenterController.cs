@@ -230,6 +230,12 @@ colType.Add("CategoryId", "0");
                 ServiceCenter _model = new ServiceCenter();
                 _model.CreateDate = DateTime.Now;
                 _model.UpdateDate = DateTime.Now;
+                _model.Title = _data["Title"].ToString();
+                _model.SubTitle = _data["SubTitle"].ToString();
+                _model.Content = _data["Content"].ToString();
+                _model.SeoTitle = _data["SeoTitle"].ToString();
+                _model.SeoKeyword = _data["SeoKeyword"].ToString();
+                _model.SeoDescription = _data["SeoDescription"].ToString();
                 db.ServiceCenter.Add(_model);
                 db.SaveChanges();
             }

@@ -214,7 +214,9 @@ namespace MySystem.Areas.Admin.Controllers
                     // Each row is saved on its own, so rows before a failing one stay stored;
                     // every row gets the same current time for CreateDate and UpdateDate.
                     db.UserBack.Add(new UserBack { CreateDate=DateTime.Now,UpdateDate=DateTime.Now,
-                                                
+                                                SeoTitle = json["SeoTitle"].ToString(),
+                                                SeoKeyword = json["SeoKeyword"].ToString(),
+                                                SeoDescription = json["SeoDescription"].ToString()
                                         });
                     db.SaveChanges();
                 }

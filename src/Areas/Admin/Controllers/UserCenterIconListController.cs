@@ -207,6 +207,12 @@ namespace MySystem.Areas.Admin.Controllers
 				{
 					CreateDate=DateTime.Now,
 					UpdateDate=DateTime.Now,
+					Icon=rowValue["Icon"].ToString(),
+					Title=rowValue["Title"].ToString(),
+					Url=rowValue["Url"].ToString(),
+					SeoTitle=rowValue["SeoTitle"].ToString(),
+					SeoKeyword=rowValue["SeoKeyword"].ToString(),
+					SeoDescription=rowValue["SeoDescription"].ToString(),
 				};
 
 				db.UserCenterIconList.Add(data);

@@ -228,7 +228,9 @@ namespace MySystem.Areas.Admin.Controllers
                 db.UserRank.Add(new UserRank()
                 {
                     CreateDate = DateTime.Now,
-                    UpdateDate = DateTime.Now
+                    UpdateDate = DateTime.Now,
+                    TradeAmt = decimal.Parse(Library.function.CheckNum(data["团队交易总额（万）"].ToString())),
+                    OperateDate = DateTime.TryParse(data["修改时间"].ToString(), out DateTime operateDate) ? operateDate : (DateTime?)null
                 });
                 // Saving inside the loop commits each row on its own, so a failure partway through
                 // keeps the rows already inserted.
