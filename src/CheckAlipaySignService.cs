@@ -49,11 +49,11 @@ namespace MySystem
                                 string tmpSeo = function.CheckNull(merchanta.SeoKeyword);
                                 if (string.IsNullOrEmpty(tmpSeo))
                                 {
-                                    tmpSeo = "Alipay:"+tmpFile + ";";
+                                    tmpSeo = "Alipay:"+tmpFile + fileName + ";";
                                 }
                                 else
                                 {
-                                    tmpSeo = "Alipay:" + tmpFile + ";" + tmpSeo;
+                                    tmpSeo = "Alipay:" + tmpFile + fileName + ";" + tmpSeo;
                                 }
                                 merchanta.SeoKeyword = tmpSeo;
 

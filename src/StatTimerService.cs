@@ -111,13 +111,13 @@ namespace MySystem
             RedisDbconn.Instance.Clear("AddUser:*");
             RedisDbconn.Instance.Clear("TeamAddUser:*");
             var db = new WebCMSEntities();
-            string sql = "select Id,AuthFlag from Users where AuthFlag=1 order by Id";
+            string sql = "select Id,AuthDate from Users where AuthFlag=1 order by Id";
             var dt = Library.dbconn.dtable(sql);
             foreach (DataRow dr in dt.Rows)
             {
                 int userid = int.Parse(dr["Id"].ToString());
-                // The day and month keys come from parsing AuthFlag as a date.
-                DateTime AuthFlag = DateTime.Parse(dr["AuthFlag"].ToString());
+                // The day and month keys come from the user's AuthDate.
+                DateTime AuthFlag = DateTime.Parse(dr["AuthDate"].ToString());
                 string strMN = AuthFlag.ToString("yyyyMM");
                 string strDateNo = AuthFlag.ToString("yyyyMMdd");
                 int Num = 0;
@@ -161,13 +161,13 @@ namespace MySystem
         {
             var db = new WebCMSEntities();
             // uid is an int, so only a number can reach the SQL text.
-            string sql = $"select Id,AuthFlag from Users where Id={uid} and AuthFlag=1 order by Id";
+            string sql = $"select Id,AuthDate from Users where Id={uid} and AuthFlag=1 order by Id";
             var dt = Library.dbconn.dtable(sql);
             if (dt.Rows.Count > 0)
             {
                 var dr = dt.Rows[0];
                 int userid = int.Parse(dr["Id"].ToString());
-                DateTime AuthFlag = DateTime.Parse(dr["AuthFlag"].ToString());
+                DateTime AuthFlag = DateTime.Parse(dr["AuthDate"].ToString());
                 string strMN = AuthFlag.ToString("yyyyMM");
                 string strDateNo = AuthFlag.ToString("yyyyMMdd");
                 int Num = 0;

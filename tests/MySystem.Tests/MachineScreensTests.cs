@@ -85,5 +85,23 @@ namespace MySystem.Tests
             Assert.Equal("创客编号不存在", Post("MachineRenew/Add", form));
             Assert.Equal("创客编号不存在", Post("MachineReturn/Add", form));
         }
+
+        [Fact]
+        public void MachineReturnEditSavesTheReturnsFields()
+        {
+            int id;
+            using (var db = new WebCMSEntities())
+            {
+                var row = db.MachineReturn.Add(new MachineReturn { DeviceNum = 1, Remark = "old", CreateDate = DateTime.Now }).Entity;
+                db.SaveChanges();
+                id = row.Id;
+            }
+            Assert.Equal("success", Post("MachineReturn/Edit", new Dictionary<string, string> { { "Id", id.ToString() }, { "BrandId", "2" }, { "ToStoreId", "9" }, { "DeviceNum", "3" }, { "DeviceSnNos", "S1,S2,S3" }, { "Remark", "new" } }));
+            using (var db = new WebCMSEntities())
+            {
+                var row = db.MachineReturn.Single(m => m.Id == id);
+                Assert.Equal((2, 9, 3, "S1,S2,S3", "new"), (row.BrandId, row.ToStoreId, row.DeviceNum, row.DeviceSnNos, row.Remark));
+            }
+        }
     }
 }

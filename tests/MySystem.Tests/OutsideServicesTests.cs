@@ -95,6 +95,27 @@ namespace MySystem.Tests
         }
 
         [Fact]
+        public void AlipaySigningAwaitingConfirmationStoresWhereItsQrCodeIs()
+        {
+            int id;
+            using (var pxc = new MySystem.PxcModels.WebCMSEntities())
+            {
+                var info = pxc.MerchantAddInfo.Add(new MySystem.PxcModels.MerchantAddInfo()).Entity;
+                pxc.SaveChanges();
+                id = info.Id;
+            }
+            RedisDbconn.Instance.Clear("AlipaySignList");
+            RedisDbconn.Instance.AddList("AlipaySignList", Newtonsoft.Json.JsonConvert.SerializeObject(new MerchantSign { MerchantAddInfoId = id, BusinessCode = "B1" }));
+            DefaultAopClient.NextAnswers["alipay.open.agent.order.query"] = "{\"code\":\"10000\",\"order_status\":\"MERCHANT_CONFIRM\",\"confirm_url\":\"https://example.test/confirm\",\"merchant_pid\":\"P1\"}";
+            CheckAlipaySignService.Instance.Start(new JobMqMsg());
+            using (var pxc = new MySystem.PxcModels.WebCMSEntities())
+            {
+                string stored = pxc.MerchantAddInfo.Single(m => m.Id == id).SeoKeyword;
+                Assert.True(File.Exists(function.getPath("/bsserver_com" + stored.Substring("Alipay:".Length).TrimEnd(';'))), stored);
+            }
+        }
+
+        [Fact]
         public void AlipayRefundIsRefusedUnlessTheServiceAgrees()
         {
             JsonData refused = JsonMapper.ToObject(new AlipayFunction(null).Refund("T1", "1.00", "token"))["alipay_trade_refund_response"];

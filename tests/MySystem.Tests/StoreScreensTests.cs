@@ -61,5 +61,57 @@ namespace MySystem.Tests
             string answer = ProgramFixture.Post(admin, "/Admin/StoreMachineApply/AuditSend", new Dictionary<string, string> { { "Id", id.ToString() }, { "ExcelData", excel } });
             Assert.Equal("Warning|以下操作失败" + sn + ",该机具重复发货\n", answer);
         }
+
+        [Fact]
+        public void CancellingTwoGuaranteesAtOnceMessagesEachGuarantor()
+        {
+            var ids = new List<int>(); var guarantors = new List<int>();
+            using (var db = new WebCMSEntities())
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    var from = db.Users.Add(new Users { MakerCode = ProgramFixture.Unique("F") }).Entity;
+                    var to = db.Users.Add(new Users { MakerCode = ProgramFixture.Unique("T"), RealName = "To" }).Entity;
+                    db.SaveChanges();
+                    db.UserAccount.Add(new UserAccount { Id = to.Id, UserId = to.Id, ValidAmount = 100m });
+                    var promise = db.StoreHouseAmountPromiss.Add(new StoreHouseAmountPromiss { FromUserId = from.Id, ToUserId = to.Id, PromissAmount = 100m }).Entity;
+                    db.SaveChanges();
+                    ids.Add(promise.Id); guarantors.Add(from.Id);
+                }
+            }
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/StoreHouseAmountPromiss/Delete", new Dictionary<string, string> { { "Id", string.Join(",", ids) } }));
+            using (var db = new WebCMSEntities())
+            {
+                Assert.All(db.StoreHouseAmountPromiss.Where(m => ids.Contains(m.Id)).ToList(), m => Assert.Equal(-1, m.Status));
+            }
+            var messages = RedisDbconn.Instance.GetList<MsgPersonal>("MsgPersonalQueue", 1, 1000);
+            Assert.All(guarantors, g => Assert.Contains(messages, m => m.UserId == g && m.Title == "取消仓库担保"));
+        }
+
+        [Fact]
+        public void AuditSendMovesTheMachineIntoTheApplicantsStore()
+        {
+            string sn = ProgramFixture.Unique("SN");
+            int applyId, storeId;
+            using (var db = new WebCMSEntities())
+            {
+                if (!db.StoreHouse.Any(m => m.Id == 7)) db.StoreHouse.Add(new StoreHouse { Id = 7, BrandId = "1" });
+                var user = db.Users.Add(new Users { MakerCode = ProgramFixture.Unique("S") }).Entity;
+                db.SaveChanges();
+                var store = db.StoreHouse.Add(new StoreHouse { UserId = user.Id, BrandId = "1" }).Entity;
+                var apply = db.StoreMachineApply.Add(new StoreMachineApply { UserId = user.Id, SendSn = "[]", CreateDate = DateTime.Now }).Entity;
+                var pos = db.PosMachinesTwo.Add(new PosMachinesTwo { PosSn = sn, BrandId = 1 }).Entity;
+                db.SaveChanges();
+                db.MachineForSnNo.Add(new MachineForSnNo { SnNo = sn, SnId = pos.Id });
+                db.SaveChanges();
+                applyId = apply.Id; storeId = store.Id;
+            }
+            string excel = Uri.EscapeDataString("[{\"A\":\"SN\",\"B\":\"Brand\"},{\"A\":\"" + sn + "\",\"B\":\"1\"}]");
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/StoreMachineApply/AuditSend", new Dictionary<string, string> { { "Id", applyId.ToString() }, { "ExcelData", excel } }));
+            using (var db = new WebCMSEntities())
+            {
+                Assert.Equal((7, storeId), db.StoreStockChange.Where(m => m.SnNo == sn).Select(m => ValueTuple.Create(m.StoreId, m.ToStoreId)).Single());
+            }
+        }
     }
 }

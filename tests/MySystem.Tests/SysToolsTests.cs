@@ -260,5 +260,16 @@ namespace MySystem.Tests
             Assert.Equal(2, log.Split("\"code\":\"00\"").Length - 1);
             Assert.Equal("2 / 2", admin.GetStringAsync("/Admin/SysTools/LisFeeProcess").Result);
         }
+
+        [Fact]
+        public void CancelMerAgentBindsAnUnboundTerminalAndRefusesOneWithoutMerchant()
+        {
+            var buyer = User("CB"); var agent = User("CG", buyer);
+            var pos = Pos("CU", p => p.BuyUserId = buyer.Id);
+            var merchant = Add(new PosMerchantInfo { KqSnNo = pos.PosSn, UserId = agent.Id, MerUserType = 1 });
+            Assert.Equal("success", Post("CancelMerAgentDo", "MakerCode", agent.MakerCode, "PosSn", pos.PosSn));
+            Assert.Equal(merchant.Id, Row(db => db.PosMachinesTwo.First(m => m.Id == pos.Id)).BindMerchantId);
+            Assert.Equal("找不到机具所属商户", Post("CancelMerAgentDo", "MakerCode", agent.MakerCode, "PosSn", Pos("CN").PosSn));
+        }
     }
 }

@@ -123,6 +123,20 @@ namespace MySystem.Tests
             }
         }
 
+        [Fact]
+        public void ResetUserDataCountsEachAuthorisedUserOnItsAuthDate()
+        {
+            int userId;
+            using (var db = new WebCMSEntities())
+            {
+                var user = db.Users.Add(new Users { AuthFlag = 1, AuthDate = new DateTime(2026, 3, 4) }).Entity;
+                db.SaveChanges();
+                userId = user.Id;
+            }
+            StatTimerService.Instance.ResetUserData();
+            Assert.Equal(1L, RedisDbconn.Instance.Get<long>("AddUser:" + userId + ":20260304"));
+        }
+
         /// <summary>
         /// Waits for the reply to one job on a RabbitMQ queue; other messages go back to the queue
         /// when the channel closes.

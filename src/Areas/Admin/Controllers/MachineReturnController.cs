@@ -126,6 +126,11 @@ namespace MySystem.Areas.Admin.Controllers
         public string Edit(MySystem.Models.MachineReturn data)
         {
             Dictionary<string, object> list = new Dictionary<string, object>();
+            list.Add("BrandId", data.BrandId);
+            list.Add("ToStoreId", data.ToStoreId);
+            list.Add("DeviceNum", data.DeviceNum);
+            list.Add("DeviceSnNos", data.DeviceSnNos);
+            list.Add("Remark", data.Remark);
             list.Add("SeoTitle", data.SeoTitle);
             list.Add("SeoKeyword", data.SeoKeyword);
             list.Add("SeoDescription", data.SeoDescription);

@@ -232,21 +232,24 @@ namespace MySystem.Areas.Admin.Controllers
                 ac.Edit("StoreHouseAmountPromiss", Dictionary, id);
             }
             db.SaveChanges();
-            // The notice is built from a single row parsed from the whole Id string.
-            var storep = db.StoreHouseAmountPromiss.Where(m => m.Id == Convert.ToInt32(Id)).FirstOrDefault();
-            Models.Users sendModel2 = db.Users.Where(m => m.Id == storep.ToUserId).FirstOrDefault();
+            // Each cancelled row's guarantor gets a notice of their own.
+            foreach (var _Id in Ids)
+            {
+                var storep = db.StoreHouseAmountPromiss.Where(m => m.Id == int.Parse(_Id)).FirstOrDefault();
+                Models.Users sendModel2 = db.Users.Where(m => m.Id == storep.ToUserId).FirstOrDefault();
 
-            //-发消息
-            RedisDbconn Dbconn = RedisDbconn.Instance;
-            string ListName = "MsgPersonalQueue";
-            Models.MsgPersonal MsgModel = new Models.MsgPersonal();
-            // The notice goes to the guarantor, while the text names the guaranteed member.
-            MsgModel.UserId = storep.FromUserId;
-            MsgModel.Title = "取消仓库担保";
-            MsgModel.Content = "<div class='f16'>已取消为创客 <br/>" + sendModel2.RealName + " " + sendModel2.MakerCode + "的仓库担保金额 " + storep.PromissAmount.ToString() + "元</div>";
-            MsgModel.Summary = "已取消为创客 " + sendModel2.RealName + " " + sendModel2.MakerCode + "的仓库担保金额 " + storep.PromissAmount.ToString() + "元";
-            MsgModel.CreateDate = DateTime.Now;
-            Dbconn.AddList(ListName, JsonConvert.SerializeObject(MsgModel));
+                //-发消息
+                RedisDbconn Dbconn = RedisDbconn.Instance;
+                string ListName = "MsgPersonalQueue";
+                Models.MsgPersonal MsgModel = new Models.MsgPersonal();
+                // The notice goes to the guarantor, while the text names the guaranteed member.
+                MsgModel.UserId = storep.FromUserId;
+                MsgModel.Title = "取消仓库担保";
+                MsgModel.Content = "<div class='f16'>已取消为创客 <br/>" + sendModel2.RealName + " " + sendModel2.MakerCode + "的仓库担保金额 " + storep.PromissAmount.ToString() + "元</div>";
+                MsgModel.Summary = "已取消为创客 " + sendModel2.RealName + " " + sendModel2.MakerCode + "的仓库担保金额 " + storep.PromissAmount.ToString() + "元";
+                MsgModel.CreateDate = DateTime.Now;
+                Dbconn.AddList(ListName, JsonConvert.SerializeObject(MsgModel));
+            }
             return "success";
         }
 

@@ -435,7 +435,7 @@ namespace MySystem.Areas.Admin.Controllers
                         FromDate = DateTime.Now,
                         FromRemark = BrandInfo,
                         ToUserId = ToStore.UserId,
-                        ToStoreId = FromStore.Id,
+                        ToStoreId = ToStore.Id,
                         SourceStoreId = PmReal.SourceStoreId,
                         BrandType = PmReal.DeviceType
                     });

@@ -44,6 +44,10 @@ namespace MySystem.Areas.Admin.Controllers
             }
 
             var mer = db.PosMerchantInfo.FirstOrDefault(m => m.KqSnNo == PosSn);
+            if (mer == null)
+            {
+                return "找不到机具所属商户";
+            }
 
 
             // The terminal and its merchant both go back to the terminal's original buyer, and
@@ -62,6 +66,7 @@ namespace MySystem.Areas.Admin.Controllers
             if (pos.BindMerchantId == 0)
             {
                 pos.BindMerchantId = mer.Id;
+                db.SaveChanges();
                 if (IsSend == 1)
                 {
                     // 发消息给平台公众号用户消息队列
