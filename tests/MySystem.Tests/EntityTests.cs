@@ -33,7 +33,7 @@ namespace MySystem.Tests
         private void AddImportAndList(string screen, string tag, string list = "IndexData")
         {
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/" + screen + "/Add", new Dictionary<string, string> { { "SeoTitle", tag } }));
-            string excel = Uri.EscapeDataString("[{\"报名有效月份\":\"报名有效月份\",\"报名有效开始时间\":\"报名有效开始时间\",\"报名有效结束时间\":\"报名有效结束时间\"},{\"报名有效月份\":\"" + tag + "\",\"报名有效开始时间\":\"\",\"报名有效结束时间\":\"\"}]");
+            string excel = Uri.EscapeDataString("[{\"报名有效月份\":\"报名有效月份\",\"报名有效开始时间\":\"报名有效开始时间\",\"报名有效结束时间\":\"报名有效结束时间\",\"SeoTitle\":\"SeoTitle\",\"SeoKeyword\":\"SeoKeyword\",\"SeoDescription\":\"SeoDescription\"},{\"报名有效月份\":\"" + tag + "\",\"报名有效开始时间\":\"\",\"报名有效结束时间\":\"\",\"SeoTitle\":\"\",\"SeoKeyword\":\"\",\"SeoDescription\":\"\"}]");
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/" + screen + "/Import", new Dictionary<string, string> { { "ExcelData", excel } }));
             var answer = admin.GetAsync("/Admin/" + screen + "/" + list).Result;
             Assert.Equal(HttpStatusCode.OK, answer.StatusCode);
