@@ -215,7 +215,9 @@ namespace MySystem.Areas.Admin.Controllers
 				//保存到数据库
 				db.ActivityEnrolRecord.Add(new ActivityEnrolRecord() {
  CreateDate = DateTime.Now, UpdateDate = DateTime.Now ,
- EnrolMonth = item["报名有效月份"].ToString(), EffectStartTime = DateTime.TryParse(item["报名有效开始时间"].ToString(), out DateTime start) ? start : (DateTime?)null, EffectEndTime = DateTime.TryParse(item["报名有效结束时间"].ToString(), out DateTime end) ? end : (DateTime?)null
+ EnrolMonth = item["报名有效月份"].ToString(),
+ EffectStartTime = DateTime.TryParse(item["报名有效开始时间"].ToString(), out DateTime start) ? start : (DateTime?)null,
+ EffectEndTime = DateTime.TryParse(item["报名有效结束时间"].ToString(), out DateTime end) ? end : (DateTime?)null
 				});
 				// Each row is saved on its own, so a failure keeps all rows inserted before it.
 				db.SaveChanges();
