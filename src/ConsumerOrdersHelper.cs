@@ -67,8 +67,10 @@ namespace MySystem
                     errMsg.ErrorContent = ex.ToString();
                     function.WriteLog(JsonConvert.SerializeObject(errMsg), "Pop:ConsumerOrders:Error");
                     // The popped item is logged with the error; since it has already left the
-                    // queue, the log is the only record of it.
+                    // queue, the log is the only record of it. It is no longer tracked, so the
+                    // next order's save does not carry it.
                     rtnstr = "有异常，请查看Pop:ConsumerOrders:Error队列";
+                    foreach (var entry in db.ChangeTracker.Entries().ToList()) entry.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
                     if (popFailed || PopData == null) flag = false;
                 }
             }

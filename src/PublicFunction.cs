@@ -478,20 +478,24 @@ namespace MySystem
                             continue;
                         }
 
-                        // Only non-blank cells are collected, and they fill columns from the left.
-                        // A row with gaps therefore lands in earlier columns. More values than
-                        // columns throws, and that ends the read.
-                        for (int j = row.FirstCellNum; j < celllength; j++)
+                        // Each cell under a named header fills that header's column, and a blank
+                        // cell gives "", so a row with gaps keeps its values in their columns.
+                        for (int j = 0; j < celllength; j++)
                         {
-                            if (row.GetCell(j) != null)
+                            if (firstRow.GetCell(j) == null || string.IsNullOrWhiteSpace(firstRow.GetCell(j).ToString()))
                             {
-                                if (!string.IsNullOrEmpty(row.GetCell(j).ToString()) && !string.IsNullOrWhiteSpace(row.GetCell(j).ToString()))
-                                {
-                                    cs.Add(row.GetCell(j).ToString());
-                                }
+                                continue;
+                            }
+                            if (row.GetCell(j) != null && !string.IsNullOrWhiteSpace(row.GetCell(j).ToString()))
+                            {
+                                cs.Add(row.GetCell(j).ToString());
+                            }
+                            else
+                            {
+                                cs.Add("");
                             }
                         }
-                        if (cs.Count > 0)
+                        if (cs.Any(c => c != ""))
                         {
                             dt.Rows.Add(cs.ToArray());
                         }

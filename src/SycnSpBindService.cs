@@ -73,15 +73,6 @@ namespace MySystem
                                     pxc.SaveChanges();
                                     RedisDbconn.Instance.Set($"PosMachinesTwo:{pos.Id}", pos);
 
-                                    // The provider database is not part of the main transaction;
-                                    // if a later step throws, this status 2 stays saved while the
-                                    // main changes roll back.
-                                    var sp = WebCMSEntities.BindRecord.Where(m => m.Id == Bind.Id).FirstOrDefault();
-                                    if (sp != null)
-                                    {
-                                        sp.Status = 2;
-                                        WebCMSEntities.SaveChanges();
-                                    }
                                     var IdBrand = $"{pos.UserId}_{pos.BrandId}";
                                     var UserMachineData = pxc.UserMachineData.Where(m => m.IdBrand == IdBrand).FirstOrDefault();
                                     if (UserMachineData == null)
@@ -100,6 +91,15 @@ namespace MySystem
                                     UserMachineData.UnBindCount -= 1;
                                     pxc.SaveChanges();
                                     posMain.Commit();
+                                    // The provider database is not part of the main transaction,
+                                    // so the record is marked 2 only once the main changes are
+                                    // committed; a record whose changes rolled back stays at 1.
+                                    var sp = WebCMSEntities.BindRecord.Where(m => m.Id == Bind.Id).FirstOrDefault();
+                                    if (sp != null)
+                                    {
+                                        sp.Status = 2;
+                                        WebCMSEntities.SaveChanges();
+                                    }
                                     // Cached only after commit, so a rolled-back record never
                                     // reaches the cache.
                                     RedisDbconn.Instance.Set($"UserMachineData:{IdBrand}", UserMachineData);
@@ -110,6 +110,7 @@ namespace MySystem
                             catch (Exception ex3)
                             {
                                 posMain.Rollback();
+                                foreach (var entry in pxc.ChangeTracker.Entries().ToList()) entry.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
                                 function.WriteLog($"{DateTime.Now.ToString()}\n{ex3.ToString()}\n{Bind.Id.ToString()}", "同步SP绑定数据到MAIN异常");
 
                             }

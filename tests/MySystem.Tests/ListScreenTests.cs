@@ -74,6 +74,7 @@ namespace MySystem.Tests
         [InlineData("UserCenterIconList", "Title", "Icon,Title,Url,SeoTitle,SeoKeyword,SeoDescription", "i.png,{0},/u,t,k,d")]
         [InlineData("UserRank", "TradeAmt", "创客编号,创客名称,当前等级名称,统计月份,团队交易总额（万）,修改时间", "M1,n,L1,202601,{0},2026-01-01")]
         [InlineData("MainCol", "ColEnName", "英文名", "{0}")]
+        [InlineData("UserProfitSubsidySummary", "TradeMonth", "补贴创客编码,补贴创客姓名,交易月份,产品类型,商户,下级创客直属商户,直营商户,验证和同步", "M1,n,{0},b,1.5,2.5,3.5,初始")]
         public void ImportStoresTheColumnsThatTheExportWrites(string controller, string column, string header, string row)
         {
             string value = ProgramFixture.UniqueNumber();

@@ -103,5 +103,35 @@ namespace MySystem.Tests
                 Assert.Equal((2, 9, 3, "S1,S2,S3", "new"), (row.BrandId, row.ToStoreId, row.DeviceNum, row.DeviceSnNos, row.Remark));
             }
         }
+
+        [Fact]
+        public void PosMachineExportKeepsTheListsDateRange()
+        {
+            string sn = ProgramFixture.Unique("SN");
+            using (var db = new WebCMSEntities())
+            {
+                db.PosMachinesTwo.Add(new PosMachinesTwo { PosSn = sn, ActivationTime = new DateTime(2026, 1, 5), CreateDate = DateTime.Now });
+                db.PosMachinesTwo.Add(new PosMachinesTwo { PosSn = sn, ActivationTime = new DateTime(2026, 3, 5), BindingTime = new DateTime(2026, 3, 5), CreateDate = DateTime.Now });
+                db.SaveChanges();
+            }
+            Assert.Single(JObject.Parse(admin.GetStringAsync("/Admin/PosMachinesTwo/ExportExcel?PosSn=" + sn + "&ActivationDateData=2026-01-01 - 2026-01-31").Result)["Obj"]);
+            Assert.Single(JObject.Parse(admin.GetStringAsync("/Admin/PosMachinesTwo/ExportExcel?PosSn=" + sn + "&BindingDateData=2026-03-01 - 2026-03-31").Result)["Obj"]);
+        }
+
+        [Fact]
+        public void MachineReturnExportWritesTheMakersNameAndDates()
+        {
+            string no = ProgramFixture.Unique("RA");
+            using (var db = new WebCMSEntities())
+            {
+                var user = db.Users.Add(new Users { MakerCode = no, RealName = "N" + no }).Entity;
+                db.SaveChanges();
+                db.MachineReturn.Add(new MachineReturn { ApplyNo = no, UserId = user.Id, CreateDate = new DateTime(2026, 2, 1) });
+                db.SaveChanges();
+            }
+            var row = JObject.Parse(admin.GetStringAsync("/Admin/MachineReturn/ExportExcel?ApplyNo=" + no).Result)["Obj"].Single();
+            Assert.Equal("N" + no, (string)row["RealName"]);
+            Assert.Equal(new DateTime(2026, 2, 1), (DateTime)row["CreateDate"]);
+        }
     }
 }

@@ -94,5 +94,23 @@ namespace MySystem.Tests
             Assert.Equal(today.AddSeconds(-1), DateTime.Parse(parts[2]));
             Assert.InRange(RedisDbconn.csredis.Ttl("ResetMerchantTradeQueue:" + merchantId), 1, 3600);
         }
+
+        [Fact]
+        public void DepositReturnAddAndEditSaveTheReturnsFields()
+        {
+            string account = ProgramFixture.Unique("AL");
+            var form = new Dictionary<string, string> { { "AlipayAccountNo", account }, { "MerchantId", "7" }, { "ReturnAmount", "12.5" }, { "OperateMan", "op" }, { "UserId", "8" } };
+            Assert.Equal("success", Post("MerchantDepositReturns/Add", form));
+            using (var db = new WebCMSEntities())
+            {
+                var row = db.MerchantDepositReturns.Single(m => m.AlipayAccountNo == account);
+                Assert.Equal((7, 12.5m, "op", 8), (row.MerchantId, row.ReturnAmount, row.OperateMan, row.UserId));
+                form["Id"] = row.Id.ToString();
+            }
+            form["ReturnAmount"] = "20";
+            Assert.Equal("success", Post("MerchantDepositReturns/Edit", form));
+            using (var db = new WebCMSEntities())
+                Assert.Equal(20m, db.MerchantDepositReturns.Single(m => m.AlipayAccountNo == account).ReturnAmount);
+        }
     }
 }

@@ -106,5 +106,35 @@ namespace MySystem.Tests
                 Assert.Equal("frozen " + no, acc.SeoDescription);
             }
         }
+
+        [Fact]
+        public void CashImportReadsEachCellUnderItsHeaderWhenACellIsEmpty()
+        {
+            string no = ProgramFixture.Unique("C");
+            using (var db = new WebCMSEntities())
+            {
+                db.UserCashRecord.Add(new UserCashRecord { CashOrderNo = no, ActualTradeAmount = 9.5m, TradeType = 3, CreateDate = DateTime.Now });
+                db.SaveChanges();
+            }
+            var book = new NPOI.XSSF.UserModel.XSSFWorkbook();
+            var sheet = book.CreateSheet();
+            string[][] cells = { new[] { "批次", "姓名", "提现单号", "金额", "状态", "备注" }, new[] { "B1", null, no, "9.5", "1", "paid" } };
+            for (int r = 0; r < 2; r++)
+            {
+                var row = sheet.CreateRow(r);
+                for (int c = 0; c < 6; c++)
+                    if (cells[r][c] != null) row.CreateCell(c).SetCellValue(cells[r][c]);
+            }
+            string path = "/static/export/" + no + ".xlsx";
+            System.IO.Directory.CreateDirectory(Library.function.getPath("/static/export"));
+            using (var file = System.IO.File.Create(Library.function.getPath(path))) book.Write(file);
+            string code = ProgramFixture.Post(admin, "/Admin/UserCashRecord/ImportPost", new Dictionary<string, string> { { "ExcelPath", path } }).Split('|')[1];
+            Assert.Equal("success|1", ProgramFixture.Until(() => { string state = admin.GetStringAsync("/Admin/UserCashRecord/CheckImport?key=" + code).Result; return state.StartsWith("success") ? state : null; }));
+            using (var db = new WebCMSEntities())
+            {
+                var cash = db.UserCashRecord.Single(m => m.CashOrderNo == no);
+                Assert.Equal((1, "paid"), (cash.Status, cash.Remark));
+            }
+        }
     }
 }

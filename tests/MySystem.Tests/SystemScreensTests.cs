@@ -92,5 +92,25 @@ namespace MySystem.Tests
             using (var db = new WebCMSEntities())
                 Assert.Equal("static/images/", db.FileUpdateInfo.Single(m => m.FileName == name).Path);
         }
+
+        [Fact]
+        public void MovingAMenuTakesItsSubmenusAndRightsAlong()
+        {
+            using (var bs = new MySystem.BsModels.WebCMSEntities())
+            {
+                bs.RightDic.RemoveRange(bs.RightDic.Where(m => m.Id.StartsWith("z")));
+                bs.MenuRight.RemoveRange(bs.MenuRight.Where(m => m.MenuId.StartsWith("z")));
+                bs.SaveChanges();
+                foreach (string id in new[] { "z", "z_1", "z_2", "z_1_1" }) bs.RightDic.Add(new MySystem.BsModels.RightDic { Id = id, Name = id, Icon = "i" + id });
+                bs.MenuRight.AddRange(new MySystem.BsModels.MenuRight { MenuId = "z_1_add", Name = "添加" }, new MySystem.BsModels.MenuRight { MenuId = "z_1_1_edit", Name = "修改" });
+                bs.SaveChanges();
+            }
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/RightDic/EditPost", new Dictionary<string, string> { { "Id", "z_1" }, { "Name", "A" }, { "OldPColId", "z" }, { "PColId", "z_2" } }));
+            using (var bs = new MySystem.BsModels.WebCMSEntities())
+            {
+                Assert.Equal(new[] { "z:", "z_2:", "z_2_1:iz_1", "z_2_1_1:iz_1_1" }, bs.RightDic.Where(m => m.Id.StartsWith("z")).OrderBy(m => m.Id).Select(m => m.Id + ":" + (m.Id.Length > 3 ? m.Icon : "")).ToArray());
+                Assert.Equal(new[] { "z_2_1_1_edit", "z_2_1_add" }, bs.MenuRight.Where(m => m.MenuId.StartsWith("z")).OrderBy(m => m.MenuId).Select(m => m.MenuId).ToArray());
+            }
+        }
     }
 }

@@ -234,7 +234,7 @@ namespace MySystem.Areas.Admin.Controllers
             {
                 swhere = swhere + " and AuditStatus=" + auditStatusValue;
             }
-            Dictionary<string, object> jsondata = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("MachineReturn", search, "Id desc", "0", 1, 20000, swhere, @"ApplyNo,UserId,BrandId,DeviceNum,ToStoreId,DeviceDesc,AuditStatus,Operator,Remark", false);
+            Dictionary<string, object> jsondata = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).IndexData("MachineReturn", search, "Id desc", "0", 1, 20000, swhere, @"ApplyNo,UserId,BrandId,DeviceNum,ToStoreId,DeviceDesc,AuditStatus,Operator,Remark,CreateDate,UpdateDate", false);
             var list = jsondata["data"] as List<Dictionary<string, object>>;
             foreach (var item in list)
             {
@@ -246,7 +246,7 @@ namespace MySystem.Areas.Admin.Controllers
                 int UserId = int.Parse(item["UserId"].ToString());
                 MySystem.Models.Users _user = db.Users.Where(m => m.Id == UserId).FirstOrDefault() ?? new MySystem.Models.Users();
                 item["MakerCode"] = _user.MakerCode;
-                item["MakerName"] = _user.RealName;
+                item["RealName"] = _user.RealName;
                 int AuditStatus = int.Parse(item["AuditStatus"].ToString());
                 if (AuditStatus == 0)
                     item["AuditStatus"] = "未审核";

@@ -96,6 +96,11 @@ namespace MySystem.Areas.Admin.Controllers
 		public string Add(MerchantDepositReturns data)
 		{
 			Dictionary<string, object> dic = new Dictionary<string, object>();			dic.Add("SeoTitle", data.SeoTitle);
+			dic.Add("MerchantId", data.MerchantId);
+			dic.Add("AlipayAccountNo", data.AlipayAccountNo);
+			dic.Add("ReturnAmount", data.ReturnAmount);
+			dic.Add("OperateMan", data.OperateMan);
+			dic.Add("UserId", data.UserId);
 			dic.Add("SeoKeyword", data.SeoKeyword);
 			dic.Add("SeoDescription", data.SeoDescription);
 			int id = new AdminContent(_accessor.HttpContext, SystemPublicFuction.dbtables).Add("MerchantDepositReturns", dic, 0, true);
@@ -118,6 +123,11 @@ namespace MySystem.Areas.Admin.Controllers
 		public string Edit(MerchantDepositReturns data)
 		{
 			Dictionary<string, object> dic = new Dictionary<string, object>();			dic.Add("SeoTitle", data.SeoTitle);
+			dic.Add("MerchantId", data.MerchantId);
+			dic.Add("AlipayAccountNo", data.AlipayAccountNo);
+			dic.Add("ReturnAmount", data.ReturnAmount);
+			dic.Add("OperateMan", data.OperateMan);
+			dic.Add("UserId", data.UserId);
 			dic.Add("SeoKeyword", data.SeoKeyword);
 			dic.Add("SeoDescription", data.SeoDescription);
 			new AdminContent(_accessor.HttpContext, SystemPublicFuction.dbtables).Edit("MerchantDepositReturns", dic, data.Id);

@@ -432,7 +432,7 @@ namespace MySystem.Areas.Admin.Controllers
         #region ExportExcel
         public JsonResult ExportExcel(PosMachinesTwo data,
             string BindingStateSelect, string ActivationStateSelect, string UserIdMakerCode, string UserIdRealName,
-            string StoreIdCode, string StoreIdName
+            string StoreIdCode, string StoreIdName, string ActivationDateData, string BindingDateData
             )
         {
             Dictionary<string, string> fields = new Dictionary<string, string>();
@@ -466,6 +466,20 @@ namespace MySystem.Areas.Admin.Controllers
             if (!string.IsNullOrEmpty(StoreIdName))
             {
                 where += " and StoreId in (select StoreId from StoreForName where Name='" + SqlEscape(StoreIdName) + "')";
+            }
+            if (!string.IsNullOrEmpty(ActivationDateData))
+            {
+                string[] arrTime = ActivationDateData.Split(new string[] { " - " }, StringSplitOptions.None);
+                string date1 = SqlEscape(arrTime[0]);
+                string date2 = SqlEscape(arrTime[1]);
+                where += " and ActivationTime>='" + date1 + " 00:00:00' and ActivationTime<='" + date2 + " 23:59:59'";
+            }
+            if (!string.IsNullOrEmpty(BindingDateData))
+            {
+                string[] arrTime = BindingDateData.Split(new string[] { " - " }, StringSplitOptions.None);
+                string date1 = SqlEscape(arrTime[0]);
+                string date2 = SqlEscape(arrTime[1]);
+                where += " and BindingTime>='" + date1 + " 00:00:00' and BindingTime<='" + date2 + " 23:59:59'";
             }
             #endregion
 

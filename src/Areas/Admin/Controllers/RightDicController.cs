@@ -81,6 +81,7 @@ namespace MySystem.Areas.Admin.Controllers
         {
             RightDic model = new RightDic();
             var NeedRemove = false;    //是否需要移除现有的菜单
+            var moved = new List<object>();
             var d = bsdb.RightDic.FirstOrDefault(m => m.Id == data.Id);
             if (d != null)
             {
@@ -148,8 +149,21 @@ namespace MySystem.Areas.Admin.Controllers
                     model.Sort = d.Sort;
                     model.OtherRight = d.OtherRight;
                     // The old row is deleted in the first SaveChanges, and the row with the new id
-                    // is added in a second one afterwards.
+                    // is added in a second one afterwards. Its submenus and the operation rights of
+                    // it and of them move the same way, their ids taking the new id as prefix.
                     bsdb.RightDic.Remove(d);
+                    foreach (var child in bsdb.RightDic.Where(m => m.Id.StartsWith(d.Id + "_")).ToList())
+                    {
+                        var copy = (RightDic)bsdb.Entry(child).CurrentValues.ToObject();
+                        copy.Id = model.Id + child.Id.Substring(d.Id.Length);
+                        bsdb.RightDic.Remove(child);
+                        moved.Add(copy);
+                    }
+                    foreach (var r in bsdb.MenuRight.Where(m => m.MenuId.StartsWith(d.Id + "_")).ToList())
+                    {
+                        bsdb.MenuRight.Remove(r);
+                        moved.Add(new MenuRight { MenuId = model.Id + r.MenuId.Substring(d.Id.Length), Name = r.Name });
+                    }
                     NeedRemove = true;
                 }
                 else
@@ -168,6 +182,7 @@ namespace MySystem.Areas.Admin.Controllers
             if (NeedRemove)
             {
                 bsdb.RightDic.Add(model);
+                bsdb.AddRange(moved);
                 bsdb.SaveChanges();
             }
             return "success";

@@ -305,6 +305,10 @@ namespace MySystem.Areas.Admin.Controllers
                 {
                     CreateDate = DateTime.Now,
                     UpdateDate = DateTime.Now,
+                    TradeMonth = RowData["交易月份"].ToString(),
+                    SubsidyTotalProfit = decimal.Parse(function.CheckNum(RowData["商户"].ToString())),
+                    SubsidyJuniorProfit = decimal.Parse(function.CheckNum(RowData["下级创客直属商户"].ToString())),
+                    SubsidyDirectProfit = decimal.Parse(function.CheckNum(RowData["直营商户"].ToString())),
                 });
                 //执行添加
                 db.SaveChanges();
