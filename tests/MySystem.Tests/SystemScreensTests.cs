@@ -108,7 +108,7 @@ namespace MySystem.Tests
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/RightDic/EditPost", new Dictionary<string, string> { { "Id", "z_1" }, { "Name", "A" }, { "OldPColId", "z" }, { "PColId", "z_2" } }));
             using (var bs = new MySystem.BsModels.WebCMSEntities())
             {
-                Assert.Equal(new[] { "z:", "z_2:", "z_2_1:iz_1", "z_2_1_1:iz_1_1" }, bs.RightDic.Where(m => m.Id.StartsWith("z")).OrderBy(m => m.Id).Select(m => m.Id + ":" + (m.Id.Length > 3 ? m.Icon : "")).ToArray());
+                Assert.Equal(new[] { "z:iz", "z_2:iz_2", "z_2_1:iz_1", "z_2_1_1:iz_1_1" }, bs.RightDic.Where(m => m.Id.StartsWith("z")).OrderBy(m => m.Id).Select(m => m.Id + ":" + m.Icon).ToArray());
                 Assert.Equal(new[] { "z_2_1_1_edit", "z_2_1_add" }, bs.MenuRight.Where(m => m.MenuId.StartsWith("z")).OrderBy(m => m.MenuId).Select(m => m.MenuId).ToArray());
             }
         }
