@@ -339,9 +339,9 @@ namespace MySystem
         /// 9.转账接口，传入平台自定义的转账订单号与支付宝交易订单号，完成转账
         /// </summary>
 
-        public string Settle(string OrderNo, string TradeNo, List<RoyaltyParameters> Parameters)//TradeNo为消费产生订单
+        public string Settle(string OrderNo, string TradeNo, List<RoyaltyParameters> Parameters, string Token)//TradeNo为消费产生订单
         {
-            // Unlike CreateTrade, QueryTrade and Refund, this call sends no merchant token.
+            // Like CreateTrade, QueryTrade and Refund, this call acts for the merchant through its Token.
             IAopClient client = new DefaultAopClient("https://openapi.alipay.com/gateway.do", AppId, PrivateKey, "json", "1.0", "RSA2", AlipayPublicKey, "utf-8", false);
             AlipayTradeOrderSettleRequest request = new AlipayTradeOrderSettleRequest();
             string str = "";
@@ -370,7 +370,7 @@ namespace MySystem
             string body = "";
             try
             {
-                AlipayTradeOrderSettleResponse response = client.Execute(request);
+                AlipayTradeOrderSettleResponse response = client.Execute(request, null, Token);
                 body = response.Body;
             }
             catch (Exception ex)

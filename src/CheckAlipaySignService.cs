@@ -123,10 +123,10 @@ namespace MySystem
                 {
                     foreach(var ms in msds)
                     {
-                        signLst.Remove(ms);
+                        // Each finished sign is taken out where it stands, so a sign that was
+                        // added while this job ran stays listed.
+                        RedisDbconn.csredis.LRem("AlipaySignList", 1, ms);
                     }
-                    RedisDbconn.Instance.Clear("AlipaySignList");
-                    RedisDbconn.Instance.AddList("AlipaySignList", signLst.ToArray());
                 }
 
 

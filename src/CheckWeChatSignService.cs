@@ -141,10 +141,10 @@ namespace MySystem
                 {
                     foreach (var ms in msds)
                     {
-                        signLst.Remove(ms);
+                        // Each finished sign is taken out where it stands, so a sign that was
+                        // added while this job ran stays listed.
+                        RedisDbconn.csredis.LRem("WeChatSignList", 1, ms);
                     }
-                    RedisDbconn.Instance.Clear("WeChatSignList");
-                    RedisDbconn.Instance.AddList("WeChatSignList", signLst.ToArray());
                 }
 
                 jobInfo.Status = 1;

@@ -48,7 +48,8 @@ namespace MySystem
                         }
                         PostCount++;
                         // Saving every 20 items means that if a save throws, the items added since
-                        // the last save stay on the context and are retried at the next save.
+                        // the last save are dropped from the context (see the catch), so the next
+                        // batch still saves.
                         if (PostCount >= 20)
                         {
                             PostCount = 0;
@@ -78,6 +79,7 @@ namespace MySystem
                     // final flush ends it. The message stays on this error text even if later
                     // items succeed.
                     rtnstr = "有异常，请查看Pop:ConsumerOpenIds:Error队列";
+                    if (ex is Microsoft.EntityFrameworkCore.DbUpdateException) foreach (var entry in db.ChangeTracker.Entries().ToList()) entry.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
                     if (popFailed || PopData == null) flag = false;
                 }
             }

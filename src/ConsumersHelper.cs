@@ -48,8 +48,8 @@ namespace MySystem
                         if (PostCount >= 20)
                         {
                             PostCount = 0;
-                            // A save that fails inside a batch is logged once, but the failing
-                            // entities stay on the context, so later saves may fail again.
+                            // A save that fails inside a batch is logged once, and its entities
+                            // are dropped from the context, so later saves do not fail again.
                             db.SaveChanges();
                         }
                         if (string.IsNullOrEmpty(rtnstr)) rtnstr = "success";                        
@@ -73,6 +73,7 @@ namespace MySystem
                     // The return value is this error text if any item failed, success if all
                     // succeeded, or empty if nothing was queued.
                     rtnstr = "有异常，请查看Pop:Consumers:Error队列";
+                    if (ex is Microsoft.EntityFrameworkCore.DbUpdateException) foreach (var entry in db.ChangeTracker.Entries().ToList()) entry.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
                     if (popFailed || PopData == null) flag = false;
                 }
             }

@@ -79,15 +79,16 @@ namespace MySystem
                         }
 
                         // The initial password is the MD5 of the mobile number from the eighth
-                        // character on. For an 11-digit number, that is the last four digits.
+                        // character on. For an 11-digit number, that is the last four digits; a
+                        // number of seven characters or fewer is taken whole.
                         Users NewUsers = WebDb.Users.Add(new Users
                         {
-                            LoginPwd = function.MD532(oldMobile.Substring(7)),
+                            LoginPwd = function.MD532(oldMobile.Length > 7 ? oldMobile.Substring(7) : oldMobile),
                             MakerCode = oldMakerCode,
                             RealName = oldRealName,
                             Mobile = oldMobile,
                             UserLevel = int.Parse(oldUserLevel.Replace("K", "")),
-                            SettleAmount = decimal.Parse(oldWithdraw),
+                            SettleAmount = decimal.Parse(function.CheckNum(oldWithdraw)),
                             CreateDate = DateTime.Parse(oldCreateDate),
                             SeoTitle = oldUpMakerCode,
                             AuthFlag = AuthFlag,//是否認證

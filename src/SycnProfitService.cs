@@ -107,8 +107,9 @@ namespace MySystem
 
             OtherMySqlConn.connstr = ConfigurationManager.AppSettings["SqlConnStr"].ToString();
 
-            // Amounts are summed per user and ProfitType across the four profit columns.
-            var ds = OtherMySqlConn.dtable("select UserId,ProfitType,sum(CreditTradeProfit+DebitNonTradeCapProfit+DebitTradeCapProfit+QrCreditTradeProfit) from ProfitRewardRecord where CheckStatus=" + OpType + " and BrandId=" + BrandId + " and TradeMonth='" + date_sql + "' group by UserId,ProfitType");
+            // Amounts are summed per user and ProfitType across the three profit columns; the QR
+            // credit profit is already part of CreditTradeProfit.
+            var ds = OtherMySqlConn.dtable("select UserId,ProfitType,sum(CreditTradeProfit+DebitNonTradeCapProfit+DebitTradeCapProfit) from ProfitRewardRecord where CheckStatus=" + OpType + " and BrandId=" + BrandId + " and TradeMonth='" + date_sql + "' group by UserId,ProfitType");
 
             function.WriteLog("分润:" + BrandId + ":" + ds.Rows.Count, "同步分润数据");
 

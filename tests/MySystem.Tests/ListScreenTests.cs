@@ -74,6 +74,7 @@ namespace MySystem.Tests
         [InlineData("UserCenterIconList", "Title", "Icon,Title,Url,SeoTitle,SeoKeyword,SeoDescription", "i.png,{0},/u,t,k,d")]
         [InlineData("UserRank", "TradeAmt", "创客编号,创客名称,当前等级名称,统计月份,团队交易总额（万）,修改时间", "M1,n,L1,202601,{0},2026-01-01")]
         [InlineData("MainCol", "ColEnName", "英文名", "{0}")]
+        [InlineData("SystemSet", "WebName", "WebUrl,WebName,IndexKeyword,IndexDescription,UploadExt,UploadMaxSize,UploadAutoZoom,UploadAutoZoomWidth,UploadAutoZoomHeight,UploadAutoWater,UploadWaterPosition,UploadWaterPath,RightInfo,Address,Phone,WebStatCode,Logo", "/u,{0},k,d,jpg,2,0,0,0,0,p,w,r,a,1,s,l")]
         [InlineData("UserProfitSubsidySummary", "TradeMonth", "补贴创客编码,补贴创客姓名,交易月份,产品类型,商户,下级创客直属商户,直营商户,验证和同步", "M1,n,{0},b,1.5,2.5,3.5,初始")]
         public void ImportStoresTheColumnsThatTheExportWrites(string controller, string column, string header, string row)
         {
@@ -81,7 +82,7 @@ namespace MySystem.Tests
             string[] labels = header.Split(','), cells = string.Format(row, value).Split(',');
             var rows = new[] { labels.ToDictionary(l => l, l => l), labels.Select((l, i) => (l, i)).ToDictionary(c => c.l, c => cells[c.i]) };
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/" + controller + "/Import", new Dictionary<string, string> { { "ExcelData", Uri.EscapeDataString(JsonConvert.SerializeObject(rows)) } }));
-            string connection = Library.ConfigurationManager.AppSettings[controller.StartsWith("Msg") ? "BsSqlConnStr" : "SqlConnStr"];
+            string connection = Library.ConfigurationManager.AppSettings[controller.StartsWith("Msg") || controller == "SystemSet" ? "BsSqlConnStr" : "SqlConnStr"];
             Assert.Equal(1, Library.dbconn.dtable("select Id from " + (controller == "MainCol" ? "Col" : controller) + " where " + column + "=@v", connection, new MySql.Data.MySqlClient.MySqlParameter("@v", value)).Rows.Count);
         }
 

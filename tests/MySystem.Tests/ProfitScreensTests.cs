@@ -79,5 +79,38 @@ namespace MySystem.Tests
             Assert.Equal(brand + "#cut#" + month + "#cut#1#cut#admin", item);
             Assert.Equal(month + "分润已同步，请勿重复操作", admin.GetStringAsync("/Admin/ProfitRewardRecord/SycnData?BrandId=" + brand + "&OpType=1").Result);
         }
+
+        [Fact]
+        public void SycnDataByCondiPostsTheCreditProfitOnceWithItsQrPart()
+        {
+            string code = ProgramFixture.Unique("PR");
+            int userId;
+            using (var db = new WebCMSEntities())
+            {
+                var user = db.Users.Add(new Users { MakerCode = code }).Entity;
+                db.SaveChanges();
+                userId = user.Id;
+                db.UserForMakerCode.Add(new UserForMakerCode { MakerCode = code, UserId = userId });
+                db.ProfitRewardRecord.Add(new ProfitRewardRecord { UserId = userId, BrandId = 1, TradeMonth = DateTime.Now.AddMonths(-1).ToString("yyyyMM"), ProfitType = 1, CreditTradeProfit = 10m, QrCreditTradeProfit = 4m, NonQrCreditTradeProfit = 6m, DebitTradeCapProfit = 1m });
+                db.SaveChanges();
+            }
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/ProfitRewardRecord/SycnDataByCondi", new Dictionary<string, string> { { "BrandId", "1" }, { "MakerCode", code }, { "OpType", "0" } }));
+            using (var db = new WebCMSEntities())
+                Assert.Equal(11m, db.ProfitRecord.Single(m => m.UserId == userId).ProfitAmount);
+        }
+
+        [Fact]
+        public void SubsidyExportKeepsTheListsBrand()
+        {
+            int brand = new Random().Next(100000, 900000);
+            string merNo = ProgramFixture.Unique("MN");
+            using (var db = new WebCMSEntities())
+            {
+                db.ProfitSubsidyDetail.Add(new ProfitSubsidyDetail { BrandId = brand, MerNo = merNo });
+                db.ProfitSubsidyDetail.Add(new ProfitSubsidyDetail { BrandId = brand + 1, MerNo = merNo });
+                db.SaveChanges();
+            }
+            Assert.Single(Get("/Admin/ProfitSubsidyDetail/ExportExcel?MerNo=" + merNo + "&BrandIdSelect=" + brand)["Obj"]);
+        }
     }
 }

@@ -185,5 +185,19 @@ namespace MySystem.Tests
                 return Equals(type.GetProperty(column).GetValue(stored), changed) ? stored : null;
             }));
         }
+
+        [Fact]
+        public void DrainSavesTheItemsThatFollowABatchThatFailed()
+        {
+            // two OpenIds that differ in case alone are one key to the database, so the first batch of 20 fails
+            var items = new[] { "o" + tag.ToLower(), "O" + tag }.Concat(Enumerable.Range(2, 19).Select(i => "P" + tag + i)).Append("L" + tag).Select(id => JsonConvert.SerializeObject(new ConsumerOpenIds { OpenId = id })).ToArray();
+            RedisDbconn.Instance.AddList("Pop:ConsumerOpenIds", items);
+            RedisDbconn.Instance.AddList("ReceiveTaskService", JsonConvert.SerializeObject(new JobMqMsg { OrderString = "Ap:ConsumerOpenIds:Sycn" }));
+            Assert.NotNull(ProgramFixture.Until(() =>
+            {
+                using var db = new WebCMSEntities();
+                return db.ConsumerOpenIds.FirstOrDefault(m => m.OpenId == "L" + tag);
+            }));
+        }
     }
 }

@@ -110,8 +110,34 @@ namespace MySystem.Tests
             Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/StoreMachineApply/AuditSend", new Dictionary<string, string> { { "Id", applyId.ToString() }, { "ExcelData", excel } }));
             using (var db = new WebCMSEntities())
             {
-                Assert.Equal((7, storeId), db.StoreStockChange.Where(m => m.SnNo == sn).Select(m => ValueTuple.Create(m.StoreId, m.ToStoreId)).Single());
+                var change = db.StoreStockChange.Single(m => m.SnNo == sn);
+                Assert.Equal((7, storeId), (change.StoreId, change.ToStoreId));
+                // each record is numbered from its own Id
+                Assert.Equal("CS" + change.Id.ToString("D18"), change.ChangeNo);
+                Assert.Equal(change.ChangeNo, db.StoreChangeHistory.Single(m => m.SnNo == sn).ChangeRecordNo);
+                var balance = db.StoreBalance.Single(m => m.StoreId == storeId);
+                Assert.Equal("CS" + balance.Id.ToString("D18"), balance.TransRecordNo);
             }
+        }
+
+        [Fact]
+        public void ClosingReturnsTheAmountOfAWaitingApplicationOnly()
+        {
+            int userId, waiting, shipped;
+            using (var db = new WebCMSEntities())
+            {
+                var user = db.Users.Add(new Users { MakerCode = ProgramFixture.Unique("C") }).Entity;
+                db.SaveChanges();
+                userId = user.Id;
+                db.UserAccount.Add(new UserAccount { Id = userId, UserId = userId });
+                var w = db.StoreMachineApply.Add(new StoreMachineApply { UserId = userId, UseAmount = 300m, Status = 0 }).Entity;
+                var s = db.StoreMachineApply.Add(new StoreMachineApply { UserId = userId, UseAmount = 200m, Status = 1 }).Entity;
+                db.SaveChanges();
+                waiting = w.Id; shipped = s.Id;
+            }
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/StoreMachineApply/Close", new Dictionary<string, string> { { "Id", waiting + "," + shipped } }));
+            using (var db = new WebCMSEntities())
+                Assert.Equal(300m, db.UserAccount.Single(m => m.Id == userId).ValidAmount);
         }
     }
 }

@@ -232,10 +232,12 @@ namespace MySystem.Tests
         public void IndexDataFindsTheApplicationBySn()
         {
             var order = Add(new Orders { OrderNo = "O" + tag });
-            var apply = Add(new MachineApply { ApplyNo = "A" + tag, SwapSnExpand = "SW" + tag, QueryCount = order.Id });
+            var maker = User("M");
+            var apply = Add(new MachineApply { ApplyNo = "A" + tag, SwapSnExpand = "SW" + tag, SendSn = "SD" + tag, QueryCount = order.Id, UserId = maker.Id, Status = 1, CreateDate = new DateTime(2026, 3, 4, 5, 6, 7) });
             using (var db = new WebCMSEntities()) { db.Orders.First(m => m.Id == order.Id).Sort = apply.Id; db.SaveChanges(); }
-            var rows = JArray.Parse(Post("IndexData", "SwapSnExpand", "SW" + tag));
-            Assert.Equal(("A" + tag, "O" + tag), ((string)rows.Single()["ApplyNo"], (string)rows.Single()["OrderNo"]));
+            var row = JArray.Parse(Post("IndexData", "SwapSnExpand", "SW" + tag)).Single();
+            Assert.Equal(("A" + tag, "O" + tag), ((string)row["ApplyNo"], (string)row["OrderNo"]));
+            Assert.Equal((maker.MakerCode, "M", "SW" + tag, "SD" + tag, "2026-03-04 05:06:07", "1"), ((string)row["MakerCode"], (string)row["RealName"], (string)row["ComeSn"], (string)row["SendSn"], (string)row["CreateDate"], (string)row["Status"]));
         }
 
         [Fact]

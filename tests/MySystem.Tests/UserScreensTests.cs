@@ -62,5 +62,23 @@ namespace MySystem.Tests
             Assert.Equal(5, RedisDbconn.Instance.Get<UserRank>("UserRank:" + userId).WhiteRank);
             Assert.Equal("已添加过此创客编号，请勿重复添加", ProgramFixture.Post(admin, "/Admin/UserRankWhite/Add", form));
         }
+
+        [Fact]
+        public void TeamBlackListAddAndEditSaveTheEntrysFields()
+        {
+            string remark = ProgramFixture.Unique("TB");
+            var form = new Dictionary<string, string> { { "UserId", "7" }, { "TopUserId", "8" }, { "BlackStatus", "1" }, { "EffectStartDate", "2026-01-01" }, { "EffectEndDate", "2026-12-31" }, { "Remark", remark }, { "ManagerName", "m" }, { "ManagerNo", "n" } };
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/TeamBlackList/Add", form));
+            using (var db = new WebCMSEntities())
+            {
+                var row = db.TeamBlackList.Single(m => m.Remark == remark);
+                Assert.Equal((7, 8, 1, new DateTime(2026, 1, 1), new DateTime(2026, 12, 31), "m", "n"), (row.UserId, row.TopUserId, row.BlackStatus, row.EffectStartDate.Value, row.EffectEndDate.Value, row.ManagerName, row.ManagerNo));
+                form["Id"] = row.Id.ToString();
+            }
+            form["BlackStatus"] = "0";
+            Assert.Equal("success", ProgramFixture.Post(admin, "/Admin/TeamBlackList/Edit", form));
+            using (var db = new WebCMSEntities())
+                Assert.Equal(0, db.TeamBlackList.Single(m => m.Remark == remark).BlackStatus);
+        }
     }
 }

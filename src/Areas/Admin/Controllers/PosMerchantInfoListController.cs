@@ -296,7 +296,7 @@ namespace MySystem.Areas.Admin.Controllers
             }
             if (!string.IsNullOrEmpty(StoreNo))
             {
-                // This filters on StoreId while the rows are joined to warehouses by SnStoreId.
+                // The rows are joined to warehouses by SnStoreId, as the list's warehouse columns are.
                 tiaojian += " and SnStoreId in (select StoreId from StoreForCode where Code='" + SqlEscape(StoreNo) + "')";
             }
             if (!string.IsNullOrEmpty(StoreName))

@@ -639,9 +639,10 @@ namespace MySystem.Areas.Admin.Controllers
             WebCMSEntities dbm = new WebCMSEntities();
             //交易分润
             Library.OtherMySqlConn.connstr = Library.ConfigurationManager.AppSettings["SqlConnStr"].ToString();
-            // One row comes back per ProfitType. The amount posted is the sum of the four profit
-            // columns. For example, 10.00 + 2.50 + 0.50 + 1.00 gives 14.00 for that type.
-            var dbResult = Library.OtherMySqlConn.dtable("select UserId,ProfitType,sum(CreditTradeProfit+DebitNonTradeCapProfit+DebitTradeCapProfit+QrCreditTradeProfit) from ProfitRewardRecord where CheckStatus=" + OpType + " and BrandId=" + BrandId + " and TradeMonth='" + date + "' and UserId=" + Id + " group by UserId,ProfitType");
+            // One row comes back per ProfitType. The amount posted is the sum of the three profit
+            // columns, the QR credit profit being part of CreditTradeProfit. For example, 10.00 +
+            // 2.50 + 0.50 gives 13.00 for that type.
+            var dbResult = Library.OtherMySqlConn.dtable("select UserId,ProfitType,sum(CreditTradeProfit+DebitNonTradeCapProfit+DebitTradeCapProfit) from ProfitRewardRecord where CheckStatus=" + OpType + " and BrandId=" + BrandId + " and TradeMonth='" + date + "' and UserId=" + Id + " group by UserId,ProfitType");
             foreach (DataRow dr in dbResult.Rows)
             {
                 int UserId = int.Parse(dr["UserId"].ToString());

@@ -316,7 +316,7 @@ namespace MySystem.Areas.Admin.Controllers
         /// </summary>
         /// <param name="data"></param>
         /// <returns></returns>
-        public JsonResult ExportExcel(ProfitSubsidyDetail data, string MerchantNo, string MerchantName, string MakerCode, string RealName, string TradeMonthSelect, string SubsidyTypeSelect)
+        public JsonResult ExportExcel(ProfitSubsidyDetail data, string MerchantNo, string MerchantName, string MakerCode, string RealName, string TradeMonthSelect, string SubsidyTypeSelect, string BrandIdSelect)
         {
             //搜索条件配置（key：Model变量，value：搜索方式（1 或 > 或 like。默认为=））
             Dictionary<string, string> search = new Dictionary<string, string>();
@@ -347,6 +347,10 @@ namespace MySystem.Areas.Admin.Controllers
             if (!string.IsNullOrEmpty(TradeMonthSelect))
             {
                 where += " and TradeMonth=" + int.Parse(TradeMonthSelect.Replace("-",""));
+            }
+            if (!string.IsNullOrEmpty(BrandIdSelect))
+            {
+                where += " and BrandId=" + int.Parse(BrandIdSelect);
             }
 
             //调用列表数据的公用方法

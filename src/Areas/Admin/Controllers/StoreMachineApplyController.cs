@@ -194,10 +194,10 @@ namespace MySystem.Areas.Admin.Controllers
                 int IdInt = int.Parse(IdItem);
                 Dictionary<string, object> WhereInfo = new Dictionary<string, object>();
                 WhereInfo.Add("Status", 2);
-                //返回使用额度
+                //返回使用额度: only an application still waiting (Status 0) holds it; a shipped one had its rest returned at AuditSend
                 var QSotre = db.StoreMachineApply.Where(m => m.Id == IdInt).FirstOrDefault();
                 var User = db.UserAccount.Where(m => m.Id == QSotre.UserId).FirstOrDefault();
-                User.ValidAmount += QSotre.UseAmount;
+                if (QSotre.Status == 0) User.ValidAmount += QSotre.UseAmount;
                 new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("StoreMachineApply", WhereInfo, IdInt);
             }
             db.SaveChanges();
@@ -368,6 +368,8 @@ namespace MySystem.Areas.Admin.Controllers
             {
                 return "Warning|" + strConfirm;
             }
+            // The saves below give each record its Id; nothing of them stays unless the whole shipment is committed.
+            using var tran = db.Database.BeginTransaction();
             var Operate = new Dictionary<string, int>();
             var OperateFreeze = new Dictionary<string, int>();
             for (int i = 1; i < json.Count; i++)
@@ -439,6 +441,8 @@ namespace MySystem.Areas.Admin.Controllers
                         SourceStoreId = PmReal.SourceStoreId,
                         BrandType = PmReal.DeviceType
                     });
+                    // Saved now so that the record number below is built from its Id.
+                    db.SaveChanges();
                     string changeRecordNo = "CS";
                     int changeId = initcs.Entity.Id;
                     string NewchangeId = changeId.ToString();
@@ -505,6 +509,7 @@ namespace MySystem.Areas.Admin.Controllers
                     AfterOutNum = MoveStroe.OutNum + item.Num,
                 }
                 ).Entity;
+                db.SaveChanges();
                 string xx = "CS";
                 int id = s1.Id;
                 string New_id = id.ToString();
@@ -533,6 +538,7 @@ namespace MySystem.Areas.Admin.Controllers
                     AfterOutNum = ToStoore.OutNum
                 }
                 ).Entity;
+                db.SaveChanges();
                 string ss = "CS";
                 int sid = s2.Id;
                 string sNew_id = sid.ToString();
@@ -548,6 +554,7 @@ namespace MySystem.Areas.Admin.Controllers
             Apply.SeoTitle = SysUserName + "-" + SysRealName;
             Apply.UseAmount = SendAmount;
             db.SaveChanges();
+            tran.Commit();
             new AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables).Edit("StoreMachineApply", AuditSend, data.Id);
             string queue = "{\"Kind\":\"2\",\"Data\":{\"UserId\":\"" + Apply.UserId.ToString() + "\",\"Amount\":\"" + SendFreeze.ToString() + "\",\"OperateType\":\"1\"}}";
             RedisDbconn.Instance.AddList("StoreApplyQueue", queue);

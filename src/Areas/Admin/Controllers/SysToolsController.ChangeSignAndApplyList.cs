@@ -138,12 +138,13 @@ namespace MySystem.Areas.Admin.Controllers
                     Dictionary<string, object> msg = new Dictionary<string, object>();
                     msg["ApplyNo"] = item.ApplyNo.ToString();
                     msg["OrderNo"] = orderss?.OrderNo;
-                    msg["MakerCode"] = item.ApplyNo.ToString();
-                    msg["RealName"] = item.ApplyNo.ToString();
-                    msg["ComeSn"] = item.ApplyNo.ToString();
-                    msg["SendSn"] = item.ApplyNo.ToString();
-                    msg["CreateDate"] = item.ApplyNo.ToString();
-                    msg["Status"] = item.ApplyNo.ToString();
+                    var user = db.Users.FirstOrDefault(u => u.Id == item.UserId) ?? new Users();
+                    msg["MakerCode"] = user.MakerCode;
+                    msg["RealName"] = user.RealName;
+                    msg["ComeSn"] = item.SwapSnExpand;
+                    msg["SendSn"] = item.SendSn;
+                    msg["CreateDate"] = item.CreateDate?.ToString("yyyy-MM-dd HH:mm:ss");
+                    msg["Status"] = item.Status.ToString();
                     data.Add(msg);
                 }
 
@@ -160,12 +161,13 @@ namespace MySystem.Areas.Admin.Controllers
                     Dictionary<string, object> msg = new Dictionary<string, object>();
                     msg["ApplyNo"] = item.ApplyNo.ToString();
                     msg["OrderNo"] = orderss?.OrderNo;
-                    msg["MakerCode"] = item.ApplyNo.ToString();
-                    msg["RealName"] = item.ApplyNo.ToString();
-                    msg["ComeSn"] = item.ApplyNo.ToString();
-                    msg["SendSn"] = item.ApplyNo.ToString();
-                    msg["CreateDate"] = item.ApplyNo.ToString();
-                    msg["Status"] = item.ApplyNo.ToString();
+                    var user = db.Users.FirstOrDefault(u => u.Id == item.UserId) ?? new Users();
+                    msg["MakerCode"] = user.MakerCode;
+                    msg["RealName"] = user.RealName;
+                    msg["ComeSn"] = item.SwapSnExpand;
+                    msg["SendSn"] = item.SendSn;
+                    msg["CreateDate"] = item.CreateDate?.ToString("yyyy-MM-dd HH:mm:ss");
+                    msg["Status"] = item.Status.ToString();
                     data.Add(msg);
                 }
 
@@ -197,12 +199,13 @@ namespace MySystem.Areas.Admin.Controllers
                     Dictionary<string, object> msg = new Dictionary<string, object>();
                     msg["ApplyNo"] = item.ApplyNo.ToString();
                     msg["OrderNo"] = orderss?.OrderNo;
-                    msg["MakerCode"] = item.ApplyNo.ToString();
-                    msg["RealName"] = item.ApplyNo.ToString();
-                    msg["ComeSn"] = item.ApplyNo.ToString();
-                    msg["SendSn"] = item.ApplyNo.ToString();
-                    msg["CreateDate"] = item.ApplyNo.ToString();
-                    msg["Status"] = item.ApplyNo.ToString();
+                    var user = db.Users.FirstOrDefault(u => u.Id == item.UserId) ?? new Users();
+                    msg["MakerCode"] = user.MakerCode;
+                    msg["RealName"] = user.RealName;
+                    msg["ComeSn"] = item.SwapSnExpand;
+                    msg["SendSn"] = item.SendSn;
+                    msg["CreateDate"] = item.CreateDate?.ToString("yyyy-MM-dd HH:mm:ss");
+                    msg["Status"] = item.Status.ToString();
                     data.Add(msg);
                 }
 
@@ -217,12 +220,13 @@ namespace MySystem.Areas.Admin.Controllers
                     Dictionary<string, object> msg = new Dictionary<string, object>();
                     msg["ApplyNo"] = item.ApplyNo.ToString();
                     msg["OrderNo"] = orderss?.OrderNo;
-                    msg["MakerCode"] = item.ApplyNo.ToString();
-                    msg["RealName"] = item.ApplyNo.ToString();
-                    msg["ComeSn"] = item.ApplyNo.ToString();
-                    msg["SendSn"] = item.ApplyNo.ToString();
-                    msg["CreateDate"] = item.ApplyNo.ToString();
-                    msg["Status"] = item.ApplyNo.ToString();
+                    var user = db.Users.FirstOrDefault(u => u.Id == item.UserId) ?? new Users();
+                    msg["MakerCode"] = user.MakerCode;
+                    msg["RealName"] = user.RealName;
+                    msg["ComeSn"] = item.SwapSnExpand;
+                    msg["SendSn"] = item.SendSn;
+                    msg["CreateDate"] = item.CreateDate?.ToString("yyyy-MM-dd HH:mm:ss");
+                    msg["Status"] = item.Status.ToString();
                     data.Add(msg);
                 }
 
@@ -238,12 +242,13 @@ namespace MySystem.Areas.Admin.Controllers
                     Dictionary<string, object> msg = new Dictionary<string, object>();
                     msg["ApplyNo"] = item.ApplyNo.ToString();
                     msg["OrderNo"] = orderss?.OrderNo;
-                    msg["MakerCode"] = item.ApplyNo.ToString();
-                    msg["RealName"] = item.ApplyNo.ToString();
-                    msg["ComeSn"] = item.ApplyNo.ToString();
-                    msg["SendSn"] = item.ApplyNo.ToString();
-                    msg["CreateDate"] = item.ApplyNo.ToString();
-                    msg["Status"] = item.ApplyNo.ToString();
+                    var user = db.Users.FirstOrDefault(u => u.Id == item.UserId) ?? new Users();
+                    msg["MakerCode"] = user.MakerCode;
+                    msg["RealName"] = user.RealName;
+                    msg["ComeSn"] = item.SwapSnExpand;
+                    msg["SendSn"] = item.SendSn;
+                    msg["CreateDate"] = item.CreateDate?.ToString("yyyy-MM-dd HH:mm:ss");
+                    msg["Status"] = item.Status.ToString();
                     data.Add(msg);
                 }
 

@@ -292,6 +292,24 @@ namespace MySystem.Areas.Admin.Controllers
             {
                 JsonData linedata = jd[r];
                 SystemSet dataObj = new SystemSet { };
+                // The columns that Add takes, read under the names the export writes as headers.
+                dataObj.WebUrl = linedata["WebUrl"].ToString();
+                dataObj.WebName = linedata["WebName"].ToString();
+                dataObj.IndexKeyword = linedata["IndexKeyword"].ToString();
+                dataObj.IndexDescription = linedata["IndexDescription"].ToString();
+                dataObj.UploadExt = linedata["UploadExt"].ToString();
+                dataObj.UploadMaxSize = int.Parse(function.CheckInt(linedata["UploadMaxSize"].ToString()));
+                dataObj.UploadAutoZoom = ulong.Parse(function.CheckInt(linedata["UploadAutoZoom"].ToString()));
+                dataObj.UploadAutoZoomWidth = int.Parse(function.CheckInt(linedata["UploadAutoZoomWidth"].ToString()));
+                dataObj.UploadAutoZoomHeight = int.Parse(function.CheckInt(linedata["UploadAutoZoomHeight"].ToString()));
+                dataObj.UploadAutoWater = ulong.Parse(function.CheckInt(linedata["UploadAutoWater"].ToString()));
+                dataObj.UploadWaterPosition = linedata["UploadWaterPosition"].ToString();
+                dataObj.UploadWaterPath = linedata["UploadWaterPath"].ToString();
+                dataObj.RightInfo = linedata["RightInfo"].ToString();
+                dataObj.Address = linedata["Address"].ToString();
+                dataObj.Phone = linedata["Phone"].ToString();
+                dataObj.WebStatCode = linedata["WebStatCode"].ToString();
+                dataObj.Logo = linedata["Logo"].ToString();
                 dataObj.CreateDate = DateTime.Now;
                 dataObj.UpdateDate = DateTime.Now;
                 bsdb.SystemSet.Add(dataObj);

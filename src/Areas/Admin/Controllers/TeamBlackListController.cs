@@ -107,9 +107,16 @@ namespace MySystem.Areas.Admin.Controllers
             Main.Add("SeoTitle", data.SeoTitle);
             Main.Add("SeoKeyword", data.SeoKeyword);
             Main.Add("SeoDescription", data.SeoDescription);
+            Main.Add("UserId", data.UserId);
+            Main.Add("TopUserId", data.TopUserId);
+            Main.Add("BlackStatus", data.BlackStatus);
+            Main.Add("EffectStartDate", data.EffectStartDate);
+            Main.Add("EffectEndDate", data.EffectEndDate);
+            Main.Add("Remark", data.Remark);
+            Main.Add("ManagerName", data.ManagerName);
+            Main.Add("ManagerNo", data.ManagerNo);
             AdminContentOther admin = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables);
-            // Only the SEO fields are written. The returned id is not used, and the log records
-            // data.Id from the posted model.
+            // The returned id is not used, and the log records data.Id from the posted model.
             int lastId = admin.Add("TeamBlackList", Main, 0, true);
             AddSysLog(data.Id.ToString(), "TeamBlackList", "add");
             db.SaveChanges();
@@ -133,8 +140,16 @@ namespace MySystem.Areas.Admin.Controllers
             Main.Add("SeoTitle", data.SeoTitle);
             Main.Add("SeoKeyword", data.SeoKeyword);
             Main.Add("SeoDescription", data.SeoDescription);
+            Main.Add("UserId", data.UserId);
+            Main.Add("TopUserId", data.TopUserId);
+            Main.Add("BlackStatus", data.BlackStatus);
+            Main.Add("EffectStartDate", data.EffectStartDate);
+            Main.Add("EffectEndDate", data.EffectEndDate);
+            Main.Add("Remark", data.Remark);
+            Main.Add("ManagerName", data.ManagerName);
+            Main.Add("ManagerNo", data.ManagerNo);
             AdminContentOther admin = new Library.AdminContentOther(_accessor.HttpContext, PublicFunction.MainTables);
-            // Edit updates only the three SEO fields of the row matching data.Id.
+            // Edit updates the posted fields of the row matching data.Id.
             admin.Edit("TeamBlackList", Main, data.Id);
             
             AddSysLog(data.Id.ToString(), "TeamBlackList", "update");
