@@ -137,6 +137,20 @@ namespace MySystem.Tests
             Assert.Equal(1L, RedisDbconn.Instance.Get<long>("AddUser:" + userId + ":20260304"));
         }
 
+        [Fact]
+        public void LegacyUserImportGoesOnPastAShortMobile()
+        {
+            string code = ProgramFixture.Unique("LG");
+            foreach (var (maker, mobile) in new[] { (code, "12345"), (code + "B", "13800001234") })
+                Library.dbconn.op("insert into TmpUsers (MakerCode,Mobile,CreateDate) values (@m,@p,now())", Library.ConfigurationManager.AppSettings["SqlConnStr"], new MySql.Data.MySqlClient.MySqlParameter("@m", maker), new MySql.Data.MySqlClient.MySqlParameter("@p", mobile));
+            new Thread(StatDataService.Instance.dosomething) { IsBackground = true }.Start();
+            Assert.NotNull(ProgramFixture.Until(() =>
+            {
+                using var pxc = new MySystem.PxcModels.WebCMSEntities();
+                return pxc.Users.FirstOrDefault(m => m.MakerCode == code + "B");
+            }));
+        }
+
         /// <summary>
         /// Waits for the reply to one job on a RabbitMQ queue; other messages go back to the queue
         /// when the channel closes.
