@@ -143,6 +143,8 @@ namespace MySystem.Tests
             string code = ProgramFixture.Unique("LG");
             foreach (var (maker, mobile) in new[] { (code, "12345"), (code + "B", "13800001234") })
                 Library.dbconn.op("insert into TmpUsers (MakerCode,Mobile,CreateDate) values (@m,@p,now())", Library.ConfigurationManager.AppSettings["SqlConnStr"], new MySql.Data.MySqlClient.MySqlParameter("@m", maker), new MySql.Data.MySqlClient.MySqlParameter("@p", mobile));
+            // the import resumes after the Id in its checkpoint; a database made afresh starts its Ids again
+            Library.function.WritePage("/stat/", "UserIdFlag.txt", "0");
             new Thread(StatDataService.Instance.dosomething) { IsBackground = true }.Start();
             Assert.NotNull(ProgramFixture.Until(() =>
             {
