@@ -79,7 +79,7 @@ namespace MySystem
                     // final flush ends it. The message stays on this error text even if later
                     // items succeed.
                     rtnstr = "有异常，请查看Pop:ConsumerOpenIds:Error队列";
-                    if (ex is Microsoft.EntityFrameworkCore.DbUpdateException) foreach (var entry in db.ChangeTracker.Entries().ToList()) entry.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
+                    if (ex is Microsoft.EntityFrameworkCore.DbUpdateException) db.ChangeTracker.Clear();
                     if (popFailed || PopData == null) flag = false;
                 }
             }

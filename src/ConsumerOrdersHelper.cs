@@ -70,7 +70,7 @@ namespace MySystem
                     // queue, the log is the only record of it. It is no longer tracked, so the
                     // next order's save does not carry it.
                     rtnstr = "有异常，请查看Pop:ConsumerOrders:Error队列";
-                    foreach (var entry in db.ChangeTracker.Entries().ToList()) entry.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
+                    db.ChangeTracker.Clear();
                     if (popFailed || PopData == null) flag = false;
                 }
             }

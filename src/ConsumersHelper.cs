@@ -73,7 +73,7 @@ namespace MySystem
                     // The return value is this error text if any item failed, success if all
                     // succeeded, or empty if nothing was queued.
                     rtnstr = "有异常，请查看Pop:Consumers:Error队列";
-                    if (ex is Microsoft.EntityFrameworkCore.DbUpdateException) foreach (var entry in db.ChangeTracker.Entries().ToList()) entry.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
+                    if (ex is Microsoft.EntityFrameworkCore.DbUpdateException) db.ChangeTracker.Clear();
                     if (popFailed || PopData == null) flag = false;
                 }
             }

@@ -73,7 +73,7 @@ namespace MySystem
                     // Once set, this error text is what the method returns even if later items
                     // succeed.
                     rtnstr = "有异常，请查看Pop:MerchantParamSet:Error队列";
-                    if (ex is Microsoft.EntityFrameworkCore.DbUpdateException) foreach (var entry in db.ChangeTracker.Entries().ToList()) entry.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
+                    if (ex is Microsoft.EntityFrameworkCore.DbUpdateException) db.ChangeTracker.Clear();
                     if (popFailed || PopData == null) flag = false;
                 }
             }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Data;
 using MySystem.Models;
-using Microsoft.EntityFrameworkCore;
 
 namespace MySystem
 {
@@ -174,10 +173,7 @@ namespace MySystem
                 {
                     Library.function.WriteLog(DateTime.Now.ToString()+"\n"+UserId.ToString()+","+changamount.ToString()+"\n"+ex.ToString(), "同步助利宝分润异常");
                     transaction.Rollback();
-                    foreach (var entry in service.ChangeTracker.Entries().ToList())
-                    {
-                        entry.State = EntityState.Detached;
-                    }
+                    service.ChangeTracker.Clear();
                     failed += " and not (UserId=" + UserId.ToString() + " and RewardType=" + changType.ToString() + ")";
                 }
 

@@ -232,7 +232,7 @@ namespace MySystem
                     function.WriteLog(DateTime.Now.ToString() + "\n" + UserId + "," + ProfitType + "," + profit + "\n" + ex.ToString(), "同步到余额异常");
 
                     trans.Rollback();
-                    foreach (var entry in db.ChangeTracker.Entries().ToList()) entry.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
+                    db.ChangeTracker.Clear();
                 }
 
                 function.WriteLog(i.ToString(), "同步分润数据");
@@ -437,7 +437,7 @@ namespace MySystem
                     function.WriteLog(DateTime.Now.ToString() + "\n" + UserId + "," + profit + "\n" + ex.ToString(), "同步到补贴异常");
 
                     trans.Rollback();
-                    foreach (var entry in db.ChangeTracker.Entries().ToList()) entry.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
+                    db.ChangeTracker.Clear();
                 }
 
                 function.WriteLog(i.ToString(), "同步分润数据");

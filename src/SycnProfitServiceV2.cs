@@ -1,5 +1,4 @@
 using Library;
-using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Storage;
 using MySystem.Models;
 using RabbitMQ.Client;
@@ -239,7 +238,7 @@ namespace MySystem
                 {
                     Library.function.WriteLog(DateTime.Now.ToString() + "\n" + UserId.ToString() + "," + ProfitAmount.ToString() + "\n" + ex.ToString(), "同步到余额异常");
                     trans.Rollback();
-                    foreach (var entry in db.ChangeTracker.Entries().ToList()) entry.State = EntityState.Detached;
+                    db.ChangeTracker.Clear();
                     failed += " and not (UserId=" + UserId.ToString() + " and DirectFlag=" + DirectFlag.ToString() + ")";
                 }
                 Library.function.WriteLog(k.ToString(), "同步分润数据");
@@ -361,7 +360,7 @@ namespace MySystem
                 {
                     Library.function.WriteLog(DateTime.Now.ToString() + "\n" + UserId.ToString() + "," + ProfitAmount.ToString() + "\n" + ex.ToString(), "同步到补贴异常");
                     trans.Rollback();
-                    foreach (var entry in db.ChangeTracker.Entries().ToList()) entry.State = EntityState.Detached;
+                    db.ChangeTracker.Clear();
                     failed += " and SubsidyUserId<>" + UserId.ToString();
                 }
                 Library.function.WriteLog(k.ToString(), "同步补贴数据");
@@ -447,7 +446,7 @@ namespace MySystem
                 {
                     Library.function.WriteLog(DateTime.Now.ToString() + "\n" + UserId.ToString() + "," + ProfitAmount.ToString() + "\n" + ex.ToString(), "同步助利宝分润异常");
                     trans.Rollback();
-                    foreach (var entry in db.ChangeTracker.Entries().ToList()) entry.State = EntityState.Detached;
+                    db.ChangeTracker.Clear();
                     failed += " and not (UserId=" + UserId.ToString() + " and RewardType=" + RewardType.ToString() + ")";
                 }
                 Library.function.WriteLog(k.ToString(), "同步补贴数据");

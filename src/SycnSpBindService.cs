@@ -110,7 +110,7 @@ namespace MySystem
                             catch (Exception ex3)
                             {
                                 posMain.Rollback();
-                                foreach (var entry in pxc.ChangeTracker.Entries().ToList()) entry.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
+                                pxc.ChangeTracker.Clear();
                                 function.WriteLog($"{DateTime.Now.ToString()}\n{ex3.ToString()}\n{Bind.Id.ToString()}", "同步SP绑定数据到MAIN异常");
 
                             }

@@ -765,7 +765,7 @@ namespace MySystem.Areas.Admin.Controllers
                     // loop moves on to the next group, so one bad group does not stop the others.
                     Library.function.WriteLog(DateTime.Now.ToString() + "\n" + UserId.ToString() + "," + ProfitType.ToString() + "," + TradeProfit.ToString() + "\n" + ex.ToString(), "同步到余额异常");
                     transaction.Rollback();
-                    foreach (var entry in dbm.ChangeTracker.Entries().ToList()) entry.State = Microsoft.EntityFrameworkCore.EntityState.Detached;
+                    dbm.ChangeTracker.Clear();
                 }
             }
             dbm.Dispose();
